@@ -1,0 +1,11 @@
+using CommanderControlLib.TaskWizards;
+using LanneTra.Tasks.Helpers;
+using System.Windows.Forms;
+
+namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
+{
+    /// <summary>
+    /// Raised with the newly selected export format.
+    /// </summary>
+    public delegate void OutputFormatChangedDelegate(ExportOutputFormat newFormat);
+}

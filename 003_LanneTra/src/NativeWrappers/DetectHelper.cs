@@ -1,0 +1,38 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace LanneTra.NativeWrappers
+{
+    public class DetectHelper
+    {
+        [DllImport("P2CNative.dll")]
+        private static extern IntPtr GetDetectDescriptionById(Int32 id);
+
+        [DllImport("P2CNative.dll")]
+        private static extern IntPtr GetIconNameById(Int32 id);
+        
+        /// <summary>
+        /// A null native pointer gives an empty string here, while GetIconName gives null. The text
+        /// is copied as ANSI and nothing is freed on this side.
+        /// </summary>
+        public static string GetDescription(Int32 id)
+        {
+            IntPtr ptr = GetDetectDescriptionById(id);
+            if (ptr != IntPtr.Zero)
+            {
+                return Marshal.PtrToStringAnsi(ptr);                
+            }
+            return "";
+        }
+
+        public static string GetIconName(Int32 id)
+        {
+            IntPtr ptr = GetIconNameById(id);
+            if (ptr != IntPtr.Zero)
+            {
+                return Marshal.PtrToStringAnsi(ptr);
+            }
+            return null;
+        }
+    }
+}

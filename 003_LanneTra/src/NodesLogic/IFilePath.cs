@@ -1,0 +1,18 @@
+using UtilsLib.Generic;
+using UtilsLib.Utils;
+using dorlafen.Interfaces;
+using dorlafen.Interfaces.CaseDB;
+using LanneTra.NodesLogic;
+
+namespace LanneTra.NodesLogic
+{
+    /// <summary>
+    /// IsFile tells whether FilePath names a file rather than a folder.
+    /// </summary>
+    public interface IFilePath
+    {
+        string FilePath { get; }
+
+        bool   IsFile { get; }
+    }
+}

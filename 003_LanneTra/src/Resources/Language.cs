@@ -1,0 +1,17 @@
+using System.Security.Cryptography;
+using UtilsLib;
+using UtilsLib.Delegates;
+using UtilsLib.Utils;
+using System.Resources;
+
+namespace LanneTra.Resources
+{
+    /// <summary>
+    /// Positional UI languages: EN is 0 and RU is 1.
+    /// </summary>
+    public enum Language : int
+    {
+        EN,
+        RU
+    }
+}

@@ -1,0 +1,12 @@
+namespace LanneTra.Tasks.Helpers
+{
+    /// <summary>
+    /// Native search kinds; values differ from SearchModesEnum, so map by name, not number.
+    /// </summary>
+    public enum SearchTypesNativeEnum : byte
+    {
+        BooleanSearch,
+        RegexSearch,
+        HexSearch
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Security.AccessControl;
+using System.Security.Principal;
+
+namespace dorlafen.Framework.File
+{
+	public class SecurityHelper
+	{
+		/// <summary>
+		/// Denials for the Administrators group or the current user override everything; every
+		/// allow rule for the user must include at least one requested right.
+		/// </summary>
+		public static bool CheckDirectoryRights(FileSystemRights rights, string folderPath)
+		{
+			if(!(Directory.Exists(folderPath)))
+			{
+				// A missing folder throws instead of returning false.
+				throw new DirectoryNotFoundException();
+			}
+
+			WindowsIdentity wi = WindowsIdentity.GetCurrent();
+			// Names are compared in lower case because account names are case-insensitive.
+			string strUserName = wi.Name.ToLower();
+			string strAdmGroup = "builtin\\administrators";
+
+			DirectorySecurity sec = Directory.GetAccessControl(folderPath, AccessControlSections.Access);
+			foreach(FileSystemAccessRule rule in sec.GetAccessRules(true, true, typeof(NTAccount)))
+			{
+				string strRuleName = rule.IdentityReference.Value.ToLower();
+				if (strRuleName == strAdmGroup)
+				{
+					if(rule.AccessControlType == AccessControlType.Deny)
+						if((rule.FileSystemRights & rights) != 0)
+							return false;
+					continue;
+				}
+				else if (strRuleName == strUserName)
+				{
+					if (rule.AccessControlType == AccessControlType.Deny)
+					{
+						if ((rule.FileSystemRights & rights) != 0)
+						{
+							return false;
+						}
+					}
+					else
+					{
+						if((rule.FileSystemRights & rights) == 0)
+						{
+							return false;
+						}
+					}
+				}
+			}
+			// No matching rules at all also returns true.
+			return true;
+		}
+	}
+}

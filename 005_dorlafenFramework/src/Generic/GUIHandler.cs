@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace dorlafen.Framework.Generic
+{
+    class GUIHandler
+    {
+        public GUIHandler()
+        {
+        }
+    }
+}
