@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using FirebirdSql.Data.FirebirdClient;
 
-using dorlafen.Interfaces.ContentDB;
 using dorlafen.Interfaces.CaseDB;
 
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UtilsLib.Logger;
 using System.Reflection;
 namespace UtilsLib.Generic
 {

@@ -6,7 +6,6 @@ using System.Xml.Schema;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 using UtilsLib.Utills;
-using UtilsLib.Logger;
 
 namespace UtilsLib.Generic
 {

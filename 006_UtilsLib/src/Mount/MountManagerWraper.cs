@@ -1,5 +1,6 @@
 using System;
 using UtilsLib.Native;
+using dorlafen.Framework.Utils;
 using dorlafen.Interfaces.Mount;
 using System.Runtime.InteropServices;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Collections;
-using UtilsLib.Logger;
 
 namespace UtilsLib.Native
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Threading;
-using UtilsLib.Collections;
-using UtilsLib.Logger;
 
 namespace UtilsLib.Utills
 {
