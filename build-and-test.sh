@@ -3,9 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Security.slnx -nologo -v q -clp:ErrorsOnly
-if [ -f stubs/build-native.sh ]; then
-  bash stubs/build-native.sh bin
-fi
+gcc -Wall -shared -fPIC -o bin/libkernel32shim.so stubs/Win32/kernel32.c
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 cd bin
 set +e

@@ -1,0 +1,4 @@
+namespace ViewersLib.Generic
+{
+	public delegate void IViewerLoadFileCompletedDelegate(IViewer sender);
+}

@@ -1,0 +1,4 @@
+namespace ViewersLib.Generic
+{
+	public delegate void IViewerLoadFilePropertiesDelegate(IViewer sender, FilePropertiesEventArgs e);
+}

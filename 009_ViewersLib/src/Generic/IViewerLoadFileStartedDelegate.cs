@@ -1,0 +1,4 @@
+namespace ViewersLib.Generic
+{
+	public delegate void IViewerLoadFileStartedDelegate(IViewer sender);
+}
