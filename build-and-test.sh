@@ -3,7 +3,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Security.slnx -nologo -v q -clp:ErrorsOnly
-gcc -Wall -shared -fPIC -o bin/libkernel32shim.so stubs/Win32/kernel32.c
+bash stubs/build-native.sh bin
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 cd bin
 set +e

@@ -1,7 +1,10 @@
 using System.Collections;
 using System.IO;
+using System.IO.Compression;
+using System.Text;
 using dorlafen.Framework;
 using dorlafen.Framework.Command;
+using dorlafen.Framework.Compressor;
 using dorlafen.Framework.File;
 using dorlafen.Framework.IO;
 using Xunit;
@@ -66,6 +69,21 @@ namespace Security.Tests
             ArrayList list = TableReader.ReadAll(new IntRecordReader(), reader);
             Assert.Equal(new object[] { 7, 9 }, list.ToArray());
             Assert.Null(TableReader.ReadAll(new IntRecordReader(), reader));
+        }
+    
+
+        [Fact]
+        public void ZLibCompressorInflatesCompressedDataAndRefusesGarbage()
+        {
+            byte[] data = Encoding.ASCII.GetBytes(new string('z', 500) + "stored stream");
+            MemoryStream packed = new MemoryStream();
+            using (GZipStream gzip = new GZipStream(packed, CompressionMode.Compress, true))
+            {
+                gzip.Write(data, 0, data.Length);
+            }
+
+            Assert.Equal(data, ZLibCompressor.DoDecompress(packed.ToArray(), data.Length));
+            Assert.ThrowsAny<System.Exception>(() => ZLibCompressor.DoDecompress(new byte[] { 1, 2, 3, 4 }, 10));
         }
     }
 }

@@ -1,0 +1,67 @@
+/* Stand-in for P2CNative.dll, the native engine behind 003_LanneTra's DllImport("P2CNative").
+ * Shared declarations of the three C files. Not the engine: it serves this machine's files and
+ * folders, runs find/index/detect over them, parses no container and never accepts a licence. */
+#ifndef P2C_H
+#define P2C_H
+
+#include <stdint.h>
+#include <stddef.h>
+#include <sys/stat.h>
+
+#define EXPORT __attribute__((visibility("default")))
+#define PLUGIN_ID "nfs_plugin"
+
+typedef uint16_t wch;                          /* LPWStr under Mono: UTF-16, 2 bytes */
+typedef void *(*alloc_fn)(int count);          /* UtilsLib.Native.AllocHandler */
+typedef void (*recv_fn)(const wch *s, int len); /* StringReceiverHandler: NUL-ended UTF-16 */
+
+/* NativeExceptionType (ConnectionEnums.cs) */
+enum { neUnknownError, neBadAlloc, neStdException, neWrongParams, neWin32Fail, neNotSupported,
+       neOIError, neStorageError, neGeneralNetworkError, neRequiredPluginSetings, neInterrupted,
+       neOpenFailed, neWrongPassword, neInitError, neFileError, neCantMountNetworkDrive,
+       neSharingViolation, neNotFound, neReadOnlyError };
+/* StreamFormatType and VariantType */
+enum { fInt32 = 3, fUInt32 = 7, fUInt64 = 8, fUTF16 = 9, fBinary = 11, fBool = 13, fDate = 14 };
+enum { vtStream = 1, vtRandomStream = 2, vtStorage = 3 };
+
+void *nerr(int type, const char *what);
+void *errno_err(void);
+#define NOT_SUPPORTED() nerr(neNotSupported, "Not supported")
+
+char *u8(const wch *s);                        /* UTF-16 -> malloc'd UTF-8 */
+wch *u16(const char *s, int *len);             /* UTF-8 -> malloc'd UTF-16, NUL-ended */
+void send_str(recv_fn r, const char *s);
+
+typedef struct { unsigned char *p; size_t n, cap; } buf;
+void b_put(buf *b, const void *d, size_t n);
+void b_i8(buf *b, int v);
+void b_i16(buf *b, int v);
+void b_i32(buf *b, int32_t v);
+void b_i64(buf *b, int64_t v);
+void b_wstr(buf *b, const char *s);            /* ParseHelper form: Int32 byte count, UTF-16LE, NUL */
+void *give(alloc_fn a, const void *d, size_t n, size_t elem); /* copy into managed array */
+
+/* Reader for buffers built with ParseHelper.WriteWString */
+typedef struct { const unsigned char *p; size_t n, i; int ok; } rd;
+int32_t r_i32(rd *r);
+int r_u8(rd *r);
+const unsigned char *r_bytes(rd *r, size_t n);
+char *r_wstr(rd *r);
+
+/* Handles (IntPtr) are pointers to these; kind tells them apart in CloseResource/CloneVariant */
+enum { K_STG = 0x5347, K_STM, K_SRC, K_ADP };
+typedef struct mstream { char *name; int fmt, prop; unsigned char *d; size_t n; struct mstream *next; } mstream;
+typedef struct { int kind; char *path; int root; mstream *mem; } Stg;
+typedef struct { int kind; char *name; int fmt, prop, rnd, fd; char *path; unsigned char *d; int64_t n, pos; } Stm;
+typedef struct { void *pData; int32_t type; int32_t pad; } VDI; /* VariantDescriptorInfo */
+
+Stg *stg_new(const char *path, int root);
+int ls_dir(const char *path, char ***names, int follow);
+void free_names(char **names, int n);
+const char *stg_id(const Stg *s);
+int64_t filetime(struct timespec t);
+int64_t btime(const char *path);
+uint32_t attrs(const char *name, const struct stat *st);
+int detect_ext(const char *name);
+
+#endif
