@@ -194,5 +194,9 @@ namespace dorlafen.Framework
 				return "Yes";
 			return "No";
 		}
+		public static string FormatBool(bool value)
+		{
+			return value ? "Yes" : "No";
+		}
 	}
 }

@@ -392,6 +392,48 @@ namespace P2CDatabase
             }
         }
 
+        #region Properties table
+
+        /// <summary>
+        /// Case, hash and WetStone databases all keep their name/value pairs in "p2c_Properties";
+        /// a name already there gets the new value.
+        /// </summary>
+        public void AddProperty(string name, string value)
+        {
+            ExecuteNonQuery("p2c_AddProperty", delegate(FbCommand command)
+            {
+                command.Parameters.Add("@Name", FbDbType.VarChar, 100).Value = name;
+                command.Parameters.Add("@Value", FbDbType.Text).Value = value;
+            });
+        }
+
+        public HashProperties GetHashProperties()
+        {
+            HashProperties properties = null;
+            ExecuteReader("select \"Name\", \"Value\" from \"p2c_Properties\"", delegate(DbDataReader reader)
+            {
+                properties = new HashProperties(reader);
+            });
+            return properties;
+        }
+
+        public void UpdateLastModifiedProperty()
+        {
+            AddProperty("LastModified", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
+        }
+
+        /// <summary>
+        /// Gives a new hash database its identity: a fresh Guid, the time and the type as its
+        /// integer value.
+        /// </summary>
+        protected void CreateHashProperties(DatabaseType databaseType)
+        {
+            AddProperty("Guid", Guid.NewGuid().ToString());
+            AddProperty("DatabaseType", ((int)databaseType).ToString());
+            UpdateLastModifiedProperty();
+        }
+        #endregion
+
         #region IDisposable Members
 
 

@@ -11,6 +11,7 @@ namespace LanneTra.Model
     using LanneTra.Utils;
     using LanneTra.NativeWrappers;
     using dorlafen.Interfaces.CaseDB;
+    using static LanneTra.Model.Model;
 
     #region CaseClosedException
     /// <summary>
@@ -86,7 +87,7 @@ namespace LanneTra.Model
         public Case(string path)
         {
             provider = MainModel.DataProviderManager.Open(path);
-            provider.TimeConvertor = LanneTra.Model.MainModel.TimeConvertor;
+            provider.TimeConvertor = LanneTra.Model.Model.MainModel.TimeConvertor;
             info = provider.GetCaseInfo();
             if ( info.Version < 2 )
             {
@@ -116,7 +117,7 @@ namespace LanneTra.Model
             }
             catch (Exception ex)
             {
-                LanneTra.Model.MainModel.OnProcessException(ex);
+                LanneTra.Model.Model.MainModel.OnProcessException(ex);
             }
             caseNode = new CaseNode(this);
             rootBookmarkFolderNode = new BookmarkFolderNode(null, provider);
@@ -127,8 +128,8 @@ namespace LanneTra.Model
 
         private Case(string casePath, CaseInfo info)
         {
-            provider = LanneTra.Model.MainModel.DataProviderManager.Open(casePath);
-            provider.TimeConvertor = LanneTra.Model.MainModel.TimeConvertor;
+            provider = LanneTra.Model.Model.MainModel.DataProviderManager.Open(casePath);
+            provider.TimeConvertor = LanneTra.Model.Model.MainModel.TimeConvertor;
             provider.CreateNewCase();
             provider.AddCaseInfo(info);
             this.info = info;
@@ -189,7 +190,7 @@ namespace LanneTra.Model
                         }
                         catch (Exception ex)
                         {
-                            LanneTra.Model.MainModel.OnProcessException(ex);
+                            LanneTra.Model.Model.MainModel.OnProcessException(ex);
                         }
 
                         if (caseTraceListener != null)
@@ -203,7 +204,7 @@ namespace LanneTra.Model
                 }
                 catch (Exception ex)
                 {
-                    LanneTra.Model.MainModel.OnProcessException(ex);
+                    LanneTra.Model.Model.MainModel.OnProcessException(ex);
                 }
             }
 
@@ -366,13 +367,13 @@ namespace LanneTra.Model
                     try
                     {
                         // Get one existing db and read it's properties
-                        using (IDataProvider tempProvider = LanneTra.Model.MainModel.DataProviderManager.Open(attachedHash.Path))
+                        using (IDataProvider tempProvider = LanneTra.Model.Model.MainModel.DataProviderManager.Open(attachedHash.Path))
                         {
                             bool removeDb = false;
                             HashProperties prop = tempProvider.GetHashProperties();
 
                             // If its NIST and there is a default NIST db, then remove the db from the case and add the default NIST
-                            if (prop.databaseType == DatabaseType.nsrlHashDB)
+                            if (prop.databaseType == DatabaseType.NIST)
                             {
                                 if (RegistryChecker.DefaultNistDatabase.Path.Length > 0)
                                 {
@@ -389,7 +390,7 @@ namespace LanneTra.Model
                                 }
                             }
                             // and the same thing for the Analyzer Db
-                            else if (prop.databaseType == DatabaseType.wetstoneHashDB)
+                            else if (prop.databaseType == DatabaseType.Wetstone)
                             {
                                 if (RegistryChecker.DefaultWetstoneDatabase.Path.Length > 0)
                                 {
@@ -525,10 +526,10 @@ namespace LanneTra.Model
                     if (newInfo.Exists)
                         newInfo.Delete();
                     File.Copy(oldProvider.DBPath, newPath, true);
-                    newProvider = LanneTra.Model.MainModel.DataProviderManager.Open(newPath);
+                    newProvider = LanneTra.Model.Model.MainModel.DataProviderManager.Open(newPath);
                     provider = newProvider;
                     rootBookmarkFolderNode.UpdateProvider(provider);
-                    LanneTra.Model.MainModel.TaskPool.UpdateProvider(provider);
+                    LanneTra.Model.Model.MainModel.TaskPool.UpdateProvider(provider);
                 }
                 catch
                 {

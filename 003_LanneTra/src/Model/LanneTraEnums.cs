@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using dorlafen.Interfaces;
-using LanneTra.Utils.TimeZones;
+using static LanneTra.Utils.TimeZones;
 
 namespace LanneTra.Model
 {

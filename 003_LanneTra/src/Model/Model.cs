@@ -16,8 +16,6 @@ using System.Runtime.CompilerServices;
 using LanneTra.Nodes.Hashes;
 using System.Timers;
 using LanneTra.NodesLogic;
-using LanneTra.LoggerLogic;
-using LanneTra.Nodes.Registry;
 using LanneTra.Utils;
 
 namespace LanneTra.Model

@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 
 using UtilsLib;
 using UtilsLib.Native;
+using dorlafen.Framework.Utils;
 
 
 namespace LanneTra.NativeWrappers

@@ -1,5 +1,4 @@
 using System;
-using P2CTypes.Native;
 using dorlafen.Interfaces;
 using LanneTra.Sessions;
 

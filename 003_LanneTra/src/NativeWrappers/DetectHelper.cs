@@ -5,6 +5,14 @@ namespace LanneTra.NativeWrappers
 {
     public class DetectHelper
     {
+        /// <summary>
+        /// Detected type ids with a fixed meaning.
+        /// </summary>
+        public enum DetectType : int
+        {
+            DETECT_TYPE_UNDEFINED = 0
+        }
+
         [DllImport("P2CNative.dll")]
         private static extern IntPtr GetDetectDescriptionById(Int32 id);
 

@@ -8,8 +8,6 @@ namespace LanneTra.NativeWrappers
     using LanneTra;
     using dorlafen.Interfaces.CaseDB;
     using LanneTra.Sessions;
-    using LanneTra.Nodes.RecentFiles;
-    using LanneTra.Nodes.Storage.Big;
     using LanneTra.Nodes.Storage.NTFS;
 
     /// <summary>

@@ -8,7 +8,6 @@ namespace LanneTra.NativeWrappers
 
     using UtilsLib.Utills;
     using UtilsLib.Native;
-    using LanneTra.Nodes.Storage.Big;
 
     /// <summary>
     /// Logical drive information container

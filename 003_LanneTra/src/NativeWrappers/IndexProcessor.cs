@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using LanneTra.Model;
-using LanneTra.NativeWrappers.NodeDescriptors;
 using UtilsLib.Native;
 using LanneTra.PluginContexts;
 using LanneTra.Nodes;
-using LanneTra.NativeWrappers.Nodes;
 using LanneTra.Sessions;
 using LanneTra.NodesLogic;
 

@@ -1,4 +1,3 @@
-using P2CTypes.Native;
 using LanneTra.NativeWrappers;
 
 namespace LanneTra.NativeWrappers

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.IO;
 using SessionsWrapper;
 
-using LanneTra.Exceptions;
 
 
 namespace LanneTra.NativeWrappers

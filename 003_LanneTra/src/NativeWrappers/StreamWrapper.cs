@@ -359,7 +359,7 @@ namespace LanneTra.NativeWrappers {
                 // CheckNameAndCorrect can rewrite name in place, so the original is kept for the
                 // message.
                 string originalName = name;
-                if (!UtilsLib.Utills.NameChecker.CheckNameAndCorrect(ref name)) {
+                if (!dorlafen.Framework.File.NameChecker.CheckNameAndCorrect(ref name)) {
                     Model.Model.MainModel.OnProcessException(new Exception("Wrong symbols in stream name : " + originalName));
                 }
             }

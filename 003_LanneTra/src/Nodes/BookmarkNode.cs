@@ -3,8 +3,6 @@ using LanneTra.Model;
 using LanneTra.Utils;
 using LanneTra.NodesLogic;
 using LanneTra.Tasks;
-using LanneTra.Tasks.Report;
-using LanneTra.Preview;
 using UtilsLib.PropertyUtils;
 using dorlafen.Interfaces.CaseDB;
 using System.Diagnostics;

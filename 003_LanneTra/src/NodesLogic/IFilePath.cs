@@ -1,5 +1,4 @@
 using UtilsLib.Generic;
-using UtilsLib.Utils;
 using dorlafen.Interfaces;
 using dorlafen.Interfaces.CaseDB;
 using LanneTra.NodesLogic;

@@ -18,6 +18,7 @@ using LanneTra.PluginContexts;
 using UtilsLib.Generic;
 using UtilsLib.PropertyUtils;
 using UtilsLib.Utills;
+using dorlafen.Framework.File;
 
 namespace LanneTra.NodesLogic
 {
@@ -1315,11 +1316,11 @@ namespace LanneTra.NodesLogic
         {
             this.connection = connection;
             // Only URLs with this scheme are accepted; the rest of the URL becomes the path.
-            if (!url.StartsWith("norbetra://"))
+            if (!url.StartsWith("emx://"))
             {
                 throw new ArgumentException("Bad URL=" + url);
             }
-            path = url.Substring("norbetra://".Length);
+            path = url.Substring("emx://".Length);
             UserContext = new UserContext(connection, true);
             UserContext.Tag = this;
             EndInit();

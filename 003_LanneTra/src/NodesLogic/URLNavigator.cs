@@ -7,15 +7,10 @@ using LanneTra.NativeWrappers;
 using System.Threading;
 using LanneTra.Nodes.Storage;
 using System.Reflection;
-using LanneTra.Nodes.FileSystem;
-using P2C.Audit;
 using System.Runtime.CompilerServices;
 using UtilsLib.Generic;
-using LanneTra.Nodes.SA;
 using LanneTra.Model;
-using LanneTra.Nodes.Filter;
 using LanneTra.Nodes.Storage.Registry;
-using Wrappers;
 
 namespace LanneTra.NodesLogic
 {

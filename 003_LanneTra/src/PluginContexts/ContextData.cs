@@ -2,15 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using dorlafen.Interfaces.CaseDB;
-using LanneTra.CaseDB;
-using LanneTra.Contexts.Images;
-using LanneTra.Contexts.NEMO;
 using LanneTra.NodesLogic;
 using UtilsLib.Generic;
 using System.Xml.Serialization;
 using LanneTra.Model;
-using LanneTra.Nodes.Storage.Analizators.Skype2;
-using NEMXContext = LanneTra.Contexts.NEMO;
 
 namespace LanneTra.PluginContexts
 {

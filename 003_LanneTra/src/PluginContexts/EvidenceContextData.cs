@@ -2,10 +2,7 @@ using dorlafen.Interfaces;
 using dorlafen.Interfaces.CaseDB;
 using System;
 using System.Collections.Generic;
-using LanneTra.Contexts.Images;
 using LanneTra.NodesLogic;
-using LanneTra.CaseDB;
-using NEMXContext = LanneTra.Contexts.NEMO;
 using LanneTra.Utils;
 
 namespace LanneTra.PluginContexts

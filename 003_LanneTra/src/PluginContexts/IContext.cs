@@ -13,9 +13,7 @@ using UtilsLib.PropertyUtils;
 using LanneTra.Nodes;
 using LanneTra.Sessions;
 using UtilsLib.Generic;
-using LanneTra.Sessions.Tasks;
 using dorlafen.Interfaces.CaseDB;
-using dorlafen.Interfaces.CaseDB.HashData;
 
 namespace LanneTra.PluginContexts
 {

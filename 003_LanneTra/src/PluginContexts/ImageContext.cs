@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using System.Diagnostics;
-using UtilsLib.Strings;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 using UtilsLib.Generic;

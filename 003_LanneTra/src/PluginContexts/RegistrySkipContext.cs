@@ -14,7 +14,7 @@ namespace LanneTra.PluginContexts
     /// Wraps a native registry-skip context. When registry items fail, the native side calls back
     /// so subscribers can pick which of the failed items to approve.
     /// </summary>
-    public class RegistrySkipContext : IContext
+    public class RegistrySkipContext : IContext, IDisposable
     {
         public delegate void ApproveFailedItemsDelegate(RegistrySkipContext registrySkipContext, List<SkipItemInfo> failedItems, List<SkipItemInfo> approvedFailedItems);
         [DllImport(Imports.P2CNative, EntryPoint = "ctor_RegistrySkipContextCaller")]

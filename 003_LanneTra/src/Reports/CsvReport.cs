@@ -1,6 +1,5 @@
 using System.IO;
 using System.Text;
-using LanneTra.Utils.Xslt;
 
 namespace LanneTra.Reports
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using HTMLReportClasses;
+using static LanneTra.Reports.HTMLReportClasses;
 using LanneTra;
 using LanneTra.Utils;
 using dorlafen.Interfaces.CaseDB;
@@ -57,9 +57,9 @@ namespace LanneTra.Reports
 				{
 					WriteIEStorage((IEStorage)obj);
 				});
-			serializeMap.Add(typeof(List<Bookmark>), (obj) =>
+			serializeMap.Add(typeof(List<HTMLReportClasses.Bookmark>), (obj) =>
 				{
-					WriteBookmarks((List<Bookmark>)obj);
+					WriteBookmarks((List<HTMLReportClasses.Bookmark>)obj);
 				});
 			serializeMap.Add(typeof(List<Message>), (obj) =>
 				{
@@ -240,12 +240,12 @@ namespace LanneTra.Reports
 		}
 		#region Serialization Methods
 		
-		private void WriteBookmarks(List<Bookmark> list)
+		private void WriteBookmarks(List<HTMLReportClasses.Bookmark> list)
 		{
 			writer.WriteLine("======================================================================================================================================");
 			writer.WriteLine("BOOKMARKS");
 			writer.WriteLine("======================================================================================================================================");
-			foreach (Bookmark item in list)
+			foreach (HTMLReportClasses.Bookmark item in list)
 			{
 				writer.WriteLine(item.FolderHierarchi);
 
@@ -910,7 +910,7 @@ namespace LanneTra.Reports
 				writer.Write("\r\n");
 			}
 		}
-		private void WriteStorageHeader(HTMLReportClasses.Table storage)
+		private void WriteStorageHeader(Table storage)
 		{
 			WriteStorageHeader(storage.Name, storage.Description, storage.Source);
 		}

@@ -6,13 +6,11 @@ namespace LanneTra.Reports
 {
 	using Model;
 	using NativeWrappers;
-    using Nodes.Search;
 	using Nodes.Storage.NEMX;
 	using NodesLogic;
 	using System.Diagnostics;
     using Nodes.Storage.IECache;
     using Nodes.Storage.Registry;
-    using Utilities;
 
 	/// <summary>
 	/// Writes an HTML mail report: one table for each mail folder, with columns built from the
@@ -228,7 +226,7 @@ namespace LanneTra.Reports
             }
 
             currentNode = node;
-            OnUpdateProgress(Model.Model.MainModel.ResourceManager.GetMessage(string.Format(strReadingNode, node.Name)));
+            OnUpdateProgress(Model.MainModel.ResourceManager.GetMessage(string.Format(strReadingNode, node.Name)));
             try
             {
                 StorageNode storageNode = node as StorageNode;
@@ -251,8 +249,8 @@ namespace LanneTra.Reports
                         try
                         {
                             // With Including.Checked only checked children are reported; with
-                            // Including.Disable every child is reported.
-                            if ((child.IsChecked && reportSettings.IncludeNEMX == Including.Checked) || reportSettings.IncludeNEMX == Including.Disable)
+                            // Including.All every child is reported.
+                            if ((child.IsChecked && reportSettings.IncludeNEMX == Including.Checked) || reportSettings.IncludeNEMX == Including.All)
                             {
                                 if (child.CheckState == NodeCheckState.Checked && innerExport &&
                                     reportSettings.MailExportMessagesToFolder

@@ -13,7 +13,6 @@ using LanneTra.NativeWrappers;
 using LanneTra.Nodes;
 using LanneTra.Nodes.Storage;
 using LanneTra.Nodes.Storage.Archive;
-using LanneTra.Nodes.Storage.Bookmarks;
 using LanneTra.Nodes.Storage.Chat;
 using LanneTra.Nodes.Storage.Chat.Hello;
 using LanneTra.Nodes.Storage.Chat.ICQold;
@@ -38,6 +37,7 @@ using UtilsLib.Utills;
 using P2CTypes;
 using System.Drawing;
 using UtilsLib;
+using dorlafen.Framework.File;
 
 namespace LanneTra.Reports
 {
@@ -308,7 +308,7 @@ namespace LanneTra.Reports
                     // Because && binds tighter than ||, this reads as (checked and Checked mode)
                     // or All mode. An unchecked container is skipped in Checked mode, together
                     // with its children.
-                    if (child.IsChecked && reportSettings.IncludeIE == HTMLReportSettings.Including.Checked || reportSettings.IncludeIE == HTMLReportSettings.Including.All)
+                    if (child.IsChecked && reportSettings.IncludeIE == Including.Checked || reportSettings.IncludeIE == Including.All)
                     {
                         IECacheRecordNode ie = child as IECacheRecordNode;
                         if (ie != null)
@@ -357,7 +357,7 @@ namespace LanneTra.Reports
 
             inode.DeterminatedRead(delegate(IDeterminatedNode child, ObjectRef<bool> _continue)
             {
-                if (child.IsChecked && reportSettings.IncludeIE == HTMLReportSettings.Including.Checked || reportSettings.IncludeIE == HTMLReportSettings.Including.All)
+                if (child.IsChecked && reportSettings.IncludeIE == Including.Checked || reportSettings.IncludeIE == Including.All)
                 {
                     if (child is FirefoxPlacesRecordNode || child is FirefoxCacheRecordNode)
                     {
@@ -392,11 +392,11 @@ namespace LanneTra.Reports
         {
             GetImageFromResource("chrome");
 
-            if (reportSettings.IncludeIE == HTMLReportSettings.Including.All)
+            if (reportSettings.IncludeIE == Including.All)
             {
                 RecursiveReadChrome(workNode, 0);
             }
-            else if (reportSettings.IncludeIE == HTMLReportSettings.Including.Checked && workNode.Parent.IsChecked)
+            else if (reportSettings.IncludeIE == Including.Checked && workNode.Parent.IsChecked)
             {
                 foreach (INode n in workNode.Parent.Nodes)
                 {
@@ -433,9 +433,9 @@ namespace LanneTra.Reports
                     foreach (INode n in node.Nodes)
                     {
                         if (n.IsChecked &&
-                            reportSettings.IncludeIE == HTMLReportSettings.Including.Checked
+                            reportSettings.IncludeIE == Including.Checked
                             ||
-                            reportSettings.IncludeIE == HTMLReportSettings.Including.All
+                            reportSettings.IncludeIE == Including.All
                             )
                         {
                             if (NodeTypeAttribute.ContainsNodeType(n, "Item"))
@@ -479,7 +479,7 @@ namespace LanneTra.Reports
             List<HTMLReportClasses.MultiRow> mrList = new List<HTMLReportClasses.MultiRow>();
             Dictionary<string, string> allProp = new Dictionary<string, string>();
 
-            foreach (PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
+            foreach (UtilsLib.PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
             {
                 // The first value wins for a repeated name. Properties that were selected but not
                 // found still get an empty cell, so every record has the same columns.
@@ -543,13 +543,13 @@ namespace LanneTra.Reports
             GetImageFromResource("folder,deleted,filesystem,document");
             // The inclusion flags are recomputed for each source. The archive setting applies only
             // when the work node is an archive root, otherwise the file-system setting applies.
-            includeAllFs = (reportSettings.IncludeArchive == HTMLReportSettings.Including.All
+            includeAllFs = (reportSettings.IncludeArchive == Including.All
                                            && workNode is ArchiveRootNode
-                                           || reportSettings.IncludeFS == HTMLReportSettings.Including.All);
+                                           || reportSettings.IncludeFS == Including.All);
 
-            includeCheckedFs = (reportSettings.IncludeArchive == HTMLReportSettings.Including.Checked
+            includeCheckedFs = (reportSettings.IncludeArchive == Including.Checked
                                            && workNode is ArchiveRootNode
-                                           || reportSettings.IncludeFS == HTMLReportSettings.Including.Checked);
+                                           || reportSettings.IncludeFS == Including.Checked);
 
             if (includeAllFs)
             {
@@ -601,8 +601,8 @@ namespace LanneTra.Reports
             {
                 INode saNode = workNode.Nodes[workNode.Nodes.Count - 1];
 
-                if ((reportSettings.IncludeRegistry == HTMLReportSettings.Including.Checked && saNode.IsChecked)
-                    || (reportSettings.IncludeRegistry == HTMLReportSettings.Including.All))
+                if ((reportSettings.IncludeRegistry == Including.Checked && saNode.IsChecked)
+                    || (reportSettings.IncludeRegistry == Including.All))
                 {
                     ProcessRegSA(saNode);
                 }
@@ -730,7 +730,7 @@ namespace LanneTra.Reports
 
                                             f.Type = new Item("Type", GetFileTypeDescr(type)[0]);
 
-                                            foreach (PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
+                                            foreach (UtilsLib.PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
                                             {
 
                                                 // The deleted flag is read from the parent folder's
@@ -923,7 +923,7 @@ namespace LanneTra.Reports
 
                         f.Type = new Item("Type", GetFileTypeDescr(new int[] { type })[0]);
 
-                        foreach (PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
+                        foreach (UtilsLib.PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
                         {
 
                             // The deleted flag is read from the type group node's property bag,
@@ -1004,7 +1004,7 @@ namespace LanneTra.Reports
 
             try
             {
-                foreach (PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
+                foreach (UtilsLib.PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
                 {
                     if (!allProp.ContainsKey(p.Name))
                         allProp.Add(p.Name, n.PropertyBag.GetValueDirect(p).ToString());
@@ -1270,11 +1270,11 @@ namespace LanneTra.Reports
         {
             GetImageFromResource("chat_contact,chat_message");
 
-            if (reportSettings.IncludeChat == HTMLReportSettings.Including.All)
+            if (reportSettings.IncludeChat == Including.All)
             {
                 RecursiveReadChat(workNode, 0);
             }
-            else if (reportSettings.IncludeChat == HTMLReportSettings.Including.Checked && workNode.Parent.IsChecked)
+            else if (reportSettings.IncludeChat == Including.Checked && workNode.Parent.IsChecked)
             {
                 foreach (INode n in workNode.Parent.Nodes)
                 {
@@ -1326,9 +1326,9 @@ namespace LanneTra.Reports
 
                     foreach (INode n in node.Nodes)
                     {
-                        if (n.IsChecked && reportSettings.IncludeChat == HTMLReportSettings.Including.Checked
+                        if (n.IsChecked && reportSettings.IncludeChat == Including.Checked
                             ||
-                            reportSettings.IncludeChat == HTMLReportSettings.Including.All
+                            reportSettings.IncludeChat == Including.All
                             )
                         {
                             count++;
@@ -1351,7 +1351,7 @@ namespace LanneTra.Reports
                                     if (reportSettings.ChatPropertiesToAdd.Contains(strChatText))
                                         chatHistoryItem.Text = new Item(strChatText, dialog.MessageText);
 
-                                    foreach (PropertyUtils.PropertySpec ps in dialog.PropertyBag.Properties)
+                                    foreach (UtilsLib.PropertyUtils.PropertySpec ps in dialog.PropertyBag.Properties)
                                     {
                                         if (reportSettings.ChatPropertiesToAdd.Contains(strChatReceived)
                                             && ps.Name.Contains(strChatReceivedDisp))
@@ -1387,14 +1387,14 @@ namespace LanneTra.Reports
                                 fillChatProperties();
                                 ImageItem.Properties = new List<HTMLReportClasses.MultiRow>();
 
-                                foreach (PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
+                                foreach (UtilsLib.PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
                                 {
                                     if (thumbnailProperties.Contains(p.Name))
                                     {
                                         ImageItem.Properties.Add(
-                                            new HTMLReportClasses.MultiRow(
+                                            new HTMLReportClasses.MultiRow(new Item[] {
                                                 new Item(p.Name, n.PropertyBag.GetValueDirect(p).ToString())
-                                                )
+                                                })
                                             );
                                     }
                                 }
@@ -1461,15 +1461,15 @@ namespace LanneTra.Reports
                 // In Checked mode, folders and the root's direct children are always walked so
                 // that checked bookmarks nested under unchecked folders are still found. A
                 // bookmark itself is output only when it is checked.
-                if (reportSettings.IncludeBookmarks == HTMLReportSettings.Including.All
-                    || reportSettings.IncludeBookmarks == HTMLReportSettings.Including.Checked && (n.IsChecked || node == bookmarksRootNode || n is BookmarkFolderNode)
+                if (reportSettings.IncludeBookmarks == Including.All
+                    || reportSettings.IncludeBookmarks == Including.Checked && (n.IsChecked || node == bookmarksRootNode || n is BookmarkFolderNode)
                     )
                 {
                     SafeReadNode(n);
 
                     if (n is BookmarkNode)
                     {
-                        if (reportSettings.IncludeBookmarks == HTMLReportSettings.Including.All || n.IsChecked)
+                        if (reportSettings.IncludeBookmarks == Including.All || n.IsChecked)
                         {
                             BookmarkNode ch = (BookmarkNode)n;
                             HTMLReportClasses.Bookmark b = new HTMLReportClasses.Bookmark();
@@ -1765,7 +1765,7 @@ namespace LanneTra.Reports
 
                             // Bookmarks
                             SafeReadNode(bookmarksRootNode);
-                            if (bookmarksRootNode.Nodes.Count > 0 && reportSettings.IncludeBookmarks != HTMLReportSettings.Including.No)
+                            if (bookmarksRootNode.Nodes.Count > 0 && reportSettings.IncludeBookmarks != Including.No)
                             {
                                 OnUpdateProgress(Model.Model.MainModel.ResourceManager.GetMessage("ReportTask.Progress.Bookmarks"));
                                 List<HTMLReportClasses.Bookmark> bookmarkFolders = BookmarkRead(bookmarksRootNode, 0, String.Empty);
@@ -1801,7 +1801,7 @@ namespace LanneTra.Reports
                                         foreach (KeyPair kvp in new List<KeyPair>(vfspairs))
                                             ProcessVfsNodes(kvp, ProcessNode);
 
-                                    if (reportSettings.IncludeSortedFiles != HTMLReportSettings.Including.No)
+                                    if (reportSettings.IncludeSortedFiles != Including.No)
                                         ProcessType();
                                 }
                             }
@@ -1862,8 +1862,8 @@ namespace LanneTra.Reports
         {
             bool useNormalProc = NodeTypeAttribute.ContainsNodeType(workNode, "FS")
                                   && !(workNode is ArchiveRootNode)
-                                  && (reportSettings.IncludeFS == HTMLReportSettings.Including.All
-                                      || (workNode.IsChecked && reportSettings.IncludeFS == HTMLReportSettings.Including.Checked));
+                                  && (reportSettings.IncludeFS == Including.All
+                                      || (workNode.IsChecked && reportSettings.IncludeFS == Including.Checked));
 
             if (!useNormalProc)
             {
@@ -1875,8 +1875,8 @@ namespace LanneTra.Reports
             }
 
             bool useArchiveProc = NodeTypeAttribute.ContainsNodeType(workNode, "Archive")
-                                  && (reportSettings.IncludeArchive == HTMLReportSettings.Including.All
-                                      || (workNode.IsChecked && reportSettings.IncludeArchive == HTMLReportSettings.Including.Checked));
+                                  && (reportSettings.IncludeArchive == Including.All
+                                      || (workNode.IsChecked && reportSettings.IncludeArchive == Including.Checked));
 
             return useNormalProc || useArchiveProc;
         }
@@ -1906,7 +1906,7 @@ namespace LanneTra.Reports
                 
                 StringBuilder strBldr = new StringBuilder();
                 bool isFirst = true;
-                foreach (PropertyUtils.PropertySpec p in ((MountPointNode)node).specialProperties)
+                foreach (UtilsLib.PropertyUtils.PropertySpec p in ((MountPointNode)node).specialProperties)
                 {
                     if (!isFirst)
                     {
@@ -1952,8 +1952,8 @@ namespace LanneTra.Reports
 
                 if (node is SARootNode)
                 {
-                    if ((reportSettings.IncludeRegistry == HTMLReportSettings.Including.Checked && node.IsChecked)
-                        || (reportSettings.IncludeRegistry == HTMLReportSettings.Including.All))
+                    if ((reportSettings.IncludeRegistry == Including.Checked && node.IsChecked)
+                        || (reportSettings.IncludeRegistry == Including.All))
                     {
                         ProcessRegSA(node);
                     }
@@ -1995,7 +1995,7 @@ namespace LanneTra.Reports
             // Exact type checks are used here, so subclasses of the mail node types are not
             // treated as mail.
             if ((inode.GetType() == typeof(NEMX_DatabaseNode) || (inode.GetType() == typeof(NEMX_MailboxNode)))
-                && reportSettings.IncludeNEMX != HTMLReportSettings.Including.No)
+                && reportSettings.IncludeNEMX != Including.No)
             {
                 using (mailstorage = new ElementGuard(currentWriter, "NEMXStorage"))
                 {
@@ -2024,8 +2024,8 @@ namespace LanneTra.Reports
                 }
             }
             else if (NodeTypeAttribute.ContainsNodeType(inode, "CHAT")
-                && inode.IsChecked && reportSettings.IncludeChat == HTMLReportSettings.Including.Checked
-                || reportSettings.IncludeChat == HTMLReportSettings.Including.All)
+                && inode.IsChecked && reportSettings.IncludeChat == Including.Checked
+                || reportSettings.IncludeChat == Including.All)
             {
                 using (ElementGuard cstorage = new ElementGuard(currentWriter, "ChatStorage"))
                 {
@@ -2037,8 +2037,8 @@ namespace LanneTra.Reports
                 }
             }
             else if (NodeTypeAttribute.ContainsNodeType(inode, "OLE")
-                && (inode.IsChecked && reportSettings.IncludeOle == HTMLReportSettings.Including.Checked
-                    || reportSettings.IncludeOle == HTMLReportSettings.Including.All))
+                && (inode.IsChecked && reportSettings.IncludeOle == Including.Checked
+                    || reportSettings.IncludeOle == Including.All))
             {
                 GetImageFromResource("propertysetsfolder");
                 olestorage = new HTMLReportClasses.OleStorage();
@@ -2052,8 +2052,8 @@ namespace LanneTra.Reports
                 olestorage = null;
             }
             else if (inode is IECacheRootNode
-                && (inode.IsChecked && reportSettings.IncludeIE == HTMLReportSettings.Including.Checked
-                    || reportSettings.IncludeIE == HTMLReportSettings.Including.All))
+                && (inode.IsChecked && reportSettings.IncludeIE == Including.Checked
+                    || reportSettings.IncludeIE == Including.All))
             {
                 GetImageFromResource("internet_explorer");
                 iestorage = new HTMLReportClasses.IEStorage(source, desc, name);
@@ -2064,8 +2064,8 @@ namespace LanneTra.Reports
                 iestorage = null;
             }
             else if ((inode is FirefoxCacheRootNode || inode is FirefoxPlacesRootNode)
-                && (inode.IsChecked && reportSettings.IncludeIE == HTMLReportSettings.Including.Checked
-                    || reportSettings.IncludeIE == HTMLReportSettings.Including.All))
+                && (inode.IsChecked && reportSettings.IncludeIE == Including.Checked
+                    || reportSettings.IncludeIE == Including.All))
             {
                 GetImageFromResource("firefox");
                 iestorage = new HTMLReportClasses.IEStorage(source, desc, name);
@@ -2076,8 +2076,8 @@ namespace LanneTra.Reports
                 iestorage = null;
             }
             else if (inode is ChromeRootNode
-                && (inode.IsChecked && reportSettings.IncludeIE == HTMLReportSettings.Including.Checked
-                    || reportSettings.IncludeIE == HTMLReportSettings.Including.All))
+                && (inode.IsChecked && reportSettings.IncludeIE == Including.Checked
+                    || reportSettings.IncludeIE == Including.All))
             {
                 GetImageFromResource("chrome");
                 iestorage = new HTMLReportClasses.IEStorage(source, desc, name);
@@ -2089,8 +2089,8 @@ namespace LanneTra.Reports
             }
             else if (NodeTypeAttribute.ContainsNodeType(inode, "Registry"))
             {
-                if (inode.IsChecked && reportSettings.IncludeRegistry == HTMLReportSettings.Including.Checked
-                    || reportSettings.IncludeRegistry == HTMLReportSettings.Including.All)
+                if (inode.IsChecked && reportSettings.IncludeRegistry == Including.Checked
+                    || reportSettings.IncludeRegistry == Including.All)
                 {
                     GetImageFromResource("registry,regsz,regdw,folder");
                     regstorage = new HTMLReportClasses.RegistryStorage(source, desc, name);
@@ -2116,7 +2116,7 @@ namespace LanneTra.Reports
             SafeReadNode(node);
             foreach (INode n in node.Nodes)
             {
-                if (n.IsChecked || reportSettings.IncludeOle == HTMLReportSettings.Including.All)
+                if (n.IsChecked || reportSettings.IncludeOle == Including.All)
                 {
                     if (n is OLEPropertyNode)
                     {
@@ -2184,7 +2184,7 @@ namespace LanneTra.Reports
             {
                 List<Item> iList = new List<Item>();
 
-                foreach (PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
+                foreach (UtilsLib.PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
                 {
                     // A null checkMap includes every property; otherwise only names present as
                     // keys are included, and the values are ignored.
@@ -2248,7 +2248,7 @@ namespace LanneTra.Reports
                 {
                     // Count counts every included child. The security nodes below are subtracted
                     // again, so they never appear in the folder total.
-                    if (child.IsChecked || reportSettings.IncludeRegistry == HTMLReportSettings.Including.All)
+                    if (child.IsChecked || reportSettings.IncludeRegistry == Including.All)
                     {
                         newfolder.Count++;
 
@@ -2277,7 +2277,7 @@ namespace LanneTra.Reports
                                 rec.Icon = @"images\regdw";
                             }
 
-                            foreach (PropertyUtils.PropertySpec p in child.PropertyBag.Properties)
+                            foreach (UtilsLib.PropertyUtils.PropertySpec p in child.PropertyBag.Properties)
                             {
                                 switch (p.Name)
                                 {
@@ -2350,7 +2350,7 @@ namespace LanneTra.Reports
         {
             GetImageFromResource("mailbox,mailfolder,mail,attach,deleted");
 
-            if (reportSettings.IncludeNEMX == HTMLReportSettings.Including.All)
+            if (reportSettings.IncludeNEMX == Including.All)
             {
                 RecursiveReadNEMX(workNode, 0);
 
@@ -2367,7 +2367,7 @@ namespace LanneTra.Reports
                         mailstorage.WriteElement("AdditionalInfo", filePath + @"exported_messages");
                 }
             }
-            else if (reportSettings.IncludeNEMX == HTMLReportSettings.Including.Checked && workNode.Parent.IsChecked)
+            else if (reportSettings.IncludeNEMX == Including.Checked && workNode.Parent.IsChecked)
             {
                 foreach (INode n in workNode.Parent.Nodes)
                 {
@@ -2475,8 +2475,8 @@ namespace LanneTra.Reports
                         bool innerExporting = false;
                         try
                         {
-                            if (child.IsChecked && reportSettings.IncludeNEMX == HTMLReportSettings.Including.Checked
-                              || reportSettings.IncludeNEMX == HTMLReportSettings.Including.All
+                            if (child.IsChecked && reportSettings.IncludeNEMX == Including.Checked
+                              || reportSettings.IncludeNEMX == Including.All
                               )
                             {
                                 string fileName = "";
@@ -2674,7 +2674,7 @@ namespace LanneTra.Reports
 
             Dictionary<string, string> allProp = new Dictionary<string, string>();
 
-            foreach (PropertyUtils.PropertySpec p in messageNode.PropertyBag.Properties)
+            foreach (UtilsLib.PropertyUtils.PropertySpec p in messageNode.PropertyBag.Properties)
             {
                 // Only the first value of a repeated property name is kept. Dictionary.Add would
                 // throw on a duplicate.
@@ -2750,7 +2750,7 @@ namespace LanneTra.Reports
         {
             GetImageFromResource("type,document");
 
-            includeAllTypes = reportSettings.IncludeSortedFiles == HTMLReportSettings.Including.All;
+            includeAllTypes = reportSettings.IncludeSortedFiles == Including.All;
 
             List<HTMLReportClasses.Type> types = new List<HTMLReportClasses.Type>();
 

@@ -5,22 +5,17 @@ using System.Text;
 using LanneTra.Tasks.Helpers;
 using dorlafen.Interfaces.CaseDB;
 using LanneTra.Model;
-using Search;
 using LanneTra.Nodes;
 using LanneTra.NativeWrappers;
 using LanneTra.Nodes.Storage.FAT;
 using LanneTra.Nodes.Storage;
 using LanneTra.Nodes.Storage.NTFS;
-using LanneTra.Nodes.Storage.Generic;
 using System.IO;
 using LanneTra.Nodes.Storage.Registry;
 using LanneTra.Nodes.Storage.NEMX;
-using LanneTra.Nodes.Storage.NEMX.Attachment;
-using LanneTra.Nodes.Storage.NEMX.Recipient;
 using LanneTra.Nodes.Storage.Chat;
 using LanneTra.NodesLogic;
 using LanneTra.Utils;
-using LanneTra.Nodes.Storage.BrowserHistory.Mozilla;
 using UtilsLib.Generic;
 
 namespace LanneTra.Reports
@@ -391,8 +386,8 @@ namespace LanneTra.Reports
                         {
                             Directory.CreateDirectory(file);
                         }
-                        fileName = UtilsLib.Utills.NameChecker.FixWinName(node.TimeStamp.ToString());
-                        fileName = string.Format("{0}({1}).txt", UtilsLib.Utills.NameChecker.FixWinName(node.NickName), fileName);
+                        fileName = dorlafen.Framework.File.NameChecker.FixWinName(node.TimeStamp.ToString());
+                        fileName = string.Format("{0}({1}).txt", dorlafen.Framework.File.NameChecker.FixWinName(node.NickName), fileName);
 
                         // Rejects any name that resolves outside the export folder or into a
                         // subfolder of it, even after FixWinName has been applied.

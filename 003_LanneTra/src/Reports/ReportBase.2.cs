@@ -8,18 +8,13 @@ using UtilsLib.Generic;
 using LanneTra.Sessions;
 using LanneTra.Reports;
 using LanneTra.Model;
-using HTMLReportClasses;
+using static LanneTra.Reports.HTMLReportClasses;
 using System.Xml.Serialization;
-using LanneTra.Properties;
-using LanneTra.Query;
 using LanneTra.Tasks;
 using System.Xml;
-using LanneTra.Query.Clauses;
 using UtilsLib.Utills;
 using LanneTra.Nodes.Hashes;
 using dorlafen.Interfaces.CaseDB;
-using LanneTra.Builders.CreateReport.Data;
-using LanneTra.Builders.CreateReport;
 
 namespace LanneTra.Reports
 {

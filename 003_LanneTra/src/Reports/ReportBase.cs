@@ -14,8 +14,7 @@ using UtilsLib.Generic;
 using LanneTra.NativeWrappers;
 using dorlafen.Interfaces.CaseDB;
 using UtilsLib;
-using UtilsLib.Localization;
-using LanneTra.NodesLogic.URLNavigator;
+using static LanneTra.NodesLogic.URLNavigator;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Storage;
 using LanneTra.Model;
@@ -26,8 +25,6 @@ using System.Collections;
 using LanneTra.Nodes.Storage.NTFS;
 using LanneTra.Nodes.Storage.FAT;
 using LanneTra.Nodes.Storage.HFS;
-using LanneTra.Nodes.Storage.Mail;
-using LanneTra.Nodes.Storage.CCAErrors;
 using LanneTra.Nodes.Storage.NEMX;
 using LanneTra.Nodes.Storage.Chat.ICQold;
 using LanneTra.Nodes.Storage.Chat.ICQ;
@@ -35,6 +32,7 @@ using P2CTypes;
 using LanneTra.PluginContexts;
 using LanneTra.Nodes.Storage.EXT;
 using LanneTra.Utils;
+using dorlafen.Framework.File;
 
 namespace LanneTra.Reports
 {

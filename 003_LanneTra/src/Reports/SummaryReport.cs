@@ -8,7 +8,7 @@ using LanneTra.Nodes.Storage.FAT;
 using UtilsLib.PropertyUtils;
 using UtilsLib.Generic;
 using dorlafen.Interfaces.CaseDB;
-using SummaryReportClasses;
+using static LanneTra.Reports.SummaryReportClasses;
 using LanneTra.Nodes.Storage.Registry;
 using LanneTra.Nodes.Storage.Chat.ICQ;
 using LanneTra.Nodes.Storage.Chat.Trillian;

@@ -1,7 +1,5 @@
 using System.Security.Cryptography;
 using UtilsLib;
-using UtilsLib.Delegates;
-using UtilsLib.Utils;
 using System.Resources;
 
 namespace LanneTra.Resources

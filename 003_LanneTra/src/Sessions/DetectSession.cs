@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using UtilsLib.Utills;
-using UtilsLib.Helpers;
 using UtilsLib.Generic;
 
 using LanneTra.NativeWrappers;

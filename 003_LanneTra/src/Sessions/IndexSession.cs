@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LanneTra.NativeWrappers;
 using UtilsLib;
 using LanneTra.NodesLogic;
-using LanneTra.Builders;
 
 namespace LanneTra.Sessions
 {

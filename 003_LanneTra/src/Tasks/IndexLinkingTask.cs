@@ -110,7 +110,7 @@ namespace LanneTra.Tasks
 
 			try
 			{
-				CaseDB.GetIndexMD5Delegate callBack = null;
+				GetIndexMD5Delegate callBack = null;
 
 				IDataProvider provider;
 

@@ -16,7 +16,12 @@ namespace dorlafen.Interfaces.CaseDB
             btBinary,
             btMailStorage,
             btMailMessage,
-            btSearch
+            btSearch,
+            None,
+            File,
+            Link,
+            MultipleMail,
+            SingleMail
         }
         
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace dorlafen.Interfaces.CaseDB
 {
@@ -7,5 +8,40 @@ namespace dorlafen.Interfaces.CaseDB
     /// </summary>
     public interface IWetStoneProvider : IDisposable
     {
+        string DBPath { get; }
+
+        /// <summary>
+        /// Adds the WetStone tables to a new database.
+        /// </summary>
+        void CreateWetStoneDatabase();
+
+        /// <summary>
+        /// Writes a new Guid and modification time.
+        /// </summary>
+        void CreateHashProperties();
+
+        HashProperties GetHashProperties();
+
+        void UpdateLastModifiedProperty();
+
+        /// <summary>
+        /// Returns the number of records with this MD5; 0 when it is unknown.
+        /// </summary>
+        int CheckMd5(string md5);
+
+        List<WetstoneResultInfo> GetRecordInfo(string md5);
+
+        List<WetstoneGroupInfo> GetGroupInfo();
+
+        /// <summary>
+        /// Hash count by group id.
+        /// </summary>
+        Dictionary<int, int> GetWetstoneGroupCountInfo();
+
+        int GetHashesCount();
+
+        void DeleteGroup(int id);
+
+        void RebalanceWSIndeces();
     }
 }

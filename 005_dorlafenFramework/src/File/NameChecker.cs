@@ -130,5 +130,41 @@ namespace dorlafen.Framework.File
 
             return FileMaskState.FileMaskIsOK;
         }
+	
+        /// <summary>
+        /// Joins two path parts; separators at the start of path2 are dropped, so it never
+        /// replaces path1.
+        /// </summary>
+        public static string PathCombine(string path1, string path2)
+        {
+            return Path.Combine(path1, path2.TrimStart('\\', '/'));
+        }
+
+        /// <summary>
+        /// The path itself when no file has it, else the first free "name (n).ext", from n = 1.
+        /// </summary>
+        public static string CreateUniqueFileName(string path)
+        {
+            return CreateUniqueName(path, Path.GetExtension(path));
+        }
+
+        /// <summary>
+        /// The path itself when nothing has it, else the first free "name (n)", from n = 1.
+        /// </summary>
+        public static string CreateUniqueDirName(string path)
+        {
+            return CreateUniqueName(path, "");
+        }
+
+        private static string CreateUniqueName(string path, string extension)
+        {
+            string stem = path.Substring(0, path.Length - extension.Length);
+            string result = path;
+            for (int i = 1; System.IO.File.Exists(result) || Directory.Exists(result); i++)
+            {
+                result = String.Format("{0} ({1}){2}", stem, i, extension);
+            }
+            return result;
+        }
 	}
 }

@@ -25,6 +25,16 @@ namespace UtilsLib.Generic
         /// <summary>
         /// Allow an implcit cast from an ObjectRef{T} to the contained type.
         /// </summary>
+        /// <summary>
+        /// Locks this holder until the returned guard is disposed
+        /// </summary>
+        public IDisposable Lock()
+        {
+            Utills.SynGuard guard = new Utills.SynGuard(this);
+            guard.Enter();
+            return guard;
+        }
+
         public static implicit operator ValueType(ObjectRef<ValueType> objRef)
         {
             // A null objRef throws NullReferenceException on conversion.

@@ -9,6 +9,7 @@ using UtilsLib;
 using UtilsLib.PropertyUtils;
 using System.Collections.Generic;
 using dorlafen.Interfaces.CaseDB;
+using static LanneTra.Model.Model;
 
 namespace LanneTra.Nodes.Hashes
 {
@@ -199,7 +200,7 @@ namespace LanneTra.Nodes.Hashes
             // hash tables.
             MainModel.DataProviderManager.CreateDatabase(path);
             
-            if (databaseType == DatabaseType.WetStone)
+            if (databaseType == DatabaseType.Wetstone)
             {
                 using (IWetStoneProvider provider = MainModel.DataProviderManager.OpenWetstoneDatabase(path))
                 {
@@ -227,7 +228,7 @@ namespace LanneTra.Nodes.Hashes
                 }
             }
                 
-            else if (databaseType == DatabaseType.Unknown)
+            else if (databaseType == DatabaseType.User)
             {
                 using (IDataProvider provider = MainModel.DataProviderManager.Open(path))
                 {

@@ -7,7 +7,6 @@ namespace LanneTra.Nodes.Smart_Analyser
     using System.ComponentModel;
 
     using UtilsLib.Generic;
-    using UtilsLib.MiscUtils;
 	using UtilsLib.PropertyUtils;
 
 	using P2CTypes;
@@ -21,9 +20,6 @@ namespace LanneTra.Nodes.Smart_Analyser
 	using SessionsWrapper;
 
 	using LanneTra.Model;
-	using LanneTra.Model.Settings;
-	using LanneTra.Nodes.Images.Thumbnails;
-	using LanneTra.NactiveWrappers.Utils;
 
     [NodeType("AdvancedSA")]
 	public class AdvancedSaAvailableNode : AdvancedSaBaseDetectedNode, IDecoratedNode, IDetectingNode, 

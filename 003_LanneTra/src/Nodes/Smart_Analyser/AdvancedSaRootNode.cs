@@ -6,10 +6,9 @@ using LanneTra.PluginContexts;
 using UtilsLib;
 using UtilsLib.Generic;
 using LanneTra.NodesLogic;
-using LanneTra.NodesLogic.BaseContainerNode;
+using static LanneTra.NodesLogic.BaseContainerNode;
 using UtilsLib.PropertyUtils;
 using LanneTra.Model;
-using dorlafen.Interfaces.Plugin;
 namespace LanneTra.Nodes.Smart_Analyser
 {
 	/// <summary>

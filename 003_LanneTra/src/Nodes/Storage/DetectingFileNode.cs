@@ -126,7 +126,7 @@ namespace LanneTra.Nodes.Storage
                     res = base.IconName;
                 // Suffixes stack in this order, so a deleted recovered file yields e.g.
                 // "name_deleted_recovered".
-                if (deleted)
+                if (isDeleted)
                     res += "_deleted";
                 if (isRecovered)
                     res += "_recovered";
@@ -198,7 +198,7 @@ namespace LanneTra.Nodes.Storage
             {
                 // Highlights an embedded container only until it has an index result, and never
                 // when deleted.
-                if (isContainer && indexResult == null && !deleted)
+                if (isContainer && indexResult == null && !isDeleted)
                 {
                     return Proj2.MainModel.Config.EmbeddedEvidenceItemColor;
                 }

@@ -5,12 +5,12 @@ using System.Linq;
 using System.Text;
 using System.IO;
 
-using ResourceUtils;
 using UtilsLib.PropertyUtils;
 using LanneTra.NodesLogic;
 using LanneTra.PluginContexts;
 using LanneTra.NativeWrappers;
 using UtilsLib.Utills;
+using dorlafen.Framework;
 
 namespace LanneTra.Nodes.Storage
 {
@@ -205,7 +205,7 @@ namespace LanneTra.Nodes.Storage
                 List<INode> nodesCopy = null;
                 // The child list is copied under the lock, and aborting and freeing happen outside
                 // it. A reading child can then finish without waiting on the nodes lock.
-                lock (nodes) nodesCopy = new List<INode>(nodes);
+                lock (nodes) nodesCopy = new List<INode>(nodes.Cast<INode>());
                 foreach(BaseContainerNode node in nodesCopy)
                 {
                     if (node.IsReading)

@@ -1,5 +1,4 @@
 using UtilsLib.Generic;
-using UtilsLib.Security.Cryptography;
 using LanneTra.Utils;
 using System.Security;
 using UtilsLib.PropertyUtils;

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using LanneTra.NodesLogic;
-using LanneTra.CommonLog;
 using LanneTra.Model;
 using LanneTra.NativeWrappers;
 using LanneTra.Nodes;
 using LanneTra.Nodes.Types;
+using dorlafen.Interfaces.CaseDB;
 using dorlafen.Interfaces;
 using System.ComponentModel;
 using SessionsWrapper;

@@ -358,7 +358,7 @@ namespace LanneTra.Nodes.Storage
             IntPtr ptrReceiver = IntPtr.Zero;
             try
             {
-                vfmStorages = Connection.StorageProcessor.MountVirtualFolder(UserContext, this.Storage, vfmPlugins, out ptrReceiver, this.URL);
+                vfmStorages = Connection.StorageProcessor.MountVirtualFolder(UserContext, this.Storage, vfmPlugins, ref ptrReceiver, this.URL);
 
                 INodeCollection newNodes = null;
                 if (vfmStorages != null && vfmStorages.Count > 0)

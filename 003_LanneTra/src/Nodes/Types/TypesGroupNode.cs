@@ -1,26 +1,12 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Text;
-using LanneTra.Enums;
 using LanneTra.NodesLogic;
-using LanneTra.PatternLogic;
 using LanneTra.Resources;
 using dorlafen.Interfaces;
 
 namespace LanneTra.Nodes.Types
 {
-    #region ITypesContainerInterface
-    /// <summary>
-    /// A node that holds file type groups, found by numeric id.
-    /// </summary>
-    public interface ITypesContainerInterface
-    {
-        int Id { get; }
-        int Count { get; set; }
-        TypesGroupNode GetGroupNodeById(int id, bool isUnallocated);
-    }
-    #endregion
-
     [NodeType("Index")]
     public class TypesGroupNode : CheckableNode, IDetectManagerProvider, ITypesContainerInterface, IUpdatedCountsNode
     {

@@ -1,8 +1,6 @@
 using System;
 using SessionsWrapper;
 using LanneTra.Utils;
-using UtilsLib.Utils;
-using LanneTra.Nodes.Types.Dates;
 using LanneTra.NativeWrappers;
 using UtilsLib.Generic;
 using LanneTra.PluginContexts;

@@ -8,6 +8,7 @@ using LanneTra.NodesLogic;
 using LanneTra.Utils;
 using UtilsLib.Utills;
 using System.Diagnostics;
+using dorlafen.Framework.File;
 
 namespace LanneTra.Tasks.Helpers
 {

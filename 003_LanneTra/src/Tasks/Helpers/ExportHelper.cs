@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using LanneTra.Tasks.Storage.ExportTask;
+using static LanneTra.Tasks.Storage.ExportTask;
 using LanneTra.Sessions;
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;

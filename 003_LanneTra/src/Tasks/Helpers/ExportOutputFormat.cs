@@ -3,7 +3,6 @@ using LanneTra.Utils;
 using LanneTra.Nodes.Storage;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Types;
-using LanneTra.Nodes.Types.Dates;
 using LanneTra.Nodes.Storage.NEMX;
 using LanneTra.NativeWrappers;
 using SessionsWrapper;

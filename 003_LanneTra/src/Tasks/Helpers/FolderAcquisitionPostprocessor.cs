@@ -1,7 +1,5 @@
 using LanneTra.Utils;
 using UtilsLib.Generic;
-using LanneTra.Nodes.Types.Dates;
-using UtilsLib.Utils;
 
 namespace LanneTra.Tasks.Helpers
 {

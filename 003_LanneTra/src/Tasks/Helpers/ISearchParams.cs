@@ -17,14 +17,14 @@ namespace LanneTra.Tasks.Helpers
 			SearchTypes = new Dictionary<SearchTypesEnum, string>();
 			SearchModes = new Dictionary<SearchModesEnum, string>();
 
-			// supportedFS is shown under the text-search header and allFS under the hex-search
+			// TextSearch is shown under the text-search header and HexSearch under the hex-search
 			// header; the report text depends on this pairing.
-			SearchTypes.Add(SearchTypesEnum.supportedFS, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchType.itTextSearch"));
-			SearchTypes.Add(SearchTypesEnum.allFS, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchType.itHexSearch"));
+			SearchTypes.Add(SearchTypesEnum.TextSearch, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchType.itTextSearch"));
+			SearchTypes.Add(SearchTypesEnum.HexSearch, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchType.itHexSearch"));
 
-			SearchModes.Add(SearchModesEnum.Boolean, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchUse.itBooleanSearch"));
-			SearchModes.Add(SearchModesEnum.Regex, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchUse.itRegExSearch"));
-			SearchModes.Add(SearchModesEnum.Simple, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchUse.itSimpleSearch"));
+			SearchModes.Add(SearchModesEnum.BooleanSearch, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchUse.itBooleanSearch"));
+			SearchModes.Add(SearchModesEnum.RegexSearch, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchUse.itRegExSearch"));
+			SearchModes.Add(SearchModesEnum.SimpleSearch, Model.Model.MainModel.ResourceManager.GetHeader("SrhCtl.StCommon.cmbSearchUse.itSimpleSearch"));
 		}
 	}
 

@@ -9,7 +9,7 @@ using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
 using LanneTra.Model;
 using LanneTra.Nodes.Smart_Analyser;
-using LanneTra.CommonResource;
+using static LanneTra.Model.Model;
 
 namespace LanneTra.Tasks.Helpers
 {

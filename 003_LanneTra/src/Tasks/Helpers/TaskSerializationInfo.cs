@@ -1,5 +1,4 @@
 using System;
-using dorlafen.Interfaces.Tasks;
 
 namespace LanneTra.Tasks.Helpers
 {

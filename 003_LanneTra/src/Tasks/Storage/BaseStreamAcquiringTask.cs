@@ -8,6 +8,7 @@ using LanneTra.Tasks;
 using LanneTra.Tasks.Helpers;
 using LanneTra.Utils;
 using LanneTra.Reports;
+using dorlafen.Framework.File;
 
 namespace LanneTra.Tasks.Storage
 {

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using dorlafen.Interfaces.CaseDB;
-using dorlafen.Interfaces.CaseModel;
-using dorlafen.Interfaces.Tasks;
-using dorlafen.Interfaces.Tasks.Storage;
 using LanneTra.NativeWrappers;
 using LanneTra.Nodes.Storage.NTFS;
 using LanneTra.NodesLogic;
@@ -12,9 +9,6 @@ using LanneTra.Tasks.Helpers;
 using System.Threading;
 using LanneTra.Nodes.Storage.FAT;
 using LanneTra.Nodes.Storage.NEMX;
-using dorlafen.Interfaces.Base.NodesLogic;
-using dorlafen.Plugins.Providers;
-using dorlafen.Plugins.Extensions;
 using LanneTra.CounterLogic;
 using LanneTra.Model;
 using LanneTra.Utils;
@@ -57,7 +51,7 @@ namespace LanneTra.Tasks.Storage
             /// </summary>
             /// <param name="taskData"></param>
             /// <returns></returns>
-            public dorlafen.Interfaces.Tasks.ITask Create(dorlafen.Interfaces.CaseDB.Task taskData)
+            public ITask Create(dorlafen.Interfaces.CaseDB.Task taskData)
             {
                 // Rebuilds a saved task; its start node is reopened from the URL only when the
                 // walk thread starts.

@@ -217,7 +217,7 @@ namespace LanneTra.Tasks.Storage
                 this.urls = urls;
                 if (root != null)
                 {
-                    rootStorageNode = root;
+                    this.rootStorageNode = root;
                     rootStorageNodeUrl = root.URL;
                     return;
                 }
@@ -512,7 +512,7 @@ namespace LanneTra.Tasks.Storage
                         {
                             String pathToExport = null;
                             if (helper.ExportOptions.ToSeparateFiles)
-                                pathToExport = UtilsLib.Utills.NameChecker.PathCombine(helper.PathToExport, helper.ExportOptions.SeparateFileNames[taskIndex]);
+                                pathToExport = dorlafen.Framework.File.NameChecker.PathCombine(helper.PathToExport, helper.ExportOptions.SeparateFileNames[taskIndex]);
                             helper.Start(prepare,
                                 task.NodesToExport, task.paths, task.databaseUrls, pathToExport);
                         }
@@ -529,7 +529,7 @@ namespace LanneTra.Tasks.Storage
                         {
                             String pathToExport = null;
                             if (helper.ExportOptions.ToSeparateFiles)
-                                pathToExport = UtilsLib.Utills.NameChecker.PathCombine(helper.PathToExport, helper.ExportOptions.SeparateFileNames[taskIndex]);
+                                pathToExport = dorlafen.Framework.File.NameChecker.PathCombine(helper.PathToExport, helper.ExportOptions.SeparateFileNames[taskIndex]);
                             helper.Start(prepare,
                                 task.urls, task.paths,
                                 task.rootStorageNode, pathToExport);

@@ -8,7 +8,6 @@ using LanneTra.Tasks;
 using LanneTra.Tasks.Helpers;
 using LanneTra.Reports;
 using LanneTra.Model;
-using LanneTra.Model.Settings;
 using LanneTra.NodesLogic;
 
 namespace LanneTra.Tasks.Storage

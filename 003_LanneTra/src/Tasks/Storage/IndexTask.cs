@@ -410,7 +410,7 @@ namespace LanneTra.Tasks.Storage
                                         // FolderData reads its own payload from the same stream,
                                         // so it must be read here, before anything else for this
                                         // marker.
-                                        folder.folderData = new FolderData(reader);
+                                        folder.folderData = new dorlafen.Interfaces.CaseDB.FolderData(reader);
 
                                         provider.AddIndexCheckpoint(url);
                                         provider.UpdateFolderData(url, folder);

@@ -22,7 +22,7 @@ namespace LanneTra.Nodes.Smart_Analyser.AdvancedSaFactories
 				// Storage is pulled by the detected entry's path, and the node type is chosen from
 				// that storage's own type.
 				StorageWrapper saStorage = advSaProvider.AdvancedSaManager.PullSaStorage(dataEntry.Path);
-				StorageNode storageNode = Model.Model.MainModel.StorageNodeFactory.CreateNode(saStorage.StorageType, parent, saStorage);
+				StorageNode storageNode = Model.MainModel.StorageNodeFactory.CreateNode(saStorage.StorageType, parent, saStorage);
 				return new AdvancedSaAvailableNode(parent, storageNode, commonDataEntry, dataEntry, urlIndex);
 			}
 			return null;

@@ -3,7 +3,6 @@ using dorlafen.Interfaces;
 using LanneTra.Nodes.Smart_Analyser.AdvancedSaFactories;
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
-using LanneTra.Converters;
 
 namespace LanneTra.Nodes.Smart_Analyser.AdvancedSaFactories
 {

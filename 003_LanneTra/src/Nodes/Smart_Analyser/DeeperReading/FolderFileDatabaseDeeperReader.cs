@@ -1,6 +1,5 @@
 namespace LanneTra.Nodes.Smart_Analyser.DeeperReading
 {
-	using UtilsLib.MiscUtils;
 
 	
 	using LanneTra.Nodes.Storage;

@@ -1,7 +1,6 @@
 namespace LanneTra.Nodes.Smart_Analyser.DeeperReading
 {
 	using System.Collections.Generic;
-	using UtilsLib.MiscUtils;
 
 	using P2CTypes;
 	using LanneTra.NativeWrappers;

@@ -1,10 +1,7 @@
 using LanneTra.NodesLogic;
 using UtilsLib.Generic;
 using LanneTra.NativeWrappers;
-using LanneTra.NodesLogic.Storage.History;
-using dorlafen.Interfaces.SmartUnallocated;
 using LanneTra.Model;
-using LanneTra.Nodes.NodesLogic;
 
 namespace LanneTra.Nodes.Smart_Analyser.DeeperReading
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using LanneTra.NativeWrappers;
 
-using UtilsLib.Logs;
-using UtilsLib.Versioning;
 
 namespace LanneTra.Nodes.Storage.Archive
 {

@@ -4,13 +4,10 @@ namespace LanneTra.Nodes.Storage.Chrome
 
 	using dorlafen.Interfaces;
 
-	using UtilsLib.MiscUtils;
 	using UtilsLib.PropertyUtils;
 
-	using LanneTra.NactiveWrappers.Utils;
 	using LanneTra.NativeWrappers;
 	using LanneTra.NodesLogic;
-	using LanneTra.OS;
 	using SessionsWrapper;
 
 	[NodeType("Item")]

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LanneTra.NativeWrappers;
-using LanneTra.CommonResource;
 using System.Collections;
 using LanneTra.NodesLogic;
 using LanneTra.Model;
@@ -47,7 +46,7 @@ namespace LanneTra.Nodes.Storage.FAT
         /// </summary>
         public bool IsSystemDisc()
         {
-        	SARootNode sa = SARootNode.OpenNodeByPath(this, "windows\\system32\\config\\system", this);
+        	INode sa = SARootNode.OpenNodeByPath(this, "windows\\system32\\config\\system", this);
             if(sa != null)
         		return true;
         	else 

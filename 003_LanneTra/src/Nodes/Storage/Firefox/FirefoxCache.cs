@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using LanneTra.Nodes.Presentator;
 using LanneTra.NativeWrappers;
 using LanneTra;
 using LanneTra.NodesLogic;

@@ -4,7 +4,6 @@ using System.IO;
 using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
 using LanneTra.Model;
-using LanneTra.Forms;
 
 using UtilsLib.PropertyUtils;
 using dorlafen.Interfaces;

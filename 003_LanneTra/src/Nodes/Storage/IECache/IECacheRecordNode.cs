@@ -8,8 +8,6 @@ namespace LanneTra.Nodes.Storage.IECache
 {
     using LanneTra.NativeWrappers;
     using LanneTra.NodesLogic;
-    using LanneTra.Nodes.Storage.Sort;
-    using LanneTra.Nodes.StorageNodeMacroses;
     using System.Runtime.CompilerServices;
     using UtilsLib.Generic;
 

@@ -4,13 +4,8 @@ using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
 using UtilsLib.Generic;
 using dorlafen.Interfaces;
-using LanneTra.Query;
 using UtilsLib.Utills;
 using System.Collections;
-using LanneTra.Exporter.Excel;
-using LanneTra.Exporter.Excel.Types;
-using LanneTra.Exporter.Excel.Data;
-using LanneTra.Exporter.Excel.Request;   
 
 namespace LanneTra.Nodes.Storage.IECache
 {

@@ -4,7 +4,6 @@ namespace LanneTra.Nodes.Storage.NEMX
 	using LanneTra.Nodes.Storage;
 	using LanneTra.NodesLogic;
 	using LanneTra.NativeWrappers;
-	using StrUtils;
 
 	/// <summary>
 	/// Класс NEMX_AttachmentNode

@@ -1,6 +1,5 @@
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
-using LanneTra.Cache;
 
 using dorlafen.Interfaces;
 using dorlafen.Interfaces.Email;

@@ -1,4 +1,3 @@
-using LanneTra.Nodes.Storage.NEMX.View;
 
 namespace LanneTra.Nodes.Storage.NEMX
 {

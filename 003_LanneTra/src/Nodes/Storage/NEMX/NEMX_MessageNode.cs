@@ -6,7 +6,7 @@ using UtilsLib;
 using LanneTra.Model;
 using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
-using Names;
+using static LanneTra.Nodes.Storage.NEMX.Names;
 using dorlafen.Interfaces;
 
 namespace LanneTra.Nodes.Storage.NEMX
@@ -209,7 +209,7 @@ namespace LanneTra.Nodes.Storage.NEMX
         /// Turns raw integer and flag values into the captions shown to the user. The casts throw
         /// InvalidCastException if the value for one of these names is not a boxed int or bool.
         /// </summary>
-        protected override PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
+        protected override UtilsLib.PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
         {
             object objValue = val;
             switch (propertyName)

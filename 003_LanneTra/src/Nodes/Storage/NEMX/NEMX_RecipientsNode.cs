@@ -65,17 +65,17 @@ namespace LanneTra.Nodes.Storage.NEMX
 			}
 
 			#region IRecipients implementation
-			public IEnumerable To
+			public ICollection To
 			{
 				get { return toNodes; }
 			}
 
-			public IEnumerable Cc
+			public ICollection Cc
 			{
 				get { return ccNodes; }
 			}
 
-			public IEnumerable Bcc
+			public ICollection Bcc
 			{
 				get { return bccNodes; }
 			}
@@ -98,7 +98,7 @@ namespace LanneTra.Nodes.Storage.NEMX
 		#endregion
 
 		#region IRecipients  implementation
-		public IEnumerable To
+		public ICollection To
 		{
 			get
 			{
@@ -109,7 +109,7 @@ namespace LanneTra.Nodes.Storage.NEMX
 			}
 		}
 
-		public IEnumerable Cc
+		public ICollection Cc
 		{
 			get
 			{
@@ -119,7 +119,7 @@ namespace LanneTra.Nodes.Storage.NEMX
 			}
 		}
 
-		public IEnumerable Bcc
+		public ICollection Bcc
 		{
 			get
 			{

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using LanneTra.NativeWrappers;
-using LanneTra.CommonResource;
 using System.Collections;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Smart_Analyser;
@@ -12,6 +11,7 @@ using LanneTra.Model;
 using UtilsLib.Generic;
 using LanneTra.Nodes.Storage.FS;
 using LanneTra.Nodes.Storage;
+using static LanneTra.Model.Model;
 
 namespace LanneTra.Nodes.Storage.NTFS
 {
@@ -39,7 +39,7 @@ namespace LanneTra.Nodes.Storage.NTFS
         /// </summary>
         public bool IsSystemDisc()
         {
-        	SARootNode sa = SARootNode.OpenNodeByPath(this, "windows\\system32\\config\\system", this);
+        	INode sa = SARootNode.OpenNodeByPath(this, "windows\\system32\\config\\system", this);
             if(sa != null)
         		return true;
         	else 

@@ -1,6 +1,5 @@
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
-using dorlafen.Interfaces.Classes;
 
 namespace LanneTra.Nodes.Storage.OLEStorage
 {

@@ -1,14 +1,13 @@
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Types;
-using LanneTra.Properties;
 using LanneTra.Utils;
 using LanneTra.Nodes.Storage.NFS;
 using LanneTra.Tasks.Helpers;
 using UtilsLib.Generic;
 using UtilsLib.PropertyUtils;
 using LanneTra.PluginContexts;
-using LanneTra.Utils.TimeZones;
+using static LanneTra.Utils.TimeZones;
 
 namespace LanneTra.Nodes.Storage.Registry
 {

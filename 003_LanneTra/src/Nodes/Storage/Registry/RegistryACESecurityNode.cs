@@ -1,7 +1,6 @@
 using System;
 using LanneTra.NativeWrappers;
 using System.Windows.Forms;
-using LanneTra.CommonResource;
 using LanneTra.NodesLogic;
 using LanneTra.Model;
 using LanneTra.Tasks.Helpers;

@@ -4,8 +4,6 @@ namespace LanneTra.Nodes.Storage.Registry
 {
     using LanneTra.NativeWrappers;
     using LanneTra.NodesLogic;
-    using LanneTra.Nodes.Storage.Sort;
-    using LanneTra.Nodes.StorageNodeMacroses;
     using UtilsLib.PropertyUtils;
     using LanneTra.Nodes.Smart_Analyser;
 

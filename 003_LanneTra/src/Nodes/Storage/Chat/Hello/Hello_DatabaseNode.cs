@@ -1,6 +1,5 @@
 using LanneTra.Model;
 using LanneTra.NativeWrappers;
-using LanneTra.Nodes.Storage.Temp;
 using LanneTra.NodesLogic;
 
 

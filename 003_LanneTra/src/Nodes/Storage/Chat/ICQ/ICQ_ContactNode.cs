@@ -1,4 +1,3 @@
-using LanneTra.Analysis;
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
 

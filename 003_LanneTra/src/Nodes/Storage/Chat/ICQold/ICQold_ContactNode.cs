@@ -60,7 +60,7 @@ namespace LanneTra.Nodes.Storage.Chat.ICQold
         /// The birth date is shown as a short date of its UTC value in the current culture's
         /// format. A value that is not a DateTimeCaster passes through unchanged.
         /// </summary>
-        protected override PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
+        protected override UtilsLib.PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
         {
             var httpGetValue = val;
             switch (propertyName)

@@ -2,7 +2,6 @@ using System;
 
 using LanneTra.Model;
 using LanneTra.NativeWrappers;
-using LanneTra.Nodes.Storage.Temp;
 using LanneTra.NodesLogic;
 
 

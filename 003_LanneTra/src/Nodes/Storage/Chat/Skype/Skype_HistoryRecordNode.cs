@@ -1,7 +1,6 @@
 using System;
 using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
-using UtilsLib.Logs;
 
 namespace LanneTra.Nodes.Storage.Chat.Skype
 {

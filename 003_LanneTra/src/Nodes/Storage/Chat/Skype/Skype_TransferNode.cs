@@ -1,6 +1,5 @@
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
-using LanneTra.CommonResource;
 
 namespace LanneTra.Nodes.Storage.Chat.Skype
 {

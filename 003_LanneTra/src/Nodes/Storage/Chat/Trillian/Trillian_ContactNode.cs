@@ -2,12 +2,8 @@ using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
 using System.Drawing;
 using Proj2 = LanneTra.Model.Model;
-using LanneTra.Nodes.UI.Viewers;
 using LanneTra.CounterLogic;
-using LanneTra.InfoMsgTreeAccessors;
-using UtilsLib.Logic.ConcurrentTree.Enumerators;
 using UtilsLib.Generic;
-using UtilsLib.Logic.ConcurrentTree.Accesors;
 using System.Resources;
 
 namespace LanneTra.Nodes.Storage.Chat.Trillian

@@ -110,7 +110,7 @@ namespace LanneTra.Nodes.Storage.NEMX.Calendar
         /// <summary>
         /// Maps raw appointment values to display form and picks the category from categoriesMap.
         /// </summary>
-        protected override PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
+        protected override UtilsLib.PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
         {
             object valV = val;
             string categoryV = category;

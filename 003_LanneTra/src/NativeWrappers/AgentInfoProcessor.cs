@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using LanneTra.Nodes.Storage;
+using LanneTra.PluginContexts;
+using UtilsLib.Native;
+using UtilsLib.Utills;
+
+namespace LanneTra.NativeWrappers
+{
+    /// <summary>
+    /// Wraps the native agent info processor, which describes the drives and volumes of the
+    /// system the connection reaches.
+    /// </summary>
+    public class AgentInfoProcessor
+    {
+        [DllImport("P2CNative")]
+        private static extern IntPtr GetDriveInfo_AgentInfoProcessor(IntPtr self,
+            [MarshalAs(UnmanagedType.LPWStr)] string drivePath, AllocHandler allocHandler);
+
+        [DllImport("P2CNative")]
+        private static extern IntPtr GetVolumeInfo_AgentInfoProcessor(IntPtr self,
+            [MarshalAs(UnmanagedType.LPWStr)] string volumePath, AllocHandler allocHandler);
+
+        [DllImport("P2CNative")]
+        private static extern IntPtr CreateAdvancedSaManager_AgentInfoProcessor(IntPtr self, IntPtr ctx,
+            [MarshalAs(UnmanagedType.LPWStr)] string source, int mountSourceType, int advancedSaType,
+            ref IntPtr advancedSaManager, StringReceiverHandler dllNameReceiver);
+
+        [DllImport("P2CNative")]
+        private static extern IntPtr OpenStorageByPath_AgentInfoProcessor(IntPtr self, IntPtr storage, int storageType,
+            [MarshalAs(UnmanagedType.LPWStr)] string path, ref IntPtr result);
+
+        private IntPtr self;
+
+        internal AgentInfoProcessor(IntPtr self)
+        {
+            this.self = self;
+        }
+
+        /// <summary>
+        /// Buffer layout: media type, friendly name, vendor serial and bus type as wide strings,
+        /// read-only and boot bytes, cylinders, tracks per cylinder, sectors per track, bytes per
+        /// sector and total size as Int64, then an Int32 partition count and per partition name,
+        /// letter, hidden and active bytes, file system, type, start sector and size.
+        /// </summary>
+        public void GetDriveInfo(string drivePath, out ExtendedPhysicalDriveInfo driveInfo)
+        {
+            driveInfo = new ExtendedPhysicalDriveInfo();
+            using (BinaryReader reader = Call(GetDriveInfo_AgentInfoProcessor, drivePath))
+            {
+                driveInfo.MediaType = ParseHelper.ReadWString(reader);
+                driveInfo.FriendlyName = ParseHelper.ReadWString(reader);
+                driveInfo.VendorSerial = ParseHelper.ReadWString(reader);
+                driveInfo.BussType = ParseHelper.ReadWString(reader);
+                driveInfo.ReadOnly = reader.ReadBoolean();
+                driveInfo.BootDisk = reader.ReadBoolean();
+                driveInfo.Cylinder = reader.ReadInt64();
+                driveInfo.TracksPerCylinder = reader.ReadInt64();
+                driveInfo.SectorsPerTrack = reader.ReadInt64();
+                driveInfo.BytesPerSector = reader.ReadInt64();
+                driveInfo.TotalSize = reader.ReadInt64();
+                int count = reader.ReadInt32();
+                for (int i = 0; i < count; i++)
+                {
+                    ExtendedPartitionInfo partition = new ExtendedPartitionInfo();
+                    partition.Name = ParseHelper.ReadWString(reader);
+                    partition.Letter = ParseHelper.ReadWString(reader);
+                    partition.Hidden = reader.ReadBoolean();
+                    partition.ActivePartition = reader.ReadBoolean();
+                    partition.FileSystem = ParseHelper.ReadWString(reader);
+                    partition.Type = ParseHelper.ReadWString(reader);
+                    partition.StartSector = reader.ReadInt64();
+                    partition.Size = reader.ReadInt64();
+                    driveInfo.PartitionsDescription.Add(partition);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Buffer layout: label, mount path, serial and file system name as wide strings, total
+        /// and free bytes as Int64, the DriveType as Int32 and a compressed byte.
+        /// </summary>
+        public void GetVolumeInfo(string volumePath, out LogicalDriveInfo volumeInfo)
+        {
+            volumeInfo = new LogicalDriveInfo();
+            using (BinaryReader reader = Call(GetVolumeInfo_AgentInfoProcessor, volumePath))
+            {
+                volumeInfo.Label = ParseHelper.ReadWString(reader);
+                volumeInfo.MountPath = ParseHelper.ReadWString(reader);
+                volumeInfo.Serial = ParseHelper.ReadWString(reader);
+                volumeInfo.FileSystemName = ParseHelper.ReadWString(reader);
+                volumeInfo.TotalBytes = reader.ReadInt64();
+                volumeInfo.FreeBytes = reader.ReadInt64();
+                volumeInfo.Type = (DriveType)reader.ReadInt32();
+                volumeInfo.Compressed = reader.ReadBoolean();
+            }
+        }
+
+        /// <summary>
+        /// Creates the smart analysis manager of a source; the engine names the library that
+        /// implements it.
+        /// </summary>
+        public IAdvancedSaManager CreateAdvancedSaManager(UserContext context, string source, MountSourceType mountSourceType,
+            AdvancedSaType advancedSaType)
+        {
+            IntPtr manager = IntPtr.Zero;
+            UniStringReceiver dllName = new UniStringReceiver();
+            BaseNativeException.Dispatch(CreateAdvancedSaManager_AgentInfoProcessor(self, context.Self, source,
+                (int)mountSourceType, (int)advancedSaType, ref manager, dllName.ReceiveHandler));
+            return new WindowsAdvancedSaManager(manager, dllName.String, source, mountSourceType);
+        }
+
+        /// <summary>
+        /// Opens the storage at path, a path of the connected system, below storage.
+        /// </summary>
+        public StorageWrapper OpenStorageByPath(StorageWrapper storage, string path)
+        {
+            IntPtr result = IntPtr.Zero;
+            BaseNativeException.Dispatch(OpenStorageByPath_AgentInfoProcessor(self, storage.Self, (int)storage.VariantType, path, ref result));
+            return new StorageWrapper(result, storage, VariantType.vtStorage);
+        }
+
+        private delegate IntPtr InfoCall(IntPtr self, string path, AllocHandler allocHandler);
+
+        /// <summary>
+        /// Runs the native call and returns a reader over the buffer it filled.
+        /// </summary>
+        private BinaryReader Call(InfoCall call, string path)
+        {
+            Allocator<byte> buffer = null;
+            using (buffer = new Allocator<byte>())
+            {
+                BaseNativeException.Dispatch(call(self, path, buffer.AllocMethod));
+            }
+            return new BinaryReader(new MemoryStream(buffer.AllocArray ?? new byte[0]));
+        }
+    }
+}

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+
+namespace dorlafen.Interfaces.CaseDB
+{
+    /// <summary>
+    /// The case database: case information, evidence, index results, bookmarks, attached hash
+    /// databases, tasks and the case log.
+    /// </summary>
+    public interface IDataProvider : ITasksProvider, IDisposable
+    {
+        string DBPath { get; }
+
+        /// <summary>
+        /// Converts the times the database keeps.
+        /// </summary>
+        ITimeConvertor TimeConvertor { get; set; }
+
+        #region Case
+
+        void CreateNewCase();
+
+        void AddCaseInfo(CaseInfo info);
+
+        CaseInfo GetCaseInfo();
+
+        void UpdateCaseInfo(CaseInfo info);
+
+        /// <summary>
+        /// Brings a case of an older version up to date.
+        /// </summary>
+        void ChechVersionConvertor(CaseInfo info);
+
+        void AddProperty(string name, string value);
+
+        /// <summary>
+        /// Adds a record to the case log; text is already encrypted.
+        /// </summary>
+        void AddLogRecord(DateTime date, string category, byte[] text);
+
+        /// <summary>
+        /// Hands every LogRecord of the case log to del.
+        /// </summary>
+        void GetLogs(ResultDataDelegate del);
+
+        #endregion
+
+        #region Evidence
+
+        List<MountPoint> GetMountPoints();
+
+        /// <summary>
+        /// Returns the id of the new mount point.
+        /// </summary>
+        int AddMountPoint(string name, string source, int sourceType, string pluginId, string address, int port, string contextParams);
+
+        void DeleteMountPoint(int id);
+
+        void UpdateMountPointParams(int id, string contextParams);
+
+        void UpdateMountPointSource(int id, string source);
+
+        /// <summary>
+        /// Keeps the mount points added since the case was opened.
+        /// </summary>
+        void SaveAllMountPoints();
+
+        /// <summary>
+        /// Drops the mount points added but never saved.
+        /// </summary>
+        void DeleteNotSavedMountPoints();
+
+        /// <summary>
+        /// Returns the id of the new binary item of a mount point.
+        /// </summary>
+        int AddBinaryData(int mountPointId, byte[] data);
+
+        void UpdateBinaryData(int id, byte[] data);
+
+        byte[] GetBinaryData(int id);
+
+        void RemoveBinary(int id);
+
+        void DeleteBinariesForMountPoint(int mountPointId);
+
+        List<BranchedURL> GetBranchedURLs();
+
+        /// <summary>
+        /// Returns the id of the new branched URL.
+        /// </summary>
+        int AddBranchedURL(string url, int parentId);
+
+        void DeleteBranchedURL(string url, int parentId);
+
+        void DeleteBranchedURLById(int id);
+
+        #endregion
+
+        #region Index
+
+        void AddIndexResult(IndexResultData indexResult);
+
+        /// <summary>
+        /// Fills the details of indexResult from the database.
+        /// </summary>
+        void GetIndexResultData(IndexResultData indexResult);
+
+        List<IndexResultData> SelectByFolder(string url);
+
+        List<IndexResultData> SelectByGroup(int groupId);
+
+        List<GroupCount> SelectGroupsCounts();
+
+        /// <summary>
+        /// Returns the id of the new index folder.
+        /// </summary>
+        int AddIndexFolder(int parentId, IndexFolder folder);
+
+        IndexFolder GetFolder(string url);
+
+        List<IndexFolder> GetSubfolders(string url);
+
+        int GetIndexFolderId(string url);
+
+        void UpdateFolderData(string url, IndexFolder folder);
+
+        void AddIndexCheckpoint(string url);
+
+        bool IsIndexCheckpoint(string url);
+
+        void DeleteIndexFolder(string url);
+
+        void DeleteIndexResource(int id);
+
+        List<string> SelectIndexedFoldersHashes(int evidenceId);
+
+        /// <summary>
+        /// The id of the last MD5 stored; 0 when nothing is indexed.
+        /// </summary>
+        int LastIndexMD5Id();
+
+        /// <summary>
+        /// Hands at most maxCount MD5 records after lastId to del, which may stop the batch;
+        /// returns the number handed.
+        /// </summary>
+        int GetIndexMD5(GetIndexMD5Delegate del, int lastId, int maxCount);
+
+        /// <summary>
+        /// Sets the hash database bits of an MD5 record.
+        /// </summary>
+        void AddExternalLink(int id, int link);
+
+        void UpdateExternalLink(int id, int link, bool fullUpdate);
+
+        #endregion
+
+        #region Bookmarks
+
+        List<Bookmark> GetAllBookmarks();
+
+        List<Bookmark> GetBookmarks(int folderId);
+
+        List<BookmarkFolder> GetBookmarkFolders(int folderId);
+
+        /// <summary>
+        /// Returns the id of the new bookmark.
+        /// </summary>
+        int AddBookmark(int folderId, string name, string url, string description, string data, string source,
+            Bookmark.BookmarkDataType dataType, List<KeyPair> dataProperties);
+
+        void UpdateBookmark(int id, int folderId, string name, string url, string description, string source,
+            string data, DateTime created, Bookmark.BookmarkDataType dataType);
+
+        void DeleteBookmark(int id);
+
+        /// <summary>
+        /// Returns the id of the new bookmark folder.
+        /// </summary>
+        int AddBookmarkFolder(int parentId, string name);
+
+        void UpdateBookmarkFolder(int id, int folderId, string name);
+
+        void DeleteBookmarkFolder(int id);
+
+        #endregion
+
+        #region Hashes
+
+        /// <summary>
+        /// Adds the hash tables to a new database.
+        /// </summary>
+        void CreateHashesDatabase(DatabaseType databaseType);
+
+        HashProperties GetHashProperties();
+
+        List<AttachedHash> GetAttachedHashes();
+
+        void AddAttachedHash(AttachedHash attachedHash);
+
+        void UpdateAttachedHash(AttachedHash attachedHash);
+
+        void ResetAttachedHash(int id);
+
+        /// <summary>
+        /// Clears the links of the indexed files to an attached hash database.
+        /// </summary>
+        void ResetExternalLink(int id);
+
+        void MakeValidAttachedHash(int id, string guid, string lastModified);
+
+        #endregion
+    }
+}

@@ -1,0 +1,13 @@
+namespace dorlafen.Interfaces.Email
+{
+    /// <summary>
+    /// The bodies of an e-mail message, one per format.
+    /// </summary>
+    public interface IBodies
+    {
+        /// <summary>
+        /// The UTF-16 text body, or null.
+        /// </summary>
+        IBody Unicode { get; }
+    }
+}
