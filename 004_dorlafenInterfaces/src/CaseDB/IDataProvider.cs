@@ -150,6 +150,11 @@ namespace dorlafen.Interfaces.CaseDB
         /// </summary>
         void AddExternalLink(int id, int link);
 
+        /// <summary>
+        /// Sets the hash database bits of every indexed file with this MD5.
+        /// </summary>
+        void AddExternalLink(string md5, int link);
+
         void UpdateExternalLink(int id, int link, bool fullUpdate);
 
         #endregion
@@ -207,6 +212,41 @@ namespace dorlafen.Interfaces.CaseDB
         void ResetExternalLink(int id);
 
         void MakeValidAttachedHash(int id, string guid, string lastModified);
+
+        /// <summary>
+        /// Writes a new modification time into the hash properties.
+        /// </summary>
+        void UpdateLastModifiedProperty();
+
+        List<string> GetGroups();
+
+        void AddGroup(string group);
+
+        void AddGroupMD5(string group, string md5, string description);
+
+        void DeleteGroup(string group);
+
+        void DeleteAllGroups();
+
+        void RebalanceIndices();
+
+        /// <summary>
+        /// Returns the number of records with this MD5; 0 when it is unknown.
+        /// </summary>
+        int CheckMd5(string md5);
+
+        List<HashMd5Info> GetMD5Info(string md5);
+
+        /// <summary>
+        /// Up to maxCount records of the group in MD5 order between startMd5 and endMd5; an empty
+        /// bound or description pattern is no filter.
+        /// </summary>
+        List<Md5Item> GetGroupMd5s(string group, string exprDescription, string startMd5, string endMd5,
+            bool descending, int maxCount);
+
+        void EditMD5Description(int id, string description);
+
+        void DeleteMD5(int id);
 
         #endregion
     }

@@ -31,6 +31,11 @@ namespace dorlafen.Interfaces.CaseDB
 
         List<WetstoneResultInfo> GetRecordInfo(string md5);
 
+        /// <summary>
+        /// Null when no product has this id.
+        /// </summary>
+        WetstoneProductInfo GetProductInfo(int productId);
+
         List<WetstoneGroupInfo> GetGroupInfo();
 
         /// <summary>

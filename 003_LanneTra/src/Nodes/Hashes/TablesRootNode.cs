@@ -55,6 +55,8 @@ namespace LanneTra.Nodes.Hashes
 			protected override void ReadNodes()
 			{
 				TablesRootNode rootHNode = (TablesRootNode)this.node;
+				// Clearing first keeps a re-read from listing the groups twice.
+				node.Nodes.Clear();
 				if (rootHNode.provider != null)
 				{
 					foreach (string tableName in rootHNode.provider.GetGroups())
@@ -93,7 +95,7 @@ namespace LanneTra.Nodes.Hashes
 					// flagged with its own icon, ahead of any type-based icon.
 					if (attachedHash.Guid != hashProperties.Guid)
 						return "storage_wrong";
-					if (type == DatabaseType.StandardNSRL)
+					if (type == DatabaseType.NIST)
 						return "storage_nist";
 					return "storage";
 				}

@@ -5,7 +5,6 @@ using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
 using UtilsLib.PropertyUtils;
 using System.ComponentModel;
-using LanneTra.Properties;
 using LanneTra.Sessions;
 using LanneTra.Model;
 

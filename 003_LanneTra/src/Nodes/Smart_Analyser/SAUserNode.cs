@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using dorlafen.Interfaces;
-using LanneTra.Nodes.StorageNodes;
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
 using LanneTra.Model;

@@ -1,7 +1,7 @@
 using System;
 using LanneTra.Model;
+using static LanneTra.Model.Model;
 using LanneTra.Utils;
-using LanneTra.Preview;
 using LanneTra.Tasks;
 using LanneTra.NodesLogic;
 using UtilsLib.PropertyUtils;

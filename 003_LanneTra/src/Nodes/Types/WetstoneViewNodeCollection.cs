@@ -3,7 +3,6 @@ using System;
 using dorlafen.Interfaces;
 using dorlafen.Interfaces.CaseDB;
 using UtilsLib.PropertyUtils;
-using LanneTra.Nodes.Storage.WebHistory;
 using LanneTra.NodesLogic;
 
 namespace LanneTra.Nodes.Types

@@ -7,6 +7,7 @@ using LanneTra.NodesLogic;
 using UtilsLib.PropertyUtils;
 using dorlafen.Interfaces.CaseDB;
 using P2CTypes;
+using dorlafen.Interfaces;
 
 namespace LanneTra.Nodes.Types
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
-using UtilsLib.Logs;
 
 namespace LanneTra.Nodes.Storage.Chrome
 {

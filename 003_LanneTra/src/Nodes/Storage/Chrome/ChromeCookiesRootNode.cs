@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
 using dorlafen.Interfaces;
-using LanneTra.Query;
 using UtilsLib.Utills;
 
 namespace LanneTra.Nodes.Storage.Chrome

@@ -5,16 +5,11 @@ namespace LanneTra.Nodes.Storage.Chrome
 
 	using dorlafen.Interfaces;
 
-	using UtilsLib.MiscUtils;
 	using UtilsLib.PropertyUtils;
 
-	using LanneTra.NactiveWrappers.Utils;
 	using LanneTra.NativeWrappers;
-	using LanneTra.Nodes.Images.Thumbnails;
 	using LanneTra.NodesLogic;
 	using LanneTra.Model;
-	using LanneTra.Model.Settings;
-	using LanneTra.OS;
 	using SessionsWrapper;
 
 	[NodeType("Chrome")]

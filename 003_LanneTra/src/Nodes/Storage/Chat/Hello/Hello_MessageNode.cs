@@ -1,6 +1,5 @@
 using System;
 using LanneTra.NativeWrappers;
-using LanneTra.Forms;
 using LanneTra.NodesLogic;
 
 

@@ -4,7 +4,6 @@ using LanneTra.CounterLogic;
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
 
-using UtilsLib.Logs;
 
 namespace LanneTra.Nodes.Storage.Chat.Hello
 {
