@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using dorlafen.Interfaces.CaseDB;
 using LanneTra.Model;
 using LanneTra.Nodes;
@@ -20,22 +17,6 @@ namespace Security.Tests
     /// </summary>
     public class LanneTraNodeTreesTests : IDisposable
     {
-        /// <summary>
-        /// A configuration with every setting at its default.
-        /// </summary>
-        private class DefaultConfig : RealProxy
-        {
-            public DefaultConfig() : base(typeof(IConfig)) { }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                IMethodCallMessage call = (IMethodCallMessage)msg;
-                Type type = ((MethodInfo)call.MethodBase).ReturnType;
-                object value = type == typeof(string) ? "" : type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-                return new ReturnMessage(value, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         private string folder = Path.Combine(Path.GetTempPath(), "p2c-trees-" + Guid.NewGuid().ToString("N"));
         private List<Exception> errors = new List<Exception>();
         private Case _case;
@@ -43,16 +24,7 @@ namespace Security.Tests
         public LanneTraNodeTreesTests()
         {
             Directory.CreateDirectory(folder);
-            Model model = Model.MainModel;
-            lock (model)
-            {
-                if (model.DataProviderManager == null)
-                {
-                    model.Init((IConfig)new DefaultConfig().GetTransparentProxy(), null, folder, "p2c-tests",
-                        DataProviderManager.Self, null, null, null);
-                    model.InitTaskPool(1);
-                }
-            }
+            Model model = TestModel.Start();
             model.ProcessException += errors.Add;
             _case = Case.Create(Path.Combine(folder, "case.emx"), new CaseInfo());
         }

@@ -255,7 +255,7 @@ namespace LanneTra.NativeWrappers {
             // The buffer is pinned so the GC cannot move it while native code writes through the
             // raw pointer.
             using (GCHandleGuard handleGuard = new GCHandleGuard(buffer)) {
-                IntPtr ptr = (IntPtr)((Int32)handleGuard.Ptr + offset);
+                IntPtr ptr = (IntPtr)((Int64)handleGuard.Ptr + offset);
                 BaseNativeException.Dispatch(StreamRead(self, ptr, count, ref readed64));
             }
             readed = (int)readed64;

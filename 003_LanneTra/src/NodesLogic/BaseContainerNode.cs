@@ -474,7 +474,7 @@ namespace LanneTra.NodesLogic
         }
 
         /// <summary>
-        /// Nodes without a reader have nothing to read.
+        /// Nodes without a reader have nothing to read: they count as read.
         /// </summary>
         public void Read()
         {
@@ -482,6 +482,13 @@ namespace LanneTra.NodesLogic
             if (nodeReader != null)
             {
                 nodeReader.Read();
+            }
+            else
+            {
+                lock (synchNodesReaded)
+                {
+                    nodesReaded = true;
+                }
             }
         }
 

@@ -509,7 +509,7 @@ namespace LanneTra.Tasks.Helpers
                     byte[] buff2 = new byte[dataSize];
                     Array.Copy(data, pos, buff2, 0, dataSize);
                     data2.Id = provider.AddTaskData(id, buff2);
-                    count++;
+                    this.count++;
                     resultArr.Add(data2);
                   }
                 }

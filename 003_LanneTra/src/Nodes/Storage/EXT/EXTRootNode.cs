@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using LanneTra.AdapterInterfaces;
-using LanneTra.Nodes.DataTable;
 using LanneTra.NodesLogic;
 using LanneTra.Resources;
-using LanneTra.Processing;
 using LanneTra.NativeWrappers;
 
 namespace LanneTra.Nodes.Storage.EXT

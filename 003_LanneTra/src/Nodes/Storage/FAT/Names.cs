@@ -1,21 +1,11 @@
 using System.IO;
-using LanneTra.CaseItems;
-using LanneTra.Enums;
-using LanneTra.Nodes.Storage.EvidenceTree;
-using LanneTra.Nodes.Storage.FAT.View;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Types;
-using LanneTra.Nodes.Storage.FileSystem;
 using LanneTra.Resources;
-using LanneTra.Tasks.Parsing.FAT;
 using LanneTra.Utils;
-using LanneTra.Nodes.Misc;
 using dorlafen.Interfaces;
-using LanneTra.Extended.Files;
 using LanneTra.Reports;
-using LanneTra.Tasks.ReportRender;
 using LanneTra.Tasks;
-using UtilsLib.Utiles;
 
 namespace LanneTra.Nodes.Storage.FAT
 {

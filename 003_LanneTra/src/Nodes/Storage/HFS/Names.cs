@@ -1,6 +1,4 @@
-using LanneTra.Nodes.Storage.Archives;
 using LanneTra.NativeWrappers;
-using LanneTra.NewInterfaces;
 using LanneTra.NodesLogic;
 
 namespace LanneTra.Nodes.Storage.HFS

@@ -1,14 +1,10 @@
 using System;
 using System.Drawing;
-using LanneTra.Exceptions;
 using LanneTra.Model;
 using LanneTra.NativeWrappers;
 using LanneTra.NodesLogic;
 using LanneTra.Parsers;
 using LanneTra.Utils;
-using LanneTra.Utils.RulesProcessing;
-using LanneTra.Utils.Xslt;
-using UtilsLib.PropertyGridUtils;
 using UtilsLib.PropertyUtils;
 
 namespace LanneTra.Nodes.Storage.NFS

@@ -1,5 +1,4 @@
 using LanneTra.NativeWrappers;
-using LanneTra.CommonResource;
 using LanneTra.NodesLogic;
 using UtilsLib;
 

@@ -1,6 +1,5 @@
 using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
-using LanneTra.Nodes.FileSystem;
 using dorlafen.Interfaces;
 
 namespace LanneTra.Nodes.Storage.NTFS

@@ -4,7 +4,6 @@ namespace LanneTra.Nodes.Storage.NEMX.Contacts
 {
     using NativeWrappers;
     using NodesLogic;
-    using Search.ExtensionFinderEngine;
     using UtilsLib.Generic;
     using Model;
 

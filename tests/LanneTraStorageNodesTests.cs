@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using dorlafen.Interfaces.CaseDB;
+using LanneTra.Model;
+using LanneTra.Nodes.Storage;
+using LanneTra.Nodes.Storage.NFS;
+using LanneTra.NodesLogic;
+using LanneTra.Parsers;
+using Xunit;
+using MainModel = LanneTra.Model.Model;
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// The storage node rules a user's browsing rests on, over a folder of this machine added to a
+    /// case as evidence and read through the native engine's stand-in.
+    /// </summary>
+    public class LanneTraStorageNodesTests : IClassFixture<LanneTraStorageNodesTests.Evidence>
+    {
+        /// <summary>
+        /// The model started as the program starts it, and a case holding the folder "src" (a.txt,
+        /// c.log, b-folder/d.txt) as the evidence "Evidence" opened as the active case.
+        /// </summary>
+        public class Evidence : IDisposable
+        {
+            public readonly string Folder = Path.Combine(Path.GetTempPath(), "p2c-evidence-" + Guid.NewGuid().ToString("N"));
+            public readonly MountPointNode MountPoint;
+            public readonly List<Exception> Errors = new List<Exception>();
+
+            public Evidence()
+            {
+                string src = Path.Combine(Folder, "src");
+                Directory.CreateDirectory(Path.Combine(src, "b-folder"));
+                File.WriteAllText(Path.Combine(src, "a.txt"), "a");
+                File.WriteAllText(Path.Combine(src, "c.log"), "c");
+                File.WriteAllText(Path.Combine(src, "b-folder", "d.txt"), "d");
+
+                MainModel model = TestModel.Start();
+                model.ProcessException += Errors.Add;
+                CaseInfo info = new CaseInfo();
+                info.CaseName = "Case";
+                string path = Path.Combine(Folder, "case.emx");
+                using (Case created = Case.Create(path, info))
+                {
+                    created.Provider.AddMountPoint("Evidence", src, (int)MountSourceType.FolderStandAlone, "", "localhost", 0, "");
+                    created.Provider.SaveAllMountPoints();
+                }
+                model.ActiveCase = new Case(path);
+                MountPoint = (MountPointNode)model.ActiveCase.CaseNode.Nodes[0];
+            }
+
+            public void Dispose()
+            {
+                MainModel.MainModel.ActiveCase = null;
+                MainModel.MainModel.ProcessException -= Errors.Add;
+                Directory.Delete(Folder, true);
+            }
+        }
+
+        private Evidence evidence;
+
+        public LanneTraStorageNodesTests(Evidence evidence)
+        {
+            this.evidence = evidence;
+        }
+
+        private INode Source
+        {
+            get
+            {
+                INode source = evidence.MountPoint.Nodes[0];
+                source.Read();
+                return source;
+            }
+        }
+
+        private static List<string> Names(INodeCollection nodes)
+        {
+            List<string> names = new List<string>();
+            foreach (INode node in nodes)
+            {
+                names.Add(node.Name);
+            }
+            return names;
+        }
+
+        [Fact]
+        public void ChildrenAreBuiltFromTheStoragesStreamsAndSortedFoldersFirst()
+        {
+            Assert.Single(evidence.MountPoint.Nodes);
+            NFSFolderNode source = Assert.IsType<NFSFolderNode>(Source);
+            Assert.Equal("src", source.URLName);
+
+            Assert.Equal(new[] { "b-folder", "a.txt", "c.log" }, Names(source.Nodes));
+            Assert.IsType<NFSFolderNode>(source.Nodes[0]);
+            NFSFileNode file = Assert.IsType<NFSFileNode>(source.Nodes[1]);
+            Assert.Equal(Path.Combine(evidence.Folder, "src", "a.txt"), file.FilePath);
+            Assert.Empty(evidence.Errors);
+        }
+
+        [Fact]
+        public void UrlOfANodeLeadsBackToThatNode()
+        {
+            INode folder = Source.Nodes[0];
+            folder.Read();
+            INode file = folder.Nodes[0];
+            Assert.Equal("emx://Case/Evidence/src/b-folder/d.txt", file.URL);
+
+            INode found = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            URLNavigator navigator = new URLNavigator();
+            navigator.NavigationComplete += delegate(URLNavigator n, INode node) { found = node; done.Set(); };
+            navigator.OpenURL(file.URL + "?item=x");
+            Assert.True(done.WaitOne(30000));
+            Assert.Same(file, found);
+            Assert.Equal("x", navigator.Parameters["item"]);
+
+            Assert.Null(navigator.NavigateURLEnding("src/missing", evidence.MountPoint));
+        }
+
+        [Fact]
+        public void FilterKeepsFoldersAndFilesOfItsExtension()
+        {
+            INodeCollection kept = new NFSNodesFilter(new FileFilter("Text", "*.TXT")).FilterNodes(Source.Nodes);
+            Assert.Equal(new[] { "b-folder", "a.txt" }, Names(kept));
+        }
+    }
+}
