@@ -582,6 +582,19 @@ EXPORT void *GetDriveInfo_AgentInfoProcessor(void *self, const wch *path, alloc_
     return NOT_SUPPORTED();
 }
 
+/* The stand-in's one plugin: name, description, heap handle 0, no committed or uncommitted size. */
+EXPORT void *GetPluginsInfo_AgentInfoProcessor(void *self, alloc_fn a)
+{
+    (void)self;
+    buf b = { 0 };
+    b_i32(&b, 1);
+    b_wstr(&b, PLUGIN_ID); b_wstr(&b, "Files and folders of this machine");
+    b_i32(&b, 0); b_i32(&b, 0); b_i32(&b, 0);
+    give(a, b.p, b.n, 1);
+    free(b.p);
+    return NULL;
+}
+
 /* Label, mount path, serial, file system, total and free bytes, DriveType.Fixed, not compressed. */
 EXPORT void *GetVolumeInfo_AgentInfoProcessor(void *self, const wch *path, alloc_fn a)
 {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using LanneTra.Nodes.Storage;
@@ -26,6 +27,9 @@ namespace LanneTra.NativeWrappers
         private static extern IntPtr CreateAdvancedSaManager_AgentInfoProcessor(IntPtr self, IntPtr ctx,
             [MarshalAs(UnmanagedType.LPWStr)] string source, int mountSourceType, int advancedSaType,
             ref IntPtr advancedSaManager, StringReceiverHandler dllNameReceiver);
+
+        [DllImport("P2CNative")]
+        private static extern IntPtr GetPluginsInfo_AgentInfoProcessor(IntPtr self, AllocHandler allocHandler);
 
         [DllImport("P2CNative")]
         private static extern IntPtr OpenStorageByPath_AgentInfoProcessor(IntPtr self, IntPtr storage, int storageType,
@@ -119,6 +123,25 @@ namespace LanneTra.NativeWrappers
             IntPtr result = IntPtr.Zero;
             BaseNativeException.Dispatch(OpenStorageByPath_AgentInfoProcessor(self, storage.Self, (int)storage.VariantType, path, ref result));
             return new StorageWrapper(result, storage, VariantType.vtStorage);
+        }
+
+        /// <summary>
+        /// Buffer layout: an Int32 count, then per plugin name and description as wide strings,
+        /// the heap handle as Int32 and the committed and uncommitted sizes as UInt32.
+        /// </summary>
+        public List<PluginInfo> GetPluginsInfo()
+        {
+            List<PluginInfo> plugins = new List<PluginInfo>();
+            using (BinaryReader reader = Call((s, p, a) => GetPluginsInfo_AgentInfoProcessor(s, a), null))
+            {
+                int count = reader.ReadInt32();
+                for (int i = 0; i < count; i++)
+                {
+                    plugins.Add(new PluginInfo(ParseHelper.ReadWString(reader), ParseHelper.ReadWString(reader),
+                        reader.ReadInt32(), reader.ReadUInt32(), reader.ReadUInt32()));
+                }
+            }
+            return plugins;
         }
 
         private delegate IntPtr InfoCall(IntPtr self, string path, AllocHandler allocHandler);

@@ -4,7 +4,6 @@ using UtilsLib.Utills;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Storage.NTFS;
 using LanneTra.NativeWrappers;
-using LanneTra.CommonResource;
 using LanneTra.Tasks.Helpers;
 using LanneTra.Model;
 using System.Xml.Serialization;

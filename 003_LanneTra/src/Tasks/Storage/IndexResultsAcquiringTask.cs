@@ -8,9 +8,8 @@ using LanneTra.NodesLogic;
 using LanneTra.Utils;
 using dorlafen.Interfaces.CaseDB;
 using UtilsLib.Utills;
-using dorlafen.Interfaces.Logger;
+using dorlafen.Framework.File;
 using LanneTra.Model;
-using UtilsLib.Logger;
 
 namespace LanneTra.Tasks.Storage
 {
@@ -308,7 +307,7 @@ namespace LanneTra.Tasks.Storage
         /// <param name="fileLength">Total length of file to read.</param>
         protected override void OnStreamAcquiringProgress(long filePos, long fileLength)
         {
-            int type = (int)DataSizeType.BYTE;
+            int type = (int)DataSizeType.Byte;
             float filePosSize = (float)filePos;
             // The position is scaled down by 1000 per step and the unit enum is moved up by one
             // each time, e.g. 2,500,000 bytes becomes 2.5 two units above BYTE; this assumes

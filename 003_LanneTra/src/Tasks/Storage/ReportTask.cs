@@ -13,16 +13,12 @@ namespace LanneTra.Tasks.Storage
 	using LanneTra.Nodes;
 	using LanneTra.Reports;
 	using LanneTra.NodesLogic;
-	using LanneTra.Nodes.Network;
 	using LanneTra.Nodes.Storage;
 	using LanneTra.Nodes.Storage.FAT;
 	using LanneTra.Nodes.Storage.NTFS;
-	using LanneTra.Nodes.Firmware.BIOS;
 	using LanneTra.Sessions;
 	using LanneTra.NativeWrappers;
 	using LanneTra.Nodes.Storage.NEMX;
-	using LanneTra.Nodes.Mobile.GSM.Nokia;
-	using LanneTra.Nodes.Storage.Encase;
 
 	/// <summary>
 	/// Формирование отчета для nemx базы
