@@ -1,6 +1,5 @@
 using System;
 using LanneTra.Model;
-using Tarpan.Common;
 namespace CommanderControlLib
 {
     public class LogOptionsImpl : ILogOptions

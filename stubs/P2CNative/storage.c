@@ -616,6 +616,20 @@ EXPORT void *GetVolumeInfo_AgentInfoProcessor(void *self, const wch *path, alloc
     return e;
 }
 
+/* Logging switches of the agent: the stand-in keeps no agent log. */
+EXPORT void *SetLogOptions_AgentInfoProcessor(void *self, int32_t options)
+{
+    (void)self; (void)options;
+    return NULL;
+}
+
+/* Items the agent skips: the stand-in reads the files as they are, so it keeps no list. */
+EXPORT void *SetSkipList_AgentInfoProcessor(void *self, int32_t append, const uint8_t *info, int32_t size)
+{
+    (void)self; (void)append; (void)info; (void)size;
+    return NULL;
+}
+
 /* ---------- detection by extension (StreamDetectorManager.cs, DetectHelper.cs) ---------- */
 static const struct { const char *desc, *icon, *exts; } types[] = {
     { "Unknown", NULL, "" },

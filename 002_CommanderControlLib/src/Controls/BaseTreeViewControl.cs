@@ -9,7 +9,7 @@ using LanneTra.NodesLogic;
 using WeifenLuo.WinFormsUI.Docking;
 using CommanderControlLib.NodeControls.TreeControls;
 using LanneTra.CounterLogic;
-using CommanderControlLib.NodeControls.PropertyPageControls;
+using CommanderControlLib.NodeControls;
 
 namespace CommanderControlLib.Controls
 {

@@ -9,7 +9,6 @@ using LanneTra.Nodes;
 using LanneTra.Model;
 using LanneTra.NodesLogic;
 
-using CommanderControlLib.DbMapping.Mapping;
 using CommanderControlLib.NodeControls.TreeControls;
 
 namespace CommanderControlLib.Controls

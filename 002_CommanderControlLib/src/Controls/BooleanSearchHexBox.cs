@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using TarpanNET.Controls.HexView;
 using LanneTra.Parsers;
-using Tarpan.Common;
 
 namespace CommanderControlLib.Controls
 {

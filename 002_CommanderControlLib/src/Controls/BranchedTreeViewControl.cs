@@ -12,7 +12,6 @@ using LanneTra.NodesLogic;
 using LanneTra.Model;
 
 using CommanderControlLib.NodeControls.TreeControls;
-using CommanderControlLib.Controls.DockingWindows;
 
 using dorlafen.Interfaces;
 

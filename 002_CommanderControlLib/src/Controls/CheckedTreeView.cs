@@ -2,10 +2,7 @@ using System;
 using CommanderControlLib.NodeControls;
 using System.Windows.Forms;
 using GlacialComponents.Controls.GlacialTreeList;
-using CommanderControlLib.MessageInterfaces.Usability;
 using CommanderControlLib.NodeControls.TreeControls;
-using CommanderControlLib.NodeControls.Kernel;
-using CommanderControlLib.VibraNodes.TreeControls;
 using CommanderControlLib.Controls;
 
 namespace CommanderControlLib.Controls

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Tarpan.Common;
 using WeifenLuo.WinFormsUI.Docking;
 
 namespace CommanderControlLib.Controls
@@ -24,11 +23,11 @@ namespace CommanderControlLib.Controls
 			}
 		}
 		private void HookEvents() {
-			m_Content.HeaderDoubleClicked += new EventHandler(TabStripControl_MouseDoubleClick);
+			m_Content.DoubleClick += new EventHandler(TabStripControl_MouseDoubleClick);
 			m_Content.FormClosed += new FormClosedEventHandler(m_Content_FormClosed);
 		}
 		private void UnhookEvents() {
-			m_Content.HeaderDoubleClicked -= new EventHandler(TabStripControl_MouseDoubleClick);
+			m_Content.DoubleClick -= new EventHandler(TabStripControl_MouseDoubleClick);
 			m_Content.FormClosed -= new FormClosedEventHandler(m_Content_FormClosed);
 		}
 

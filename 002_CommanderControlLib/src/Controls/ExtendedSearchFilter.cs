@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using Common;
+using static CommanderControlLib.Common;
 using LanneTra.Tasks.Helpers;
 using Elegant.Grid;
 
@@ -78,10 +78,10 @@ namespace CommanderControlLib.Controls
             this.columnOperatorNames = new DataTable();
             this.columnOperatorNames.Columns.Add("OperatorDisplay", typeof(string));
             this.columnOperatorNames.Columns.Add("OperatorValue", typeof(Operator));
-            this.columnOperatorNames.Rows.Add(new object[] {"AND", Operator.AND});
-            this.columnOperatorNames.Rows.Add(new object[] {"OR", Operator.OR });
-            this.columnOperatorNames.Rows.Add(new object[] { "AND NOT", Operator.AND_NOT });
-            this.columnOperatorNames.Rows.Add(new object[] { "OR NOT", Operator.OR_NOT });
+            this.columnOperatorNames.Rows.Add(new object[] {"AND", Operator.And});
+            this.columnOperatorNames.Rows.Add(new object[] {"OR", Operator.Or });
+            this.columnOperatorNames.Rows.Add(new object[] { "AND NOT", Operator.And_Not });
+            this.columnOperatorNames.Rows.Add(new object[] { "OR NOT", Operator.Or_Not });
             
             OperatorColumn.DataPropertyName = "OperatorID";
             OperatorColumn.CellType = typeof(ComboBoxCell);

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Common;
+using static CommanderControlLib.Common;
 using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
 

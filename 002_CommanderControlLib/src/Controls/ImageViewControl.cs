@@ -5,13 +5,12 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.IO;
 using System.Text;
-using dorlafen.Interfaces.ErrorsLogger;
 
 using LanneTra.Nodes;
 using LanneTra.NodesLogic;
-using LanneTra.NodesLogic.MetaData;
 using LanneTra.Tasks;
 using LanneTra.Tasks.Storage;
+using ViewersLib.Controls.ImageCtl;
 
 namespace CommanderControlLib.Controls
 {
@@ -407,7 +406,7 @@ namespace CommanderControlLib.Controls
 
 					// The node name is made valid as a Windows file name before it is joined to
 					// the folder.
-					string path = UtilsLib.Utills.NameChecker.PathCombine(dlg.SelectedPath, UtilsLib.Utills.NameChecker.FixWinName(node.Name));
+					string path = dorlafen.Framework.File.NameChecker.PathCombine(dlg.SelectedPath, dorlafen.Framework.File.NameChecker.FixWinName(node.Name));
 
 					ITask task = new StreamAcquiringTask((LanneTra.NodesLogic.StorageNode)storageNode, storageNode.StreamNameForAcquire, path);
 					// The export runs as a pool task, so the UI is not blocked while the stream is

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.ComponentModel;
-using Tarpan.Common;
 using WeifenLuo.WinFormsUI.Docking;
 using UtilsLib.Generic;
 using LanneTra.Model;

@@ -5,13 +5,13 @@ using System.Windows.Forms;
 using System.Text;
 using System.Data;
 
-using Tarpan;
 
 using LanneTra.Model;
 using LanneTra.Nodes;
 using LanneTra.NodesLogic;
 using UtilsLib.Generic;
 using UtilsLib.Utills;
+using dorlafen.Framework.File;
 using UtilsLib.PropertyUtils;
 using CommanderControlLib.Forms;
 

@@ -91,7 +91,7 @@ namespace CommanderControlLib.Controls
                     // checked when only some children are checked.
                     for (BaseTreeNode upper = node.ParentNode as BaseTreeNode; upper != null; upper = upper.ParentNode as BaseTreeNode)
                     {
-                        upper.CheckState = upper.INode.CheckState;
+                        upper.CheckState = (CheckState)upper.INode.CheckState;
                     }
                 }
                 finally

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Drawing.Design;
 
 using WeifenLuo.WinFormsUI.Docking;
-using TarpanControls;
 using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
 using CommanderControlLib.Managers;
@@ -390,7 +389,7 @@ namespace CommanderControlLib.Controls
 					StreamListViewItem item = (StreamListViewItem)listView.SelectedItems[0];
 
 					string streamName = item.Text;
-					if( !UtilsLib.Utills.NameChecker.CheckNameAndCorrect(ref streamName) )
+					if( !dorlafen.Framework.File.NameChecker.CheckNameAndCorrect(ref streamName) )
 					{
 						Common.ExplorerManager.OnProcessException(new Exception("Wrong symbols in stream name : " + item.Text));
 					}
@@ -428,7 +427,7 @@ namespace CommanderControlLib.Controls
 							string propName = propertyGrid.SelectedGridItem.Label;
 							text.Append(string.Format("{0} = {1}\r\n", propName, propertyGrid.SelectedGridItem.Value.ToString() ));
 							string origPropName = propName;
-							if( !UtilsLib.Utills.NameChecker.CheckNameAndCorrect(ref propName) )
+							if( !dorlafen.Framework.File.NameChecker.CheckNameAndCorrect(ref propName) )
 							{
 								Common.ExplorerManager.OnProcessException(new Exception("Wrong symbols in stream property name : " + origPropName));
 							}

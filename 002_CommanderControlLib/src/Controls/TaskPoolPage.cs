@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Drawing;
 
-using Common;
+using static CommanderControlLib.Common;
 
 using DORLAFENControlLib.Controls.ListViewSorted;
 using DORLAFENControlLib.Controls;

@@ -20,9 +20,10 @@ using LanneTra.Tasks;
 using LanneTra.Tasks.Storage;
 
 using UtilsLib.Utills;
+using dorlafen.Framework.File;
 using UtilsLib.Generic;
 
-using TarpanViewManager.Docking;
+using WeifenLuo.WinFormsUI.Docking;
 using System.Diagnostics;
 
 using CaseDB = dorlafen.Interfaces.CaseDB;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using LanneTra.Logic;
 using CommanderControlLib.NodeControls.TreeControls;
 using LanneTra.NodesLogic;
 using LanneTra.Model;

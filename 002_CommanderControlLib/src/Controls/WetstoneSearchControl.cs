@@ -1,19 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using UtilsLib.Controls;
 using WeifenLuo.WinFormsUI.Docking;
-using CommonQueryControl;
+using static CommanderControlLib.Controls.CommonQueryControl;
 using LanneTra;
-using LanneTra.Nodes.Services;
 using LanneTra.Nodes.Types;
-using LanneTra.View;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Hashes;
 using UtilsLib.Generic;
-using LanneTra.Nodes.Static;
 using CommanderControlLib.Forms;
-using TarpanClassLibrary;
 
 namespace CommanderControlLib.Controls
 {

@@ -5,10 +5,9 @@ using System.Diagnostics;
 using System.Drawing ;
 
 using LanneTra.PluginContexts;
-using LanneTra.PluginContexts.ImageContext;
+using static LanneTra.PluginContexts.ImageContext;
 using LanneTra.NodesLogic;
 
-using Common = CommanderControlLib.Globals;
 
 namespace CommanderControlLib.Forms
 {
@@ -287,7 +286,7 @@ namespace CommanderControlLib.Forms
             {
                 // The help file is found next to the running assembly, and helpFileName selects
                 // the topic inside it.
-                Help.ShowHelp(this, UtilsLib.Utills.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX.chm"), helpFileName);
+                Help.ShowHelp(this, dorlafen.Framework.File.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX.chm"), helpFileName);
             }
             catch (Exception exc)
             {

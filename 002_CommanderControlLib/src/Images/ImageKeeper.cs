@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 
-using Common = CommanderControlLib.Model.Common;
 using System.Security.Cryptography;
 
 namespace CommanderControlLib.Images
@@ -738,7 +737,7 @@ namespace CommanderControlLib.Forms
                 }
                 catch (Exception ex)
                 {
-                        CommanderControlLib.Model.Common.ExplorerManager.OnProcessException(ex);
+                        Common.ExplorerManager.OnProcessException(ex);
                 }
         }
 
@@ -752,7 +751,7 @@ namespace CommanderControlLib.Forms
                 }
                 catch (Exception ex)
                 {
-                        CommanderControlLib.Model.Common.ExplorerManager.OnProcessException(ex);
+                        Common.ExplorerManager.OnProcessException(ex);
                 }
         }
     }

@@ -12,7 +12,7 @@ using LanneTra.NodesLogic;
 using LanneTra.Nodes.Storage.Chat;
 using LanneTra.Tasks;
 using LanneTra.Tasks.Helpers;
-using LanneTra.Tasks.Storage.IndexTask;
+using static LanneTra.Tasks.Storage.IndexTask;
 using LanneTra.Nodes.Storage;
 
 namespace CommanderControlLib.Managers

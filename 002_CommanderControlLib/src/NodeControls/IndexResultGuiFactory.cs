@@ -6,14 +6,9 @@ using dorlafen.Interfaces;
 
 using LanneTra;
 using LanneTra.Nodes;
-using LanneTra.Nodes.Index;
-using LanneTra.Nodes.WetStone;
 using LanneTra.NodesLogic;
 
 using CommanderControlLib.Views;
-using CommanderControlLib.Views.Properties;
-using CommanderControlLib.Views.PropertyPageContainers;
-using CommanderControlLib.Views.PropertyPages;
 
 using CommanderControlLib.NodeControls;
 using CommanderControlLib.NodeControls.SelectProcessors;

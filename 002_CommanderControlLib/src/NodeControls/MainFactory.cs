@@ -8,7 +8,6 @@ using CommanderControlLib.NodeControls.StorageFactories;
 using CommanderControlLib.NodeControls.TreeControls;
 using CommanderControlLib.Views;
 using LanneTra.NodesLogic;
-using P2CTypes.Bases;
 using UtilsLib.Generic;
 
 using CommanderControlLib.NodeControls.StorageFactories.Advanced_SA;

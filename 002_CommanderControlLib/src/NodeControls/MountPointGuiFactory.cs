@@ -2,30 +2,12 @@ using LanneTra.NodesLogic;
 using CommanderControlLib.NodeControls.TreeControls;
 using System.Windows.Forms;
 using System.Security.Cryptography;
-using LanneTra.Nodes.ModuleBaseNodes;
 using LanneTra.Nodes;
-using CommanderControlLib.NodeControls.GridControls.Generic;
-using LanneTra.Nodes.Email.Parsers.Utils;
-using LanneTra.Nodes.CACHEAPI;
 using CommanderControlLib.NodeControls.GridControls.IECache;
-using CommanderControlLib.NodeControls.ContextMenus.CACHEAPI;
-using LanneTra.NodesLogic.DisplayableProperties.DisplayableProperty;
 using CommanderControlLib.NodeControls.GridControls;
-using LanneTra.Nodes.Email;
-using LanneTra.Nodes.Email.GridProperties;
-using CommanderControlLib.Comparison;
-using CommanderControlLib.NodeControls.LinksTreeControls;
 using CommanderControlLib.NodeControls.ContextMenus;
 using CommanderControlLib.NodeControls.GridControls.NEMX.Calendar;
-using LanneTra.Nodes.Email.Parsers.Thunderbird;
 using LanneTra.Nodes.Storage.NEMX;
-using LanneTra.Nodes.Storage.NEMX.GridItems;
-using CommanderControlLib.NodeControls.GridControls.NEMX.Calendar.Appointments;
-using LanneTra.Nodes.Storage.NEMX.GridItems.Calendar;
-using CommanderControlLib.NodeControls.GridControls.NEMX.Calendar.Contacts;
-using LanneTra.Nodes.Storage.NEMX.GridItems.Calendar.Contacts;
-using CommanderControlLib.Utils.DynamicTreeViewer;
-using LanneTra.Nodes.Cache.Js.Common;
 
 namespace CommanderControlLib.NodeControls
 {

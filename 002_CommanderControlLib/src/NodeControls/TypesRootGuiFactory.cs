@@ -10,9 +10,6 @@ using LanneTra.Nodes.Types;
 using LanneTra.NodesLogic;
 
 using CommanderControlLib.Views;
-using CommanderControlLib.Views.Properties;
-using CommanderControlLib.Views.PropertyPageContainers;
-using CommanderControlLib.Views.PropertyPages;
 
 using CommanderControlLib.NodeControls;
 using CommanderControlLib.NodeControls.SelectProcessors;

@@ -199,7 +199,7 @@ namespace CommanderControlLib.Views
                 if (view != null)
                     return view.Category;
 
-                return NodeCategory.None;
+                return NodeCategory.Unknown;
             }
         }
 

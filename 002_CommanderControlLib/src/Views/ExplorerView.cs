@@ -7,9 +7,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 
 using dorlafen.Interfaces;
-using Common;
-using TarpanCommon;
-using TarpanNET.UtilityMemoryCalculator;
+using static CommanderControlLib.Common;
 using DORLAFENControlLib.Controls;
 using DORLAFENControlLib.Controls.ListViewSorted;
 

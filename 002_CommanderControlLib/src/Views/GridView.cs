@@ -11,7 +11,6 @@ using System.Xml.Serialization;
 using dorlafen.Interfaces;
 
 using LanneTra;
-using LanneTra.Archive;
 using LanneTra.Model;
 using LanneTra.NodesLogic;
 using P2CDatabase;

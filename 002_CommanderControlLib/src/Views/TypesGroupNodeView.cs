@@ -4,19 +4,13 @@ using dorlafen.Interfaces;
 using CommanderControlLib.Controls;
 using System.Drawing;
 using LanneTra.Model;
-using LanneTra.Query;
-using LanneTra.Query.QueryAssister;
-using LanneTra.Settings;
 using Elegant.Grid;
 using UtilsLib.Generic;
 using System.Threading;
-using LanneTra.TabsLogic;
 using dorlafen.Interfaces.Gui;
-using GlacialTreeList;
 using LanneTra.Utils;
 using System.Windows.Forms;
 using System.Diagnostics;
-using CommanderControlLib.Properties;
 
 namespace CommanderControlLib.Views
 {

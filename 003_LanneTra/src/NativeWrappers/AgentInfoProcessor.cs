@@ -35,6 +35,12 @@ namespace LanneTra.NativeWrappers
         private static extern IntPtr OpenStorageByPath_AgentInfoProcessor(IntPtr self, IntPtr storage, int storageType,
             [MarshalAs(UnmanagedType.LPWStr)] string path, ref IntPtr result);
 
+        [DllImport("P2CNative")]
+        private static extern IntPtr SetLogOptions_AgentInfoProcessor(IntPtr self, int options);
+
+        [DllImport("P2CNative")]
+        private static extern IntPtr SetSkipList_AgentInfoProcessor(IntPtr self, int append, byte[] skipInfo, int size);
+
         private IntPtr self;
 
         internal AgentInfoProcessor(IntPtr self)
@@ -142,6 +148,23 @@ namespace LanneTra.NativeWrappers
                 }
             }
             return plugins;
+        }
+
+        /// <summary>
+        /// Sets the logging of the agent: 1 full logs, 2 extended logs, 3 both.
+        /// </summary>
+        public void SetLogOptions(int options)
+        {
+            BaseNativeException.Dispatch(SetLogOptions_AgentInfoProcessor(self, options));
+        }
+
+        /// <summary>
+        /// Gives the agent the items to skip, as built by SkipInfoBuilder; append adds them to
+        /// the list already given instead of replacing it.
+        /// </summary>
+        public void SetSkipList(bool append, byte[] skipInfo)
+        {
+            BaseNativeException.Dispatch(SetSkipList_AgentInfoProcessor(self, append ? 1 : 0, skipInfo, skipInfo.Length));
         }
 
         private delegate IntPtr InfoCall(IntPtr self, string path, AllocHandler allocHandler);

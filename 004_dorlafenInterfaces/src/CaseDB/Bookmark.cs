@@ -21,7 +21,9 @@ namespace dorlafen.Interfaces.CaseDB
             File,
             Link,
             MultipleMail,
-            SingleMail
+            SingleMail,
+            SimpleText,
+            Image
         }
         
         /// <summary>

@@ -198,6 +198,12 @@ namespace dorlafen.Interfaces.CaseDB
 
         HashProperties GetHashProperties();
 
+        /// <summary>
+        /// Imports a NIST NSRL file from byte startOffset, reporting every progressIntervalMs;
+        /// returns the records added.
+        /// </summary>
+        long ExportFromNIST(string filePath, long startOffset, int progressIntervalMs);
+
         List<AttachedHash> GetAttachedHashes();
 
         void AddAttachedHash(AttachedHash attachedHash);

@@ -5,5 +5,9 @@ namespace dorlafen.Interfaces.Gui
     /// </summary>
     public interface IResourceManager
     {
+        /// <summary>
+        /// The header kept under name.
+        /// </summary>
+        string GetHeader(string name);
     }
 }

@@ -498,7 +498,7 @@ namespace CommanderControlLib.Controls.SettingsPages
             // Set before the Text change below, so the reset size is applied even when it matches
             // the saved one.
             fontSizeChanged = true;
-            comboBoxFontSize.Text = FontSizeToString(FontSizeType.Default100);
+            comboBoxFontSize.Text = FontSizeToString(FontSizeType.Small);
             // The grid must re-read the refilled list, otherwise it keeps showing the old row
             // objects.
             gridView.ResetBinding();

@@ -1,14 +1,6 @@
 using System;
 using LanneTra.NodesLogic;
-using LanneTra.Nodes.HashAnalyser;
-using LanneTra.Nodes.WebHistory;
-using LanneTra.Nodes.InternetSearch;
-using LanneTra.Nodes.SearchKeywordNodes;
 using System.Windows.Forms;
-using LanneTra.NodesLogic.DisplayableProperties.DisplayableProperty;
-using LanneTra.Nodes.Neutrino;
-using CommanderControlLib.MenuItems;
-using CommanderControlLib.NodeControls.ContextMenus.AssociatedFiles;
 using LanneTra.Nodes.Smart_Analyser;
 
 namespace CommanderControlLib.NodeControls.ContextMenus

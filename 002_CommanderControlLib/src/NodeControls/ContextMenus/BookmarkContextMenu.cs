@@ -50,7 +50,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
             {
                 base.OpeningContextMenu(sender, e);
                 BookmarkNode node = (BookmarkNode)this.node;
-                if (node.Datatype == Bookmark.BookmarkDataType.SEARCH_RESULT)
+                if (node.Datatype == Bookmark.BookmarkDataType.btSearch)
                 {
                     Match m = searchUrlRegex.Match(node.URL);
                     if (m.Success)
@@ -60,11 +60,11 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                         // Acquire is removed when the search task is gone, finished or failed. The
                         // item is removed from the shared menu rather than disabled, so it stays
                         // absent on later openings.
-                        if (task == null || task.TaskState == TaskState.FINISHED || task.TaskState == TaskState.ERROR)
+                        if (task == null || task.TaskState == TaskState.tsFinished || task.TaskState == TaskState.tsError)
                             contextMenu.Items.Remove(menuItemAcquire);
                     }
                 }
-                else if (node.Datatype == Bookmark.BookmarkDataType.PLAIN)
+                else if (node.Datatype == Bookmark.BookmarkDataType.None)
                 {
                     contextMenu.Items.Remove(menuItemAcquire);
                 }
@@ -146,7 +146,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
             try
             {
                 BookmarkNode node = (BookmarkNode)this.node;
-                if (node.Datatype == Bookmark.BookmarkDataType.SEARCH_RESULT)
+                if (node.Datatype == Bookmark.BookmarkDataType.btSearch)
                 {
                     Match m = searchUrlRegex.Match(node.URL);
                     if (m.Success)

@@ -14,8 +14,6 @@ using LanneTra.Nodes.Storage;
 using LanneTra.Nodes.Types;
 using LanneTra.Nodes.Storage.NEMX;
 using CommanderControlLib.Controls;
-using CommanderControlLib.Dialogs;
-using CommanderControlLib.Properties;
 using CommanderControlLib.Forms;
 using CommanderControlLib.NodeControls.TreeControls;
 using UtilsLib.Generic;
@@ -85,7 +83,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 				newNode.SetDisposed();
 			}
 
-			if (node.Category == NodeCategory.File)
+			if (node.Category == NodeCategory.Unknown)
 			{
 				contextMenu.Items.Add(menuItemCopyUrl);
 				contextMenu.Items.Add(menuItemCreateBookmark);
@@ -187,13 +185,13 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 				return Bookmark.BookmarkDataType.File;
 			
 			if (node is StorageFolderNode)
-				return Bookmark.BookmarkDataType.Folder;
+				return Bookmark.BookmarkDataType.btFsFolder;
 
 			if (node is NEMX_FolderNode)
-				return Bookmark.BookmarkDataType.NEMX_Folder;
+				return Bookmark.BookmarkDataType.btMailStorage;
 
 			if (node is NEMX_MessageNode)
-				return Bookmark.BookmarkDataType.NEMX_Message;
+				return Bookmark.BookmarkDataType.btMailMessage;
 
 			return Bookmark.BookmarkDataType.None;
 		}

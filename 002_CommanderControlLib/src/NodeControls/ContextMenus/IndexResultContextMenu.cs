@@ -9,7 +9,6 @@ using LanneTra.Nodes.Hashes;
 using LanneTra.Nodes.Types;
 using P2CTypes;
 using LanneTra.Model;
-using LanneTra.Cases;
 using CommanderControlLib.Forms;
 
 namespace CommanderControlLib.NodeControls.ContextMenus

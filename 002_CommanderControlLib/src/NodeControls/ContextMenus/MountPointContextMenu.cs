@@ -223,7 +223,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                 // Удаляем задачи, связанные с докой
                 if (tempTaskList.Count > 0)
                     if (deleteTasks)
-                        foreach (P2C.Tasks.ITask task in tempTaskList)
+                        foreach (LanneTra.Tasks.ITask task in tempTaskList)
                             Common.Model.TaskPool.Delete(task);
 
                 //Удаляем закладки, связанные с докой
@@ -404,7 +404,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 
                     string newSource = null;
 
-                    if (mountPoint.MountSourceType == MountSourceType.Drive)
+                    if (mountPoint.MountSourceType == MountSourceType.DrivePath)
                     {
                         // The second argument is true for sources longer than 7 characters.
                         Forms.ChooseDriveForm rememberForm = new Forms.ChooseDriveForm(mountPoint.Connection, mountPoint.Source.Length > 7, mountPoint.Source);
@@ -416,7 +416,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                         // По умочанию, дока-во может быть папкой или файлом
                         bool isFile = false;
                         bool isFolder = false;
-                        if (mountPoint.MountSourceType == MountSourceType.Folder)
+                        if (mountPoint.MountSourceType == MountSourceType.FolderDrive)
                             isFolder = true;
                         else if (mountPoint.PluginId != null)
                         {
@@ -587,7 +587,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
             if (storageNode != null)
             {
                 // Indexing starts with default options, and only on the storage child.
-                P2C.Tasks.Storage.IndexTask.IndexingOptions options = new P2C.Tasks.Storage.IndexTask.IndexingOptions();
+                LanneTra.Tasks.Storage.IndexTask.IndexingOptions options = new LanneTra.Tasks.Storage.IndexTask.IndexingOptions();
                 Common.ExplorerManager.OnStartIndexing(new LanneTra.NodesLogic.INodeCollection(storageNode), options);
             }
         }

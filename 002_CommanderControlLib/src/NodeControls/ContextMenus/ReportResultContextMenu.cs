@@ -8,7 +8,6 @@ using LanneTra.Nodes.Types;
 using LanneTra.Model;
 using LanneTra.Nodes.Hashes;
 
-using Common = CommanderControlLib.Model.Common;
 
 using CommanderControlLib.Forms;
 

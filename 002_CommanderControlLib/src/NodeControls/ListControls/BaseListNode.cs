@@ -269,13 +269,13 @@ namespace CommanderControlLib.NodeControls.ListControls
                     {
                         new DORLAFENControlLib.Controls.ListViewSorted.ColumnHeaderSorter
                             (Common.ResourceManager.GetHeader("BaseListNode.Columns.Name"), 300,
-                                DORLAFENControlLib.Controls.ListViewSorted.SortingType.Strings),
+                                DORLAFENControlLib.Controls.ListViewSorted.SortingType.Alphabetical),
                         new DORLAFENControlLib.Controls.ListViewSorted.ColumnHeaderSorter
                             (Common.ResourceManager.GetHeader("BaseListNode.Columns.Type"), 200,
-                                DORLAFENControlLib.Controls.ListViewSorted.SortingType.Strings),
+                                DORLAFENControlLib.Controls.ListViewSorted.SortingType.Alphabetical),
                         new DORLAFENControlLib.Controls.ListViewSorted.ColumnHeaderSorter
                             (Common.ResourceManager.GetHeader("BaseListNode.Columns.Size"), 200,
-                                DORLAFENControlLib.Controls.ListViewSorted.SortingType.Integer)
+                                DORLAFENControlLib.Controls.ListViewSorted.SortingType.Numerical)
                     };
                 }
             }

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using DORLAFENControlLib.Docking;
 using CommanderControlLib.Views;
 using LanneTra.NodesLogic;
 

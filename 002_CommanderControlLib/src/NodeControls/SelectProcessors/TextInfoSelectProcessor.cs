@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using dorlafen.Interfaces.FileSystem;
-using dorlafen.Interfaces.Databases;
 using LanneTra.NodesLogic;
-using dorlafen.Interfaces.Definitions;
 
 namespace CommanderControlLib.NodeControls.SelectProcessors
 {

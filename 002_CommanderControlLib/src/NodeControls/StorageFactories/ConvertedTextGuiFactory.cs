@@ -1,12 +1,9 @@
 using System.Collections.Generic;
-using DORLAFENControlLib.Docking;
 using CommanderControlLib.NodeControls.GridControls;
 using CommanderControlLib.Views;
 using LanneTra.NodesLogic;
-using LanneTra.Nodes.Views;
 using CommanderControlLib.NodeControls.SelectProcessors;
 using UtilsLib;
-using ViewersLib.ViewerManager;
 
 namespace CommanderControlLib.NodeControls.StorageFactories
 {   

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using GlacialComponents.Controls.GlacialTreeList;
-using GlacialComponents.Controls.GTLTools;
 using WeifenLuo.WinFormsUI.Docking;
 using System.Windows.Forms;
 using System.Drawing;
@@ -42,7 +41,7 @@ namespace CommanderControlLib.NodeControls.TreeControls
       SubItems.Add("");
       SubItems.Add("");
 
-      CheckState = node.CheckState;
+      CheckState = (CheckState)node.CheckState;
       Hook();
     } // constructor
 
@@ -82,7 +81,7 @@ namespace CommanderControlLib.NodeControls.TreeControls
       try
       {
         checkedTreeView.ProcessingCheckEvent = true;
-        CheckState = state;
+        CheckState = (CheckState)state;
       }
       finally
       {

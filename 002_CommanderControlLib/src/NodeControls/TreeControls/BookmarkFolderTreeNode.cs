@@ -3,9 +3,7 @@ using LanneTra.NodesLogic;
 using GlacialComponents.Controls.GlacialTreeList;
 using CommanderControlLib.NodeControls.TreeControls;
 using LanneTra.Nodes;
-using CommanderControlLib.VibraNodes.TreeControls;
 using CommanderControlLib.Controls;
-using CommanderControlLib.MessageInterfaces.Usability;
 
 namespace CommanderControlLib.NodeControls.TreeControls
 {

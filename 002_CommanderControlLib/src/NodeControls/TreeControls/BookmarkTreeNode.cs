@@ -4,7 +4,6 @@ using LanneTra.Nodes;
 using System.Windows.Forms;
 using CommanderControlLib.Controls;
 using GlacialComponents.Controls.GlacialTreeList;
-using CommanderControlLib.MessageInterfaces.Usability;
 
 namespace CommanderControlLib.NodeControls.TreeControls
 {

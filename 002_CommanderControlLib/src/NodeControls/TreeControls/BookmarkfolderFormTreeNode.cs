@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 using GlacialComponents.Controls.GlacialTreeList;
 
-using Common;
+using static CommanderControlLib.Common;
 
 using LanneTra.NodesLogic;
 using LanneTra.Nodes;

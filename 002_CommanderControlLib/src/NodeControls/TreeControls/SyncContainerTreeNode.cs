@@ -39,7 +39,7 @@ namespace CommanderControlLib.NodeControls.TreeControls
             }
             catch( Exception exc )
             {
-                ExplorerManager.OnProcessException( exc );
+                Common.ExplorerManager.OnProcessException( exc );
             }
 
         }

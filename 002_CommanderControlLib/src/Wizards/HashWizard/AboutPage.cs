@@ -16,7 +16,7 @@ namespace CommanderControlLib.Wizards.HashWizard {
 
             // Any other wizard type keeps the label text from the designer.
             switch (type) {
-                case WizardType.Nist:
+                case WizardType.NIST:
                     if (Common.Config.DefaultNistDatabase.Path.Length == 0)
                         lbText.Text = Common.ResourceManager.GetHeaderExt("HashWizard.AboutPage.NistText");
                     else

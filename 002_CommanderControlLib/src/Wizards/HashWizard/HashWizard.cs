@@ -24,7 +24,7 @@ namespace CommanderControlLib.Wizards.HashWizard
 
       // An empty configured path means no database yet, so the title offers a new import.
       // Otherwise the title offers an update. For any other wizard type databasePath stays null.
-      if (this.type == WizardType.Nist)
+      if (this.type == WizardType.NIST)
       {
         databasePath = Common.Config.DefaultNistDatabase.Path;
         if (databasePath.Length == 0)
@@ -75,7 +75,7 @@ namespace CommanderControlLib.Wizards.HashWizard
 
       // Only NIST sources get a format check. Wetstone sources are accepted if the path is not
       // empty.
-      if (type == WizardType.Nist)
+      if (type == WizardType.NIST)
       {
         NISTParser nistParser = new NISTParser();
         if (!nistParser.CheckNISTFile(sourcePath))

@@ -1,8 +1,4 @@
-using CommanderControlLib.Wizards.Database;
-using CommanderControlLib.Wizards.HashWizard.Elements;
-using CommanderControlLib.Wizards.NewWizard;
 using LanneTra.Tasks;
-using LanneTra.Tasks.Copy;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using UtilsLib;

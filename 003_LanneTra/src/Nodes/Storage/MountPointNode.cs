@@ -569,6 +569,24 @@ namespace LanneTra.Nodes.Storage
             }
         }
 
+        /// <summary>
+        /// The storage the evidence was mounted as: the first child that is a storage node, or
+        /// null while nothing is mounted.
+        /// </summary>
+        public StorageNode GetStorageChild()
+        {
+            lock (Nodes)
+            {
+                foreach (INode child in Nodes)
+                {
+                    StorageNode storage = child as StorageNode;
+                    if (storage != null)
+                        return storage;
+                }
+            }
+            return null;
+        }
+
         public Connection Connection
         {
             get

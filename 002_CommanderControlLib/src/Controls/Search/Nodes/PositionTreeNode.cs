@@ -1,6 +1,6 @@
 namespace CommanderControlLib.Controls.Search.Nodes
 {
-	using LanneTra.Tasks.Helpers.SearchResultData;
+	using static LanneTra.Tasks.Helpers.SearchResultData;
 
 	public class PositionTreeNode : GlacialComponents.Controls.GlacialTreeList.GTLTreeNode, ICleanableNode
 	{

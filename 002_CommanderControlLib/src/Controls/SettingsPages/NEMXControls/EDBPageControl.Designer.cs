@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using TarpanClassLibrary;
-using Tarpan.Common;
 
 namespace CommanderControlLib.Controls.SettingsPages.NEMXControls
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using TarpanClassLibrary;
 
 namespace CommanderControlLib.Controls.SettingsPages.NEMXControls
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using CommanderControlLib.Wizards.HashWizard;
-using CommanderControlLib.Wizards.SearchWizard.Hash;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Hashes;
 using CommanderControlLib.Forms;
@@ -146,7 +145,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
                     hashesRootNode.CreateDatabase
                         (
                         fileSave.FileName,
-                        dorlafen.Interfaces.CaseDB.DatabaseType.P2CDB);
+                        dorlafen.Interfaces.CaseDB.DatabaseType.User);
                 }
             }
             catch (Exception ex)
@@ -174,7 +173,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
                     {
                         hashesRootNode.CreateDatabase(
                             hashWizard.DatabasePath,
-                            dorlafen.Interfaces.CaseDB.DatabaseType.NSRL);
+                            dorlafen.Interfaces.CaseDB.DatabaseType.NIST);
                     }
 
                     // Finds the tables root whose attached path equals the wizard's path; nistNode
@@ -289,7 +288,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
                             Common.Model.TaskPool.Add(new LanneTra.Tasks.IndexLinkingTask(
                                 0,
                                 attachedHashList,
-                                LanneTra.Tasks.IndexLinkingTask.LinkingMode.MANUAL_WITHOUT_SAVING));
+                                LanneTra.Tasks.IndexLinkingTask.LinkingMode.FullUpdate));
                     }
                 }
             }

@@ -81,7 +81,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 
 			// A local database hides the import item and its separator and keeps the detach
 			// caption; any other type shows the remove caption instead.
-			if (tablesRootNode.DatabaseType == DatabaseType.Local)
+			if (tablesRootNode.DatabaseType == DatabaseType.User)
 			{
 				menuItemExportMd5.Visible = false;
 				toolStripUpdateSeparator.Visible = false;
@@ -235,7 +235,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 				string messageText = "";
 
 				// NIST databases get their own confirmation text.
-				if (tablesRootNode.DatabaseType == DatabaseType.Nist)
+				if (tablesRootNode.DatabaseType == DatabaseType.NIST)
 					messageText = Common.ResourceManager.GetMessage("DetachConfirmation.Nist");
 				else
 					messageText = Common.ResourceManager.GetMessage("DetachConfirmation");
@@ -251,7 +251,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 
 					// Once the NIST database is detached it must no longer be the configured
 					// default.
-					if (tablesRootNode.DatabaseType == DatabaseType.Nist)
+					if (tablesRootNode.DatabaseType == DatabaseType.NIST)
 					{
 						Common.Config.DefaultNistDatabase = null;
 					}

@@ -5,10 +5,8 @@ using System.Windows.Forms;
 using CommanderControlLib.NodeControls.TreeControls;
 using System.Threading;
 using LanneTra.Nodes.Hashes;
-using LanneTra.Nodes.ClamAV;
 using LanneTra.Model;
 using System.IO;
-using LanneTra.Nodes.Hashes.PartialHashes;
 using CommanderControlLib.Forms;
 
 namespace CommanderControlLib.NodeControls.ContextMenus.Hashes

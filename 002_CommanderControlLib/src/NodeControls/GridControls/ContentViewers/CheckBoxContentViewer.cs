@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using LanneTra.Nodes.Email.GridProperties;
 using System.Drawing;
 using Elegant.Grid;
 

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using CommanderControlLib.NodeControls.GridControls;
-using CommanderControlLib.Properties;
 using Elegant.Grid;
 using LanneTra.Nodes.Storage.NEMX;
 

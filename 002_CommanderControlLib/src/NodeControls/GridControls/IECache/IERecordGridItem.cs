@@ -1,5 +1,4 @@
 using LanneTra.NodesLogic;
-using LanneTra.NodesLogic.DisplayableProperties.DisplayableProperty;
 
 namespace CommanderControlLib.NodeControls.GridControls.IECache
 {

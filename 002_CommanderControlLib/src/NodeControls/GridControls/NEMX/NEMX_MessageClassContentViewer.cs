@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 
 using LanneTra.Nodes.Storage.NEMX;
-using LanneTra.Nodes.Storage.NEMX.Names;
+using static LanneTra.Nodes.Storage.NEMX.Names;
 
 using Elegant.Grid;
 using System.Drawing;
@@ -69,17 +69,17 @@ namespace CommanderControlLib.NodeControls.GridControls.NEMX
       typesImages.Add("IPM.Schedule.Meeting.Resp.Neg", CommanderControlLib.Common.ImageKeeper.GetIconIndex("meeting"));
 
       // Письмо
-      newTypesImages.Add(ItemClass.Message, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mail"));
+      newTypesImages.Add(ItemClass.ReadMessage, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mail"));
       // Отправленные данные
-      newTypesImages.Add(ItemClass.OutlookSent, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailsent"));
+      newTypesImages.Add(ItemClass.UnreadMessage, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailsent"));
       // Календарь
-      newTypesImages.Add(ItemClass.Appointment, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailcalendar"));
+      newTypesImages.Add(ItemClass.CalendarItem, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailcalendar"));
       // Контакты
-      newTypesImages.Add(ItemClass.Contact, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailcontacts"));
+      newTypesImages.Add(ItemClass.ContactItem, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailcontacts"));
       // Задания
-      newTypesImages.Add(ItemClass.Task, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailtasks"));
+      newTypesImages.Add(ItemClass.TaskItem, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailtasks"));
       // Прочее
-      newTypesImages.Add(ItemClass.Other, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailsystem"));
+      newTypesImages.Add(ItemClass.UnknownItem, CommanderControlLib.Common.ImageKeeper.GetIconIndex("mailsystem"));
     }
     
     public Size Measure(Cell cell, Graphics g)
@@ -111,7 +111,7 @@ namespace CommanderControlLib.NodeControls.GridControls.NEMX
               typesImages.TryGetValue("IPM.NotRead", out imageIndex);
             else
             {
-              if (message.ItemClass == ItemClass.Unknown)
+              if (message.ItemClass == ItemClass.OldStyle)
               {
                 // The match is exact and case-sensitive, so suffixed classes such as
                 // "IPM.Note.Custom" fall back to the system icon.

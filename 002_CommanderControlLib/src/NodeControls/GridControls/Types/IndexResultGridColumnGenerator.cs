@@ -12,7 +12,6 @@ using System.Runtime.CompilerServices;
 using System.Data;
 using LanneTra.NativeWrappers;
 using CommanderControlLib.NodeControls.GridControls.ContentViewers;
-using CommanderControlLib.NodeControls.Dialogs;
 using TarpanNET.Controls;
 
 namespace CommanderControlLib.NodeControls.GridControls.Types

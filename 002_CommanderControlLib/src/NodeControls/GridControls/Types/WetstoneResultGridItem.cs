@@ -1,4 +1,3 @@
-using dorlafen.Interfaces.FileSystem;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Types;
 

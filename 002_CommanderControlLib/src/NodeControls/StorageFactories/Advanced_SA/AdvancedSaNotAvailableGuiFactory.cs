@@ -1,5 +1,4 @@
 using LanneTra.NodesLogic;
-using LanneTra.Nodes.Storage.Advanced_SA;
 using CommanderControlLib.NodeControls.ContextMenus;
 using CommanderControlLib.NodeControls.TreeControls;
 using CommanderControlLib.NodeControls.ListControls;

@@ -9,7 +9,6 @@ using CommanderControlLib.NodeControls.ContextMenus;
 using CommanderControlLib.NodeControls.SelectProcessors;
 using CommanderControlLib.NodeControls.GridControls;
 using CommanderControlLib.NodeControls.ListControls;
-using CommanderControlLib.NodeControls.ContextMenus.Storage.FAT;
 
 namespace CommanderControlLib.NodeControls.StorageFactories.Archive
 {

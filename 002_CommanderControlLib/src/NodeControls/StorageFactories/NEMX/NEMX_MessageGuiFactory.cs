@@ -7,16 +7,9 @@ using CommanderControlLib.NodeControls.SelectProcessors;
 using CommanderControlLib.NodeControls.TreeControls;
 using CommanderControlLib.NodeControls.ListControls;
 using CommanderControlLib.NodeControls.GridControls;
-using CommanderControlLib.NodeControls.TreeControls.NEMX;
-using CommanderControlLib.NodeControls.ListControls.NTFS;
 using CommanderControlLib.NodeControls.GridControls.NEMX;
 using CommanderControlLib.NodeControls.ContextMenus;
 using CommanderControlLib.NodeControls.ContextMenus.Storage.NEMX;
-using CommanderControlLib.Views.Properties;
-using CommanderControlLib.Views.PropertyPageContainers;
-using CommanderControlLib.Views.PropertyPages;
-using CommanderControlLib.Views.PropertyPages.Storage.NEMX;
-using CommanderControlLib.Views.PropertyPages.MetaData;
 
 namespace CommanderControlLib.NodeControls.StorageFactories.NEMX
 {

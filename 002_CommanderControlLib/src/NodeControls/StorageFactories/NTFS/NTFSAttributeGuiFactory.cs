@@ -9,19 +9,7 @@ using CommanderControlLib.NodeControls.ContextMenus;
 using CommanderControlLib.NodeControls.SelectProcessors;
 using CommanderControlLib.NodeControls.GridControls;
 using CommanderControlLib.NodeControls.TreeControls;
-using CommanderControlLib.NodeControls.TreeControls.NTFS;
 using CommanderControlLib.NodeControls.ListControls;
-using CommanderControlLib.NodeControls.TreeControls.NEMX;
-using CommanderControlLib.NodeControls.ListControls.NTFS;
-using CommanderControlLib.NodeControls.GridControls.NTFS;
-using CommanderControlLib.NodeControls.ContextMenus.Storage.NTFS;
-using CommanderControlLib.NodeControls.ContextMenus.Storage.File;
-using CommanderControlLib.Views.Properties;
-using CommanderControlLib.Views.PropertyPageContainers;
-using CommanderControlLib.Views.PropertyPages;
-using CommanderControlLib.Views.PropertyPages.Storage.NTFS;
-using CommanderControlLib.Views.PropertyPages.MetaData;
-using CommanderControlLib.Views.PropertyPages.File;
 
 namespace CommanderControlLib.NodeControls.StorageFactories.NTFS
 {

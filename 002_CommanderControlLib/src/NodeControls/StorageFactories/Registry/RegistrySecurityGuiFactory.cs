@@ -11,13 +11,6 @@ using CommanderControlLib.NodeControls.SelectProcessors;
 using CommanderControlLib.NodeControls.GridControls;
 using CommanderControlLib.NodeControls.ListControls;
 using CommanderControlLib.NodeControls.TreeControls;
-using CommanderControlLib.NodeControls.ContextMenus.Storage.File;
-using CommanderControlLib.Views.Properties;
-using CommanderControlLib.Views.PropertyPageContainers;
-using CommanderControlLib.Views.PropertyPages;
-using CommanderControlLib.Views.PropertyPages.Storage.NTFS;
-using CommanderControlLib.Views.PropertyPages.MetaData;
-using CommanderControlLib.Views.PropertyPages.File;
 
 namespace CommanderControlLib.NodeControls.StorageFactories.Registry
 {

@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using CommanderControlLib.NodeControls.GridControls;
-using CommanderControlLib.Properties;
 using LanneTra.Nodes.Storage.NEMX;
 using LanneTra.NodesLogic;
 

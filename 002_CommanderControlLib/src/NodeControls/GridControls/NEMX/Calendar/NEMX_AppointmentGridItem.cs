@@ -1,7 +1,6 @@
 using System;
 using LanneTra.Nodes.Storage.NEMX.Calendar;
 using LanneTra.NodesLogic;
-using TarpanNETcontrols.GridControl;
 using Elegant.Grid;
 using System.Drawing;
 

@@ -1,7 +1,6 @@
 using LanneTra.Nodes.Storage.NEMX;
 using System.Drawing;
 using Elegant.Grid;
-using LanneTra.Nodes.Storage.NEMX.GridItems;
 
 namespace CommanderControlLib.NodeControls.GridControls.NEMX.Calendar
 {

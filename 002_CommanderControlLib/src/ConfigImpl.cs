@@ -1,0 +1,245 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using LanneTra.Model;
+using CommanderControlLib.Views;
+using static LanneTra.Utils.TimeZones;
+
+namespace CommanderControlLib
+{
+    /// <summary>
+    /// The settings of this run, starting from their defaults. Colour and font changes reach the
+    /// windows through the events raised by OnColorOptionsChanged and OnFontSizeOptionsChanged.
+    /// </summary>
+    public class ConfigImpl : IConfig
+    {
+        private FontSizeType fontSize = FontSizeType.Small;
+        private LogOptionsImpl logOptions = new LogOptionsImpl(null);
+        private NEMXSettings nemxSettings = new NEMXSettings();
+        private Dictionary<string, GridView.GridSortingRules> recentGridSettings = new Dictionary<string, GridView.GridSortingRules>();
+        private List<string> selectedCodePages = new List<string>();
+
+        public event ColorOptionsChangedDelegate ColorOptionsChanged;
+        public event FontSizeOptionsChangedDelegate FontSizeOptionsChanged;
+
+        public ConfigImpl()
+        {
+            DefaultItemColor = SystemColors.WindowText;
+            DefaultBackgroundColor = SystemColors.Window;
+            DefaultFont = new Font("Microsoft Sans Serif", 8.25f);
+            IndexedItemColor = Color.DarkBlue;
+            HashedItemColor = Color.DarkGreen;
+            DeletedItemColor = Color.Red;
+            EmbeddedEvidenceItemColor = Color.DarkMagenta;
+            MissingItemColor = Color.Gray;
+            CompressedItemColor = Color.Blue;
+            AddedAfterIndexingItemColor = Color.DarkOrange;
+            InvalidExtensionItemColor = Color.Brown;
+            TextViewerTextColor = SystemColors.WindowText;
+            HexViewerTextColor = SystemColors.WindowText;
+            EMailDataViewerTextColor = SystemColors.WindowText;
+            RtfDataViewerTextColor = SystemColors.WindowText;
+            NotAvailableItemColor = Color.Gray;
+            NotExistItemColor = Color.DarkGray;
+            LocalPriorityPoolSize = 1;
+            LocalWorkPoolSize = 2;
+            DateTimeFormat = "yyyy-MM-dd HH:mm:ss";
+            TimeConvertion = TimeConvertionType.Local;
+            SearchHitsMaxCounter = 1000;
+            SearchPlacesMaxCounter = 1000;
+            SearchMaxHitResults = 100000;
+            SendInterval = 1000;
+            DefaultNistDatabase = new HashDatabaseInfo("", "");
+            DefaultWetstoneDatabase = new HashDatabaseInfo("", "");
+            TempFolder = System.IO.Path.GetTempPath();
+            EnableTaskQueue = true;
+            EnableTypesTreeUpdate = true;
+            AcquiringFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            LastEvidenceFolder = AcquiringFolder;
+            IndexReportItemsOnPage = 100;
+            selectedCodePages.Add("ASCII");
+            selectedCodePages.Add("UTF-8");
+            selectedCodePages.Add("UTF-16");
+        }
+
+        #region Colours and fonts
+        public Color DefaultItemColor { get; set; }
+        public Font DefaultFont { get; set; }
+        public Color DefaultBackgroundColor { get; set; }
+        public Color IndexedItemColor { get; set; }
+        public Color HashedItemColor { get; set; }
+        public Color DeletedItemColor { get; set; }
+        public Color EmbeddedEvidenceItemColor { get; set; }
+        public Color MissingItemColor { get; set; }
+        public Color CompressedItemColor { get; set; }
+        public Color AddedAfterIndexingItemColor { get; set; }
+        public Color InvalidExtensionItemColor { get; set; }
+        public Color TextViewerTextColor { get; set; }
+        public Color HexViewerTextColor { get; set; }
+        public Color EMailDataViewerTextColor { get; set; }
+        public Color RtfDataViewerTextColor { get; set; }
+        public Color NotAvailableItemColor { get; set; }
+        public Color NotExistItemColor { get; set; }
+
+        public FontSizeType FontSize
+        {
+            get { return fontSize; }
+            set { fontSize = value; }
+        }
+
+        /// <summary>
+        /// FontSize as a factor: 125 gives 1.25.
+        /// </summary>
+        public float FontFactor
+        {
+            get { return (int)fontSize / 100.0f; }
+        }
+
+        public void OnColorOptionsChanged()
+        {
+            if (ColorOptionsChanged != null)
+                ColorOptionsChanged();
+        }
+
+        public void OnFontSizeOptionsChanged()
+        {
+            if (FontSizeOptionsChanged != null)
+                FontSizeOptionsChanged();
+        }
+        #endregion
+
+        #region Model
+        public int LocalPriorityPoolSize { get; set; }
+        public int LocalWorkPoolSize { get; set; }
+        public string DateTimeFormat { get; set; }
+        public TimeConvertionType TimeConvertion { get; set; }
+        public ZoneInfo PrefferedTimeZone { get; set; }
+        public int SearchHitsMaxCounter { get; set; }
+        public int SearchPlacesMaxCounter { get; set; }
+        public ulong SearchMaxHitResults { get; set; }
+        public int SendInterval { get; set; }
+
+        public ILogOptions LogOptions
+        {
+            get { return logOptions; }
+        }
+
+        public string[] DefaultHashesDatabasesWithRecommened
+        {
+            get { return new string[0]; }
+        }
+
+        public HashDatabaseInfo DefaultNistDatabase { get; set; }
+        public HashDatabaseInfo DefaultWetstoneDatabase { get; set; }
+
+        public int ThumbnailsMaxCountToAdd
+        {
+            get { return 1000; }
+        }
+
+        public int ThumbnailsPageSize
+        {
+            get { return 100; }
+        }
+
+        public int ThumbnailsSendLimit
+        {
+            get { return 50; }
+        }
+
+        public string TempFolder { get; set; }
+        public bool UseSeparateProcess { get; set; }
+        public bool EnableTaskQueue { get; set; }
+        public bool EnableTypesTreeUpdate { get; set; }
+        public bool UseExtensionChecker { get; set; }
+        #endregion
+
+        #region Windows
+        public string AcquiringFolder { get; set; }
+        public string LastEvidenceFolder { get; set; }
+
+        public string[] RecentCases
+        {
+            get { return new string[0]; }
+        }
+
+        public int BookmarkDataMaxSize
+        {
+            get { return 1024; }
+        }
+
+        public int IndexReportItemsOnPage { get; set; }
+
+        public int SelectionDelay
+        {
+            get { return 300; }
+        }
+
+        public int ThumbnailsRefreshInterval
+        {
+            get { return 500; }
+        }
+
+        public NEMXSettings NEMXSettings
+        {
+            get { return nemxSettings; }
+            set { nemxSettings = value; }
+        }
+
+        public bool HashWizardSkipPage { get; set; }
+
+        public int NISTProgressIntervalMs
+        {
+            get { return 1000; }
+        }
+
+        public int MaxHashesDatabaseToAttachCount
+        {
+            get { return 10; }
+        }
+
+        public Dictionary<string, GridView.GridSortingRules> RecentGridSettings
+        {
+            get { return recentGridSettings; }
+        }
+
+        /// <summary>
+        /// Keeps the layout under its node type, replacing the one kept before.
+        /// </summary>
+        public void addTypeGridSettings(GridView.GridSortingRules rules)
+        {
+            recentGridSettings[rules.NodeType] = rules;
+        }
+
+        public int LogGuiLimitSize
+        {
+            get { return 100000; }
+        }
+
+        public int LogRefreshInterval
+        {
+            get { return 500; }
+        }
+
+        public List<string> SelectedCodePages
+        {
+            get { return selectedCodePages; }
+        }
+
+        public bool AddCodePageToSelected(string codePage)
+        {
+            return AddCodePageToSelected(codePage, true);
+        }
+
+        public bool AddCodePageToSelected(string codePage, bool notify)
+        {
+            if (selectedCodePages.Contains(codePage))
+                return false;
+            selectedCodePages.Add(codePage);
+            if (notify)
+                Common.ExplorerManager.OnEncodingListChanged();
+            return true;
+        }
+        #endregion
+    }
+}

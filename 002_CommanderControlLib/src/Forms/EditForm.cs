@@ -1,0 +1,38 @@
+using System.Windows.Forms;
+
+namespace CommanderControlLib.Forms
+{
+    /// <summary>
+    /// Asks for a text of several lines, under a message.
+    /// </summary>
+    public class EditForm : Form
+    {
+        private Label labelMessage = new Label();
+        private TextBox textBoxEdit = new TextBox();
+
+        public EditForm()
+        {
+            labelMessage.SetBounds(12, 12, 376, 30);
+            textBoxEdit.Multiline = true;
+            textBoxEdit.ScrollBars = ScrollBars.Vertical;
+            textBoxEdit.SetBounds(12, 46, 376, 120);
+            Controls.Add(labelMessage);
+            Controls.Add(textBoxEdit);
+            DialogLayout.Build(this, 400, 166, true);
+            AcceptButton = null;
+            Common.SetCommonFormOptions(this);
+        }
+
+        public string LabelMessage
+        {
+            get { return labelMessage.Text; }
+            set { labelMessage.Text = value; }
+        }
+
+        public string EditText
+        {
+            get { return textBoxEdit.Text; }
+            set { textBoxEdit.Text = value; }
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using CommanderControlLib.Views;
+
+namespace CommanderControlLib
+{
+    /// <summary>
+    /// The program's settings: the model's settings and those of its windows.
+    /// </summary>
+    public interface IConfig : LanneTra.Model.IConfig
+    {
+        #region Folders
+        string AcquiringFolder { get; set; }
+
+        string LastEvidenceFolder { get; set; }
+
+        /// <summary>
+        /// The case files opened last, the latest first.
+        /// </summary>
+        string[] RecentCases { get; }
+        #endregion
+
+        #region Views
+        /// <summary>
+        /// Longest bookmark data kept, in characters or bytes.
+        /// </summary>
+        int BookmarkDataMaxSize { get; }
+
+        int IndexReportItemsOnPage { get; set; }
+
+        /// <summary>
+        /// Milliseconds a grid waits after a selection before showing the selected node.
+        /// </summary>
+        int SelectionDelay { get; }
+
+        int ThumbnailsRefreshInterval { get; }
+
+        NEMXSettings NEMXSettings { get; set; }
+
+        /// <summary>
+        /// Whether the hash wizard skips its opening page.
+        /// </summary>
+        bool HashWizardSkipPage { get; set; }
+
+        /// <summary>
+        /// Milliseconds between two progress reports of a NIST import.
+        /// </summary>
+        int NISTProgressIntervalMs { get; }
+
+        /// <summary>
+        /// Most hash databases a case attaches.
+        /// </summary>
+        int MaxHashesDatabaseToAttachCount { get; }
+
+        /// <summary>
+        /// The layout of the grids, by node type.
+        /// </summary>
+        Dictionary<string, GridView.GridSortingRules> RecentGridSettings { get; }
+
+        void addTypeGridSettings(GridView.GridSortingRules rules);
+        #endregion
+
+        #region Log
+        /// <summary>
+        /// Most characters the log window keeps.
+        /// </summary>
+        int LogGuiLimitSize { get; }
+
+        int LogRefreshInterval { get; }
+        #endregion
+
+        #region Code pages
+        /// <summary>
+        /// The code pages offered for reading text, the ones chosen by the user.
+        /// </summary>
+        List<string> SelectedCodePages { get; }
+
+        bool AddCodePageToSelected(string codePage);
+
+        /// <summary>
+        /// Adds the code page unless it is there already; true when it was added.
+        /// </summary>
+        bool AddCodePageToSelected(string codePage, bool notify);
+        #endregion
+    }
+}

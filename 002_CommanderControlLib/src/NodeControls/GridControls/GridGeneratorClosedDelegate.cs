@@ -1,0 +1,4 @@
+namespace CommanderControlLib.NodeControls.GridControls
+{
+    public delegate void GridGeneratorClosedDelegate();
+}

@@ -1,0 +1,4 @@
+namespace TarpanViewManager
+{
+    public delegate void EncodingChangedDelegate(object sender, string encoding);
+}
