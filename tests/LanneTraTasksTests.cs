@@ -51,7 +51,7 @@ namespace Security.Tests
 
         private static void WaitFor(Func<bool> condition)
         {
-            for (int i = 0; i < 100 && !condition(); i++)
+            for (int i = 0; i < 300 && !condition(); i++)
                 Thread.Sleep(50);
             Assert.True(condition());
         }

@@ -6,6 +6,7 @@ namespace CommanderControlLib.CmdProcessing
     using System.Text;
     using System.Windows.Forms;
     using UtilsLib.Utills;
+    using dorlafen.Framework.File;
 
     /// <summary>
     /// CommandParser

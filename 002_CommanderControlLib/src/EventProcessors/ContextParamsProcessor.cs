@@ -51,7 +51,7 @@ namespace CommanderControlLib.EventProcessors
             Common.Model.GetImageParams += new ImageContext.GetImageParamsDelegate(Model_GetImageParams);
             Common.Model.WrongArchivePassword += new ImageContext.WrongArchivePasswordDelegate(Model_WrongArchivePassword);
             Common.Model.GetNTFSParams += new ImageContext.GetNTFSParamsDelegateEx(Model_GetNTFSParams);            Common.Model.ApproveFailedItems += new RegistrySkipContext.ApproveFailedItemsDelegate(Model_ApproveFailedItems);
-            Common.Model.NTFSLogFileChanged += new Model.NTFSLogFileChangedDelegate(Model_NTFSLogFileChanged);
+            Common.Model.NTFSLogFileChanged += new NTFSLogFileChangedDelegate(Model_NTFSLogFileChanged);
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace CommanderControlLib.EventProcessors
             Common.Model.WrongArchivePassword -= new ImageContext.WrongArchivePasswordDelegate(Model_WrongArchivePassword);
             Common.Model.GetNTFSParams -= new ImageContext.GetNTFSParamsDelegateEx(Model_GetNTFSParams);
             Common.Model.ApproveFailedItems -= new RegistrySkipContext.ApproveFailedItemsDelegate(Model_ApproveFailedItems);
-            Common.Model.NTFSLogFileChanged -= new Model.NTFSLogFileChangedDelegate(Model_NTFSLogFileChanged);
+            Common.Model.NTFSLogFileChanged -= new NTFSLogFileChangedDelegate(Model_NTFSLogFileChanged);
         }
 
         #region Database Image params
@@ -449,20 +449,20 @@ namespace CommanderControlLib.EventProcessors
         /// The three-way choice is returned through the ObjectRef because Invoke cannot carry an
         /// out parameter.
         /// </summary>
-        void Model_NTFSLogFileChanged(ImageContext imageContext, INode node, ObjectRef<Model.DeletedFileReSearching> selection)
+        void Model_NTFSLogFileChanged(ImageContext imageContext, INode node, ObjectRef<DeletedFileReSearching> selection)
         {
             try
             {
-                // A passive context with an active processor chooses Search without asking. Every
+                // A passive context with an active processor chooses Yes (search again) without asking. Every
                 // other combination shows the dialog.
                 if (imageContext.PassiveMode && !passiveMode)
                 {
-                    selection.Value = Model.DeletedFileReSearching.Search;
+                    selection.Value = DeletedFileReSearching.Yes;
                 }
                 else 
                 {
                     if (parentForm.InvokeRequired)
-                        parentForm.Invoke(new Model.NTFSLogFileChangedDelegate(Inv_Model_NTFSLogFileChanged), imageContext, node, selection);
+                        parentForm.Invoke(new NTFSLogFileChangedDelegate(Inv_Model_NTFSLogFileChanged), imageContext, node, selection);
                     else
                         Inv_Model_NTFSLogFileChanged(imageContext, node, selection);
                 }
@@ -471,20 +471,20 @@ namespace CommanderControlLib.EventProcessors
         }
 
         private void Inv_Model_NTFSLogFileChanged(ImageContext imageContext,
-            INode node, ObjectRef<Model.DeletedFileReSearching> selection)
+            INode node, ObjectRef<DeletedFileReSearching> selection)
         {
             try
             {
                 NTFSLogFileChangedForm form = new NTFSLogFileChangedForm();
                 DialogResult result = form.ShowDialog(parentForm);
-                // Yes maps to Search and No maps to DontSearch. Any other result, including
-                // closing the form, maps to TryOldLogFile.
+                // Yes searches again and No maps to Cancel (no search). Any other result, including
+                // closing the form, maps to No (the stored data is tried).
                 if (result == DialogResult.Yes)
-                    selection.Value = Model.DeletedFileReSearching.Search;
+                    selection.Value = DeletedFileReSearching.Yes;
                 else if (result == DialogResult.No)
-                    selection.Value = Model.DeletedFileReSearching.DontSearch;
+                    selection.Value = DeletedFileReSearching.Cancel;
                 else
-                    selection.Value = Model.DeletedFileReSearching.TryOldLogFile;
+                    selection.Value = DeletedFileReSearching.No;
             }
             catch (Exception ex)
             {

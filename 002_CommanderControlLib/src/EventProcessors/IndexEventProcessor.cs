@@ -6,7 +6,7 @@ using LanneTra.Tasks.Storage;
 using LanneTra.NodesLogic;
 using LanneTra.Nodes.Storage;
 
-using Common = CommanderControlLib.Globals;
+using Common = CommanderControlLib.Common;
 
 namespace CommanderControlLib.EventProcessors
 {

@@ -1,6 +1,5 @@
 using CommanderControlLib.Forms;
 using CommanderControlLib.NodeControls.ContextMenus;
-using CommanderControlLib.Properties;
 using CommanderControlLib.Views;
 using LanneTra.Model;
 using LanneTra.NodesLogic;

@@ -34,5 +34,19 @@ namespace CommanderControlLib.Forms
             get { return textBoxEdit.Text; }
             set { textBoxEdit.Text = value; }
         }
+
+        public int EditTextMaxLength
+        {
+            get { return textBoxEdit.MaxLength; }
+            set { textBoxEdit.MaxLength = value; }
+        }
+
+        /// <summary>
+        /// Lets the text take several lines, or one.
+        /// </summary>
+        public void SetMultiLine(bool multiLine)
+        {
+            textBoxEdit.Multiline = multiLine;
+        }
     }
 }

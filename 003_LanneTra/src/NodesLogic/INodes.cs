@@ -73,7 +73,8 @@ namespace LanneTra.NodesLogic
         Unknown,
         Case,
         Hashes,
-        Types
+        Types,
+        ImageFile
     }
 
     /// <summary>
