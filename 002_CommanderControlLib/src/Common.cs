@@ -79,7 +79,7 @@ namespace CommanderControlLib {
 		/// Each control's resource key is the prefix followed by its Name, so renaming a control
 		/// changes the text it looks up.
 		/// </summary>
-		internal static void GetHeaderFromResources(string prefics, Control[] controls) {
+		internal static void GetHeaderFromResources(string prefics, params Control[] controls) {
 			foreach(Control control in controls) {
 				control.Text = Common.ResourceManager.GetHeader(prefics + control.Name);
 			}

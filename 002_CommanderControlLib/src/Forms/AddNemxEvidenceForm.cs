@@ -216,14 +216,14 @@ namespace CommanderControlLib.Forms
                         {
                             // The default msFile covers stFilePath, stFolderPath and stSelect.
                             // Only embedded and drive sources map to other mount types.
-                            LanneTra.Nodes.Storage.MountSourceType sourceType = LanneTra.Nodes.Storage.MountSourceType.msFile;
+                            LanneTra.Nodes.Storage.MountSourceType sourceType = LanneTra.Nodes.Storage.MountSourceType.FilePath;
                             if (item.sourceType == SourceType.stEmbedded)
                             {
-                                sourceType = LanneTra.Nodes.Storage.MountSourceType.msEmbedded;
+                                sourceType = LanneTra.Nodes.Storage.MountSourceType.DrivePath;
                             }
                             else if (item.sourceType == SourceType.stFolderDrive)
                             {
-                                sourceType = LanneTra.Nodes.Storage.MountSourceType.msDrive;
+                                sourceType = LanneTra.Nodes.Storage.MountSourceType.FolderDrive;
                             }
 
                             // The form stays disabled while the mount thread runs, so OK cannot

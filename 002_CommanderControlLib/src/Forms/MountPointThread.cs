@@ -5,6 +5,7 @@ using System.Text;
 using System.Windows.Forms;
 using System.Threading;
 using Common;
+using static CommanderControlLib.Common;
 using UtilsLib.Generic;
 using LanneTra;
 using LanneTra.Nodes;
@@ -12,8 +13,6 @@ using LanneTra.Nodes.Storage;
 using LanneTra.NodesLogic;
 using LanneTra.NativeWrappers;
 using DORLAFENControlLib;
-using DORLAFENControlLib.Custom;
-using Dorlafen.Interfaces;
 
 namespace CommanderControlLib.Forms
 {

@@ -469,7 +469,7 @@ namespace CommanderControlLib.Forms
             {
                 // The user picks a file or a folder first, and the chosen browser's result is
                 // returned as is, null included.
-                if (dlg.Source == SelectSourceForm.SelectSourceType.stFile) return BrowseFile(pluginId);
+                if (dlg.Source == SelectSourceForm.SourceType.ssFile) return BrowseFile(pluginId);
                 else return BrowseFolder(null);
             }
 
@@ -619,9 +619,9 @@ namespace CommanderControlLib.Forms
                         {
                             // Drive items mount as devices and the separate-folder item mounts as
                             // a folder. Every other source type mounts as a file.
-                            MountSourceType mountType = MountSourceType.mstFile;
-                            if (item.sourceType == SourceType.stEmbedded) mountType = MountSourceType.mstDevice;
-                            else if (item.sourceType == SourceType.stFolderDrive) mountType = MountSourceType.mstFolder;
+                            MountSourceType mountType = MountSourceType.FilePath;
+                            if (item.sourceType == SourceType.stEmbedded) mountType = MountSourceType.DrivePath;
+                            else if (item.sourceType == SourceType.stFolderDrive) mountType = MountSourceType.FolderDrive;
 
                             // The form stays disabled while the mount thread runs. FormClosing
                             // aborts that thread if it is still alive.

@@ -83,12 +83,16 @@ namespace CommanderControlLib.Wizards
 
         protected void buttonNext_Click(object sender, EventArgs e)
         {
+            if (!pages[current].CanLeave())
+                return;
             pages[current].FillData(this);
             ShowPage(current + 1);
         }
 
         private void buttonFinish_Click(object sender, EventArgs e)
         {
+            if (!pages[current].CanLeave())
+                return;
             pages[current].FillData(this);
             if (OnFinish())
             {

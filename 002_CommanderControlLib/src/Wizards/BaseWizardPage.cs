@@ -19,5 +19,14 @@ namespace CommanderControlLib.Wizards
         public virtual void FillData(BaseWizard wizard)
         {
         }
+
+        /// <summary>
+        /// Whether the user may leave the page forward; a page with an empty or wrong field
+        /// says so itself and returns false.
+        /// </summary>
+        public virtual bool CanLeave()
+        {
+            return true;
+        }
     }
 }

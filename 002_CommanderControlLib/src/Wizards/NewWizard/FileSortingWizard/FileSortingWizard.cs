@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using LanneTra.NodesLogic;
-using LanneTra.Tasks.Storage.IndexTask;
+using IndexingOptions = LanneTra.Tasks.Storage.IndexTask.IndexingOptions;
 using UtilsLib.Utills;
 
 namespace CommanderControlLib.Wizards.NewWizard.FileSortingWizard

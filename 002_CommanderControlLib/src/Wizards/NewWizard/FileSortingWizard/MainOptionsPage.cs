@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 using LanneTra.NodesLogic;
-using LanneTra.Tasks.Storage.IndexTask;
+using IndexingOptions = LanneTra.Tasks.Storage.IndexTask.IndexingOptions;
 
 namespace CommanderControlLib.Wizards.NewWizard.FileSortingWizard
 {

@@ -4,11 +4,10 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
 using CommanderControlLib.Controls;
-using LanneTra.Tasks.Storage.IndexTask;
+using IndexingOptions = LanneTra.Tasks.Storage.IndexTask.IndexingOptions;
 
 namespace CommanderControlLib.Wizards.NewWizard.FileSortingWizard
 {
-    public delegate void OptionChanged(bool value);
 
     public class RecursiveOptionsPage : BasePage, IDeepEnumerateChangeNotifier
     {

@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using CommanderControlLib.Forms;
+using CommanderControlLib.Wizards;
+using CommanderControlLib.Wizards.NewCaseWizard;
+using Xunit;
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// The forms and wizards a user meets at the start and when making a case: the order of a
+    /// wizard's pages, the checks that keep it on a page, and the licence warning's answer.
+    /// </summary>
+    public class CommanderFormsTests
+    {
+        private static T Field<T>(object owner, Type type, string name)
+        {
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void Next(BaseWizard wizard)
+        {
+            typeof(BaseWizard).GetMethod("buttonNext_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard, new object[] { null, null });
+        }
+
+        [Fact]
+        public void NewCaseWizardRefusesAnEmptyOrWrongCaseNameAndBuildsTheCase()
+        {
+            TestModel.Start();
+            using (NewCaseWizard wizard = new NewCaseWizard())
+            {
+                BaseWizardPage[] pages = Field<BaseWizardPage[]>(wizard, typeof(BaseWizard), "pages");
+                Assert.Equal(new[] { typeof(CasePage), typeof(InvestigatorPage) }, Array.ConvertAll(pages, p => p.GetType()));
+                string folder = Path.GetTempPath();
+                wizard.SelectedPath = folder;
+                TextBox name = Field<TextBox>(pages[0], typeof(CasePage), "textBoxName");
+
+                name.Text = "  ";
+                Next(wizard);
+                Assert.Equal(0, Field<int>(wizard, typeof(BaseWizard), "current"));
+                name.Text = "a/b";
+                Next(wizard);
+                Assert.Equal(0, Field<int>(wizard, typeof(BaseWizard), "current"));
+
+                name.Text = "Case 1";
+                Next(wizard);
+                Assert.Equal(1, Field<int>(wizard, typeof(BaseWizard), "current"));
+                Assert.Equal("Case 1", wizard.CaseInfo.CaseName);
+                Assert.Equal(Path.Combine(folder, "Case 1"), wizard.SelectedPath);
+            }
+        }
+
+        private class CountingPage : CommanderControlLib.Wizards.NewWizard.BasePage
+        {
+            public int Filled;
+            public override void FillData() { Filled++; }
+        }
+
+        private class TwoPageWizard : CommanderControlLib.Wizards.NewWizard.WizardBase
+        {
+            public CountingPage First = new CountingPage(), Second = new CountingPage();
+            public TwoPageWizard() { AddPages(First, Second); }
+            public void GoNext() { Next(); }
+        }
+
+        [Fact]
+        public void WizardBaseShowsPagesInTheOrderAddedAndHandsOnTheLeftPage()
+        {
+            TestModel.Start();
+            using (TwoPageWizard wizard = new TwoPageWizard())
+            {
+                Assert.Equal(0, wizard.CurrentPage);
+                wizard.GoNext();
+                Assert.Equal(1, wizard.CurrentPage);
+                Assert.Equal(1, wizard.First.Filled);
+                Assert.Equal(0, wizard.Second.Filled);
+            }
+        }
+
+        [Fact]
+        public void HashWizardShowsTheAboutPageFirst()
+        {
+            TestModel.Start();
+            using (CommanderControlLib.Wizards.HashWizard.HashWizard wizard = new CommanderControlLib.Wizards.HashWizard.HashWizard(CommanderControlLib.Wizards.HashWizard.WizardType.NIST))
+            {
+                BaseWizardPage[] pages = Field<BaseWizardPage[]>(wizard, typeof(BaseWizard), "pages");
+                Assert.Equal(new[] { typeof(CommanderControlLib.Wizards.HashWizard.AboutPage), typeof(CommanderControlLib.Wizards.HashWizard.MainPage) },
+                    Array.ConvertAll(pages, p => p.GetType()));
+            }
+        }
+
+        [Fact]
+        public void TrialWarningEndsTheStartUnlessTheUserGoesOn()
+        {
+            TestModel.Start();
+            using (TrialWarningForm form = new TrialWarningForm(false, 0, 0))
+            {
+                Assert.True(form.RestartRequested);
+            }
+            using (TrialWarningForm form = new TrialWarningForm(true, 10, 5))
+            {
+                form.Show();
+                ((Button)form.AcceptButton).PerformClick();
+                Assert.False(form.RestartRequested);
+            }
+        }
+    }
+}
