@@ -582,6 +582,18 @@ EXPORT void *GetDriveInfo_AgentInfoProcessor(void *self, const wch *path, alloc_
     return NOT_SUPPORTED();
 }
 
+/* Drives of the agent: the stand-in reads files and folders only, so it lists no logical and no physical drive. */
+EXPORT void *GetAgentInfo_AgentInfoProcessor(void *self, alloc_fn a)
+{
+    (void)self;
+    buf b = { 0 };
+    b_i32(&b, 0);
+    b_i32(&b, 0);
+    give(a, b.p, b.n, 1);
+    free(b.p);
+    return NULL;
+}
+
 /* The stand-in's one plugin: name, description, heap handle 0, no committed or uncommitted size. */
 EXPORT void *GetPluginsInfo_AgentInfoProcessor(void *self, alloc_fn a)
 {

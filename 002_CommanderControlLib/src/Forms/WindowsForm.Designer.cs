@@ -28,7 +28,7 @@ namespace CommanderControlLib.Forms
         /// </summary>
         private void InitializeComponent()
         {
-            this.listView = new DORLAFENControlLib.Controls.ListViewSorted();
+            this.listView = new DORLAFENControlLib.Controls.ListViewSortedEx();
             this.tableLayoutPanelSplitter = new System.Windows.Forms.TableLayoutPanel();
             this.buttonCancel = new System.Windows.Forms.Button();
             this.buttonGoTo = new System.Windows.Forms.Button();

@@ -2,12 +2,13 @@ using System;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using DORLAFENControlLib.Controls;
+using ListViewSorted = DORLAFENControlLib.Controls.ListViewSorted;
 
 namespace CommanderControlLib.Forms
 {
     public partial class WindowsForm : Form
     {
-        private ListViewSorted listView;
+        private ListViewSortedEx listView;
         private ListViewSorted.ColumnHeaderSorter columnHeaderTitle;
         private ListViewSorted.ColumnHeaderSorter columnHeaderURL;
 
@@ -22,9 +23,9 @@ namespace CommanderControlLib.Forms
             this.buttonGoTo.Text = Common.ResourceManager.GetHeader("WindowsForm.buttonGoTo");
             this.buttonCancel.Text = Common.ResourceManager.GetHeader("Cancel");
             this.columnHeaderTitle = new ListViewSorted.ColumnHeaderSorter(Common.ResourceManager.GetHeader(
-                "WindowsForm.columnHeaderTitle"), 200, ListViewSorted.SortingType.String);
+                "WindowsForm.columnHeaderTitle"), 200, ListViewSorted.SortingType.Alphabetical);
             this.columnHeaderURL = new ListViewSorted.ColumnHeaderSorter(Common.ResourceManager.GetHeader(
-                "WindowsForm.columnHeaderURL"), 400, ListViewSorted.SortingType.String);
+                "WindowsForm.columnHeaderURL"), 400, ListViewSorted.SortingType.Alphabetical);
             this.listView.SmallImageList = Common.ImageKeeper.SmallIconsList;
             this.listView.Columns.Add(this.columnHeaderTitle);
             this.listView.Columns.Add(this.columnHeaderURL);

@@ -29,6 +29,9 @@ namespace LanneTra.NativeWrappers
             ref IntPtr advancedSaManager, StringReceiverHandler dllNameReceiver);
 
         [DllImport("P2CNative")]
+        private static extern IntPtr GetAgentInfo_AgentInfoProcessor(IntPtr self, AllocHandler allocHandler);
+
+        [DllImport("P2CNative")]
         private static extern IntPtr GetPluginsInfo_AgentInfoProcessor(IntPtr self, AllocHandler allocHandler);
 
         [DllImport("P2CNative")]
@@ -104,6 +107,39 @@ namespace LanneTra.NativeWrappers
                 volumeInfo.FreeBytes = reader.ReadInt64();
                 volumeInfo.Type = (DriveType)reader.ReadInt32();
                 volumeInfo.Compressed = reader.ReadBoolean();
+            }
+        }
+
+        /// <summary>
+        /// Buffer layout: an Int32 count of logical drives, each laid out as in GetVolumeInfo, then
+        /// an Int32 count of physical drives, each with name, friendly name and info as wide strings.
+        /// </summary>
+        public void GetAgentInfo(out List<LogicalDriveInfo> logicalDrives, out List<PhysicalDriveInfo> physicalDrives)
+        {
+            logicalDrives = new List<LogicalDriveInfo>();
+            physicalDrives = new List<PhysicalDriveInfo>();
+            using (BinaryReader reader = Call((s, p, a) => GetAgentInfo_AgentInfoProcessor(s, a), null))
+            {
+                int count = reader.ReadInt32();
+                for (int i = 0; i < count; i++)
+                {
+                    LogicalDriveInfo volumeInfo = new LogicalDriveInfo();
+                    volumeInfo.Label = ParseHelper.ReadWString(reader);
+                    volumeInfo.MountPath = ParseHelper.ReadWString(reader);
+                    volumeInfo.Serial = ParseHelper.ReadWString(reader);
+                    volumeInfo.FileSystemName = ParseHelper.ReadWString(reader);
+                    volumeInfo.TotalBytes = reader.ReadInt64();
+                    volumeInfo.FreeBytes = reader.ReadInt64();
+                    volumeInfo.Type = (DriveType)reader.ReadInt32();
+                    volumeInfo.Compressed = reader.ReadBoolean();
+                    logicalDrives.Add(volumeInfo);
+                }
+                count = reader.ReadInt32();
+                for (int i = 0; i < count; i++)
+                {
+                    physicalDrives.Add(new PhysicalDriveInfo(ParseHelper.ReadWString(reader),
+                        ParseHelper.ReadWString(reader), ParseHelper.ReadWString(reader)));
+                }
             }
         }
 
