@@ -35,5 +35,28 @@ namespace ViewersLib
 					return null;
 			}
 		}
+
+		/// <summary>
+		/// Returns the viewer for a detected type id. Only the text ids the text viewer knows
+		/// (ASCII, local ASCII, UTF-7/8/16/32 and XML in UTF-16LE) have a known viewer; any other id gives None.
+		/// </summary>
+		public static ViewerType GetDetectedViewerType(int detectedType)
+		{
+			switch (detectedType)
+			{
+				case 90000000:
+				case 90000001:
+				case 90000002:
+				case 90000003:
+				case 90000004:
+				case 90000008:
+				case 90000009:
+				case 90000010:
+				case 1458:
+					return ViewerType.Txt;
+				default:
+					return ViewerType.None;
+			}
+		}
 	}
 }

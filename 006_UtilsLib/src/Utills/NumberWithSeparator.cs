@@ -15,5 +15,26 @@ namespace UtilsLib.Utills
         {
             return String.Format("{0:N0}", number);
         }
+
+        /// <summary>
+        /// Whether values of type are whole numbers
+        /// </summary>
+        public static bool IsIntegerType(Type type)
+        {
+            switch (Type.GetTypeCode(type))
+            {
+                case TypeCode.SByte:
+                case TypeCode.Byte:
+                case TypeCode.Int16:
+                case TypeCode.UInt16:
+                case TypeCode.Int32:
+                case TypeCode.UInt32:
+                case TypeCode.Int64:
+                case TypeCode.UInt64:
+                    return true;
+                default:
+                    return false;
+            }
+        }
     }
 }
