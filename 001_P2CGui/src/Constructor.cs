@@ -6,7 +6,6 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 
-using CommanderControlLib.Viewers;
 using CommanderControlLib.CmdProcessing;
 using CommanderControlLib.EventProcessors;
 using CommanderControlLib.Controls;
@@ -16,31 +15,16 @@ using CommanderControlLib.Views;
 using LanneTra;
 using LanneTra.Model;
 using LanneTra.NodesLogic;
-using LanneTra.Nodes.Evidences;
-using LanneTra.Nodes.Storage.NOFS;
-using LanneTra.NodesLogic.Browser;
 using LanneTra.Nodes.Storage;
 using LanneTra.Nodes.Storage.NEMX;
-using LanneTra.Nodes.Signatures;
-using LanneTra.CaseProcessing.SearchOptions;
 using LanneTra.Nodes.Types;
 using LanneTra.Nodes.Storage.FAT;
 using LanneTra.Nodes.Storage.NTFS;
-using LanneTra.Nodes.ReportStructure.PanelSearchRes;
-using LanneTra.Nodes.Storage.EXT2;
-using LanneTra.Nodes.Storage.Clusters;
-using LanneTra.Nodes.Storage.ISO9660;
-using LanneTra.Nodes.Storage.HFSPlus;
 using UtilsLib.Utills;
 using UtilsLib.Generic;
 
 using dorlafen.Interfaces.Gui;
-using dorlafen.Interfaces.Gui.Viewers;
-using dorlafen.Interfaces.Gui.Views;
-using dorlafen.Interfaces.Gui.FolderBrowser;
-using dorlafen.Interfaces.Gui.Versions;
 
-using ConstructorDataView = CommanderControlLib.Controls.ConstructorDataView;
 
 namespace P2CGui
 {
@@ -493,7 +477,7 @@ namespace P2CGui
             dongleFailCallback = new LanneTra.NativeWrappers.DongleFailDelegate(dongleProcessor.DongleFail);
             dongleForceCloseCallback = new LanneTra.NativeWrappers.DongleForceCloseDelegate(dongleProcessor.DongleForceClose);
             dongleFoundCallback = new LanneTra.NativeWrappers.DongleForceCloseDelegate(dongleProcessor.DongleFound);
-            Common.Model.Init(Common.Config, Common.ImageKeeper, NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "plugins"), CommanderControlLib.Common.AppInstanceMutexName, P2CDatabase.DataProviderManager.Self, dongleFailCallback, dongleForceCloseCallback, dongleFoundCallback);
+            Common.Model.Init(Common.Config, Common.ImageKeeper, dorlafen.Framework.File.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "plugins"), CommanderControlLib.Common.AppInstanceMutexName, P2CDatabase.DataProviderManager.Self, dongleFailCallback, dongleForceCloseCallback, dongleFoundCallback);
             
             // Invoke blocks until the UI part of the setup has finished. When Init runs under the
             // splash form, the splash form does not close before that.

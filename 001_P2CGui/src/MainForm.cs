@@ -53,8 +53,8 @@ namespace P2CGui
             CustomTextWriterTraceListener traceListener = null;
             try
             {
-                string logFolderPath = Application.StartupPath + @"\Logs";
-                string logFilePath = logFolderPath + @"\emx.log";
+                string logFolderPath = Path.Combine(Application.StartupPath, "Logs");
+                string logFilePath = Path.Combine(logFolderPath, "emx.log");
 
                 FileInfo logFileInfo = new FileInfo(logFilePath);
 

@@ -4,22 +4,15 @@ using System.Windows.Forms;
 using P2CGui.Constructor;
 using System.Diagnostics;
 using System.IO;
-using CommanderControlLib.ScanerModule;
 using LanneTra.NativeWrappers;
 using LanneTra.Utils;
-using LanneTra.Preprocess;
 using LanneTra.NodesLogic;
-using LanneTra.Advertisement;
 using LanneTra.Resources;
 using LanneTra.Model;
 using dorlafen.Interfaces.CaseDB;
 using System.Threading;
 using dorlafen.Interfaces.Gui;
-using LanneTra.Configs;
-using LanneTra.LitigationReadinessPreprocessors.PreprocessingManger;
 using System.Collections.Generic;
-using LanneTra.Ancillaries;
-using LanneTra.LitigationReadinessPreprocessors.KeywordPreprocessor;
 using dorlafen.Interfaces;
 using CommanderControlLib.Managers;
 
@@ -127,7 +120,7 @@ namespace P2CGui
                     
                     switch ((RegistrationStatus)licenseCode)
                     {
-                        case RegistrationStatus.Corrupted:
+                        case RegistrationStatus.KeyCorrupted:
                             {
                                 message = Common.ResourceManager.GetMessage(@"Register.KeyCorrupted");
                             }
@@ -162,18 +155,18 @@ namespace P2CGui
                             }
                             break;
                         }
-                        case RegistrationStatus.Manipulated:                            
+                        case RegistrationStatus.TrialManipulated:                            
                             message = Common.ResourceManager.GetMessage(@"Register.TrialManipulated");
                             break;
                         case RegistrationStatus.Disabled:
                             message = Common.ResourceManager.GetMessage(@"Register.KeyDisabled");
                             messageBoxIcon = MessageBoxIcon.Information;
                             break;
-                        case RegistrationStatus.NoFileSystemSupport:
+                        case RegistrationStatus.NOIACIS:
                             message = Common.ResourceManager.GetMessageExt(@"Register.NoIACIS");
                             messageBoxIcon = MessageBoxIcon.Information;
                             break;
-                        case RegistrationStatus.FileSystemSupportDisabled:
+                        case RegistrationStatus.IACISDisabled:
                             message = Common.ResourceManager.GetMessageExt(@"Register.IACISDisabled");
                             messageBoxIcon = MessageBoxIcon.Information;
                             break;
@@ -236,8 +229,8 @@ namespace P2CGui
                 // an empty log.
                 if (Trace.Listeners.Count < 2)
                 {
-                    string logFolderPath = Application.StartupPath + @"\Logs";
-                    string logFilePath = logFolderPath + @"\emx.log";
+                    string logFolderPath = Path.Combine(Application.StartupPath, "Logs");
+                    string logFilePath = Path.Combine(logFolderPath, "emx.log");
 
                     try
                     {

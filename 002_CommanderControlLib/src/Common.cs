@@ -110,7 +110,7 @@ namespace CommanderControlLib {
 		internal static LanneTra.Model.Model Model {
 			get { return LanneTra.Model.Model.MainModel; }
 		}
-		internal static LanneTra.Resources.ResourceManager ResourceManager {
+		public static LanneTra.Resources.ResourceManager ResourceManager {
 			get { return Model.ResourceManager; }
 		}
 		public static IConfig Config {

@@ -18,6 +18,7 @@ namespace CommanderControlLib
         private NEMXSettings nemxSettings = new NEMXSettings();
         private Dictionary<string, GridView.GridSortingRules> recentGridSettings = new Dictionary<string, GridView.GridSortingRules>();
         private List<string> selectedCodePages = new List<string>();
+        private List<string> recentCases = new List<string>();
 
         public event ColorOptionsChangedDelegate ColorOptionsChanged;
         public event FontSizeOptionsChangedDelegate FontSizeOptionsChanged;
@@ -57,6 +58,8 @@ namespace CommanderControlLib
             AcquiringFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             LastEvidenceFolder = AcquiringFolder;
             IndexReportItemsOnPage = 100;
+            CasesFolder = AcquiringFolder;
+            ShowWelcomePage = true;
             selectedCodePages.Add("ASCII");
             selectedCodePages.Add("UTF-8");
             selectedCodePages.Add("UTF-16");
@@ -160,7 +163,7 @@ namespace CommanderControlLib
 
         public string[] RecentCases
         {
-            get { return new string[0]; }
+            get { return recentCases.ToArray(); }
         }
 
         public int BookmarkDataMaxSize
@@ -239,6 +242,43 @@ namespace CommanderControlLib
             if (notify)
                 Common.ExplorerManager.OnEncodingListChanged();
             return true;
+        }
+        #endregion
+
+        #region Main window
+        private const int RecentCasesCount = 10;
+
+        public string CasesFolder { get; set; }
+
+        public long MinCaseSize
+        {
+            get { return 100L * 1024 * 1024; }
+        }
+
+        public bool UseTextToolbar { get; set; }
+        public bool ShowWelcomePage { get; set; }
+        public bool EmailDataVisible { get; set; }
+        public bool TextViewerVisible { get; set; }
+        public bool HexViewerVisible { get; set; }
+        public bool FileViewerVisible { get; set; }
+        public Point MainFormLocation { get; set; }
+        public Size MainFormSize { get; set; }
+
+        public void AddRecentCase(string path)
+        {
+            recentCases.Remove(path);
+            recentCases.Insert(0, path);
+            if (recentCases.Count > RecentCasesCount)
+            {
+                recentCases.RemoveAt(RecentCasesCount);
+            }
+        }
+
+        /// <summary>
+        /// The settings are those of this run: nothing is written.
+        /// </summary>
+        public void Save()
+        {
         }
         #endregion
     }

@@ -81,5 +81,40 @@ namespace CommanderControlLib
         /// </summary>
         bool AddCodePageToSelected(string codePage, bool notify);
         #endregion
+
+        #region Main window
+        string CasesFolder { get; set; }
+
+        /// <summary>
+        /// Fewest free bytes a drive must have to save a case on it.
+        /// </summary>
+        long MinCaseSize { get; }
+
+        /// <summary>
+        /// Whether the tool buttons show their text beside the image.
+        /// </summary>
+        bool UseTextToolbar { get; }
+
+        bool ShowWelcomePage { get; }
+
+        bool EmailDataVisible { get; set; }
+
+        bool TextViewerVisible { get; set; }
+
+        bool HexViewerVisible { get; set; }
+
+        bool FileViewerVisible { get; set; }
+
+        System.Drawing.Point MainFormLocation { get; set; }
+
+        System.Drawing.Size MainFormSize { get; set; }
+
+        /// <summary>
+        /// Puts the case first in RecentCases.
+        /// </summary>
+        void AddRecentCase(string path);
+
+        void Save();
+        #endregion
     }
 }

@@ -1,26 +1,17 @@
 using System;
 using System.Collections.Generic;
-using CommanderControlLib.Views.ObjectsView;
 using CommanderControlLib.Views;
 using CommanderControlLib.Managers;
 using CommanderControlLib;
-using P2CGui.Constructor.Converters.TagSources;
 using LanneTra;
 using System.Windows.Forms;
-using P2CGui.Constructor.Tabs;
-using LanneTra.Configs;
 using LanneTra.Resources;
 using CommanderControlLib.EventProcessors;
-using TarpanControls;
 using System.Threading;
 using LanneTra.NodesLogic;
 using dorlafen.Interfaces.CaseDB;
 using System.Text.RegularExpressions;
-using dorlafen.Interfaces.TestDatabase;
-using CommanderControlLib.Views.PropertyGrids;
-using CommanderControlLib.ProfileKeeper;
 using WeifenLuo.WinFormsUI.Docking;
-using CommanderControlLib.ScriptingEngine;
 using LanneTra.Model;
 
 namespace P2CGui.Constructor

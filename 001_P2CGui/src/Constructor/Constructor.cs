@@ -17,6 +17,8 @@ using CommanderControlLib.Wizards.NewWizard.ReportsWizard;
 using CommanderControlLib.Wizards.NewCaseWizard;
 using LanneTra.NativeWrappers;
 using CommanderControlLib.NodeControls.ContextMenus;
+using IConfig = CommanderControlLib.IConfig;
+using IImageKeeper = CommanderControlLib.IImageKeeper;
 
 
 namespace P2CGui.Constructor
@@ -487,7 +489,7 @@ namespace P2CGui.Constructor
                 }
                 string path = String.Empty;
                 // The help file is looked up next to the executable, not in the working directory.
-                path = UtilsLib.Utills.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX.chm");
+                path = dorlafen.Framework.File.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX.chm");
                 
                 Help.ShowHelp(dockPanel, path, String.Empty);
             }
@@ -505,7 +507,7 @@ namespace P2CGui.Constructor
                     return;
                 }
                 string path = String.Empty;
-                path = UtilsLib.Utills.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX_How_To.chm");
+                path = dorlafen.Framework.File.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX_How_To.chm");
 
                 Help.ShowHelp(dockPanel, path, String.Empty);
             }

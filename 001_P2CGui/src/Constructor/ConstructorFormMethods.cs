@@ -1,33 +1,16 @@
 using System.Data.Common;
 using System.Diagnostics;
 using System.IO;
-using Commander;
 using CommanderControlLib;
 using CommanderControlLib.Controls;
-using CommanderControlLib.Controls.Docking;
 using CommanderControlLib.EventProcessors;
 using CommanderControlLib.Forms;
-using CommanderControlLib.Remote;
 using CommanderControlLib.Views;
-using P2CCommunications;
-using P2CGui.ConvSupport.Filters.Forms;
-using P2CGui.Converter;
-using P2CGui.Converter.Forms;
-using P2CGui.Notebook;
-using P2CGui.Notebook.Forms;
-using P2CGui.Remote;
-using P2CGui.Tools;
-using P2CGui.Tools.AgentVirtualFileSystem;
-using P2CGui.Tools.Forms;
-using P2CGui.Wrappers;
 using LanneTra.Model;
-using LanneTra.Network;
 using LanneTra.Nodes;
-using LanneTra.Nodes.Network;
 using LanneTra.Nodes.Storage;
 using LanneTra.NodesLogic;
 using LanneTra.Tasks;
-using Resources;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
@@ -37,7 +20,7 @@ using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using UtilsLib.Generic;
 using dorlafen.Interfaces.CaseDB;
-using dorlafen.Interfaces.CaseExchange;
+using ProcessExceptionDelegate = LanneTra.Model.ProcessExceptionDelegate;
 
 namespace P2CGui.Constructor {
 	public partial class Constructor : IToolButtonValues {
@@ -1051,7 +1034,7 @@ namespace P2CGui.Constructor {
 				mes = Common.ResourceManager.GetMessageExt("IndexingFailedCauseIndexLinkingTaskRunning");
 
 			}
-			else if (Common.Model.TaskPool.CheckIndexingIntersection(storage.URL)) {
+			else if (Common.Model.TaskPool.CheckIndexingIntersection(storage.URL, null)) {
 				
 				mes = Common.ResourceManager.GetMessage("IndexingFailedCauseIntersectionWithRunningTask");
 

@@ -118,7 +118,8 @@ namespace LanneTra.NativeWrappers
 	{
 		vtNone,
 		vtFull,
-        vtDongle
+        vtDongle,
+        NETMASTER
 	}
 
     /// <summary>
@@ -140,6 +141,10 @@ namespace LanneTra.NativeWrappers
         IACISDisabled,
         TrialManipulated,
         TemporaryKeyExpired,
-        InvalidHardwareLicense
+        InvalidHardwareLicense,
+        NoKey,
+        Temporary,
+        TemporaryNotAllowed,
+        OK
     }
 }

@@ -58,5 +58,20 @@ namespace LanneTra.NativeWrappers
                 return process.PrivateMemorySize64;
             }
         }
+
+        /// <summary>
+        /// One line on the memory of the process the connection runs in: the local connection
+        /// runs in this process.
+        /// </summary>
+        public static string GetProcessMemoryInfo(Connection connection)
+        {
+            int openCount;
+            lock (wrappers)
+            {
+                openCount = wrappers.Count;
+            }
+            return String.Format("Process memory: {0} bytes private, {1} bytes managed, {2} native resources open",
+                GetProcessMemory(), GC.GetTotalMemory(false), openCount);
+        }
     }
 }

@@ -26,7 +26,9 @@ namespace LanneTra.Tasks
         tsPaused,
         tsStopped,
         tsFinished,
-        tsError
+        tsError,
+        Indexed,
+        IndexedWithErrors
     }
 
     /// <summary>

@@ -7,7 +7,8 @@ namespace dorlafen.Interfaces.CaseDB
     {
         NIST,
         Wetstone,
-        User
+        User,
+        DETACHED
     }
 
     /// <summary>

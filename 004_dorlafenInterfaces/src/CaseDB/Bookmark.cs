@@ -23,7 +23,8 @@ namespace dorlafen.Interfaces.CaseDB
             MultipleMail,
             SingleMail,
             SimpleText,
-            Image
+            Image,
+            AppBookmark
         }
         
         /// <summary>

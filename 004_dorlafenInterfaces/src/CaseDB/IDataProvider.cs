@@ -167,6 +167,10 @@ namespace dorlafen.Interfaces.CaseDB
 
         List<BookmarkFolder> GetBookmarkFolders(int folderId);
 
+        int GetBookmarkCount();
+
+        int GetBookmarkFolderCount();
+
         /// <summary>
         /// Returns the id of the new bookmark.
         /// </summary>
