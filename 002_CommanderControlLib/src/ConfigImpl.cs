@@ -191,6 +191,8 @@ namespace CommanderControlLib
 
         public bool HashWizardSkipPage { get; set; }
 
+        public object PrintingSettings { get; set; }
+
         public int NISTProgressIntervalMs
         {
             get { return 1000; }

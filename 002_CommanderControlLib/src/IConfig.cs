@@ -42,6 +42,11 @@ namespace CommanderControlLib
         bool HashWizardSkipPage { get; set; }
 
         /// <summary>
+        /// The print options last chosen (a Printing.PrintSettings), null before the first print.
+        /// </summary>
+        object PrintingSettings { get; set; }
+
+        /// <summary>
         /// Milliseconds between two progress reports of a NIST import.
         /// </summary>
         int NISTProgressIntervalMs { get; }

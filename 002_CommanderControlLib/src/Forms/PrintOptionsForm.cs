@@ -439,8 +439,8 @@ namespace CommanderControlLib.Forms
             //
             InitializeComponent();
 
-            this.Icon = ImageKeeper.GetIcon("print");
-            this.Text = ResourceManager.GetHeader("PrintOptionsForm.Title");
+            this.Icon = Common.ImageKeeper.GetIcon("print");
+            this.Text = Common.ResourceManager.GetHeader("PrintOptionsForm.Title");
             Common.GetHeaderFromResources("PrintOptionsForm.", buttonCancel, buttonPreview, buttonPrint, buttonSetup,
                 groupBoxRecipients, modeLabel, groupBoxHeader, groupBoxBody, radioButtonSimple, radioButtonCustom, 
                 cbBCC, cbCC, cbTO, checkBoxOnNewPage, checkBoxPrintAtt, anyAvailable, allAvailable, html, plainText, 
@@ -533,7 +533,7 @@ namespace CommanderControlLib.Forms
                 // opens.
                 if (System.Drawing.Printing.PrinterSettings.InstalledPrinters.Count < 1)
                 {
-                    MessageBox.Show(this, ResourceManager.GetMessage("NoPrintersInstaleld"), ResourceManager.GetHeader("Error"), 
+                    MessageBox.Show(this, Common.ResourceManager.GetMessage("NoPrintersInstaleld"), Common.ResourceManager.GetHeader("Error"), 
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
@@ -550,7 +550,7 @@ namespace CommanderControlLib.Forms
             }
             catch (Exception ex)
             {
-                ExplorerManager.OnProcessException(ex);
+                Common.ExplorerManager.OnProcessException(ex);
             }
         }
 
@@ -573,7 +573,7 @@ namespace CommanderControlLib.Forms
             }
             catch (Exception ex)
             {
-                ExplorerManager.OnProcessException(ex);
+                Common.ExplorerManager.OnProcessException(ex);
             }
         }
     }

@@ -8,7 +8,6 @@ using System.Collections;
 using LanneTra.NodesLogic;
 using System.Drawing;
 using System.IO;
-using dorlafen.Interfaces.FileSystem;
 using System.Globalization;
 
 namespace CommanderControlLib.Printing

@@ -8,6 +8,15 @@ namespace dorlafen.Interfaces.Email
         /// <summary>
         /// The UTF-16 text body, or null.
         /// </summary>
+        /// <summary>
+        /// The 8-bit text body, or null.
+        /// </summary>
+        IBody Plain { get; }
+
         IBody Unicode { get; }
+
+        IBody Html { get; }
+
+        IBody Rtf { get; }
     }
 }
