@@ -720,3 +720,26 @@ EXPORT void *GetPluginMapData_IStreamDetectorsManager(void *mgr, alloc_fn a)
     give(a, &zero, 4, 1);
     return NULL;
 }
+
+/* Smart analysis managers, storages opened inside an agent's path and direct export read containers and
+ * plugins the stand-in does not have: not supported. */
+EXPORT void *CreateAdvancedSaManager_AgentInfoProcessor(void *self, void *ctx, const wch *source, int32_t mountSourceType,
+    int32_t advancedSaType, void **manager, void *dllNameReceiver)
+{
+    (void)self; (void)ctx; (void)source; (void)mountSourceType; (void)advancedSaType; (void)manager; (void)dllNameReceiver;
+    return NOT_SUPPORTED();
+}
+
+EXPORT void *OpenStorageByPath_AgentInfoProcessor(void *self, void *storage, int32_t storageType, const wch *path, void **result)
+{
+    (void)self; (void)storage; (void)storageType; (void)path; (void)result;
+    return NOT_SUPPORTED();
+}
+
+EXPORT void *ExportByPathDirect_ExportProcessor(void *self, void *ctx, const wch *exportType, void **storages, int32_t n,
+    const wch **paths, int32_t npaths, void *opts, const wch *to, void *obs, const wch **dbUrls, int32_t ndb)
+{
+    (void)self; (void)ctx; (void)exportType; (void)storages; (void)n; (void)paths; (void)npaths; (void)opts; (void)to;
+    (void)obs; (void)dbUrls; (void)ndb;
+    return NOT_SUPPORTED();
+}
