@@ -11,6 +11,7 @@ using CommanderControlLib.Controls;
 using CommanderControlLib.NodeControls;
 using CommanderControlLib.NodeControls.ContextMenus;
 using CommanderControlLib.NodeControls.TreeControls;
+using SelectProcessors = CommanderControlLib.NodeControls.SelectProcessors;
 using LanneTra;
 using LanneTra.NativeWrappers;
 using LanneTra.Nodes.Storage;
@@ -41,7 +42,7 @@ namespace CommanderControlLib.EventProcessors
     /// handlers are marshalled to the UI thread through parentForm, and each Inv_ method reports
     /// its errors through OnProcessException rather than throwing.
     /// </summary>
-    public class DockViewEventProcessor : IEventProcessor
+    public class DockViewEventProcessor : IEventProcessor, INodeProcessor
     {
         private Form parentForm;
         private DockPanel dockPanel;
