@@ -2741,7 +2741,7 @@ namespace CommanderControlLib.EventProcessors
         /// </summary>
         private bool CheckDoc(DocumentContainer doc, INode node)
         {
-            return ((doc.Category == NodeCategory.NONE) || (doc.Category == node.Category)) && !doc.NavigationIsRunning;
+            return ((doc.Category == NodeCategory.Unknown) || (doc.Category == node.Category)) && !doc.NavigationIsRunning;
         }
 
         public DocumentContainer FindViewContainer(INode node)

@@ -12,6 +12,7 @@ namespace CommanderControlLib.Controls.Registry
     public class RegValueViewer : DockContent
     {
         private ListView listView;
+        private Label rangeLabel;
 
         public RegValueViewer()
         {
@@ -23,6 +24,10 @@ namespace CommanderControlLib.Controls.Registry
             listView.Columns.Add("Type", 120);
             listView.Columns.Add("Data", 300);
             Controls.Add(listView);
+            rangeLabel = new Label();
+            rangeLabel.Dock = DockStyle.Bottom;
+            rangeLabel.Visible = false;
+            Controls.Add(rangeLabel);
 
             TabText = Common.ResourceManager.GetHeaderExt("RegValueViewer.Title");
             Icon = Common.ImageKeeper.GetIcon("registry");
@@ -62,6 +67,22 @@ namespace CommanderControlLib.Controls.Registry
             {
                 Show(dockPanel);
             }
+        }
+
+        /// <summary>
+        /// Shows the pane for the node, selects its value and shows the byte range
+        /// (offset, length, value type, byte order) that the caller points at.
+        /// </summary>
+        public void SpecialShow(DockPanel dockPanel, INode node, UInt32 start, UInt32 len, string type, bool swapEndian)
+        {
+            Show(dockPanel, node);
+            if (listView.Items.Count > 0)
+            {
+                listView.Items[0].Selected = true;
+                listView.Items[0].EnsureVisible();
+            }
+            rangeLabel.Text = String.Format("Offset {0}, length {1}, {2}{3}", start, len, type, swapEndian ? ", swapped byte order" : "");
+            rangeLabel.Visible = true;
         }
 
         private void AddValue(RegistryValueNode valueNode)

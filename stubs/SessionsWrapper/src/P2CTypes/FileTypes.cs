@@ -12,5 +12,7 @@ namespace P2CTypes
         public static readonly Dictionary<int, string> ImagesTypesMap = new Dictionary<int, string>();
 
         public static readonly Dictionary<int, string> SkippedInIndexTypes = new Dictionary<int, string>();
+
+        public static readonly Dictionary<int, string> FobbidenTypesMap = new Dictionary<int, string>();
     }
 }
