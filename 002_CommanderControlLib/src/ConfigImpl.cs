@@ -189,6 +189,14 @@ namespace CommanderControlLib
             set { nemxSettings = value; }
         }
 
+        /// <summary>
+        /// A new set of the default NTFS settings, which the caller may change.
+        /// </summary>
+        public LanneTra.PluginContexts.ImageContext.NTFSParams NTFSParams
+        {
+            get { return new LanneTra.PluginContexts.ImageContext.NTFSParams(); }
+        }
+
         public bool HashWizardSkipPage { get; set; }
 
         public object PrintingSettings { get; set; }

@@ -37,6 +37,11 @@ namespace CommanderControlLib
         NEMXSettings NEMXSettings { get; set; }
 
         /// <summary>
+        /// The NTFS settings a new image evidence starts from.
+        /// </summary>
+        LanneTra.PluginContexts.ImageContext.NTFSParams NTFSParams { get; }
+
+        /// <summary>
         /// Whether the hash wizard skips its opening page.
         /// </summary>
         bool HashWizardSkipPage { get; set; }

@@ -426,14 +426,13 @@ namespace CommanderControlLib.EventProcessors
         }
 
         /// <summary>
-        /// The form receives the ObjectRef itself and may change Value. A non-OK result sets Value
-        /// to null.
+        /// The form edits Value in place. A non-OK result sets Value to null.
         /// </summary>
         private void Inv_Model_GetNTFSParams(ImageContext imageContext, ObjectRef<ImageContext.NTFSParams> param, bool forFolder)
         {
             try
             {
-                NTFSSettingsForm form = new NTFSSettingsForm(param, imageContext.UserContext, forFolder);
+                NTFSSettingsForm form = new NTFSSettingsForm(param.Value, imageContext.UserContext, forFolder);
                 if (form.ShowDialog(parentForm) != DialogResult.OK)
                     param.Value = null;
                 

@@ -41,6 +41,28 @@ namespace CommanderControlLib.Forms
             Common.SetCommonFormOptions(this);
         }
 
+        /// <summary>
+        /// Asks for the settings of a database about to be opened; OK keeps them in param.
+        /// </summary>
+        public NEMXDatabaseSettingsForm(object param, UserContext userContext)
+            : this(param, null, userContext)
+        {
+        }
+
+        public NEMXDatabaseSettingsForm(object param, string dbPath, UserContext userContext)
+        {
+            this.param = param;
+            Text = Common.ResourceManager.GetHeader("NEMXDatabaseSettingsForm.Title");
+            if (!String.IsNullOrEmpty(dbPath))
+                Text += " - " + dbPath;
+            Icon = Common.ImageKeeper.GetIcon("mailbox");
+            page = CreatePage();
+            page.SetBounds(0, 0, 387, 240);
+            Controls.Add(page);
+            DialogLayout.Build(this, 387, 240, true);
+            Common.SetCommonFormOptions(this);
+        }
+
         private Control CreatePage()
         {
             NEMXContext.EDBParams edb = param as NEMXContext.EDBParams;
@@ -80,7 +102,7 @@ namespace CommanderControlLib.Forms
         {
             if (DialogResult == DialogResult.OK)
             {
-                if (MessageBox.Show(this, Common.ResourceManager.GetMessage("EvidenceWillBeReloaded"),
+                if (contextNode != null && MessageBox.Show(this, Common.ResourceManager.GetMessage("EvidenceWillBeReloaded"),
                     Common.ResourceManager.GetHeader("Warning"), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) != DialogResult.Yes)
                 {
                     e.Cancel = true;
@@ -88,7 +110,7 @@ namespace CommanderControlLib.Forms
                 }
                 string oldParam = param.ToString();
                 ApplyPage();
-                if (param.ToString() != oldParam)
+                if (param.ToString() != oldParam && contextNode != null)
                     Trace.WriteLine(String.Format("Changed parameters for evidence \"{0}\" : {1}", contextNode.Name, param.ToString().Replace("\t", "    ")));
             }
             base.OnFormClosing(e);
