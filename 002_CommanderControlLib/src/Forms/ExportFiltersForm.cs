@@ -288,7 +288,7 @@ namespace CommanderControlLib.Forms
 
                 // Scope and expression checks apply only to text search. Hex mode disables the
                 // scope controls, so there is nothing to check there.
-                if (textBoxPresent && ((SearchTypesNativeEnum)this.searchInfo.SearchTypeNative != SearchTypesNativeEnum.Hex))
+                if (textBoxPresent && ((SearchTypesNativeEnum)this.searchInfo.SearchTypeNative != SearchTypesNativeEnum.HexSearch))
                 {
                     if (!this.AnyWhereCheck())
                     {
@@ -450,7 +450,7 @@ namespace CommanderControlLib.Forms
         {
             if (this.checkBoxSearchHex.Checked)
             {
-                this.searchInfo.SearchTypeNative = SearchTypesNativeEnum.Hex;
+                this.searchInfo.SearchTypeNative = SearchTypesNativeEnum.HexSearch;
             }
             else
             {
@@ -519,7 +519,7 @@ namespace CommanderControlLib.Forms
             this.booleanSearchHexBox.Text = string.Empty;
             if (this.searchInfo.SearchData != null)
             {
-                if ((SearchTypesNativeEnum)this.searchInfo.SearchTypeNative == SearchTypesNativeEnum.Hex)
+                if ((SearchTypesNativeEnum)this.searchInfo.SearchTypeNative == SearchTypesNativeEnum.HexSearch)
                 {
                     // === Устанавливаем данные ===
                     this.booleanSearchHexBox.HexData = this.searchInfo.SearchData;
@@ -569,7 +569,7 @@ namespace CommanderControlLib.Forms
             this.comboBoxLocale.Select(0, 0);
             
             // === Устанавливаем признак поиска ===
-            this.checkBoxSearchHex.Checked = (SearchTypesNativeEnum)this.searchInfo.SearchTypeNative == SearchTypesNativeEnum.Hex;
+            this.checkBoxSearchHex.Checked = (SearchTypesNativeEnum)this.searchInfo.SearchTypeNative == SearchTypesNativeEnum.HexSearch;
             this.checkBoxNEMX_Anywhere.Checked = this.searchInfo.NEMXParams.NEMX_Anywhere;
             // Scope boxes are cleared when Anywhere is stored, since their saved values are not
             // refreshed while Anywhere is on.

@@ -203,7 +203,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
         public bool IsDataValid(bool supressWarnings)
         {
             // Only string searches are checked, and empty text always passes.
-            if (this.SelectedSearchType == SearchTypesEnum.String && txtSearchWhat.Text != String.Empty && !txtSearchWhat.Valid)
+            if (this.SelectedSearchType == SearchTypesEnum.TextSearch && txtSearchWhat.Text != String.Empty && !txtSearchWhat.Valid)
             {
                 if (!supressWarnings)
                     Generic.BringTabToFrontAndWarning(this, "SearchControl.ExpressionNotValid", txtSearchWhat);
@@ -222,7 +222,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
             if (a.hasAreaNotSupportHex && !a.hasAreaSupportHex)
             {
                 foreach (ComboItem<SearchTypesEnum> ci in cmbSearchType.Items)
-                    if (ci.Tag == SearchTypesEnum.Hex)
+                    if (ci.Tag == SearchTypesEnum.HexSearch)
                     {
                         // The break right after Remove stops the foreach from going on over a
                         // collection that has just changed.
@@ -246,26 +246,26 @@ namespace CommanderControlLib.Controls.Search.Tabs
             si.SearchType = this.SelectedSearchType;
             si.SearchMode = this.SelectedSearchMode;
 
-            if (this.SelectedSearchType == SearchTypesEnum.Hex)
+            if (this.SelectedSearchType == SearchTypesEnum.HexSearch)
             {
                 si.SearchData = txtSearchWhatHex.HexData;
                 si.SearchTypeNative = SearchTypesNativeEnum.CC;
             }
             else
             {
-                if (this.SelectedSearchMode == SearchModesEnum.Basic)
+                if (this.SelectedSearchMode == SearchModesEnum.BooleanSearch)
                 {
                     // UTF-16 little-endian, two bytes per character: "ab" gives 61 00 62 00.
                     // SetData decodes with the same encoding.
                     si.SearchData = Encoding.Unicode.GetBytes(txtSearchWhat.Text);
-                    si.SearchTypeNative = SearchTypesNativeEnum.Basic;
+                    si.SearchTypeNative = SearchTypesNativeEnum.BooleanSearch;
                 }
-                else if (this.SelectedSearchMode == SearchModesEnum.RegEx)
+                else if (this.SelectedSearchMode == SearchModesEnum.RegexSearch)
                 {
                     si.SearchData = Encoding.Unicode.GetBytes(txtSearchWhat.Text);
-                    si.SearchTypeNative = SearchTypesNativeEnum.Regex;
+                    si.SearchTypeNative = SearchTypesNativeEnum.RegexSearch;
                 }
-                else if (this.SelectedSearchMode == SearchModesEnum.Literal)
+                else if (this.SelectedSearchMode == SearchModesEnum.SimpleSearch)
                 {
                     StringBuilder strBuilder = new StringBuilder(txtSearchWhat.Text);
                     // Backslashes are doubled before quotes are escaped; the other order would
@@ -277,7 +277,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
                     si.SearchData = Encoding.Unicode.GetBytes(
                         strBuilder.Length > 0 ? String.Format("\"{0}\"", strBuilder) : String.Empty
                     );
-                    si.SearchTypeNative = SearchTypesNativeEnum.Basic;
+                    si.SearchTypeNative = SearchTypesNativeEnum.BooleanSearch;
                 }
             }
             si.MatchCase = chkMatchCase.Checked;
@@ -308,7 +308,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
                 txtSearchWhat.Text = si.SearchData == null ? String.Empty :
                                      Encoding.Unicode.GetString(si.SearchData);
 
-                if (SelectedSearchMode == SearchModesEnum.Literal && txtSearchWhat.Text != String.Empty)
+                if (SelectedSearchMode == SearchModesEnum.SimpleSearch && txtSearchWhat.Text != String.Empty)
                 {
                     // Reverses the Literal encoding in GetData: drops the first and last character
                     // (the wrapping quotes), then undoes the escapes in the opposite order. It
@@ -431,21 +431,21 @@ namespace CommanderControlLib.Controls.Search.Tabs
             {
                 // Load Words is unavailable in Literal mode. Literal leaves the button text as the
                 // previous mode set it.
-                btnLoadWords.Enabled = SelectedSearchMode != SearchModesEnum.Literal;
+                btnLoadWords.Enabled = SelectedSearchMode != SearchModesEnum.SimpleSearch;
                 txtSearchWhat.SearchMode = SelectedSearchMode;
-                if (SelectedSearchMode == SearchModesEnum.Basic)
+                if (SelectedSearchMode == SearchModesEnum.BooleanSearch)
                 {
                     btnLoadWords.Text = Common.Model.ResourceManager.GetHeader(headerResourcesPrefix + "btnLoadWords");
                     chkMatchCase.Enabled = true;
                     chkWholeWord.Enabled = true;
                 }
-                else if (SelectedSearchMode == SearchModesEnum.RegEx)
+                else if (SelectedSearchMode == SearchModesEnum.RegexSearch)
                 {
                     btnLoadWords.Text = Common.Model.ResourceManager.GetHeader(headerResourcesPrefix + "btnLoadWordsRegEx");
                     chkMatchCase.Enabled = false;
                     chkWholeWord.Enabled = false;
                 }
-                else if (SelectedSearchMode == SearchModesEnum.Literal)
+                else if (SelectedSearchMode == SearchModesEnum.SimpleSearch)
                 {
                     chkMatchCase.Enabled = true;
                     chkWholeWord.Enabled = true;
@@ -461,11 +461,11 @@ namespace CommanderControlLib.Controls.Search.Tabs
         {
             try
             {
-                bool normalSearch = this.SelectedSearchType == SearchTypesEnum.String;
+                bool normalSearch = this.SelectedSearchType == SearchTypesEnum.TextSearch;
 
                 txtSearchWhat.Visible = cmbUse.Enabled = gbBinaryData.Enabled = btnLoadWords.Enabled = normalSearch;
                 // Match case and whole word apply only to string searches outside RegEx mode.
-                chkMatchCase.Enabled = chkWholeWord.Enabled = normalSearch && (SelectedSearchMode != SearchModesEnum.RegEx);
+                chkMatchCase.Enabled = chkWholeWord.Enabled = normalSearch && (SelectedSearchMode != SearchModesEnum.RegexSearch);
 
                 txtSearchWhatHex.Visible = !normalSearch;
                 // The box being hidden is emptied, so switching back starts blank. Clearing it
@@ -487,7 +487,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
             {
                 ComboItem<SearchTypesEnum> ci = (ComboItem<SearchTypesEnum>)cmbSearchType.SelectedItem;
                 // With nothing selected, String is reported.
-                return ci == null ? SearchTypesEnum.String : ci.Tag;
+                return ci == null ? SearchTypesEnum.TextSearch : ci.Tag;
             }
             set
             {
@@ -508,7 +508,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
             {
                 ComboItem<SearchModesEnum> ci = (ComboItem<SearchModesEnum>)cmbUse.SelectedItem;
                 // With nothing selected, Basic is reported.
-                return ci == null ? SearchModesEnum.Basic : ci.Tag;
+                return ci == null ? SearchModesEnum.BooleanSearch : ci.Tag;
             }
             set
             {
@@ -554,13 +554,13 @@ namespace CommanderControlLib.Controls.Search.Tabs
         {
             try
             {
-                if (SelectedSearchMode == SearchModesEnum.RegEx)
+                if (SelectedSearchMode == SearchModesEnum.RegexSearch)
                 {
                     RegExTemplatesControl form = new RegExTemplatesControl();
                     if (form.ShowDialog() == DialogResult.OK)
                         txtSearchWhat.Text = form.selectedRegExTemplate;
                 }
-                else if (SelectedSearchMode == SearchModesEnum.Basic)
+                else if (SelectedSearchMode == SearchModesEnum.BooleanSearch)
                     SearchControl.LoadWords(this.Parent, txtSearchWhat);
             }
             catch (Exception exc)
@@ -571,9 +571,9 @@ namespace CommanderControlLib.Controls.Search.Tabs
 
         public void SetSearchWhatInFocus()
         {
-            if (SelectedSearchType == SearchTypesEnum.String)
+            if (SelectedSearchType == SearchTypesEnum.TextSearch)
                 txtSearchWhat.Focus();
-            else if (this.SelectedSearchType == SearchTypesEnum.Hex)
+            else if (this.SelectedSearchType == SearchTypesEnum.HexSearch)
                 txtSearchWhatHex.Focus();
         }
 
