@@ -283,13 +283,6 @@ namespace CommanderControlLib
                 recentCases.RemoveAt(RecentCasesCount);
             }
         }
-
-        /// <summary>
-        /// The settings are those of this run: nothing is written.
-        /// </summary>
-        public void Save()
-        {
-        }
         #endregion
     }
 }

@@ -123,8 +123,6 @@ namespace CommanderControlLib
         /// Puts the case first in RecentCases.
         /// </summary>
         void AddRecentCase(string path);
-
-        void Save();
         #endregion
     }
 }
