@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using LanneTra.Model;
 using CommanderControlLib.Views;
 using static LanneTra.Utils.TimeZones;
@@ -8,7 +13,7 @@ using static LanneTra.Utils.TimeZones;
 namespace CommanderControlLib
 {
     /// <summary>
-    /// The settings of this run, starting from their defaults. Colour and font changes reach the
+    /// The program's settings, starting from their defaults and then from those saved by the last Save. Colour and font changes reach the
     /// windows through the events raised by OnColorOptionsChanged and OnFontSizeOptionsChanged.
     /// </summary>
     public class ConfigImpl : IConfig
@@ -63,6 +68,7 @@ namespace CommanderControlLib
             selectedCodePages.Add("ASCII");
             selectedCodePages.Add("UTF-8");
             selectedCodePages.Add("UTF-16");
+            Load();
         }
 
         #region Colours and fonts
@@ -282,6 +288,56 @@ namespace CommanderControlLib
             {
                 recentCases.RemoveAt(RecentCasesCount);
             }
+        }
+        #endregion
+   
+        #region Storage
+        /// <summary>
+        /// The file the settings are kept in between runs.
+        /// </summary>
+        private static string ConfigPath
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "P2CGui", "settings.xml"); }
+        }
+
+        /// <summary>
+        /// Writes each setting that reads and writes as text, and the recent cases, to ConfigPath.
+        /// </summary>
+        public void Save()
+        {
+            XElement root = new XElement("settings");
+            foreach (PropertyInfo property in StoredProperties())
+            {
+                object value = property.GetValue(this, null);
+                if (value != null)
+                    root.Add(new XElement("setting", new XAttribute("name", property.Name),
+                        TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(value)));
+            }
+            foreach (string path in recentCases)
+                root.Add(new XElement("recentCase", path));
+            Directory.CreateDirectory(Path.GetDirectoryName(ConfigPath));
+            root.Save(ConfigPath);
+        }
+
+        private void Load()
+        {
+            if (!File.Exists(ConfigPath))
+                return;
+            XElement root = XElement.Load(ConfigPath);
+            foreach (PropertyInfo property in StoredProperties())
+            {
+                XElement setting = root.Elements("setting").FirstOrDefault(e => (string)e.Attribute("name") == property.Name);
+                if (setting != null)
+                    property.SetValue(this, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(setting.Value), null);
+            }
+            recentCases.AddRange(root.Elements("recentCase").Select(e => e.Value));
+        }
+
+        private IEnumerable<PropertyInfo> StoredProperties()
+        {
+            return GetType().GetProperties().Where(p => p.CanWrite && p.GetIndexParameters().Length == 0
+                && TypeDescriptor.GetConverter(p.PropertyType).CanConvertFrom(typeof(string))
+                && TypeDescriptor.GetConverter(p.PropertyType).CanConvertTo(typeof(string)));
         }
         #endregion
     }

@@ -123,6 +123,11 @@ namespace CommanderControlLib
         /// Puts the case first in RecentCases.
         /// </summary>
         void AddRecentCase(string path);
+
+        /// <summary>
+        /// Keeps the settings for the next start.
+        /// </summary>
+        void Save();
         #endregion
     }
 }

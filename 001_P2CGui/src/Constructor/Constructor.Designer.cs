@@ -195,6 +195,7 @@ namespace P2CGui.Constructor
 			BuildToolbar();
 
 			dockPanel = new DockPanel();
+			dockPanel.Theme = new VS2005Theme();
 			dockPanel.Dock = DockStyle.Fill;
 			dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
 

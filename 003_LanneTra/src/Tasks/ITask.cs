@@ -28,7 +28,13 @@ namespace LanneTra.Tasks
         tsFinished,
         tsError,
         Indexed,
-        IndexedWithErrors
+        IndexedWithErrors,
+        // states the windows test for (task list, search control); no task here sets them
+        Starting,
+        Pausing,
+        Stopping,
+        Restarted,
+        Canceled
     }
 
     /// <summary>
