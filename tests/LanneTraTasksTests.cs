@@ -192,7 +192,7 @@ namespace Security.Tests
                 Assert.Equal(new object[] { 1, 1, "emx://1/Root/Inbox", "/Mail/Inbox" },
                     new object[] { parts.ReadInt32(), parts.ReadInt32(), parts.ReadString(), parts.ReadString() });
             }
-            Assert.Throws<ArgumentException>(() => new ExportTask((ExportOutputFormat)9, new List<ExportTask.ExportTaskParams> { part }, new ExportTask.ExportOptions(), folder));
+            Assert.Throws<ArgumentException>(() => new ExportTask((ExportOutputFormat)99, new List<ExportTask.ExportTaskParams> { part }, new ExportTask.ExportOptions(), folder));
         }
 
         private static string Header(string name)

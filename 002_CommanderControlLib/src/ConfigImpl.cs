@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using LanneTra.Model;
 using CommanderControlLib.Views;
 using static LanneTra.Utils.TimeZones;
@@ -23,6 +24,8 @@ namespace CommanderControlLib
         private NEMXSettings nemxSettings = new NEMXSettings();
         private Dictionary<string, GridView.GridSortingRules> recentGridSettings = new Dictionary<string, GridView.GridSortingRules>();
         private List<string> selectedCodePages = new List<string>();
+        private List<string> selectedLocales = new List<string>();
+        private LanneTra.Tasks.Helpers.SearchInfo searchParameters;
         private List<string> recentCases = new List<string>();
 
         public event ColorOptionsChangedDelegate ColorOptionsChanged;
@@ -62,12 +65,17 @@ namespace CommanderControlLib
             EnableTypesTreeUpdate = true;
             AcquiringFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             LastEvidenceFolder = AcquiringFolder;
+            EMAIL_ExportFolderLocation = AcquiringFolder;
             IndexReportItemsOnPage = 100;
             CasesFolder = AcquiringFolder;
             ShowWelcomePage = true;
+            RunningTasksMaxCount = 2;
             selectedCodePages.Add("ASCII");
             selectedCodePages.Add("UTF-8");
             selectedCodePages.Add("UTF-16");
+            SearchFieldMaxLength = 4096;
+            selectedLocales.Add("en(English)");
+            DefaultIndexingOptions = new LanneTra.Tasks.Storage.IndexTask.IndexingOptions();
             Load();
         }
 
@@ -166,6 +174,7 @@ namespace CommanderControlLib
         #region Windows
         public string AcquiringFolder { get; set; }
         public string LastEvidenceFolder { get; set; }
+        public string EMAIL_ExportFolderLocation { get; set; }
 
         public string[] RecentCases
         {
@@ -230,6 +239,9 @@ namespace CommanderControlLib
             recentGridSettings[rules.NodeType] = rules;
         }
 
+        public int RunningTasksMaxCount { get; set; }
+        public bool ResumeSavedTasksOnStart { get; set; }
+
         public int LogGuiLimitSize
         {
             get { return 100000; }
@@ -259,6 +271,44 @@ namespace CommanderControlLib
                 Common.ExplorerManager.OnEncodingListChanged();
             return true;
         }
+
+        public List<string> SelectedLocales
+        {
+            get { return selectedLocales; }
+        }
+
+        public bool AddLocaleToSelected(string locale, bool notify)
+        {
+            if (selectedLocales.Contains(locale))
+                return false;
+            selectedLocales.Add(locale);
+            return true;
+        }
+
+        public int SearchFieldMaxLength { get; set; }
+        #endregion
+
+        #region Search
+        /// <summary>
+        /// Made on first use rather than in the constructor, because a new SearchInfo reads the
+        /// model's config and resources, which do not exist yet while this config is built.
+        /// </summary>
+        public LanneTra.Tasks.Helpers.SearchInfo SearchParameters
+        {
+            get
+            {
+                if (searchParameters == null)
+                    searchParameters = new LanneTra.Tasks.Helpers.SearchInfo();
+                return searchParameters;
+            }
+            set { searchParameters = value; }
+        }
+
+        #endregion
+
+        #region Wizards
+        public LanneTra.Reports.ReportBase.ReportSettings ReportSettings { get; set; }
+        public LanneTra.Tasks.Storage.IndexTask.IndexingOptions DefaultIndexingOptions { get; set; }
         #endregion
 
         #region Main window
@@ -301,7 +351,8 @@ namespace CommanderControlLib
         }
 
         /// <summary>
-        /// Writes each setting that reads and writes as text, and the recent cases, to ConfigPath.
+        /// Writes each setting that reads and writes as text, the wizards' option sets in binary (base64), the recent
+        /// cases and the chosen code pages and locales, to ConfigPath.
         /// </summary>
         public void Save()
         {
@@ -313,8 +364,23 @@ namespace CommanderControlLib
                     root.Add(new XElement("setting", new XAttribute("name", property.Name),
                         TypeDescriptor.GetConverter(property.PropertyType).ConvertToInvariantString(value)));
             }
+            foreach (string name in SerializedSettings)
+            {
+                PropertyInfo property = GetType().GetProperty(name);
+                object value = property.GetValue(this, null);
+                if (value != null)
+                {
+                    using (MemoryStream stream = new MemoryStream())
+                    {
+                        new BinaryFormatter().Serialize(stream, value);
+                        root.Add(new XElement("object", new XAttribute("name", name), Convert.ToBase64String(stream.ToArray())));
+                    }
+                }
+            }
             foreach (string path in recentCases)
                 root.Add(new XElement("recentCase", path));
+            root.Add(new XElement("codePages", selectedCodePages.Select(c => new XElement("codePage", c))));
+            root.Add(new XElement("locales", selectedLocales.Select(l => new XElement("locale", l))));
             Directory.CreateDirectory(Path.GetDirectoryName(ConfigPath));
             root.Save(ConfigPath);
         }
@@ -330,8 +396,33 @@ namespace CommanderControlLib
                 if (setting != null)
                     property.SetValue(this, TypeDescriptor.GetConverter(property.PropertyType).ConvertFromInvariantString(setting.Value), null);
             }
+            foreach (string name in SerializedSettings)
+            {
+                XElement setting = root.Elements("object").FirstOrDefault(e => (string)e.Attribute("name") == name);
+                if (setting != null)
+                {
+                    using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(setting.Value)))
+                        GetType().GetProperty(name).SetValue(this, new BinaryFormatter().Deserialize(stream), null);
+                }
+            }
             recentCases.AddRange(root.Elements("recentCase").Select(e => e.Value));
+            // A saved list replaces the defaults, even when the user left it empty.
+            LoadList(root.Element("codePages"), "codePage", selectedCodePages);
+            LoadList(root.Element("locales"), "locale", selectedLocales);
         }
+
+        private static void LoadList(XElement list, string itemName, List<string> destination)
+        {
+            if (list == null)
+                return;
+            destination.Clear();
+            destination.AddRange(list.Elements(itemName).Select(e => e.Value));
+        }
+
+        /// <summary>
+        /// The settings kept whole, being more than one value; binary keeps their lists as they were.
+        /// </summary>
+        private static readonly string[] SerializedSettings = { "ReportSettings", "DefaultIndexingOptions" };
 
         private IEnumerable<PropertyInfo> StoredProperties()
         {

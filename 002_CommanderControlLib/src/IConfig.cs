@@ -14,6 +14,11 @@ namespace CommanderControlLib
         string LastEvidenceFolder { get; set; }
 
         /// <summary>
+        /// The folder the last e-mail export went to.
+        /// </summary>
+        string EMAIL_ExportFolderLocation { get; set; }
+
+        /// <summary>
         /// The case files opened last, the latest first.
         /// </summary>
         string[] RecentCases { get; }
@@ -69,6 +74,30 @@ namespace CommanderControlLib
         void addTypeGridSettings(GridView.GridSortingRules rules);
         #endregion
 
+        #region Tasks
+        /// <summary>
+        /// Most tasks the task pool runs at once.
+        /// </summary>
+        int RunningTasksMaxCount { get; set; }
+
+        /// <summary>
+        /// Whether the tasks saved with a case start again when the case is opened.
+        /// </summary>
+        bool ResumeSavedTasksOnStart { get; set; }
+        #endregion
+
+        #region Wizards
+        /// <summary>
+        /// The report options the reports wizard saved as defaults, null until it first does.
+        /// </summary>
+        LanneTra.Reports.ReportBase.ReportSettings ReportSettings { get; set; }
+
+        /// <summary>
+        /// The indexing options the file sorting wizard starts from.
+        /// </summary>
+        LanneTra.Tasks.Storage.IndexTask.IndexingOptions DefaultIndexingOptions { get; set; }
+        #endregion
+
         #region Log
         /// <summary>
         /// Most characters the log window keeps.
@@ -90,6 +119,28 @@ namespace CommanderControlLib
         /// Adds the code page unless it is there already; true when it was added.
         /// </summary>
         bool AddCodePageToSelected(string codePage, bool notify);
+        #endregion
+
+        #region Search
+        /// <summary>
+        /// The search parameters a new search starts from (set by the search panel's Default button).
+        /// </summary>
+        LanneTra.Tasks.Helpers.SearchInfo SearchParameters { get; set; }
+
+        /// <summary>
+        /// Most characters the search text box takes.
+        /// </summary>
+        int SearchFieldMaxLength { get; }
+
+        /// <summary>
+        /// The locales offered for searching text, the ones chosen by the user.
+        /// </summary>
+        List<string> SelectedLocales { get; }
+
+        /// <summary>
+        /// Adds the locale unless it is there already; true when it was added.
+        /// </summary>
+        bool AddLocaleToSelected(string locale, bool notify);
         #endregion
 
         #region Main window

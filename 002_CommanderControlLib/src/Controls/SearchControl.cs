@@ -449,6 +449,18 @@ namespace CommanderControlLib.Controls
 			}
 		}
 
+		/// <summary>
+		/// The picture on the panel's tab in place of its icon (progress while running, pause while
+		/// pausing); null puts the search icon back.
+		/// </summary>
+		private Image ToolImage
+		{
+			set
+			{
+				this.Icon = value != null ? Icon.FromHandle(new Bitmap(value, 16, 16).GetHicon()) : Common.ImageKeeper.GetIcon("search");
+			}
+		}
+
 		public void ShowSearchResultsPage(int pageNumber)
 		{
 			this.searchResultsControl.ShowSearchResultsPage(pageNumber);

@@ -618,7 +618,7 @@ namespace CommanderControlLib.Controls
 					// Starting task that is not an agent task turns both Stop buttons on.
 					foreach(ITask task in selectedTasks)
 					{
-						if (task.TaskState == TaskState.Queued)
+						if (task.TaskState == TaskState.tsQueuedToRun)
 						{
 							toolStripButtonStartAll.Enabled = false;
 							toolStripButtonStart.Enabled = false;
@@ -971,11 +971,11 @@ namespace CommanderControlLib.Controls
 					// Each task is toggled on its own state. Running tasks pause and paused tasks
 					// resume. Tasks in any other state are left alone, so a mixed selection is
 					// handled per task.
-					if (task.TaskState == TaskState.Running)
+					if (task.TaskState == TaskState.tsRunning)
 					{
 						LanneTra.Model.Model.MainModel.TaskPool.Pause(task);
 					}
-					else if (task.TaskState == TaskState.Paused)
+					else if (task.TaskState == TaskState.tsPaused)
 					{
 						LanneTra.Model.Model.MainModel.TaskPool.Resume(task);
 					}
@@ -997,7 +997,7 @@ namespace CommanderControlLib.Controls
 			{
 				foreach (ITask task in tasks)
 				{
-					if (task.TaskState == TaskState.Paused)
+					if (task.TaskState == TaskState.tsPaused)
 					{
 						LanneTra.Model.Model.MainModel.TaskPool.Resume(task);
 					}
@@ -1019,7 +1019,7 @@ namespace CommanderControlLib.Controls
 			{
 				foreach (ITask task in tasks)
 				{
-					if (task.TaskState == TaskState.Running)
+					if (task.TaskState == TaskState.tsRunning)
 					{
 						LanneTra.Model.Model.MainModel.TaskPool.Pause(task);
 					}
@@ -1379,7 +1379,7 @@ namespace CommanderControlLib.Controls
 						
 						foreach (ITask task in selectedTasks)
 						{
-							if(task.TaskState == TaskState.Queued)
+							if(task.TaskState == TaskState.tsQueuedToRun)
 							{
 								miStart.Visible = true;
 								miStart.Tag = "";
@@ -1399,12 +1399,12 @@ namespace CommanderControlLib.Controls
 							// Resume depend on each task's state.
 							miStop.Visible = true;
 							miStop.Tag = "";
-							if (task.TaskState == TaskState.Running)
+							if (task.TaskState == TaskState.tsRunning)
 							{
 								miPause.Visible = true;
 								miPause.Tag = "";
 							}
-							else if (task.TaskState == TaskState.Paused)
+							else if (task.TaskState == TaskState.tsPaused)
 							{
 								miResume.Visible = true;
 								miResume.Tag = "";
@@ -1417,7 +1417,7 @@ namespace CommanderControlLib.Controls
 						{
 							// Restart is offered only for completed or stopped tasks. Canceled
 							// ones never qualify.
-							if (task.TaskState == TaskState.Completed || task.TaskState == TaskState.Stopped)
+							if (task.TaskState == TaskState.tsFinished || task.TaskState == TaskState.tsStopped)
 							{
 								miStart.Visible = true;
 								miStart.Tag = "";

@@ -230,18 +230,18 @@ namespace CommanderControlLib.Controls
 			// node is matched by prefix. Column 2 is Destination, hidden for the search node and
 			// its children.
 			if( treeViewTaskTypes.SelectedNode.Text.StartsWith(resName) )
-				listView.Columns[2].Visible = false;
+				((ColumnHeaderSorter)listView.Columns[2]).Visible = false;
 			else
 			{
 				if( treeViewTaskTypes.SelectedNode.Parent != null )
 				{
 					if( treeViewTaskTypes.SelectedNode.Parent.Text.StartsWith(resName) )
-						listView.Columns[2].Visible = false;
+						((ColumnHeaderSorter)listView.Columns[2]).Visible = false;
 					else
-						listView.Columns[2].Visible = true;
+						((ColumnHeaderSorter)listView.Columns[2]).Visible = true;
 				}
 				else
-					listView.Columns[2].Visible = true;
+					((ColumnHeaderSorter)listView.Columns[2]).Visible = true;
 			}
 			UpdateListView();
 			UpdateToolStripButtonsState();
@@ -543,7 +543,7 @@ namespace CommanderControlLib.Controls
         public MoveDirrection IsAllowMoving(ITask task)
 		{
 			TaskListViewItem item = null;
-			if( tasksItems.TryGetValue(task, out item) && task.TaskState!=TaskState.Running &&  tasksItems.Count > 1 )
+			if( tasksItems.TryGetValue(task, out item) && task.TaskState!=TaskState.tsRunning &&  tasksItems.Count > 1 )
 			{
 				bool allowUp = false;
 				bool allowDown = false;
@@ -556,7 +556,7 @@ namespace CommanderControlLib.Controls
 				if( item.Index != tasksItems.Count-1 )
 				{
 					TaskListViewItem nextItem = (TaskListViewItem)listView.Items[item.Index + 1];
-					if( nextItem.Task.TaskState != TaskState.Running )
+					if( nextItem.Task.TaskState != TaskState.tsRunning )
 						allowDown = true;
 				}
 

@@ -18,13 +18,16 @@ using LanneTra.NodesLogic;
 using LanneTra.Tasks;
 using LanneTra.Tasks.Storage;
 using ExportTaskParams = LanneTra.Tasks.Storage.ExportTask.ExportTaskParams;
-using TarpanControls.Base;
-using TarpanControls.UI.StorageTree;
+// using TarpanControls.Base; -- no such namespace in 008 and no type of it is used here
+// using TarpanControls.UI.StorageTree; -- the storage tree used here is CommanderControlLib.Controls.BranchedTreeViewControl
 using UtilsLib.Utills;
-using dorlafen.Interfaces.CaseDB.Bookmark;
-using LanneTra.Model.Content;
+using dorlafen.Framework.File;
+using dorlafen.Interfaces.CaseDB;
+// using LanneTra.Model.Content; -- no such namespace in LanneTra and no type of it is used here
 using LanneTra.Tasks.Helpers;
 using WeifenLuo.WinFormsUI.Docking;
+using UI = CommanderControlLib;
+using Model = LanneTra.Model;
 
 namespace CommanderControlLib.EventProcessors
 {
@@ -317,7 +320,7 @@ namespace CommanderControlLib.EventProcessors
                 String destination;
                 LanneTra.NativeWrappers.Connection selectedConnection = null;
 
-                var outFormat = ExportOutputFormat.Native;
+                var outFormat = ExportOutputFormat.AttachOnly;
                 var selectedNodes = new List<StorageNode>();
                 var selectedNodesPaths = new List<String>();
 
@@ -626,7 +629,7 @@ namespace CommanderControlLib.EventProcessors
                 if ((child.CheckState == NodeCheckState.Checked))
                     urls.Add(child.URL);
                 else
-                    if ((child.CheckState == NodeCheckState.Partially))
+                    if ((child.CheckState == NodeCheckState.Intermediate))
                         RecursiveGatherCheckedStep(child, urls);
             }
         }
@@ -661,7 +664,7 @@ namespace CommanderControlLib.EventProcessors
                 // Checkbox bookmarks are copied without recursion, File bookmarks let the user
                 // choose recursion, and email or evidence IDs go through the export wizard. Other
                 // bookmark types do nothing.
-                if (bookmarkNode.Datatype == BookmarkDataType.Checkbox)
+                if (bookmarkNode.Datatype == Bookmark.BookmarkDataType.Checkbox)
                 {
                     FolderBrowserDialog dlg = new FolderBrowserDialog();
                     dlg.SelectedPath = UI.Common.Config.AcquiringFolder;
@@ -674,7 +677,7 @@ namespace CommanderControlLib.EventProcessors
                         Model.Model.MainModel.TaskPool.Add(new DataAcquisitionTask(bookmarkNode.URL, destination, false));
                     }
                 }
-                else if (bookmarkNode.Datatype == BookmarkDataType.File)
+                else if (bookmarkNode.Datatype == Bookmark.BookmarkDataType.File)
                 {
                     using (RecursiveForm window = new RecursiveForm())
                     {
@@ -688,7 +691,7 @@ namespace CommanderControlLib.EventProcessors
                         }
                     }
                 }
-                else if (bookmarkNode.Datatype == BookmarkDataType.EmailID || bookmarkNode.Datatype == BookmarkDataType.EvidenceID)
+                else if (bookmarkNode.Datatype == Bookmark.BookmarkDataType.EmailID || bookmarkNode.Datatype == Bookmark.BookmarkDataType.EvidenceID)
                 {
                     List<string> urls = bookmarkNode.SourceURL;
 

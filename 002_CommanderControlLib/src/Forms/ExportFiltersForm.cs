@@ -454,7 +454,7 @@ namespace CommanderControlLib.Forms
             }
             else
             {
-                this.searchInfo.SearchTypeNative = SearchTypesNativeEnum.Unicode;
+                this.searchInfo.SearchTypeNative = SearchTypesNativeEnum.BooleanSearch;
             }
 
             if (this.checkBoxSearchHex.Checked)

@@ -14,6 +14,7 @@ namespace CommanderControlLib.Wizards
         private BaseWizardPage[] pages;
         private int current = -1;
         private Label labelTitle = new Label();
+        private Label labelSubtitle = new Label();
         private Panel panelPage = new Panel();
         private Button buttonBack = new Button();
         private Button buttonNext = new Button();
@@ -28,7 +29,8 @@ namespace CommanderControlLib.Wizards
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(480, 390);
-            labelTitle.SetBounds(12, 8, 456, 24);
+            labelTitle.SetBounds(12, 4, 456, 16);
+            labelSubtitle.SetBounds(24, 20, 444, 14);
             labelTitle.Font = new Font(Font, FontStyle.Bold);
             panelPage.SetBounds(6, 36, 468, 300);
             buttonBack.Text = Common.ResourceManager.GetHeader("Wizard.Back");
@@ -43,7 +45,9 @@ namespace CommanderControlLib.Wizards
             buttonNext.Click += new EventHandler(buttonNext_Click);
             buttonFinish.Click += new EventHandler(buttonFinish_Click);
             buttonCancel.Click += new EventHandler(buttonCancel_Click);
-            Controls.AddRange(new Control[] { labelTitle, panelPage, buttonBack, buttonNext, buttonFinish, buttonCancel });
+            foreach (BaseWizardPage page in pages)
+                page.wizard = this;
+            Controls.AddRange(new Control[] { labelTitle, labelSubtitle, panelPage, buttonBack, buttonNext, buttonFinish, buttonCancel });
             ShowPage(0);
         }
 
@@ -72,6 +76,7 @@ namespace CommanderControlLib.Wizards
             pages[index].Dock = DockStyle.Fill;
             panelPage.Controls.Add(pages[index]);
             labelTitle.Text = pages[index].Title;
+            labelSubtitle.Text = pages[index].Subtitle;
             buttonBack.Enabled = index > 0;
             buttonNext.Enabled = index < pages.Length - 1;
         }

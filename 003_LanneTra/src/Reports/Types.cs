@@ -32,7 +32,12 @@ namespace LanneTra.Reports
         HTML_Summary,
         HTML_SearchResult,
         CSV_SearchResult,
-        HTML_Email
+        HTML_Email,
+        /// <summary>
+        /// The reports wizard's report of sorted files alone; no report class writes it yet, so
+        /// CreateReport refuses it and the wizard does not offer it.
+        /// </summary>
+        IE
     }
 
     /// <summary>

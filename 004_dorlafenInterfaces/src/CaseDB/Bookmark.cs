@@ -24,7 +24,11 @@ namespace dorlafen.Interfaces.CaseDB
             SingleMail,
             SimpleText,
             Image,
-            AppBookmark
+            AppBookmark,
+            // the kinds the export reads: ticked nodes, and items named by e-mail or evidence ids
+            Checkbox,
+            EmailID,
+            EvidenceID
         }
         
         /// <summary>

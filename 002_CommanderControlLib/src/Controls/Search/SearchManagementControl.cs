@@ -258,7 +258,7 @@ namespace CommanderControlLib.Controls.Search
 			btnSetDefault.Enabled = btnStart.Enabled;
 
 			// Any non-paused state returns the toggle button to Pause, so the next click pauses.
-			if( state != TaskState.Paused )
+			if( state != TaskState.tsPaused )
 			{
 				btnPause.Tag = ButtonType.Pause;
 				btnPause.Text = Common.ResourceManager.GetHeader( "SearchControl.buttonPause" );
@@ -268,12 +268,12 @@ namespace CommanderControlLib.Controls.Search
 			// set at the results limit survives. Every other state resets it.
 			switch( state )
 			{
-				case TaskState.Paused:
+				case TaskState.tsPaused:
 					btnPause.Tag = ButtonType.Resume;
 					btnPause.Text = Common.ResourceManager.GetHeader( "SearchControl.buttonResume" );
 					break;
 				case TaskState.Restarted:
-				case TaskState.Finished:
+				case TaskState.tsFinished:
 					break;
 				default:
 					btnStart.Text = Common.ResourceManager.GetHeader( "SearchControl.buttonStart" );

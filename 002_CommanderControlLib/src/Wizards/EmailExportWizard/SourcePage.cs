@@ -10,7 +10,7 @@ using LanneTra.NativeWrappers;
 
 namespace CommanderControlLib.Wizards.EmailExportWizard
 {
-    public partial class SourcePage : InteriorPage
+    public partial class SourcePage : BaseWizardPage
     {
         /// <summary>
         /// ToString supplies the text the ListBox shows for each item.

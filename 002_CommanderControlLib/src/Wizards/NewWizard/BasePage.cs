@@ -12,6 +12,30 @@ namespace CommanderControlLib.Wizards.NewWizard
         private string headerText = "";
         private string listViewItemText = "";
 
+        /// <summary>
+        /// Whether the wizard shows the page; Next and Back pass over an inactive one.
+        /// </summary>
+        protected bool active = true;
+
+        /// <summary>
+        /// The wizard showing the page; set when the page is added to it.
+        /// </summary>
+        protected internal WizardBase wizard;
+
+        public BasePage()
+        {
+        }
+
+        public BasePage(WizardBase wizard)
+        {
+            this.wizard = wizard;
+        }
+
+        public bool Active
+        {
+            get { return active; }
+        }
+
         public string HeaderTitle
         {
             get { return headerTitle; }
@@ -35,6 +59,15 @@ namespace CommanderControlLib.Wizards.NewWizard
         /// </summary>
         public virtual void LoadSettings()
         {
+        }
+
+        /// <summary>
+        /// Whether the user may leave the page forward or finish on it; a page with an empty or
+        /// wrong field says so itself and returns false.
+        /// </summary>
+        public virtual bool ValidatePage()
+        {
+            return true;
         }
 
         /// <summary>

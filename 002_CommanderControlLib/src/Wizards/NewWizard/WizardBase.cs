@@ -7,8 +7,9 @@ namespace CommanderControlLib.Wizards.NewWizard
 {
     /// <summary>
     /// A dialog that shows the pages given to AddPages one after another, under a header with the
-    /// page's title and text, with Help, Back, Next, Finish and Cancel. Next and Finish hand the
-    /// page's values on first; Finish and Cancel ask OnFinish and OnCanceled whether to close.
+    /// page's title and text, with Help, Back, Next, Finish and Cancel. Next and Finish stay on a
+    /// page whose ValidatePage refuses, else hand the page's values on first; Finish and Cancel ask
+    /// OnFinish and OnCanceled whether to close. Back and Next pass over the pages that are not active.
     /// </summary>
     public class WizardBase : Form
     {
@@ -45,7 +46,7 @@ namespace CommanderControlLib.Wizards.NewWizard
             buttonFinish.SetBounds(352, 406, 75, 23);
             buttonCancel.SetBounds(433, 406, 75, 23);
             buttonHelp.Click += delegate { ShowHelp(); };
-            buttonBack.Click += delegate { OnPageChange(current - 1); };
+            buttonBack.Click += delegate { OnPageChange(PreviousActive(current)); };
             buttonNext.Click += delegate { Next(); };
             buttonFinish.Click += delegate { Finish(); };
             buttonCancel.Click += delegate
@@ -65,6 +66,8 @@ namespace CommanderControlLib.Wizards.NewWizard
         protected void AddPages(params BasePage[] newPages)
         {
             pages.AddRange(newPages);
+            foreach (BasePage page in newPages)
+                page.wizard = this;
             if (current < 0)
                 OnPageChange(0);
         }
@@ -82,8 +85,39 @@ namespace CommanderControlLib.Wizards.NewWizard
             panelPage.Controls.Add(pages[index]);
             labelTitle.Text = pages[index].HeaderTitle;
             labelText.Text = pages[index].HeaderText;
-            buttonBack.Enabled = index > 0;
-            buttonNext.Enabled = index < pages.Count - 1;
+            buttonBack.Enabled = PreviousActive(index) >= 0;
+            buttonNext.Enabled = NextActive(index) >= 0;
+        }
+
+        /// <summary>
+        /// Brings the buttons in line with the pages that are active now.
+        /// </summary>
+        public void RefreshPages()
+        {
+            if (current >= 0)
+                OnPageChange(current);
+        }
+
+        /// <summary>
+        /// The first active page after index, or -1.
+        /// </summary>
+        private int NextActive(int index)
+        {
+            for (int i = index + 1; i < pages.Count; i++)
+                if (pages[i].Active)
+                    return i;
+            return -1;
+        }
+
+        /// <summary>
+        /// The last active page before index, or -1.
+        /// </summary>
+        private int PreviousActive(int index)
+        {
+            for (int i = index - 1; i >= 0; i--)
+                if (pages[i].Active)
+                    return i;
+            return -1;
         }
 
         /// <summary>
@@ -96,12 +130,16 @@ namespace CommanderControlLib.Wizards.NewWizard
 
         protected void Next()
         {
+            if (!pages[current].ValidatePage())
+                return;
             pages[current].FillData();
-            OnPageChange(current + 1);
+            OnPageChange(NextActive(current));
         }
 
         private void Finish()
         {
+            if (!pages[current].ValidatePage())
+                return;
             pages[current].FillData();
             if (OnFinish())
             {

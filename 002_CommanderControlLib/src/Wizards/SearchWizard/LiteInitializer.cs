@@ -4,7 +4,7 @@ using System.Threading;
 using System.Windows.Forms;
 using CommanderControlLib.Forms;
 using LanneTra.NativeWrappers;
-using LanneTra.TabsLogic;
+using dorlafen.Framework.File;
 using LanneTra.Utils;
 using System.IO;
 using System.Diagnostics;

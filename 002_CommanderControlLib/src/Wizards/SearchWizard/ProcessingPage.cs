@@ -6,7 +6,7 @@ using System.Diagnostics;
 using LanneTra.Nodes.Storage;
 using LanneTra.Tasks.Storage;
 using LanneTra.Tasks;
-using Common;
+using static CommanderControlLib.Common;
 
 namespace CommanderControlLib.Wizards.SearchWizard
 {
@@ -475,10 +475,10 @@ namespace CommanderControlLib.Wizards.SearchWizard
 			if (searchWizard.SeparateFiles)
 			{
 				string fileExtension = null;
-				if (searchWizard.outputFormat == LanneTra.Tasks.Helpers.ExportOutputFormat.PMXFormat)
+				if (searchWizard.outputFormat == LanneTra.Tasks.Helpers.ExportOutputFormat.EMX)
 					fileExtension = ".pmx";
 				else if (searchWizard.outputFormat ==
-					LanneTra.Tasks.Helpers.ExportOutputFormat.PSTFormat)
+					LanneTra.Tasks.Helpers.ExportOutputFormat.PST)
 					fileExtension = ".pst";
 				if (fileExtension != null)
 					for (int i = 0; i < sepFileNames.Count; ++i)
@@ -542,11 +542,11 @@ namespace CommanderControlLib.Wizards.SearchWizard
 				{
 					if(finished)
 						break;
-					if(null != folderProcessingTask && TaskState.Running == (folderProcessingTask).TaskState)
+					if(null != folderProcessingTask && TaskState.tsRunning == (folderProcessingTask).TaskState)
 						folderProcessingTask_Update(folderProcessingTask.Info);
-					else if(null != mountTask && TaskState.Running == (mountTask).TaskState)
+					else if(null != mountTask && TaskState.tsRunning == (mountTask).TaskState)
 						mountTask_Update(mountTask.Info);
-					else if(null != exportTask && TaskState.Running == (exportTask).TaskState)
+					else if(null != exportTask && TaskState.tsRunning == (exportTask).TaskState)
 						exportTask_Update(exportTask.Info);
 					Thread.Sleep(1000);
 				}
@@ -625,7 +625,7 @@ namespace CommanderControlLib.Wizards.SearchWizard
 		{
 			try
 			{
-				if(task.TaskState == TaskState.Finished)
+				if(task.TaskState == TaskState.tsFinished)
 				{
 					WriteDetails(string.Format(Common.ResourceManager.GetMessage("BatchExportWizard.ToMount"), folderProcessingTask.FoundItems.Count));
 					OnTaskStatusChanged(TaskStatus.Preparing);
@@ -638,7 +638,7 @@ namespace CommanderControlLib.Wizards.SearchWizard
 					WriteDetails(Common.ResourceManager.GetMessage("BatchExportWizard.Mounting"));
 				}
 
-				if(task.TaskState == TaskState.Error)
+				if(task.TaskState == TaskState.tsError)
 				{
 					OnTaskStatusChanged(TaskStatus.Error);
 					WriteDetails(Common.ResourceManager.GetMessage("BatchExportWizard.ProcessingError"));
@@ -659,7 +659,7 @@ namespace CommanderControlLib.Wizards.SearchWizard
 		{
 			try 
 			{
-				if(task.TaskState == TaskState.Finished)
+				if(task.TaskState == TaskState.tsFinished)
 				{
 					WriteDetails(string.Format(Common.ResourceManager.GetMessage("BatchExportWizard.MountedSources"), mountTask.MountedNodes.Count));
 					ExplorerManager.OnSetPassiveMode(false);
@@ -680,7 +680,7 @@ namespace CommanderControlLib.Wizards.SearchWizard
 					}
 				}
 
-				if(task.TaskState == TaskState.Error)
+				if(task.TaskState == TaskState.tsError)
 				{
 					OnTaskStatusChanged(TaskStatus.Error);
 					WriteDetails(Common.ResourceManager.GetMessage("BatchExportWizard.MountError"));
@@ -717,10 +717,10 @@ namespace CommanderControlLib.Wizards.SearchWizard
 		{
 			try
 			{
-				if(task.TaskState == TaskState.Running)
+				if(task.TaskState == TaskState.tsRunning)
 					OnTaskStatusChanged(TaskStatus.Running);
 
-				if(task.TaskState == TaskState.Finished)
+				if(task.TaskState == TaskState.tsFinished)
 				{
 					exportTask_Update(task.Info);
 					OnTaskStatusChanged(TaskStatus.Done);
@@ -747,7 +747,7 @@ namespace CommanderControlLib.Wizards.SearchWizard
 					}
 				}
 
-				if(task.TaskState == TaskState.Error)
+				if(task.TaskState == TaskState.tsError)
 				{
 					OnTaskStatusChanged(TaskStatus.Error);
 					WriteDetails(Common.ResourceManager.GetMessage("BatchExportWizard.ExportError"));

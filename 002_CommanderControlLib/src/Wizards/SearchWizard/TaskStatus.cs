@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using CommanderControlLib.Wizards.NewWizard;
-using LanneTra.Tasks.Attachments;
-using LanneTra.Tasks.DuplicateFinder;
-using LanneTra.Tasks.FindFiles;
+using LanneTra.Tasks.Storage;
 
 namespace CommanderControlLib.Wizards.SearchWizard
 {

@@ -14,7 +14,9 @@ using dorlafen.Interfaces;
 namespace LanneTra.Tasks.Helpers
 {
     /// <summary>
-    /// AttachOnly is pinned to 0; the others follow as EML = 1 through MHT = 5.
+    /// AttachOnly is pinned to 0; the others follow as EML = 1 through MHT = 5. Xml, Pff and Txt
+    /// are formats the export wizard's pages know; no export plugin of the engine writes them, so
+    /// ExportHelper refuses them.
     /// </summary>
     public enum ExportOutputFormat: int
     {
@@ -24,6 +26,13 @@ namespace LanneTra.Tasks.Helpers
         EMX,
         MSG,
         PST,
-        MHT
+        MHT,
+
+        Xml,
+        Pff,
+        Txt,
+        // the search wizard's formats that cannot be opened in the program
+        COMMA_DELIMETED,
+        HTML
     }
 }

@@ -7,6 +7,10 @@ namespace LanneTra.Tasks.Helpers
     {
         BooleanSearch,
         RegexSearch,
-        HexSearch
+        HexSearch,
+        /// <summary>
+        /// Search for snippets; the chat, browser and registry criteria do not apply to it.
+        /// </summary>
+        Snippet
     }
 }

@@ -27,6 +27,7 @@ namespace P2CTypes
         Image,
         Mail,
         Text,
-        Video
+        Video,
+        Encrypted
     }
 }

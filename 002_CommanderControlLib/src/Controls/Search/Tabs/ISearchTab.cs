@@ -19,6 +19,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
         void Setup(SearchInfo si);
         void GetData(ref SearchInfo si);
         void SetData(SearchInfo si);
+        bool HasChanges();
         bool HasChanges(ref SearchInfo si);
     }
 }

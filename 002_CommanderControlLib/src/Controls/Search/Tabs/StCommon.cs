@@ -43,7 +43,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
             Hook();
             FillLists();
 
-            Generic.GetHeaderFromResources(headerResourcesPrefix,
+            Common.GetHeaderFromResources(headerResourcesPrefix,
                                         gbSearchFor, gbBinaryData, labSearchType,
                                         labSearchWhat, labUse, labLocale,
                                         labCodePage, chkMatchCase, chkWholeWord,
@@ -237,7 +237,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
 
             // Locale and code page are disabled for hex searches (native CC) and for areas with no
             // file system, e-mail, archive or OLE content.
-            gbBinaryData.Enabled = (si.SearchTypeNative != SearchTypesNativeEnum.CC) &&
+            gbBinaryData.Enabled = (si.SearchTypeNative != SearchTypesNativeEnum.HexSearch) &&
                                    (a.hasFS || a.hasEmail || a.hasArchive || a.hasOle);
         }
 
@@ -249,7 +249,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
             if (this.SelectedSearchType == SearchTypesEnum.HexSearch)
             {
                 si.SearchData = txtSearchWhatHex.HexData;
-                si.SearchTypeNative = SearchTypesNativeEnum.CC;
+                si.SearchTypeNative = SearchTypesNativeEnum.HexSearch;
             }
             else
             {
@@ -297,7 +297,7 @@ namespace CommanderControlLib.Controls.Search.Tabs
             this.SelectedSearchType = si.SearchType;
 
             // Native type CC marks hex data, matching what GetData writes for Hex searches.
-            if (si.SearchTypeNative == SearchTypesNativeEnum.CC)
+            if (si.SearchTypeNative == SearchTypesNativeEnum.HexSearch)
             {
                 txtSearchWhatHex.HexData = si.SearchData;
                 txtSearchWhatHex.HideToolTip();

@@ -1,4 +1,4 @@
-using CommanderControlLib.TaskWizards;
+using CommanderControlLib.Wizards;
 using LanneTra.Tasks.Helpers;
 using System.Windows.Forms;
 

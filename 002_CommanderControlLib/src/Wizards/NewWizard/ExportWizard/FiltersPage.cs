@@ -216,7 +216,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
                     {
                         // The boolean expression is checked only in text mode and only for
                         // non-empty text. Hex data is not validated on this page.
-                        if (searchInfo.SearchTypeNative != SearchTypesNativeEnum.Hex)
+                        if (searchInfo.SearchTypeNative != SearchTypesNativeEnum.HexSearch)
                         {
                             if (booleanSearchTextBox.Text != "")
                             {
@@ -285,11 +285,11 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
             // 1. data
             if (checkBoxSearchHex.Checked)
             {
-                searchInfo.SearchTypeNative = SearchTypesNativeEnum.Hex;
+                searchInfo.SearchTypeNative = SearchTypesNativeEnum.HexSearch;
             }
             else
             {
-                searchInfo.SearchTypeNative = SearchTypesNativeEnum.Text;
+                searchInfo.SearchTypeNative = SearchTypesNativeEnum.BooleanSearch;
             }
 
             if (checkBoxSearchHex.Checked)

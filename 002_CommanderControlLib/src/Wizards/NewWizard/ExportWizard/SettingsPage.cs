@@ -1,6 +1,6 @@
 namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
 {
-    using Misc;
+    // using Misc; -- no such namespace; AssignNamesForm is in Wizards.NewWizard.Elements below
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -8,7 +8,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
     using System.Windows.Forms;
     using CommanderControlLib.Wizards.NewWizard.Elements;
     using LanneTra.NodesLogic;
-    using LanneTra.Nodes.Storage.Information;
+    using LanneTra.Nodes.Storage;
     using LanneTra.Tasks.Helpers;
     using LanneTra.Nodes.Storage.NEMX;
 
@@ -82,11 +82,11 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
                 for (int i = 0; i < selectedNode.Nodes.Count; i++)
                 {
                     string n = selectedNode.Nodes[i].Name;
-                    if (this.expWizard.OutputFormat == ExportOutputFormat.Pst)
+                    if (this.expWizard.OutputFormat == ExportOutputFormat.PST)
                     {
                         n += ".pst";
                     }
-                    else if (this.expWizard.OutputFormat == ExportOutputFormat.Emx)
+                    else if (this.expWizard.OutputFormat == ExportOutputFormat.EMX)
                     {
                         n += ".pmx";
                     }
@@ -99,11 +99,11 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
                 foreach (INode node in selectedNodes)
                 {
                     string n = node.Name;
-                    if (this.expWizard.OutputFormat == ExportOutputFormat.Pst)
+                    if (this.expWizard.OutputFormat == ExportOutputFormat.PST)
                     {
                         n += ".pst";
                     }
-                    else if (this.expWizard.OutputFormat == ExportOutputFormat.Emx)
+                    else if (this.expWizard.OutputFormat == ExportOutputFormat.EMX)
                     {
                         n += ".pmx";
                     }
@@ -120,8 +120,8 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
         /// </summary>
         public void SetSeparateFiles(List<INode> selectedNodes)
         {
-            if (!this.expWizard.SeparateFilesOptionEnabled || (this.expWizard.OutputFormat != ExportOutputFormat.Pst
-                && this.expWizard.OutputFormat != ExportOutputFormat.Emx))
+            if (!this.expWizard.SeparateFilesOptionEnabled || (this.expWizard.OutputFormat != ExportOutputFormat.PST
+                && this.expWizard.OutputFormat != ExportOutputFormat.EMX))
             {
                 cbToSepFiles.Enabled = false;
                 cbToSepFiles.Checked = false;
@@ -209,7 +209,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
         /// </summary>
         private void SetFormat(ExportOutputFormat format)
         {
-            if (format == ExportOutputFormat.Eml)
+            if (format == ExportOutputFormat.EML)
             {
                 this.HeaderText = string.Format(Common.ResourceManager.GetHeader("EmailExportWizard.Settings.HeaderText"), "Attachments Only");
             }
@@ -227,7 +227,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
             // limit.
             switch (format)
             {
-                case ExportOutputFormat.Eml:
+                case ExportOutputFormat.EML:
                     saveAttachmentsOptionEnabled = false;
                     xTagsOptionEnabled = false;
                     this.cbSaveFoldersHier.Checked = true;
@@ -238,7 +238,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
                     this.cbSaveFoldersHier.Checked = true;
                     break;
 
-                case ExportOutputFormat.Emx:
+                case ExportOutputFormat.EMX:
                     md5FileNamesOptionEnabled = false;
                     saveFoldersHierOptionEnabled = false;
                     this.cbSaveAttachments.Checked = true;
@@ -250,7 +250,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
                     this.cbSaveFoldersHier.Checked = true;
                     break;
 
-                case ExportOutputFormat.Pst:
+                case ExportOutputFormat.PST:
                     md5FileNamesOptionEnabled = false;
                     saveFoldersHierOptionEnabled = true;
                     xTagsOptionEnabled = false;
@@ -271,7 +271,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
             }
             // Pst keeps folder hierarchy selectable above, then disables the box so its current
             // value stays as it is.
-            if (format == ExportOutputFormat.Pst)
+            if (format == ExportOutputFormat.PST)
             {
                 this.cbSaveFoldersHier.Enabled = false;
             }

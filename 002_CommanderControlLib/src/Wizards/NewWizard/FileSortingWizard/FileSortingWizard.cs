@@ -98,7 +98,7 @@ namespace CommanderControlLib.Wizards.NewWizard.FileSortingWizard
 
     protected override void ShowHelp()
     {
-      Help.ShowHelp(this, NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX.chm"), helpFileName);
+      Help.ShowHelp(this, dorlafen.Framework.File.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX.chm"), helpFileName);
     }
     #endregion
   }

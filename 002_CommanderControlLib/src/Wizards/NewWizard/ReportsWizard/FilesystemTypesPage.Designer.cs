@@ -161,7 +161,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			this.columnAdd.Align = System.Drawing.ContentAlignment.TopCenter;
 			this.columnAdd.bCheckAll = false;
 			this.columnAdd.CellType = typeof(Elegant.Grid.CheckBoxCell);
-			this.columnAdd.CheckAll = LanneTra.NodesLogic.NodeCheckState.UnChecked;
+			this.columnAdd.UpdateCheckState(LanneTra.NodesLogic.NodeCheckState.Unchecked);
 			this.columnAdd.DataPropertyName = null;
 			this.columnAdd.HeaderText = "Add";
 			this.columnAdd.MappingDisplayDataMember = null;
@@ -174,7 +174,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			this.columnExport.Align = System.Drawing.ContentAlignment.TopCenter;
 			this.columnExport.bCheckAll = false;
 			this.columnExport.CellType = typeof(Elegant.Grid.CheckBoxCell);
-			this.columnExport.CheckAll = LanneTra.NodesLogic.NodeCheckState.UnChecked;
+			this.columnExport.UpdateCheckState(LanneTra.NodesLogic.NodeCheckState.Unchecked);
 			this.columnExport.DataPropertyName = null;
 			this.columnExport.HeaderText = "Export";
 			this.columnExport.MappingDisplayDataMember = null;

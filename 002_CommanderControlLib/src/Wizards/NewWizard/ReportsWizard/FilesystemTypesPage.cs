@@ -42,20 +42,20 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 
 		static FilesystemTypesPage()
 		{
-			typesList.Add(new TypeGridItem(DetectCategoryType.Documents, "Documents"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Email, "Email"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Chats, "Chats"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Spreadsheets, "Spreadsheets"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Graphics, "Graphics"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Databases, "Databases"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Executable, "Executable"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Compressed, "Compressed"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Multimedia, "Multimedia"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.DocumentCategory, "Documents"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.Mail, "Email"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.Chat, "Chats"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.SpreadsheetCategory, "Spreadsheets"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.Image, "Graphics"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.DatabaseCategory, "Databases"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.BinaryCategory, "Executable"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.Archive, "Compressed"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.Video, "Multimedia"));
 			typesList.Add(new TypeGridItem(DetectCategoryType.Text, "Text"));
-			typesList.Add(new TypeGridItem(DetectCategoryType.Xml, "XML"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.XmlCategory, "XML"));
 			typesList.Add(new TypeGridItem(DetectCategoryType.Encrypted, "Encrypted"));
 			// Unknown is shown to the user as "Others".
-			typesList.Add(new TypeGridItem(DetectCategoryType.Unknown, "Others"));
+			typesList.Add(new TypeGridItem(DetectCategoryType.UNKNOWN, "Others"));
 		}
 
 		public FilesystemTypesPage()
@@ -96,7 +96,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			{
 				// SelectedOnly sets no radio here, so the designer default,
 				// radioButtonIncludeChecked, stays selected.
-				if(reportWizard.ReportSettings.IncludeFS==Including.NotAll)
+				if(reportWizard.ReportSettings.IncludeFS==Including.No)
 				{
 					radioButtonDontInclude.Checked=true;
 					reportWizard.filesPropertiesPage.SetActiveStatus(false);
@@ -141,7 +141,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 		{
 			if(radioButtonDontInclude.Checked)
 			{
-				Include = Including.NotAll;
+				Include = Including.No;
 			}
 			else if(radioButtonIncludeAll.Checked)
 			{
@@ -149,7 +149,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			}
 			else
 			{
-				Include = Including.SelectedOnly;
+				Include = Including.Checked;
 			}
 
 			if(radioButtonByTypes.Checked)
@@ -189,11 +189,11 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			// Header state follows the count: none ticked gives UnChecked, all 13 rows give
 			// Checked, and anything between gives Partial.
 			if(checkedCount==0)
-				column.CheckAll=LanneTra.NodesLogic.NodeCheckState.UnChecked;
+				column.UpdateCheckState(LanneTra.NodesLogic.NodeCheckState.Unchecked);
 			else if(checkedCount==TypesGrid.Rows.Count)
-				column.CheckAll=LanneTra.NodesLogic.NodeCheckState.Checked;
+				column.UpdateCheckState(LanneTra.NodesLogic.NodeCheckState.Checked);
 			else
-				column.CheckAll=LanneTra.NodesLogic.NodeCheckState.Partial;
+				column.UpdateCheckState(LanneTra.NodesLogic.NodeCheckState.Intermediate);
 		}
 
 		private void TypesGrid_CellEditEnded(object sender, Elegant.Grid.CellEventArgs e)

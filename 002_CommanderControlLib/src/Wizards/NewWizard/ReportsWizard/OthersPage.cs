@@ -335,9 +335,9 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
             {
                 // Including.None means "include all", not "include nothing". Any value other than
                 // None or NoOle keeps the designer default, the "checked only" button.
-                if (reportWizard.ReportSettings.IncludeOle == Including.None)
+                if (reportWizard.ReportSettings.IncludeOle == Including.All)
                     radioButtonOleIncludeAll.Checked = true;
-                else if (reportWizard.ReportSettings.IncludeOle == Including.NoOle )
+                else if (reportWizard.ReportSettings.IncludeOle == Including.No )
                 {
                     radioButtonDontInclude.Checked = true;
                     // Checking DontInclude also fires its CheckedChanged handler. This line
@@ -348,9 +348,9 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
                 // OleAll leaves OleGeneral checked from the designer default, which gives general
                 // info when OleGeneral is true.
                 radioButtonOleAll.Checked = !reportWizard.ReportSettings.OleGeneral;
-                if (reportWizard.ReportSettings.IncludeArchive == Including.None)
+                if (reportWizard.ReportSettings.IncludeArchive == Including.All)
                     radioButtonArchAll.Checked = true;
-                else if (reportWizard.ReportSettings.IncludeArchive == Including.NoOle)
+                else if (reportWizard.ReportSettings.IncludeArchive == Including.No)
                     radioButtonArchDont.Checked = true;
             }
         }
@@ -385,7 +385,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
                 radioButtonOleIncludeAll.Enabled = radioButtonOleGeneral.Enabled = labelOle.Enabled = labelOleData.Enabled = Ole;
                 // Rechecked after the blanket enable above. It reads the saved setting, not the
                 // current radio state, so the general/all pair stays disabled for a saved NoOle.
-                if (reportWizard.ReportSettings != null && reportWizard.ReportSettings.IncludeOle == Including.NoOle)
+                if (reportWizard.ReportSettings != null && reportWizard.ReportSettings.IncludeOle == Including.No)
                     radioButtonOleAll.Enabled = radioButtonOleGeneral.Enabled = labelOle.Enabled = labelOleData.Enabled = false ;
                
 
@@ -402,18 +402,18 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
             // The checks run in this order, so any state with neither button checked falls through
             // to NoOle.
             if (radioButtonOleIncludeAll.Checked == true)
-                IncludeOle = Including.None;
+                IncludeOle = Including.All;
             else if (radioButtonOleChecked.Checked == true)
-                IncludeOle = Including.Filtered;
+                IncludeOle = Including.Checked;
             else
-                IncludeOle = Including.NoOle;
+                IncludeOle = Including.No;
 
             if (radioButtonArchAll.Checked == true)
-                IncludeArchive = Including.None;
+                IncludeArchive = Including.All;
             else if (radioButtonArchChecked.Checked == true)
-                IncludeArchive = Including.Filtered;
+                IncludeArchive = Including.Checked;
             else
-                IncludeArchive = Including.NoOle;
+                IncludeArchive = Including.No;
 
             // This is read even when "do not include" is chosen. Callers should ignore it when
             // IncludeOle is NoOle.

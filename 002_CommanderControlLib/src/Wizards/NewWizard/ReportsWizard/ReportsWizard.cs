@@ -7,6 +7,7 @@ using LanneTra;
 using LanneTra.Reports;
 using LanneTra.NodesLogic;
 using dorlafen.Interfaces;
+using CaseDB = dorlafen.Interfaces.CaseDB;
 using CommanderControlLib;
 using UtilsLib.Utills;
 using LanneTra.Tasks.Helpers;
@@ -77,6 +78,9 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			Text = Common.ResourceManager.GetHeader("ReportsWizard.Title");
 
 			ReportSettings = Common.Config.ReportSettings;
+			// Pages not shown read the saved options from this wizard too.
+			foreach(BasePage page in new BasePage[] { filesystemTypesPage, filesPropertiesPage, chatDBEvidencesPage, iEPage, registryPage, sortedFilesPage, othersPage })
+				page.wizard = this;
 			AddPages(new BasePage[] 
 			{
 				generalOptionsPage,
@@ -276,7 +280,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			// other than Without in the saved settings.
 			if(ReportSettings != null)
 			{
-				filesPropertiesPage.SetActiveStatus(ReportSettings.IncludeFS != Including.Without && showFS);
+				filesPropertiesPage.SetActiveStatus(ReportSettings.IncludeFS != Including.No && showFS);
 			}
 			else
 			{
@@ -325,7 +329,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 					
 					// CreateUniqueFolderName gives a name that does not clash with an existing
 					// folder, so earlier reports are not overwritten.
-					OutputPath = UtilsLib.Utills.FileUtil.CreateUniqueFolderName(OutputPath + caseName);
+					OutputPath = dorlafen.Framework.File.NameChecker.CreateUniqueDirName(OutputPath + caseName);
 					OutputPath += "\\";
 				}
 				else
@@ -464,7 +468,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 				chatDBEvidencesPage.SetActiveStatus(false);
 				sortedFilesPage.SetActiveStatus(true);
 			}
-			else if(ReportType == ReportTypes.MailStorage)
+			else if(ReportType == ReportTypes.HTML_Email)
 			{
 				mailstorageEvidPage.SetActiveStatus(true);
 				bookmarksPage.SetActiveStatus(false);
@@ -502,7 +506,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 		protected override void ShowHelp()
 		{
             // Help file is looked up next to the application binaries.
-            Help.ShowHelp(this, UtilsLib.Utills.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX.chm"), helpFileName);
+            Help.ShowHelp(this, dorlafen.Framework.File.NameChecker.PathCombine(AppDomain.CurrentDomain.BaseDirectory, "EMX.chm"), helpFileName);
 		}
 	}
 }

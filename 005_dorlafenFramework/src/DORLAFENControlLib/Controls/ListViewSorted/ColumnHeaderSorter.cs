@@ -30,5 +30,19 @@ namespace DORLAFENControlLib.Controls.ListViewSorted
         {
             get { return defaultWidth; }
         }
+
+        /// <summary>
+        /// A hidden column has zero width, as ListViewSortedEx keeps it; shown again, it takes its
+        /// DefaultWidth.
+        /// </summary>
+        public bool Visible
+        {
+            get { return Width != 0; }
+            set
+            {
+                if (value != Visible)
+                    Width = value ? defaultWidth : 0;
+            }
+        }
     }
 }

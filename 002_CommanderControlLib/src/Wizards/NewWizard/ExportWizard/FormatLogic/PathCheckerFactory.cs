@@ -12,12 +12,16 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard.FormatLogic
         {
             return new Dictionary<ExportOutputFormat, IPathChecker>()
                         {
-                            { ExportOutputFormat.Eml, new MultipleFilePathChecker() },
+                            { ExportOutputFormat.EML, new MultipleFilePathChecker() },
                             { ExportOutputFormat.Xml, new MultipleFilePathChecker() },
                             { ExportOutputFormat.Pff, new MultipleFilePathChecker() },
                             { ExportOutputFormat.Txt, new MultipleFilePathChecker() },
-                            { ExportOutputFormat.Emx, new EmxPathChecker() },
-                            { ExportOutputFormat.Pst, new PstPathChecker() }
+                            { ExportOutputFormat.EMX, new EmxPathChecker() },
+                            { ExportOutputFormat.PST, new PstPathChecker() },
+                            // the engine's other export plugins write a file per item into a folder
+                            { ExportOutputFormat.MSG, new MultipleFilePathChecker() },
+                            { ExportOutputFormat.MHT, new MultipleFilePathChecker() },
+                            { ExportOutputFormat.AttachOnly, new MultipleFilePathChecker() }
                         };
         }
 
