@@ -642,6 +642,15 @@ EXPORT void *SetSkipList_AgentInfoProcessor(void *self, int32_t append, const ui
     return NULL;
 }
 
+/* The skip list of the evidences asked for: the stand-in keeps none, so none of them has an item. */
+EXPORT void *GetSkipList_AgentInfoProcessor(void *self, const uint8_t *ids, int32_t size, alloc_fn a)
+{
+    (void)self; (void)ids; (void)size;
+    int32_t none = 0;
+    give(a, &none, sizeof none, 1);
+    return NULL;
+}
+
 /* ---------- detection by extension (StreamDetectorManager.cs, DetectHelper.cs) ---------- */
 static const struct { const char *desc, *icon, *exts; } types[] = {
     { "Unknown", NULL, "" },

@@ -144,6 +144,11 @@ namespace P2CGui.Constructor
 		private WaitingForm waitingForm;
 
 		private DockViewEventProcessor dockViewEventProcessor;
+		/// <summary>
+		/// The processors of the explorer manager's and the model's events, hooked while the window is open.
+		/// </summary>
+		private List<IEventProcessor> eventProcessors = new List<IEventProcessor>();
+		private CustomTextWriterTraceListener traceListener;
 		private ContextParamsProcessor contextParamsProcessor;
 		private DongleProcessor dongleProcessor;
 		private CommandParser commandParser;
@@ -154,6 +159,10 @@ namespace P2CGui.Constructor
 		private List<BranchedTreeViewControl> branchedTrees = new List<BranchedTreeViewControl>();
 		private List<BranchesRestorer> branchRestorers = new List<BranchesRestorer>();
 		private Thread pipeProcessingThread;
+		/// <summary>
+		/// The command line a second start handed over the pipe.
+		/// </summary>
+		private string pipeCommandLine;
 		/// <summary>
 		/// Set once the start has finished, or once the case from the command line is open.
 		/// </summary>
@@ -179,6 +188,7 @@ namespace P2CGui.Constructor
 		public Constructor(Form parentForm, CustomTextWriterTraceListener traceListener)
 		{
 			this.parentForm = parentForm;
+			this.traceListener = traceListener;
 			deserializeDockContent = new DeserializeDockContent(GetContentFromPersistString);
 			dongleProcessor = new DongleProcessor(parentForm, ref appClosed);
 		}
@@ -197,7 +207,7 @@ namespace P2CGui.Constructor
 			dockPanel = new DockPanel();
 			dockPanel.Theme = new VS2005Theme();
 			dockPanel.Dock = DockStyle.Fill;
-			dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
+			dockPanel.DocumentStyle = DocumentStyle.DockingMdi;
 
 			treeViewExplorer = new ExplorerTreeViewControl();
 			treeViewHashes = new HashesTreeViewControl();
@@ -221,6 +231,17 @@ namespace P2CGui.Constructor
 			wetstoneControl = new WetstoneControl();
 
 			contextParamsProcessor = new ContextParamsProcessor(parentForm);
+			// The base content is the log: the viewers open first as its tabs.
+			dockViewEventProcessor = new DockViewEventProcessor(parentForm, dockPanel, this, commonLog, treeViewExplorer, properties,
+				hexViewer, textViewer, hexViewerFileSlack, textViewerFileSlack, textInfoControl, fileViewer, streamsView, regSecurityView,
+				regValueViewer, thumbnails, emailContent, chatRtf, new TarpanViewManager.ViewManager(hexViewer.StreamHexView, textViewer.StreamTextView),
+				new TarpanViewManager.ViewManager(hexViewerFileSlack.StreamHexView, textViewerFileSlack.StreamTextView),
+				new LanneTra.Tasks.Storage.SearchCreator());
+			eventProcessors.Add(dockViewEventProcessor);
+			eventProcessors.Add(contextParamsProcessor);
+			eventProcessors.Add(new ModelProcessor(parentForm, dockPanel, ProcessException, traceListener));
+			eventProcessors.Add(new IndexEventProcessor(parentForm));
+			eventProcessors.Add(new ExportEventProcessor(parentForm, dockPanel));
 
 			statusStrip = new StatusStrip();
 

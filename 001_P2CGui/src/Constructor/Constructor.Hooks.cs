@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Forms;
 using CommanderControlLib.CmdProcessing;
+using CommanderControlLib.EventProcessors;
+using CommanderControlLib.Forms;
+using LanneTra.Model;
 using LanneTra.NodesLogic;
 
 namespace P2CGui.Constructor
@@ -18,6 +22,17 @@ namespace P2CGui.Constructor
 			Common.ExplorerManager.ProcessException += new LanneTra.Model.ProcessExceptionDelegate(ProcessException);
 			Common.ExplorerManager.UpdateToolButtons += new INodeDelegate(ExplorerManager_UpdateToolButtons);
 			Common.ExplorerManager.AddNewEvidence += new CommanderControlLib.AddNewEvidenceDelegate(ExplorerManager_AddNewEvidence);
+			Common.Model.ActiveCaseChanged += new CaseDelegate(Model_ActiveCaseChanged);
+			Common.ExplorerManager.PipeProcessArguments += new CommanderControlLib.ProcessPipeArgumentsDelegate(ExplorerManager_PipeProcessArguments);
+			foreach (IEventProcessor processor in eventProcessors)
+			{
+				processor.Hook();
+			}
+			treeViewExplorer.Hook();
+			treeViewHashes.Hook();
+			treeViewBookmarks.Hook();
+			treeViewTypes.Hook();
+			taskList.Hook();
 		}
 
 		private void Unhook()
@@ -25,6 +40,115 @@ namespace P2CGui.Constructor
 			Common.ExplorerManager.ProcessException -= new LanneTra.Model.ProcessExceptionDelegate(ProcessException);
 			Common.ExplorerManager.UpdateToolButtons -= new INodeDelegate(ExplorerManager_UpdateToolButtons);
 			Common.ExplorerManager.AddNewEvidence -= new CommanderControlLib.AddNewEvidenceDelegate(ExplorerManager_AddNewEvidence);
+			Common.Model.ActiveCaseChanged -= new CaseDelegate(Model_ActiveCaseChanged);
+			Common.ExplorerManager.PipeProcessArguments -= new CommanderControlLib.ProcessPipeArgumentsDelegate(ExplorerManager_PipeProcessArguments);
+			foreach (IEventProcessor processor in eventProcessors)
+			{
+				processor.Unhook();
+			}
+			treeViewExplorer.Unhook();
+			treeViewHashes.Unhook();
+			treeViewBookmarks.Unhook();
+			treeViewTypes.Unhook();
+			taskList.Unhook();
+		}
+
+		/// <summary>
+		/// A second start handed its command line over the pipe: once this start has finished, the window
+		/// takes it up as its own, after the user agrees to leave the active case.
+		/// </summary>
+		private void ExplorerManager_PipeProcessArguments(string commandLine)
+		{
+			pipeCommandLine = commandLine;
+			pipeProcessingThread = new Thread(delegate()
+			{
+				waitForInitialization.WaitOne();
+				UtilsLib.Generic.ObjectRef<bool> doContinue = new UtilsLib.Generic.ObjectRef<bool>(true);
+				if (Common.Model.ActiveCase != null)
+				{
+					parentForm.Invoke(new ShowPipeWarningMessageDelegate(ShowPipeWarningMessage), new object[] { doContinue });
+				}
+				if (doContinue.Value)
+				{
+					parentForm.BeginInvoke(new ProcessPipeArguments2(ProcessPipeArguments));
+				}
+			});
+			pipeProcessingThread.IsBackground = true;
+			pipeProcessingThread.Start();
+		}
+
+		private void ShowPipeWarningMessage(UtilsLib.Generic.ObjectRef<bool> doContinue)
+		{
+			doContinue.Value = MessageBox.Show(parentForm, Common.ResourceManager.GetMessage("PipeArgumentsWarning"),
+				Common.ResourceManager.GetHeader("Warning"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes;
+		}
+
+		/// <summary>
+		/// Opens the case of the handed command line and mounts its items, as the start does with its own.
+		/// </summary>
+		private void ProcessPipeArguments()
+		{
+			try
+			{
+				commandParser = new CommandParser(pipeCommandLine);
+				if (commandParser.CasePath != "")
+				{
+					OpenCase(commandParser.CasePath, delegate(Case newCase)
+					{
+						if (commandParser.ToOpen.Count > 0)
+						{
+							StartAutoWork();
+						}
+					});
+				}
+				else if (commandParser.ToOpen.Count > 0)
+				{
+					if (Common.Model.ActiveCase != null)
+					{
+						StartAutoWork();
+					}
+					else
+					{
+						DoNewCase(delegate(Case newCase) { StartAutoWork(); });
+					}
+				}
+			}
+			catch (Exception ex)
+			{
+				ProcessException(ex);
+			}
+		}
+
+		private void Model_ActiveCaseChanged(Case _case)
+		{
+			parentForm.BeginInvoke(new CaseDelegate(Inv_Model_ActiveCaseChanged), new object[] { _case });
+		}
+
+		/// <summary>
+		/// Gives the trees and the task list the nodes of the case that is active now; with no case they are emptied.
+		/// </summary>
+		private void Inv_Model_ActiveCaseChanged(Case _case)
+		{
+			try
+			{
+				if (_case != null)
+				{
+					treeViewExplorer.RefillRootNode(_case.CaseNode);
+					treeViewHashes.RefillRootNode(_case.HashesRootNode);
+				}
+				else
+				{
+					treeViewExplorer.TreeView.Nodes.Clear();
+					treeViewHashes.TreeView.Nodes.Clear();
+				}
+				treeViewTypes.ActiveCaseChanged(_case);
+				treeViewBookmarks.ActiveCaseChanged(_case);
+				taskList.ActiveCaseChanged(_case);
+			}
+			catch (Exception ex)
+			{
+				ProcessException(ex);
+			}
 		}
 
 		/// <summary>
@@ -65,7 +189,7 @@ namespace P2CGui.Constructor
 		}
 
 		/// <summary>
-		/// Asks for an evidence file and mounts it into the active case.
+		/// Shows the new evidence form, which mounts the chosen sources into the active case.
 		/// </summary>
 		private void Inv_ExplorerManager_AddNewEvidence()
 		{
@@ -73,21 +197,9 @@ namespace P2CGui.Constructor
 			{
 				return;
 			}
-			using (OpenFileDialog openFileDialog = new OpenFileDialog())
+			using (NewEvidenceForm form = new NewEvidenceForm())
 			{
-				openFileDialog.InitialDirectory = Common.Config.LastEvidenceFolder;
-				openFileDialog.Multiselect = true;
-				if (openFileDialog.ShowDialog(parentForm) != DialogResult.OK)
-				{
-					return;
-				}
-				List<SourceItem> items = new List<SourceItem>();
-				foreach (string fileName in openFileDialog.FileNames)
-				{
-					items.Add(new SourceItem(fileName, false));
-				}
-				Common.Config.LastEvidenceFolder = System.IO.Path.GetDirectoryName(openFileDialog.FileName);
-				new EvidenceMounter().MountItems(items, false);
+				form.ShowDialog(parentForm);
 			}
 		}
 

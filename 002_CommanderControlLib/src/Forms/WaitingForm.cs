@@ -34,6 +34,14 @@ namespace CommanderControlLib.Forms
             Common.SetCommonFormOptions(this);
         }
 
+        /// <summary>
+        /// The worker gets argument when it starts.
+        /// </summary>
+        public WaitingForm(ParameterizedThreadStart work, object argument)
+            : this(delegate { work(argument); })
+        {
+        }
+
         public string Message
         {
             get { return labelMessage.Text; }

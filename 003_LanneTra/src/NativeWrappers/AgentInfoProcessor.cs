@@ -44,6 +44,9 @@ namespace LanneTra.NativeWrappers
         [DllImport("P2CNative")]
         private static extern IntPtr SetSkipList_AgentInfoProcessor(IntPtr self, int append, byte[] skipInfo, int size);
 
+        [DllImport("P2CNative")]
+        private static extern IntPtr GetSkipList_AgentInfoProcessor(IntPtr self, byte[] evidenceHashIds, int size, AllocHandler allocHandler);
+
         private IntPtr self;
 
         internal AgentInfoProcessor(IntPtr self)
@@ -201,6 +204,47 @@ namespace LanneTra.NativeWrappers
         public void SetSkipList(bool append, byte[] skipInfo)
         {
             BaseNativeException.Dispatch(SetSkipList_AgentInfoProcessor(self, append ? 1 : 0, skipInfo, skipInfo.Length));
+        }
+
+        /// <summary>
+        /// Adds to skipData the items the agent skips for the evidences of evidenceHashIds. The hash
+        /// ids go as an Int32 count and wide strings; the answer is laid out as
+        /// SkipInfoBuilder.BuildSkipInfo writes it, each item as SkipItemInfo.ReadFromReader reads it.
+        /// </summary>
+        public void GetSkipList(List<string> evidenceHashIds, Dictionary<string, List<SkipItemInfo>> skipData)
+        {
+            byte[] ids;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                using (BinaryWriter writer = new BinaryWriter(stream))
+                {
+                    writer.Write(evidenceHashIds.Count);
+                    foreach (string id in evidenceHashIds)
+                        ParseHelper.WriteWString(writer, id);
+                }
+                ids = stream.ToArray();
+            }
+            using (BinaryReader reader = Call((s, p, a) => GetSkipList_AgentInfoProcessor(s, ids, ids.Length, a), null))
+            {
+                int count = reader.ReadInt32();
+                for (int i = 0; i < count; i++)
+                {
+                    string evidenceHashId = ParseHelper.ReadWString(reader);
+                    List<SkipItemInfo> items;
+                    if (!skipData.TryGetValue(evidenceHashId, out items))
+                    {
+                        items = new List<SkipItemInfo>();
+                        skipData.Add(evidenceHashId, items);
+                    }
+                    int itemCount = reader.ReadInt32();
+                    for (int j = 0; j < itemCount; j++)
+                    {
+                        SkipItemInfo item = new SkipItemInfo();
+                        item.ReadFromReader(reader);
+                        items.Add(item);
+                    }
+                }
+            }
         }
 
         private delegate IntPtr InfoCall(IntPtr self, string path, AllocHandler allocHandler);

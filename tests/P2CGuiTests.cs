@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using CommanderControlLib.Controls;
+using P2CGui;
+using Xunit;
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// The program's main window as Program starts it: the Constructor's menus and toolbar joined to
+    /// their handlers, and the pipe that hands a second start's command line to the running one.
+    /// </summary>
+    public class P2CGuiTests
+    {
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Builds the main window as Program does, runs the test on it, then ends it as its closing does.
+        /// </summary>
+        private static void WithMainForm(Action<MainForm> test)
+        {
+            TestModel.Start();
+            List<TraceListener> listeners = new List<TraceListener>();
+            foreach (TraceListener listener in Trace.Listeners)
+                listeners.Add(listener);
+            MainForm form = new MainForm(new string[0]);
+            try
+            {
+                test(form);
+            }
+            finally
+            {
+                typeof(Form).GetMethod("OnFormClosed", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(form, new object[] { new FormClosedEventArgs(CloseReason.UserClosing) });
+                form.Dispose();
+                foreach (TraceListener listener in new List<TraceListener>(System.Linq.Enumerable.Cast<TraceListener>(Trace.Listeners)))
+                {
+                    if (!listeners.Contains(listener))
+                    {
+                        Trace.Listeners.Remove(listener);
+                        listener.Close();
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void MainWindowMenusAndToolbarAreJoinedAndViewLogShowsTheLogPane()
+        {
+            WithMainForm(delegate(MainForm form)
+            {
+                object constructor = Field(form, "constructor");
+                LogControl log = (LogControl)Field(constructor, "commonLog");
+                ToolStripMenuItem viewLog = (ToolStripMenuItem)((ToolStripMenuItem)form.MainMenuStrip.Items["menuItemView"]).DropDownItems["menuItemViewLog"];
+                Assert.NotNull(((ToolStripMenuItem)form.MainMenuStrip.Items["menuItemFile"]).DropDownItems["menuItemAddEvidence"]);
+                ToolStrip toolStrip = (ToolStrip)Field(constructor, "toolStrip");
+                Assert.NotNull(toolStrip.Items["toolStripButtonAddEvidence"]);
+
+                Assert.True(log.IsHidden);
+                viewLog.PerformClick();
+                Assert.False(log.IsHidden);
+                Assert.Same(Field(constructor, "dockPanel"), log.DockPanel);
+                Assert.True(viewLog.Checked);
+
+                viewLog.PerformClick();
+                Assert.True(log.IsHidden);
+                Assert.False(viewLog.Checked);
+            });
+        }
+
+        [Fact]
+        public void ASecondStartHandsItsCommandLineOverThePipe()
+        {
+            WithMainForm(delegate(MainForm form)
+            {
+                string received = null;
+                ManualResetEvent arrived = new ManualResetEvent(false);
+                CommanderControlLib.ProcessPipeArgumentsDelegate onArguments = delegate(string commandLine)
+                {
+                    received = commandLine;
+                    arrived.Set();
+                };
+                CommanderControlLib.Common.ExplorerManager.PipeProcessArguments += onArguments;
+                try
+                {
+                    // As Program.Main does when another copy runs.
+                    Type pipe = typeof(MainForm).Assembly.GetType("P2CGui.NamedPipeAPI");
+                    int handle = 0;
+                    for (int i = 0; i < 50 && handle == 0; i++)
+                    {
+                        handle = (int)pipe.GetMethod("Connect").Invoke(null, new object[] { "emx_runned_instance_pipe_server" });
+                        if (handle == 0)
+                            Thread.Sleep(100);
+                    }
+                    Assert.NotEqual(0, handle);
+                    pipe.GetMethod("WriteText").Invoke(null, new object[] { handle, "P2CGui.exe /case \"c:\\cases\\one.emx\"" });
+                    pipe.GetMethod("Close").Invoke(null, new object[] { handle });
+
+                    Assert.True(arrived.WaitOne(10000));
+                    Assert.Equal("P2CGui.exe /case \"c:\\cases\\one.emx\"", received);
+                }
+                finally
+                {
+                    CommanderControlLib.Common.ExplorerManager.PipeProcessArguments -= onArguments;
+                }
+            });
+        }
+    }
+}
