@@ -231,12 +231,17 @@ namespace P2CGui.Constructor
 			wetstoneControl = new WetstoneControl();
 
 			contextParamsProcessor = new ContextParamsProcessor(parentForm);
+			// One view manager keeps each pair of hex and text viewers on the same stream.
+			TarpanViewManager.ViewManager viewManager = new TarpanViewManager.ViewManager(hexViewer.StreamHexView, textViewer.StreamTextView);
+			TarpanViewManager.ViewManager viewManagerFileSlack = new TarpanViewManager.ViewManager(hexViewerFileSlack.StreamHexView, textViewerFileSlack.StreamTextView);
+			hexViewer.SetViewManager(viewManager);
+			textViewer.SetViewManager(viewManager);
+			hexViewerFileSlack.SetViewManager(viewManagerFileSlack);
+			textViewerFileSlack.SetViewManager(viewManagerFileSlack);
 			// The base content is the log: the viewers open first as its tabs.
 			dockViewEventProcessor = new DockViewEventProcessor(parentForm, dockPanel, this, commonLog, treeViewExplorer, properties,
 				hexViewer, textViewer, hexViewerFileSlack, textViewerFileSlack, textInfoControl, fileViewer, streamsView, regSecurityView,
-				regValueViewer, thumbnails, emailContent, chatRtf, new TarpanViewManager.ViewManager(hexViewer.StreamHexView, textViewer.StreamTextView),
-				new TarpanViewManager.ViewManager(hexViewerFileSlack.StreamHexView, textViewerFileSlack.StreamTextView),
-				new LanneTra.Tasks.Storage.SearchCreator());
+				regValueViewer, thumbnails, emailContent, chatRtf, viewManager, viewManagerFileSlack, new LanneTra.Tasks.Storage.SearchCreator());
 			eventProcessors.Add(dockViewEventProcessor);
 			eventProcessors.Add(contextParamsProcessor);
 			eventProcessors.Add(new ModelProcessor(parentForm, dockPanel, ProcessException, traceListener));
