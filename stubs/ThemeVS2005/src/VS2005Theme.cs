@@ -1,5 +1,6 @@
-// Stand-in for the DockPanelSuite.ThemeVS2005 package's VS2005Theme: not a renderer of its own; it hands the panel's
-// built-in plain parts (strips, captions, indicators, splitters) to DockPanelSuite 3, which refuses to dock without a theme.
+// Stand-in for the DockPanelSuite.ThemeVS2005 package's VS2005Theme: not a renderer of its own; plain text tabs and
+// captions (PlainPaneParts.cs), and the panel's built-in plain parts (indicators, splitters, auto-hide strip) handed to
+// DockPanelSuite 3, which refuses to dock without a theme.
 namespace WeifenLuo.WinFormsUI.Docking
 {
     /// <summary>
@@ -14,8 +15,8 @@ namespace WeifenLuo.WinFormsUI.Docking
             {
                 parts = panel.Theme.Extender;
             }
-            Extender.DockPaneStripFactory = parts.DockPaneStripFactory;
-            Extender.DockPaneCaptionFactory = parts.DockPaneCaptionFactory;
+            Extender.DockPaneStripFactory = new PlainPaneStripFactory();
+            Extender.DockPaneCaptionFactory = new PlainPaneCaptionFactory();
             Extender.AutoHideStripFactory = parts.AutoHideStripFactory;
             Extender.AutoHideWindowFactory = parts.AutoHideWindowFactory;
             Extender.DockIndicatorFactory = parts.DockIndicatorFactory;
