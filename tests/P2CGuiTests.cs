@@ -76,6 +76,37 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void SettingsSavedAtCloseComeBackAtTheNextStart()
+        {
+            string path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "P2CGui", "settings.xml");
+            string before = System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path) : null;
+            try
+            {
+                CommanderControlLib.ConfigImpl config = new CommanderControlLib.ConfigImpl();
+                config.MainFormSize = new System.Drawing.Size(812, 533);
+                config.DeletedItemColor = System.Drawing.Color.Teal;
+                config.HexViewerVisible = true;
+                config.AddRecentCase("/cases/one.emx");
+                config.AddRecentCase("/cases/two.emx");
+                config.Save();
+
+                CommanderControlLib.ConfigImpl next = new CommanderControlLib.ConfigImpl();
+                Assert.Equal(new System.Drawing.Size(812, 533), next.MainFormSize);
+                Assert.Equal(System.Drawing.Color.Teal.ToArgb(), next.DeletedItemColor.ToArgb());
+                Assert.True(next.HexViewerVisible);
+                Assert.Equal(new[] { "/cases/two.emx", "/cases/one.emx" }, next.RecentCases);
+                Assert.Equal(config.SelectedCodePages, next.SelectedCodePages);
+            }
+            finally
+            {
+                if (before == null)
+                    System.IO.File.Delete(path);
+                else
+                    System.IO.File.WriteAllText(path, before);
+            }
+        }
+
+        [Fact]
         public void ASecondStartHandsItsCommandLineOverThePipe()
         {
             WithMainForm(delegate(MainForm form)
