@@ -207,7 +207,7 @@ namespace P2CGui.Constructor
 			dockPanel = new DockPanel();
 			dockPanel.Theme = new VS2005Theme();
 			dockPanel.Dock = DockStyle.Fill;
-			dockPanel.DocumentStyle = DocumentStyle.DockingMdi;
+			dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
 
 			treeViewExplorer = new ExplorerTreeViewControl();
 			treeViewHashes = new HashesTreeViewControl();
@@ -255,6 +255,14 @@ namespace P2CGui.Constructor
 			parentForm.Controls.Add(toolStripPanel);
 			parentForm.Controls.Add(menuStrip);
 			parentForm.Controls.Add(statusStrip);
+			// The documents are docked in the dock panel, not in the MDI client of the form, which would cover them.
+			foreach (Control control in parentForm.Controls)
+			{
+				if (control is MdiClient)
+				{
+					control.Visible = false;
+				}
+			}
 			parentForm.MainMenuStrip = menuStrip;
 
 			parentForm.ResumeLayout(false);
