@@ -48,7 +48,7 @@ namespace Security.Tests
                 Next(wizard);
                 Assert.Equal(1, Field<int>(wizard, typeof(BaseWizard), "current"));
                 Assert.Equal("Case 1", wizard.CaseInfo.CaseName);
-                Assert.Equal(Path.Combine(folder, "Case 1"), wizard.SelectedPath);
+                Assert.Equal(Path.Combine(folder, "Case 1.cemx"), wizard.SelectedPath);
             }
         }
 

@@ -72,7 +72,7 @@ namespace CommanderControlLib.Wizards.NewCaseWizard
         {
             NewCaseWizard newCaseWizard = (NewCaseWizard)wizard;
             newCaseWizard.CaseInfo.CaseName = textBoxName.Text.Trim();
-            newCaseWizard.SetCasePath(Path.Combine(textBoxFolder.Text.Trim(), newCaseWizard.CaseInfo.CaseName));
+            newCaseWizard.SetCasePath(Path.Combine(textBoxFolder.Text.Trim(), newCaseWizard.CaseInfo.CaseName + ".cemx"));
         }
     }
 }

@@ -38,7 +38,7 @@ namespace CommanderControlLib.Wizards.NewCaseWizard
         }
 
         /// <summary>
-        /// Set by the case page when it is left: the folder joined with the case's name.
+        /// Set by the case page when it is left: the folder joined with the case's name and the case file extension, .cemx.
         /// </summary>
         internal void SetCasePath(string path)
         {
