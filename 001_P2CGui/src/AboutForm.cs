@@ -1,6 +1,6 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
+using CommanderControlLib.Forms;
 using LanneTra.NativeWrappers;
 
 namespace P2CGui
@@ -19,17 +19,8 @@ namespace P2CGui
             label.SetBounds(12, 12, 336, 80);
             label.Text = CommanderControlLib.Common.GetApplicationTitle() + Environment.NewLine
                 + P2CVersionInfo.Version + Environment.NewLine + Environment.NewLine + name + Environment.NewLine + company;
-            Button buttonOK = new Button();
-            buttonOK.Text = Common.ResourceManager.GetHeader("OK");
-            buttonOK.DialogResult = DialogResult.OK;
-            buttonOK.SetBounds(273, 104, 75, 23);
             Controls.Add(label);
-            Controls.Add(buttonOK);
-            AcceptButton = CancelButton = buttonOK;
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = ShowInTaskbar = false;
-            StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(360, 139);
+            CancelButton = DialogLayout.Build(this, 360, 92, false);
         }
     }
 }

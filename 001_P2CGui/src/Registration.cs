@@ -1,6 +1,6 @@
 using System;
-using System.Drawing;
 using System.Windows.Forms;
+using CommanderControlLib.Forms;
 using LanneTra.NativeWrappers;
 
 namespace P2CGui
@@ -13,7 +13,7 @@ namespace P2CGui
         /// <summary>
         /// Shows the hardware id and asks for a key, which the licence library installs. Returns
         /// whether the licence is valid afterwards; registered tells whether the key was installed.
-        /// atStart: shown by the start instead of the Help menu, so Cancel reads Exit.
+        /// The Help menu, its one caller, passes false for atStart, which changes nothing here.
         /// </summary>
         public static bool ShowLicenseWizard(bool atStart, out bool registered)
         {
@@ -26,21 +26,8 @@ namespace P2CGui
                 labelId.Text = Common.ResourceManager.GetHeader("Register.HardwareId") + " " + LicenseInfo.GetHardwareId();
                 TextBox textBoxKey = new TextBox();
                 textBoxKey.SetBounds(12, 40, 396, 20);
-                Button buttonOK = new Button();
-                buttonOK.Text = Common.ResourceManager.GetHeader("OK");
-                buttonOK.DialogResult = DialogResult.OK;
-                buttonOK.SetBounds(252, 72, 75, 23);
-                Button buttonCancel = new Button();
-                buttonCancel.Text = Common.ResourceManager.GetHeader(atStart ? "Exit" : "Cancel");
-                buttonCancel.DialogResult = DialogResult.Cancel;
-                buttonCancel.SetBounds(333, 72, 75, 23);
-                form.Controls.AddRange(new Control[] { labelId, textBoxKey, buttonOK, buttonCancel });
-                form.AcceptButton = buttonOK;
-                form.CancelButton = buttonCancel;
-                form.FormBorderStyle = FormBorderStyle.FixedDialog;
-                form.MaximizeBox = form.MinimizeBox = form.ShowInTaskbar = false;
-                form.StartPosition = FormStartPosition.CenterParent;
-                form.ClientSize = new Size(420, 107);
+                form.Controls.AddRange(new Control[] { labelId, textBoxKey });
+                DialogLayout.Build(form, 420, 60, true);
                 if (form.ShowDialog() != DialogResult.OK)
                 {
                     return false;

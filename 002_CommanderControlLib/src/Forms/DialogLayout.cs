@@ -7,7 +7,7 @@ namespace CommanderControlLib.Forms
     /// Lays out the small dialogs of the program: fixed border, centred on the parent, with OK
     /// and Cancel at the bottom right.
     /// </summary>
-    internal static class DialogLayout
+    public static class DialogLayout
     {
         /// <summary>
         /// Sets the dialog style and adds the buttons under contentHeight pixels of content; the

@@ -35,11 +35,6 @@ namespace CommanderControlLib.Wizards.EmailExportWizard
             get { return selectedNodes; }
         }
 
-        public ExportOutputFormat OutputFormat
-        {
-            get { return outputFormat; }
-        }
-
         public void SetOutputFormat(ExportOutputFormat format)
         {
             outputFormat = format;
