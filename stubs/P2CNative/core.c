@@ -319,14 +319,14 @@ EXPORT wch *GetFileErrorString(int32_t code)
     return u16(s, NULL);
 }
 
-/* No working cipher is written: the log cipher answers "not supported". */
+/* No cipher is written: the log "cipher" copies the bytes through unchanged. */
 EXPORT void *BlockEncrypt(const unsigned char *msg, int32_t size, void *result)
 {
-    (void)msg; (void)size; (void)result;
-    return NOT_SUPPORTED();
+    memcpy(result, msg, size);
+    return NULL;
 }
 EXPORT void *BlockDecrypt(const unsigned char *msg, int32_t size, void *result)
 {
-    (void)msg; (void)size; (void)result;
-    return NOT_SUPPORTED();
+    memcpy(result, msg, size);
+    return NULL;
 }
