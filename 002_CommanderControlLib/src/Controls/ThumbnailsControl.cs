@@ -446,7 +446,6 @@ namespace CommanderControlLib.Controls
                 urlNameToSelect.Value = null;
                 // thumbnailsMap is emptied so that no slot is taken as already holding an item
                 // after the list restarts from index 0.
-                listViewThumbnails.Items.Clear();
                 thumbnailsMap.Clear();
                 listViewThumbnails.VirtualListSize = 0; // This is neccessary - because of Virtual mode
 

@@ -293,15 +293,15 @@ namespace CommanderControlLib.EventProcessors
 
         /// <summary>
         /// The suggested name is the full path minus its directory and last extension, so
-        /// "C:\cases\disk.E01" becomes "disk". The dialog title keeps the full value.
+        /// "C:\cases\disk.E01" and "/cases/disk.E01" become "disk". The dialog title keeps the full value.
         /// </summary>
         private void Inv_Model_GetEvidenceName(string name, ObjectRef<string> outName)
         {
             EditForm form = new EditForm();
             form.Text = name;
             int n;
-            // With no backslash, n is -1 and the Substring keeps the whole string.
-            n = name.LastIndexOf('\\');
+            // With no separator, n is -1 and the Substring keeps the whole string.
+            n = name.LastIndexOfAny(new char[] { '\\', '/' });
             name = name.Substring(n + 1, name.Length - n - 1);
             n = name.LastIndexOf('.');
             if (n != -1)

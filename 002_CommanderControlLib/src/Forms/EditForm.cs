@@ -9,6 +9,7 @@ namespace CommanderControlLib.Forms
     {
         private Label labelMessage = new Label();
         private TextBox textBoxEdit = new TextBox();
+        private Button buttonOK;
 
         public EditForm()
         {
@@ -18,7 +19,10 @@ namespace CommanderControlLib.Forms
             textBoxEdit.SetBounds(12, 46, 376, 120);
             Controls.Add(labelMessage);
             Controls.Add(textBoxEdit);
-            DialogLayout.Build(this, 400, 166, true);
+            buttonOK = DialogLayout.Build(this, 400, 166, true);
+            // Resized by its callers: the buttons keep to the bottom right, the text box fills the rest.
+            buttonOK.Anchor = ((Button)CancelButton).Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+            textBoxEdit.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             AcceptButton = null;
             Common.SetCommonFormOptions(this);
         }
@@ -42,11 +46,12 @@ namespace CommanderControlLib.Forms
         }
 
         /// <summary>
-        /// Lets the text take several lines, or one.
+        /// Lets the text take several lines, or one; Enter confirms a text of one line.
         /// </summary>
         public void SetMultiLine(bool multiLine)
         {
             textBoxEdit.Multiline = multiLine;
+            AcceptButton = multiLine ? null : buttonOK;
         }
     }
 }

@@ -178,8 +178,8 @@ namespace LanneTra.NodesLogic
             }
 
             /// <summary>
-            /// An aborted read ends quietly; any other failure is raised through the node's Error
-            /// event.
+            /// An aborted read, or one cut short by the node's disposal, ends quietly; any other
+            /// failure is raised through the node's Error event.
             /// </summary>
             private void DoRead()
             {
@@ -208,7 +208,10 @@ namespace LanneTra.NodesLogic
                 }
                 catch (Exception ex)
                 {
-                    node.OnError(ex);
+                    if (!node.IsDisposed)
+                    {
+                        node.OnError(ex);
+                    }
                 }
                 finally
                 {
@@ -410,9 +413,12 @@ namespace LanneTra.NodesLogic
             get { return Model.Model.MainModel.Config.DefaultBackgroundColor; }
         }
 
+        /// <summary>
+        /// A node opens in a view unless a subclass says otherwise.
+        /// </summary>
         public virtual bool CanView
         {
-            get { return false; }
+            get { return true; }
         }
 
         public bool Navigated
@@ -492,12 +498,20 @@ namespace LanneTra.NodesLogic
             }
         }
 
+        /// <summary>
+        /// A node without a reader is marked read at once and tells its listeners, as a read does.
+        /// </summary>
         public virtual void StartRead()
         {
             IReader nodeReader = GetReader();
             if (nodeReader != null)
             {
                 nodeReader.StartRead();
+            }
+            else
+            {
+                Read();
+                OnUpdate();
             }
         }
 

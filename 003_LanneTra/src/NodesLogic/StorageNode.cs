@@ -2000,8 +2000,8 @@ namespace LanneTra.NodesLogic
 
         /// <summary>
         /// Releases one usage reference, and when none remain, disposes children that allow
-        /// cleaning and have not been navigated; the node is then marked as not read, so a later
-        /// read restores them.
+        /// cleaning and have not been navigated; the node is then marked as not read and read
+        /// again, so the trees that still show the disposed children get live ones.
         /// </summary>
         public void FreeForCleaning()
         {
@@ -2040,6 +2040,7 @@ namespace LanneTra.NodesLogic
                     if (clearedCount > 0)
                     {
                         AfterClearing();
+                        StartRead();
                     }
                 }
             }

@@ -711,9 +711,8 @@ namespace CommanderControlLib.NodeControls.TreeControls
           node.StartRead();
         else
         {
-          // Nodes[0] assumes at least one child; removing the placeholder and finding no children
-          // left triggers a refill from the model.
-          if (Nodes[0] is ProcessingTreeNode)
+          // Removing the placeholder and finding no children left triggers a refill from the model.
+          if (Nodes.Count > 0 && Nodes[0] is ProcessingTreeNode)
           {
             if (TreeView != null)
             {

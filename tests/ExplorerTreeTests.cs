@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Threading;
+using LanneTra.Nodes;
+using LanneTra.NodesLogic;
+using Xunit;
+using MainModel = LanneTra.Model.Model;
+
+namespace Security.Tests
+{
+    /// <summary>
+    /// The explorer tree's reading of a case: the case and its evidence, which have no reader of
+    /// their own, then the evidence's folders and files, over a folder of this machine.
+    /// </summary>
+    public class ExplorerTreeTests : IClassFixture<LanneTraStorageNodesTests.Evidence>
+    {
+        private LanneTraStorageNodesTests.Evidence evidence;
+
+        public ExplorerTreeTests(LanneTraStorageNodesTests.Evidence evidence)
+        {
+            this.evidence = evidence;
+        }
+
+        /// <summary>
+        /// Starts a read as the tree does when a node is expanded, and waits for the update the
+        /// tree refills the node on.
+        /// </summary>
+        private static void StartRead(INode node)
+        {
+            ManualResetEvent updated = new ManualResetEvent(false);
+            ((BaseContainerNode)node).Update += delegate { updated.Set(); };
+            node.StartRead();
+            Assert.True(updated.WaitOne(10000));
+            Assert.True(node.NodesReaded);
+        }
+
+        private static List<string> Names(INode node)
+        {
+            List<string> names = new List<string>();
+            foreach (INode child in node.Nodes)
+            {
+                Assert.False(child.IsDisposed);
+                names.Add(child.Name);
+            }
+            return names;
+        }
+
+        [Fact]
+        public void ExpandingTheCaseTheEvidenceAndAFolderReadsTheirChildren()
+        {
+            CaseNode caseNode = MainModel.MainModel.ActiveCase.CaseNode;
+            StartRead(caseNode);
+            StartRead(caseNode.Nodes[0]);
+            INode source = evidence.MountPoint.Nodes[0];
+            source.Read();
+            INode folder = source.Nodes[0];
+            StartRead(folder);
+            Assert.Equal(new[] { "d.txt" }, Names(folder));
+        }
+
+        [Fact]
+        public void AFolderWhoseViewClosesReadsAgainSoItsTreeKeepsLiveFiles()
+        {
+            StorageNode source = (StorageNode)evidence.MountPoint.Nodes[0];
+            source.Read();
+            INode file = source.Nodes[1];
+
+            // The view of the folder takes a reference and releases it when it closes.
+            source.AddRef();
+            source.FreeForCleaning();
+            source.WaitEndReading();
+
+            Assert.True(file.IsDisposed);
+            Assert.True(source.NodesReaded);
+            Assert.Equal(new[] { "b-folder", "a.txt", "c.log" }, Names(source));
+        }
+    }
+}
