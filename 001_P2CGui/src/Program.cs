@@ -25,6 +25,11 @@ namespace P2CGui
         /// </summary>
         static Mutex namedTestMutex;
         static Mutex appInstanceMutex;
+        /// <summary>
+        /// Under Mono a named mutex is seen by its own process only: a lock on a file in the temp
+        /// folder, where the pipe to the running copy is too, is seen by every copy.
+        /// </summary>
+        static FileStream namedTestLock;
 
         /// <summary>
         /// The main entry point for the application.
@@ -264,13 +269,22 @@ namespace P2CGui
         }
 
         /// <summary>
-        /// True only when this process owns the test mutex. WaitOne(0) never blocks, so if another
-        /// copy already holds the mutex this returns false at once.
+        /// True only when this process owns the test mutex and its lock file. WaitOne(0) and Lock
+        /// never block, so if another copy already holds either this returns false at once.
         /// </summary>
         static bool TestSingleAppInstance()
         {
             bool createdTestMutex = false;
             namedTestMutex = new Mutex(true, "emx_testing_single_app_mutex", out createdTestMutex);
+            namedTestLock = new FileStream(Path.Combine(Path.GetTempPath(), "emx_testing_single_app_mutex"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+            try
+            {
+                namedTestLock.Lock(0, 1);
+            }
+            catch (IOException)
+            {
+                return false;
+            }
             return namedTestMutex.WaitOne(0, true);
         }
 
