@@ -174,15 +174,9 @@ namespace CommanderControlLib.CmdProcessing
                             break;
 
                         case "/f":
+                            // The filter is parsed when SearchOptions is first read: its SearchInfo
+                            // reads the model's config, which the model gets after the command line.
                             this.filter = commandOption.CommandParameter;
-                            // An empty /f= keeps the filter empty and leaves SearchOptions null,
-                            // so callers must handle null.
-                            if (this.filter.Length > 0)
-                            {
-                                this.searchOptions = new SearchOptions();
-                                this.searchOptions.ParseSearchOptions(this.filter);
-                            }
-
                             break;
 
                         case "/user":
@@ -576,7 +570,26 @@ namespace CommanderControlLib.CmdProcessing
         /// </summary>
         public SearchOptions SearchOptions
         {
-            get { return this.searchOptions; }
+            get
+            {
+                // An empty /f= keeps the filter empty and leaves SearchOptions null, so callers
+                // must handle null. A filter that fails to parse is warned of once, and what was
+                // parsed of it is kept.
+                if (this.searchOptions == null && this.filter.Length > 0)
+                {
+                    this.searchOptions = new SearchOptions();
+                    try
+                    {
+                        this.searchOptions.ParseSearchOptions(this.filter);
+                    }
+                    catch (System.Exception ex)
+                    {
+                        this.DisplayWarning("CmdProcessError", ex.Message);
+                    }
+                }
+
+                return this.searchOptions;
+            }
         }
     }
 }
