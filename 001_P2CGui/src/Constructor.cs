@@ -246,6 +246,11 @@ namespace P2CGui
 				waitingForm.ShowDialog(parentForm);
 
 				waitingForm = null;
+
+				// The window is closed once the waiting form's loop has ended: under Mono a main
+				// form closed inside a modal loop ends no program, and a disabled form does not close.
+				parentForm.Enabled = true;
+				parentForm.Close();
 			}
 			catch (Exception ex)
 			{
@@ -258,7 +263,7 @@ namespace P2CGui
 			try
 			{
 				// realClose is set before the model is uninitialised. When Close is called again
-				// in the finally block, it takes the second branch of OnMainFormFormClosing.
+				// after the waiting form, it takes the second branch of OnMainFormFormClosing.
 				realClose = true;
 				Common.Model.Uninit();
 			}
@@ -269,11 +274,8 @@ namespace P2CGui
 			}
 			finally
 			{
+				// ShowWaitingFormClosing closes the window when the waiting form has closed.
 				waitingForm.SafeClose();
-				
-				// Close is queued to the UI thread, because this method runs on the waiting form's
-				// worker thread.
-				parentForm.BeginInvoke(new ThreadStart(parentForm.Close));
 			}
 		}
 
