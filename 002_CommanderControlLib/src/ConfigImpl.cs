@@ -422,7 +422,7 @@ namespace CommanderControlLib
         /// <summary>
         /// The settings kept whole, being more than one value; binary keeps their lists as they were.
         /// </summary>
-        private static readonly string[] SerializedSettings = { "ReportSettings", "DefaultIndexingOptions" };
+        private static readonly string[] SerializedSettings = { "ReportSettings", "DefaultIndexingOptions", "NEMXSettings" };
 
         private IEnumerable<PropertyInfo> StoredProperties()
         {

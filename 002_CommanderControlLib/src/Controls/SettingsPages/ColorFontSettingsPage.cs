@@ -323,6 +323,8 @@ namespace CommanderControlLib.Controls.SettingsPages
             // This handler is attached after the initial Text assignment, so loading the saved
             // size does not count as a change.
             comboBoxFontSize.TextChanged += new EventHandler(comboBoxFontSize_TextChanged);
+            // Under Mono a drop-down list raises no TextChanged when its selection changes.
+            comboBoxFontSize.SelectedIndexChanged += new EventHandler(comboBoxFontSize_TextChanged);
         }
 
         private void FillSourceList(bool isDefault)
