@@ -24,6 +24,7 @@ namespace P2CGui.Constructor
 			Common.ExplorerManager.AddNewEvidence += new CommanderControlLib.AddNewEvidenceDelegate(ExplorerManager_AddNewEvidence);
 			Common.Model.ActiveCaseChanged += new CaseDelegate(Model_ActiveCaseChanged);
 			Common.ExplorerManager.PipeProcessArguments += new CommanderControlLib.ProcessPipeArgumentsDelegate(ExplorerManager_PipeProcessArguments);
+			Common.Config.LogOptions.LogOptionsChanged += new LogOptionsChangedDelegate(LogOptions_LogOptionsChanged);
 			foreach (IEventProcessor processor in eventProcessors)
 			{
 				processor.Hook();
@@ -42,6 +43,7 @@ namespace P2CGui.Constructor
 			Common.ExplorerManager.AddNewEvidence -= new CommanderControlLib.AddNewEvidenceDelegate(ExplorerManager_AddNewEvidence);
 			Common.Model.ActiveCaseChanged -= new CaseDelegate(Model_ActiveCaseChanged);
 			Common.ExplorerManager.PipeProcessArguments -= new CommanderControlLib.ProcessPipeArgumentsDelegate(ExplorerManager_PipeProcessArguments);
+			Common.Config.LogOptions.LogOptionsChanged -= new LogOptionsChangedDelegate(LogOptions_LogOptionsChanged);
 			foreach (IEventProcessor processor in eventProcessors)
 			{
 				processor.Unhook();
@@ -152,7 +154,8 @@ namespace P2CGui.Constructor
 		}
 
 		/// <summary>
-		/// Restores the viewer buttons as they were when the program last closed.
+		/// Restores the viewer buttons as they were when the program last closed, and shows the
+		/// logging state on its button.
 		/// </summary>
 		private void InitFinished()
 		{
@@ -160,6 +163,7 @@ namespace P2CGui.Constructor
 			toolStripButtonText.Checked = Common.Config.TextViewerVisible;
 			toolStripButtonHex.Checked = Common.Config.HexViewerVisible;
 			toolStripButtonFileViewer.Checked = Common.Config.FileViewerVisible;
+			Inv_LogOptions_LogOptionsChanged();
 		}
 
 		/// <summary>

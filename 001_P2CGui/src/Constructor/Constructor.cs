@@ -435,8 +435,8 @@ namespace P2CGui.Constructor
         {
             try
             {
-                // Tag must already hold a bool, set by Inv_LogOptions_LogOptionsChanged. A null
-                // Tag makes this cast throw, and the toggle is then reported as an exception.
+                // Tag holds a bool, set by Inv_LogOptions_LogOptionsChanged at the start and on
+                // every change of the log options.
                 bool logging = (bool)toolStripButtonEnableLogging.Tag;
                 logging = !logging;
 
