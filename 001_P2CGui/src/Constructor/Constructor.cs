@@ -659,8 +659,9 @@ namespace P2CGui.Constructor
                             chageCaseDel = delegate(Case newCase)
                             {
                                 // The folder is remembered even when newCase is null, unlike the
-                                // open paths, which only store it for a non-null case.
-                                Common.Config.CasesFolder = wizard.SelectedPath;
+                                // open paths, which only store it for a non-null case. After Finish
+                                // the wizard's path is the new case's file.
+                                Common.Config.CasesFolder = Path.GetDirectoryName(wizard.SelectedPath);
                                 if (del != null)
                                 {
                                     del(newCase);
