@@ -127,7 +127,8 @@ namespace P2CGui.Constructor
 		}
 
 		/// <summary>
-		/// Gives the trees and the task list the nodes of the case that is active now; with no case they are emptied.
+		/// Gives the trees and the task list the nodes of the case that is active now, and the title its file name; with
+		/// no case they are emptied, and the properties too.
 		/// </summary>
 		private void Inv_Model_ActiveCaseChanged(Case _case)
 		{
@@ -142,7 +143,9 @@ namespace P2CGui.Constructor
 				{
 					treeViewExplorer.TreeView.Nodes.Clear();
 					treeViewHashes.TreeView.Nodes.Clear();
+					((INodeProcessor)dockViewEventProcessor).OnNodeSelected(null);
 				}
+				parentForm.Text = CommanderControlLib.Common.GetApplicationTitle() + (_case != null ? " - " + System.IO.Path.GetFileName(_case.Path) : "");
 				treeViewTypes.ActiveCaseChanged(_case);
 				treeViewBookmarks.ActiveCaseChanged(_case);
 				taskList.ActiveCaseChanged(_case);

@@ -791,6 +791,11 @@ namespace P2CGui.Constructor {
 
 		}
 
+		/// <summary>
+		/// The case ChangeCaseThreadRun loaded, null when loading failed; read once the waiting form has closed.
+		/// </summary>
+		LanneTra.Model.Case changedCase;
+
 		void ShowWaitingFormCaseChanging(object ob) {
 			try {
 
@@ -800,6 +805,11 @@ namespace P2CGui.Constructor {
 				waitingForm.ShowDialog(parentForm);
 
 				waitingForm = null;
+
+				// CaseChanged runs once the waiting form's loop has ended: under Mono that loop first runs
+				// all that was posted to the window, so the dialogs that follow a case change would run
+				// inside it and keep it open.
+				CaseChanged(changedCase, (CaseDelegate)((object[])ob)[2]);
 
 			}
 			catch (Exception ex) {
@@ -874,10 +884,10 @@ namespace P2CGui.Constructor {
 
 					if (!appClosed) {
 
-						waitingForm.SafeClose();
-						// CaseChanged is posted even when loading failed, with newCase null, so
+						// CaseChanged follows even when loading failed, with newCase null, so
 						// the form is re-enabled and the callback still runs.
-						parentForm.BeginInvoke(new CaseChangedDelegate(CaseChanged), new object[] { newCase, caseChangeFinished });
+						changedCase = newCase;
+						waitingForm.SafeClose();
 
 					}
 
