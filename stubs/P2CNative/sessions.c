@@ -274,7 +274,7 @@ static int parse_find(Sess *s, const unsigned char *p, size_t n)
     return 1;
 }
 
-/* ---------- index: IndexTask's marker records, one folder per packet ---------- */
+/* ---------- index: IndexTask's marker records, one file per packet ---------- */
 static void index_file(buf *r, const char *path, const char *url, const char *up, const char *name, const struct stat *st)
 {
     char *u = cat(url, name), *q = cat(up, name);
@@ -293,19 +293,22 @@ static void index_dir(Sess *s, const char *path, const char *url, const char *up
     buf b = { 0 }, r = { 0 };
     char **l;
     struct stat st;
-    int n = ls_dir(path, &l, 0), nf = 0;
+    int n = ls_dir(path, &l, 0);
     int64_t own[2] = { 0, n > 0 ? n : 0 };
     b_i8(&b, 1); b_wstr(&b, url); b_wstr(&b, name); b_i32(&b, ev);
-    for (int i = 0; i < n; i++) {
+    /* Each file goes in a packet of its own, so a pause or a stop takes hold between the files of a
+     * folder, while the task still has them to store. */
+    for (int i = 0; i < n && !halt(s); i++) {
         char *p = cat(path, l[i]);
         if (!lstat(p, &st) && S_ISREG(st.st_mode)) {
             index_file(&r, p, url, up, l[i], &st);
-            nf++;
             own[0] += st.st_size;
+            b_i8(&b, 0); b_i32(&b, 1); b_put(&b, r.p, r.n);
+            emit(s, &b);
+            r.n = 0;
         }
         free(p);
     }
-    if (nf) { b_i8(&b, 0); b_i32(&b, nf); b_put(&b, r.p, r.n); }
     emit(s, &b);
     for (int i = 0; i < n && !halt(s); i++) {
         char *p = cat(path, l[i]), *u = cat(url, l[i]), *q = cat(up, l[i]);
