@@ -134,6 +134,27 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void OptionsFormKeepsTheFontSizeChosenFromItsList()
+        {
+            TestModel.Start();
+            try
+            {
+                using (OptionsForm form = new OptionsForm(new[] { Options.ColorFont }))
+                {
+                    form.Show();
+                    ComboBox sizes = Field<ComboBox>(Find<CommanderControlLib.Controls.SettingsPages.ColorFontSettingsPage>(form), typeof(CommanderControlLib.Controls.SettingsPages.ColorFontSettingsPage), "comboBoxFontSize");
+                    sizes.SelectedIndex = sizes.Items.IndexOf("Medium(125%)");
+                    ((Button)form.AcceptButton).PerformClick();
+                }
+                Assert.Equal(LanneTra.Model.FontSizeType.Medium, CommanderControlLib.Common.Config.FontSize);
+            }
+            finally
+            {
+                CommanderControlLib.Common.Config.FontSize = LanneTra.Model.FontSizeType.Small;
+            }
+        }
+
+        [Fact]
         public void EmailExportWizardNeedsSourcesAndHandsTheSourcePageChoicesOn()
         {
             TestModel.Start();

@@ -85,7 +85,7 @@ namespace Security.Tests
             try
             {
                 CommandParser parser = new CommandParser("P2CGui.exe /ns /noask /notaskqueue /mountfolders /wait /temp=" + folder
-                    + " \"" + casePath + "\" +a.cs b.cs");
+                    + " \"" + casePath + "\" +a.cs b.cs /f=word");
 
                 Assert.False(parser.ShowSplash);
                 Assert.True(parser.PassiveMode);
@@ -99,6 +99,9 @@ namespace Security.Tests
                 Assert.True(parser.ToOpen[0].isRecursive);
                 Assert.Equal("b.cs", parser.ToOpen[1].SourcePath);
                 Assert.False(parser.ToOpen[1].isRecursive);
+                // The filter is read into the search it starts once the model runs.
+                TestModel.Start();
+                Assert.Equal("word", System.Text.Encoding.Unicode.GetString(parser.SearchOptions.SearchInfo.SearchData));
             }
             finally
             {

@@ -121,6 +121,47 @@ namespace Security.Tests
             pool.Dispose();
         }
 
+        private static int Indexed(IndexTask task)
+        {
+            return dorlafen.Interfaces.Serializer<IndexTask.IndexTaskSerInfo>.Deserialize(task.TaskSerializationInfo).Counter;
+        }
+
+        [Fact]
+        public void IndexingOfAFolderPausesResumesAndStopsFromThePool()
+        {
+            string src = Path.Combine(folder, "src");
+            Directory.CreateDirectory(src);
+            for (int i = 0; i < 2000; i++)
+                File.WriteAllText(Path.Combine(src, i + ".txt"), "file " + i);
+            _case.Provider.AddMountPoint("Evidence", src, (int)LanneTra.Nodes.Storage.MountSourceType.FolderStandAlone, "", "localhost", 0, "");
+            _case.Provider.SaveAllMountPoints();
+            string path = _case.Path;
+            Model.MainModel.ActiveCase = null;
+            _case = new Case(path);
+            Model.MainModel.ActiveCase = _case;
+
+            // As the indexing processor starts it on the evidence's folder.
+            LanneTra.NodesLogic.StorageNode storage = (LanneTra.NodesLogic.StorageNode)_case.CaseNode.Nodes[0].Nodes[0];
+            IndexTask task = new IndexTask(storage, new IndexTask.IndexingOptions());
+            task.Sources.Add(storage);
+            TaskPool pool = Model.MainModel.TaskPool;
+            pool.Add(new ITask[] { task });
+            WaitFor(() => task.TaskState == TaskState.tsRunning);
+
+            pool.Pause(task);
+            WaitFor(() => task.TaskState == TaskState.tsPaused);
+            int indexed = Indexed(task);
+            Thread.Sleep(500);
+            Assert.Equal(indexed, Indexed(task));
+            Assert.True(indexed < 2000);
+
+            pool.Resume(task);
+            WaitFor(() => task.TaskState == TaskState.tsRunning);
+            pool.Stop(task);
+            WaitFor(() => task.TaskState == TaskState.tsStopped);
+            Assert.True(Indexed(task) < 2000);
+        }
+
         [Fact]
         public void SearchBufferCarriesItsPlacesMaskAndDateRanges()
         {

@@ -86,6 +86,7 @@ namespace Security.Tests
                 config.MainFormSize = new System.Drawing.Size(812, 533);
                 config.DeletedItemColor = System.Drawing.Color.Teal;
                 config.HexViewerVisible = true;
+                config.NEMXSettings.RawMode = true;
                 config.AddRecentCase("/cases/one.emx");
                 config.AddRecentCase("/cases/two.emx");
                 config.Save();
@@ -94,6 +95,7 @@ namespace Security.Tests
                 Assert.Equal(new System.Drawing.Size(812, 533), next.MainFormSize);
                 Assert.Equal(System.Drawing.Color.Teal.ToArgb(), next.DeletedItemColor.ToArgb());
                 Assert.True(next.HexViewerVisible);
+                Assert.True(next.NEMXSettings.RawMode);
                 Assert.Equal(new[] { "/cases/two.emx", "/cases/one.emx" }, next.RecentCases);
                 Assert.Equal(config.SelectedCodePages, next.SelectedCodePages);
             }
@@ -119,27 +121,28 @@ namespace Security.Tests
                     arrived.Set();
                 };
                 CommanderControlLib.Common.ExplorerManager.PipeProcessArguments += onArguments;
+                Process second = null;
                 try
                 {
-                    // As Program.Main does when another copy runs.
-                    Type pipe = typeof(MainForm).Assembly.GetType("P2CGui.NamedPipeAPI");
-                    int handle = 0;
-                    for (int i = 0; i < 50 && handle == 0; i++)
-                    {
-                        handle = (int)pipe.GetMethod("Connect").Invoke(null, new object[] { "emx_runned_instance_pipe_server" });
-                        if (handle == 0)
-                            Thread.Sleep(100);
-                    }
-                    Assert.NotEqual(0, handle);
-                    pipe.GetMethod("WriteText").Invoke(null, new object[] { handle, "P2CGui.exe /case \"c:\\cases\\one.emx\"" });
-                    pipe.GetMethod("Close").Invoke(null, new object[] { handle });
+                    // This copy runs as Program.Main leaves it: it holds the single-instance test. A
+                    // second start of the program then finds it and ends once it has handed over its
+                    // command line.
+                    Assert.True((bool)typeof(MainForm).Assembly.GetType("P2CGui.Program")
+                        .GetMethod("TestSingleAppInstance", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+                    ProcessStartInfo start = new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName,
+                        "\"" + typeof(MainForm).Assembly.Location + "\" /case=/cases/one.cemx");
+                    start.UseShellExecute = false;
+                    second = Process.Start(start);
 
-                    Assert.True(arrived.WaitOne(10000));
-                    Assert.Equal("P2CGui.exe /case \"c:\\cases\\one.emx\"", received);
+                    Assert.True(arrived.WaitOne(20000));
+                    Assert.EndsWith("P2CGui.exe /case=/cases/one.cemx", received);
+                    Assert.True(second.WaitForExit(10000));
                 }
                 finally
                 {
                     CommanderControlLib.Common.ExplorerManager.PipeProcessArguments -= onArguments;
+                    if (second != null && !second.HasExited)
+                        second.Kill();
                 }
             });
         }

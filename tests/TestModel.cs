@@ -44,6 +44,7 @@ namespace Security.Tests
                     config.Values["TempFolder"] = Path.GetTempPath();
                     config.Values["SearchMaxHitResults"] = ulong.MaxValue;
                     config.Values["DateTimeFormat"] = "yyyy-MM-dd HH:mm";
+                    config.Values["LogOptions"] = new Fake<ILogOptions>().Object;
                     Model.MainModel.ProcessException += delegate(Exception ex) { lock (Errors) Errors.Add(ex); };
                     Model.MainModel.Init(config.Object, new BlankImages(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins"),
                         "Security.Tests", P2CDatabase.DataProviderManager.Self, null, null, null);
