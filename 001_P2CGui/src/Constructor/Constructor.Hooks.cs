@@ -24,6 +24,7 @@ namespace P2CGui.Constructor
 			Common.ExplorerManager.AddNewEvidence += new CommanderControlLib.AddNewEvidenceDelegate(ExplorerManager_AddNewEvidence);
 			Common.Model.ActiveCaseChanged += new CaseDelegate(Model_ActiveCaseChanged);
 			Common.ExplorerManager.PipeProcessArguments += new CommanderControlLib.ProcessPipeArgumentsDelegate(ExplorerManager_PipeProcessArguments);
+			Common.Config.LogOptions.LogOptionsChanged += new LogOptionsChangedDelegate(LogOptions_LogOptionsChanged);
 			foreach (IEventProcessor processor in eventProcessors)
 			{
 				processor.Hook();
@@ -42,6 +43,7 @@ namespace P2CGui.Constructor
 			Common.ExplorerManager.AddNewEvidence -= new CommanderControlLib.AddNewEvidenceDelegate(ExplorerManager_AddNewEvidence);
 			Common.Model.ActiveCaseChanged -= new CaseDelegate(Model_ActiveCaseChanged);
 			Common.ExplorerManager.PipeProcessArguments -= new CommanderControlLib.ProcessPipeArgumentsDelegate(ExplorerManager_PipeProcessArguments);
+			Common.Config.LogOptions.LogOptionsChanged -= new LogOptionsChangedDelegate(LogOptions_LogOptionsChanged);
 			foreach (IEventProcessor processor in eventProcessors)
 			{
 				processor.Unhook();
@@ -125,7 +127,8 @@ namespace P2CGui.Constructor
 		}
 
 		/// <summary>
-		/// Gives the trees and the task list the nodes of the case that is active now; with no case they are emptied.
+		/// Gives the trees and the task list the nodes of the case that is active now, and the title its file name; with
+		/// no case they are emptied, and the properties too.
 		/// </summary>
 		private void Inv_Model_ActiveCaseChanged(Case _case)
 		{
@@ -140,7 +143,9 @@ namespace P2CGui.Constructor
 				{
 					treeViewExplorer.TreeView.Nodes.Clear();
 					treeViewHashes.TreeView.Nodes.Clear();
+					((INodeProcessor)dockViewEventProcessor).OnNodeSelected(null);
 				}
+				parentForm.Text = CommanderControlLib.Common.GetApplicationTitle() + (_case != null ? " - " + System.IO.Path.GetFileName(_case.Path) : "");
 				treeViewTypes.ActiveCaseChanged(_case);
 				treeViewBookmarks.ActiveCaseChanged(_case);
 				taskList.ActiveCaseChanged(_case);
@@ -152,7 +157,8 @@ namespace P2CGui.Constructor
 		}
 
 		/// <summary>
-		/// Restores the viewer buttons as they were when the program last closed.
+		/// Restores the viewer buttons as they were when the program last closed, and shows the
+		/// logging state on its button.
 		/// </summary>
 		private void InitFinished()
 		{
@@ -160,6 +166,7 @@ namespace P2CGui.Constructor
 			toolStripButtonText.Checked = Common.Config.TextViewerVisible;
 			toolStripButtonHex.Checked = Common.Config.HexViewerVisible;
 			toolStripButtonFileViewer.Checked = Common.Config.FileViewerVisible;
+			Inv_LogOptions_LogOptionsChanged();
 		}
 
 		/// <summary>

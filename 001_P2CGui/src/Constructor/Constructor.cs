@@ -435,8 +435,8 @@ namespace P2CGui.Constructor
         {
             try
             {
-                // Tag must already hold a bool, set by Inv_LogOptions_LogOptionsChanged. A null
-                // Tag makes this cast throw, and the toggle is then reported as an exception.
+                // Tag holds a bool, set by Inv_LogOptions_LogOptionsChanged at the start and on
+                // every change of the log options.
                 bool logging = (bool)toolStripButtonEnableLogging.Tag;
                 logging = !logging;
 
@@ -659,8 +659,9 @@ namespace P2CGui.Constructor
                             chageCaseDel = delegate(Case newCase)
                             {
                                 // The folder is remembered even when newCase is null, unlike the
-                                // open paths, which only store it for a non-null case.
-                                Common.Config.CasesFolder = wizard.SelectedPath;
+                                // open paths, which only store it for a non-null case. After Finish
+                                // the wizard's path is the new case's file.
+                                Common.Config.CasesFolder = Path.GetDirectoryName(wizard.SelectedPath);
                                 if (del != null)
                                 {
                                     del(newCase);
