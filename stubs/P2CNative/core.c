@@ -286,7 +286,8 @@ static struct timespec ft2ts(int64_t ft)
     return t;
 }
 
-/* Sets access and modification times; the ReadOnly attribute (1) drops the write bits. */
+/* Sets access and modification times; the ReadOnly attribute (1) drops a file's write bits (a
+ * folder's, as on Windows, stays writable). */
 EXPORT void *SetFileInfo(const wch *path, int64_t created, int64_t accessed, int64_t written, int64_t changed, uint32_t attr)
 {
     (void)created; (void)changed;
@@ -294,19 +295,22 @@ EXPORT void *SetFileInfo(const wch *path, int64_t created, int64_t accessed, int
     struct timespec t[2] = { ft2ts(accessed), ft2ts(written) };
     struct stat st;
     void *r = utimensat(AT_FDCWD, p, t, 0) ? errno_err() : NULL;
-    if (!r && (attr & 1) && !stat(p, &st))
+    if (!r && (attr & 1) && !stat(p, &st) && !S_ISDIR(st.st_mode))
         chmod(p, st.st_mode & ~0222);
     free(p);
     return r;
 }
 
+/* Makes the file ready (created empty, or the existing one) and gives no handle: Mono's FileStream
+ * takes no descriptor it did not open itself, so NativeUtils opens the file by its path. */
 EXPORT void *GetWritableHandleCall(const wch *path, int32_t openExisting, intptr_t *handle)
 {
     char *p = u8(path);
     int fd = open(p, openExisting ? O_RDWR : O_RDWR | O_CREAT | O_TRUNC, 0644);
     free(p);
     if (fd < 0) return errno_err();
-    *handle = fd;
+    close(fd);
+    *handle = 0;
     return NULL;
 }
 EXPORT void *CloseHandleCall(const wch *path, const wch *source) { (void)path; (void)source; return NULL; }

@@ -1,7 +1,9 @@
 /* Stand-in for P2CNative.dll: the session observer, the session manager and the find, index and
  * detect sessions (SessionObserver.cs, Sessions/SessionManager.cs, FindProcessor.cs,
  * IndexProcessor.cs, DetectProcessor.cs). A session runs on its own thread over this machine's
- * files and sends progress packets in the layouts SearchHelper, IndexTask and DetectSession read. */
+ * files and sends progress packets in the layouts SearchHelper, IndexTask and DetectSession read.
+ * The data acquisition session (DataAcquisitionSession.cs) copies folders and files out in the
+ * markers DataAcquisitionHelper reads. */
 #define _GNU_SOURCE
 #include <fcntl.h>
 #include <fnmatch.h>
@@ -405,6 +407,19 @@ static void sess_free(Sess *s)
     free(s);
 }
 
+/* Takes the session off the list, tells the observer it finished, and frees it. */
+static void sess_end(Sess *s)
+{
+    pthread_mutex_lock(&mx);
+    Sess **e = &sessions;
+    while (*e != s) e = &(*e)->next;
+    *e = s->next;
+    pthread_mutex_unlock(&mx);
+    if (s->o->alive && s->o->finished) s->o->finished(s->stop ? sfsStopped : sfsSuccess, NULL, 0);
+    obs_release(s->o);
+    sess_free(s);
+}
+
 static void *run(void *arg)
 {
     Sess *s = arg;
@@ -438,14 +453,7 @@ static void *run(void *arg)
     }
     if (s->kind >= DETECT) detect(s);
     free(b.p);
-    pthread_mutex_lock(&mx);
-    Sess **e = &sessions;
-    while (*e != s) e = &(*e)->next;
-    *e = s->next;
-    pthread_mutex_unlock(&mx);
-    if (s->o->alive && s->o->finished) s->o->finished(s->stop ? sfsStopped : sfsSuccess, NULL, 0);
-    obs_release(s->o);
-    sess_free(s);
+    sess_end(s);
     return NULL;
 }
 
@@ -467,7 +475,8 @@ static Sess *sess_new(int kind, const wch *id, Obs *o, VDI **items, int n)
     return s;
 }
 
-static void *sess_start(Sess *s)
+/* Lists the session and runs fn(arg) on a thread of its own. */
+static void *sess_spawn(Sess *s, void *(*fn)(void *), void *arg)
 {
     pthread_t t;
     pthread_attr_t a;
@@ -478,9 +487,14 @@ static void *sess_start(Sess *s)
     pthread_mutex_unlock(&mx);
     pthread_attr_init(&a);
     pthread_attr_setdetachstate(&a, PTHREAD_CREATE_DETACHED);
-    pthread_create(&t, &a, run, s);
+    pthread_create(&t, &a, fn, arg);
     pthread_attr_destroy(&a);
     return NULL;
+}
+
+static void *sess_start(Sess *s)
+{
+    return sess_spawn(s, run, s);
 }
 
 /* Root URL and path: the parent's sent by the caller joined with the root's own name (find), or
@@ -533,13 +547,128 @@ EXPORT void *StartDetectSession_DetectProcessor2(void *self, Obs *o, const wch *
     return sess_start(sess_new(DETECT2, id, o, items, count));
 }
 
-/* Copying evidence out and converting documents to text are not rebuilt. */
+/* ---------- data acquisition: DataAcquisitionHelper's markers (AcquisitionMarker) ---------- */
+enum { acBeginFolder, acBeginStreamAcquiring, acAddStreamBlock, acEndStreamAcquiring, acEndFolder };
+typedef struct { Sess *s; int recursive, n; char *base, *url, **items; } Acq;
+
+/* Creation (0 where the file system keeps none), last access, last modification, change. */
+static void acq_dates(buf *b, const char *path, const struct stat *st)
+{
+    b_i64(b, btime(path)); b_i64(b, filetime(st->st_atim)); b_i64(b, filetime(st->st_mtim)); b_i64(b, filetime(st->st_ctim));
+}
+
+/* Begin stream (name, URL, size), its blocks one packet each, end stream with the dates. */
+static void acq_file(Acq *a, const char *path, const char *url, const char *name, const struct stat *st)
+{
+    unsigned char blk[65536];
+    buf b = { 0 };
+    ssize_t k = 0;
+    int fd = open(path, O_RDONLY);
+    if (fd < 0) return;
+    b_i8(&b, acBeginStreamAcquiring); b_wstr(&b, name); b_wstr(&b, url); b_i64(&b, st->st_size);
+    emit(a->s, &b);
+    while (!halt(a->s) && (k = read(fd, blk, sizeof blk)) > 0) {
+        b_i8(&b, acAddStreamBlock); b_i32(&b, (int32_t)k); b_put(&b, blk, k);
+        emit(a->s, &b);
+    }
+    close(fd);
+    if (!a->s->stop) {
+        b_i8(&b, acEndStreamAcquiring); acq_dates(&b, path, st);
+        emit(a->s, &b);
+    }
+    free(b.p);
+}
+
+/* A folder with its files, and its sub-folders when recursive; its dates are taken before it is read. */
+static void acq_item(Acq *a, const char *path, const char *url, const char *name, int top)
+{
+    struct stat st;
+    char **l;
+    if (halt(a->s) || lstat(path, &st)) return;
+    if (S_ISREG(st.st_mode)) acq_file(a, path, url, name, &st);
+    if (!S_ISDIR(st.st_mode) || (!top && !a->recursive)) return;
+    buf b = { 0 };
+    b_i8(&b, acBeginFolder); b_wstr(&b, name); b_wstr(&b, url);
+    emit(a->s, &b);
+    int n = ls_dir(path, &l, 0);
+    for (int i = 0; i < n; i++) {
+        char *p = cat(path, l[i]), *u = cat(url, l[i]);
+        acq_item(a, p, u, l[i], 0);
+        free(p); free(u);
+    }
+    if (n >= 0) free_names(l, n);
+    if (!a->s->stop) {
+        b_i8(&b, acEndFolder); acq_dates(&b, path, &st);
+        emit(a->s, &b);
+    }
+    free(b.p);
+}
+
+static void acq_free(Acq *a)
+{
+    for (int i = 0; i < a->n; i++) free(a->items[i]);
+    free(a->items); free(a->base); free(a->url); free(a);
+}
+
+/* The items of the evidence path's folder, or that folder itself when none are named. */
+static void *acq_run(void *arg)
+{
+    Acq *a = arg;
+    Sess *s = a->s;
+    if (s->o->alive && s->o->started) s->o->started();
+    const char *name = strrchr(a->base, '/') ? strrchr(a->base, '/') + 1 : a->base;
+    if (!a->n) acq_item(a, a->base, *a->url ? a->url : name, name, 1);
+    for (int i = 0; i < a->n; i++) {
+        char *p = cat(a->base, a->items[i]), *u = *a->url ? cat(a->url, a->items[i]) : strdup(a->items[i]);
+        acq_item(a, p, u, a->items[i], 1);
+        free(p); free(u);
+    }
+    acq_free(a);
+    sess_end(s);
+    return NULL;
+}
+
+/* DataAcquisitionHelper.GetStartBuffer: recursive flag, evidence path, parent URL and path, the
+ * item names. The evidence path is the parent folder's path inside the storage; the callers send
+ * an address (emx://...) instead when the parent is the storage itself or the evidence above it,
+ * and that stands for the storage's own folder. */
+static Acq *acq_new(Sess *s, const unsigned char *p, size_t n)
+{
+    rd r = { p, n, 0, 1 };
+    Acq *a = calloc(1, sizeof *a);
+    a->s = s;
+    a->recursive = r_u8(&r);
+    char *ev = r_wstr(&r);
+    a->url = r_wstr(&r);
+    free(r_wstr(&r));
+    int cnt = r_i32(&r);
+    a->items = calloc(cnt > 0 && r.ok ? cnt : 1, sizeof(char *));
+    for (int i = 0; i < cnt && r.ok; i++) a->items[a->n++] = r_wstr(&r);
+    a->base = s->n && (!*ev || strstr(ev, "://")) ? strdup(s->roots[0].path) : s->n ? cat(s->roots[0].path, ev) : NULL;
+    free(ev);
+    if (!r.ok || cnt < 0 || !a->base) {
+        acq_free(a);
+        return NULL;
+    }
+    size_t k = strlen(a->url);
+    while (k && a->url[k - 1] == '/') a->url[--k] = 0;
+    return a;
+}
+
 EXPORT void *DataAcquisition_IndexProcessor(void *self, void *ctx, const wch *id, const wch *desc, VDI *storage,
     const void *opts, int32_t size, Obs *o)
 {
-    (void)self; (void)ctx; (void)id; (void)desc; (void)storage; (void)opts; (void)size; (void)o;
-    return NOT_SUPPORTED();
+    (void)self; (void)ctx; (void)desc;
+    Sess *s = sess_new(INDEX, id, o, &storage, 1);
+    Acq *a = opts ? acq_new(s, opts, size) : NULL;
+    if (!a) {
+        sess_free(s);
+        return nerr(neWrongParams, "Wrong acquisition parameters");
+    }
+    return sess_spawn(s, acq_run, a);
 }
+
+/* Converting documents to text is not rebuilt. */
 
 EXPORT void *find_processor_GetConvertedText(void *self, VDI *storage, const wch *url, void **result)
 {

@@ -54,8 +54,8 @@ namespace LanneTra.Utils
         }
 
         /// <summary>
-        /// Returns null when the native side reports success but yields no handle; callers must
-        /// check for null.
+        /// When the native side reports success but yields no handle (Mono's FileStream takes only
+        /// handles Mono opened), the file it made ready is opened here.
         /// </summary>
         public static SafeFileHandle GetWritableHandle(string path, bool openExisting)
         {
@@ -66,7 +66,10 @@ namespace LanneTra.Utils
                 // ownsHandle is true, so disposing the SafeFileHandle closes the native handle.
                 return new SafeFileHandle(handle, true);
             }
-            return null;
+            // Not finalized, so the handle stays open for the caller's FileStream.
+            FileStream stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.Read);
+            GC.SuppressFinalize(stream);
+            return stream.SafeFileHandle;
         }
     }
 }
