@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using CommanderControlLib.EventProcessors;
 using CommanderControlLib.Forms;
@@ -18,8 +19,9 @@ using UI = CommanderControlLib.Common;
 namespace Security.Tests
 {
     /// <summary>
-    /// Exporting: the export wizard's pages and the checks that keep it on its first page, and the
-    /// export of a file of a folder evidence through the explorer's export event.
+    /// Exporting: the export wizard's pages and the checks that keep it on its first page; the
+    /// export of a file, of a selection and of the checked evidence through the explorer's export
+    /// event, and the acquiring of the evidence source, each copied by the engine to a folder.
     /// </summary>
     public class CommanderExportTests : IClassFixture<LanneTraStorageNodesTests.Evidence>
     {
@@ -106,31 +108,28 @@ namespace Security.Tests
             }
         }
 
-        [Fact]
-        public void ExportingAFileOfAFolderEvidenceQueuesItsCopyToTheChosenFolder()
+        /// <summary>
+        /// Runs the export the explorer is asked for, answering the folder dialog it opens: OK with
+        /// no folder first, which must keep the dialog open, then OK with the folder given.
+        /// </summary>
+        private static void Export(INode parent, INodeCollection nodes, string folder)
         {
-            string folder = Path.Combine(evidence.Folder, "exported");
             Directory.CreateDirectory(folder);
-            INode file = source.Nodes[1];
-            Assert.Equal("a.txt", file.Name);
-
             using (Form main = new Form())
             using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer())
             {
                 ExportEventProcessor processor = new ExportEventProcessor(main, new DockPanel());
                 processor.Hook();
-                bool asked = false;
-                // The user picks the folder in the dialog the export opens and presses OK.
+                int clicks = 0;
                 answer.Interval = 100;
                 answer.Tick += delegate
                 {
                     foreach (Form form in Application.OpenForms)
                     {
                         RecursiveForm dialog = form as RecursiveForm;
-                        if (dialog != null && dialog.Visible && !asked)
+                        if (dialog != null && dialog.Visible)
                         {
-                            asked = true;
-                            dialog.SelectedPath = folder;
+                            dialog.SelectedPath = clicks++ == 0 ? "" : folder;
                             ((Button)dialog.AcceptButton).PerformClick();
                             return;
                         }
@@ -139,34 +138,94 @@ namespace Security.Tests
                 answer.Start();
                 try
                 {
-                    UI.ExplorerManager.OnExportData(file);
+                    UI.ExplorerManager.OnExportData(parent, nodes);
                 }
                 finally
                 {
                     answer.Stop();
                     processor.Unhook();
                 }
-                Assert.True(asked);
+                Assert.Equal(2, clicks);
             }
+        }
 
-            // The copy itself is a stream acquiring task; the stand-in engine's writable handle is a
-            // plain descriptor Mono's FileStream does not take, so only the queued task is checked.
-            List<ITask> tasks = new List<ITask>();
-            // Lists are read in the order a task moves through them, so it is seen at least once.
-            TaskCollectionWithFilterDelegate collect = delegate(IEnumerable<ITask> found, ITaskFilter filter)
+        /// <summary>
+        /// Waits until the pool has finished the task writing to the folder given.
+        /// </summary>
+        private static void WaitForTask(string destination)
+        {
+            bool done = false;
+            TaskCollectionWithFilterDelegate find = delegate(IEnumerable<ITask> found, ITaskFilter filter)
             {
                 foreach (ITask t in found)
-                    if (!tasks.Contains(t))
-                        tasks.Add(t);
+                    done |= t.Info.Destination == destination;
             };
-            TaskPool pool = LanneTra.Model.Model.MainModel.TaskPool;
-            pool.QueuedTasksInterlockedAccess(collect, null);
-            pool.RunningTasksInterlockedAccess(collect, null);
-            pool.CompletedTasksInterlockedAccess(collect, null);
-            ITask task = Assert.Single(tasks.FindAll(t => t.Info.Source == file.URL));
-            Assert.IsType<StreamAcquiringTask>(task);
-            Assert.Equal(Path.Combine(folder, "a.txt"), task.Info.Destination);
+            for (int i = 0; i < 200 && !done; i++)
+            {
+                Thread.Sleep(50);
+                LanneTra.Model.Model.MainModel.TaskPool.CompletedTasksInterlockedAccess(find, null);
+            }
+            Assert.True(done);
+        }
+
+        [Fact]
+        public void ExportingAFileOfAFolderEvidenceCopiesItToTheChosenFolder()
+        {
+            string folder = Path.Combine(evidence.Folder, "exported");
+            INode file = source.Nodes[1];
+            Assert.Equal("a.txt", file.Name);
+            Export(file, new INodeCollection(file), folder);
             Assert.Equal(folder, UI.Config.AcquiringFolder);
+            WaitForTask(Path.Combine(folder, "a.txt"));
+            Assert.Equal("a", File.ReadAllText(Path.Combine(folder, "a.txt")));
+        }
+
+        [Fact]
+        public void ExportingAFolderAndAFileOfTheEvidenceRootCopiesThemAlone()
+        {
+            string folder = Path.Combine(evidence.Folder, "selection");
+            Export(null, new INodeCollection(new[] { source.Nodes[0], source.Nodes[1] }), folder);
+            WaitForTask(folder);
+            string[] files = Array.ConvertAll(Directory.GetFiles(folder), Path.GetFileName);
+            Array.Sort(files);
+            Assert.Equal(new[] { "a.txt", "a.txt.MD5" }, files);
+            Assert.Equal("d", File.ReadAllText(Path.Combine(folder, "b-folder", "d.txt")));
+        }
+
+        [Fact]
+        public void ExportCheckedCopiesTheCheckedEvidenceWithItsNamesAndBytes()
+        {
+            string folder = Path.Combine(evidence.Folder, "checked");
+            evidence.MountPoint.UpdateChecks(true);
+            try
+            {
+                Export(null, null, folder);
+            }
+            finally
+            {
+                evidence.MountPoint.UpdateChecks(false);
+            }
+            WaitForTask(folder);
+            foreach (string name in new[] { "a.txt", "c.log", Path.Combine("b-folder", "d.txt") })
+                Assert.Equal(File.ReadAllText(Path.Combine(evidence.Folder, "src", name)), File.ReadAllText(Path.Combine(folder, "src", name)));
+        }
+
+        [Fact]
+        public void AcquiringTheEvidenceSourceCopiesTheWholeEvidence()
+        {
+            string folder = Path.Combine(evidence.Folder, "acquired");
+            Directory.CreateDirectory(folder);
+            using (AcquireEvidenceSourceForm form = new AcquireEvidenceSourceForm())
+            {
+                CheckedListBox list = Field<CheckedListBox>(form, typeof(AcquireEvidenceSourceForm), "listEvidences");
+                Assert.Equal("Evidence", list.GetItemText(list.Items[0]));
+                form.Show();
+                Field<TextBox>(form, typeof(AcquireEvidenceSourceForm), "textBoxPath").Text = folder;
+                ((Button)form.AcceptButton).PerformClick();
+                Assert.Equal(DialogResult.OK, form.DialogResult);
+            }
+            WaitForTask(folder);
+            Assert.Equal("d", File.ReadAllText(Path.Combine(folder, "src", "b-folder", "d.txt")));
         }
     }
 }

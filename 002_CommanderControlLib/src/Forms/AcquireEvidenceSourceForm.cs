@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using LanneTra.Nodes.Storage;
+using LanneTra.NodesLogic;
 using LanneTra.Tasks;
 using LanneTra.Tasks.Storage;
 
@@ -23,6 +24,7 @@ namespace CommanderControlLib.Forms
             Text = Common.ResourceManager.GetHeader("AcquireEvidenceSourceForm.Title");
             listEvidences.SetBounds(12, 12, 416, 160);
             listEvidences.CheckOnClick = true;
+            listEvidences.DisplayMember = "Name";
             foreach (MountPointNode mountPoint in FilterNodes(Common.Model.ActiveCase.CaseNode.Nodes))
             {
                 listEvidences.Items.Add(mountPoint, true);
@@ -34,6 +36,9 @@ namespace CommanderControlLib.Forms
             buttonBrowse.Click += new EventHandler(buttonBrowse_Click);
             Controls.AddRange(new Control[] { listEvidences, textBoxPath, buttonBrowse });
             Button buttonOK = DialogLayout.Build(this, 440, 206, true);
+            // Under Mono a dialog result set by the button closes the form before its Click can
+            // keep it open, so OK sets the result itself.
+            buttonOK.DialogResult = DialogResult.None;
             buttonOK.Click += new EventHandler(buttonOK_Click);
             Common.SetCommonFormOptions(this);
         }
@@ -71,16 +76,17 @@ namespace CommanderControlLib.Forms
         {
             if (textBoxPath.Text.Length == 0 || listEvidences.CheckedItems.Count == 0)
             {
-                DialogResult = DialogResult.None;
                 return;
             }
             List<ITask> tasks = new List<ITask>();
             foreach (MountPointNode mountPoint in listEvidences.CheckedItems)
             {
-                tasks.Add(new DataAcquisitionTask(mountPoint.URL, textBoxPath.Text, true));
+                // The evidence's storage is taken whole.
+                tasks.Add(new DataAcquisitionTask(null, new INodeCollection(mountPoint.GetStorageChild()), textBoxPath.Text, true));
             }
             Common.Config.AcquiringFolder = textBoxPath.Text;
             Common.Model.TaskPool.Add(tasks.ToArray());
+            DialogResult = DialogResult.OK;
         }
     }
 }

@@ -47,6 +47,9 @@ namespace CommanderControlLib.Forms
             checkBoxRecursive.Visible = state == RecursiveFormState.PathAndIncludeFolders;
             Controls.AddRange(new Control[] { labelPath, textBoxPath, buttonBrowse, checkBoxRecursive });
             Button buttonOK = DialogLayout.Build(this, 400, 84, true);
+            // Under Mono a dialog result set by the button closes the form before its Click can
+            // keep it open, so OK sets the result itself.
+            buttonOK.DialogResult = DialogResult.None;
             buttonOK.Click += new EventHandler(buttonOK_Click);
             Common.SetCommonFormOptions(this);
         }
@@ -61,11 +64,11 @@ namespace CommanderControlLib.Forms
         }
 
         /// <summary>
-        /// Whether the folders' contents are copied too; false when the form did not ask.
+        /// Whether the folders' contents are copied too; true when the form did not ask.
         /// </summary>
         public bool Recursive
         {
-            get { return state == RecursiveFormState.PathAndIncludeFolders && checkBoxRecursive.Checked; }
+            get { return checkBoxRecursive.Checked; }
         }
 
         private void buttonBrowse_Click(object sender, EventArgs e)
@@ -93,11 +96,11 @@ namespace CommanderControlLib.Forms
         {
             if (SelectedPath.Length == 0)
             {
-                DialogResult = DialogResult.None;
                 textBoxPath.Focus();
                 return;
             }
             Common.Config.AcquiringFolder = SelectedPath;
+            DialogResult = DialogResult.OK;
         }
     }
 }
