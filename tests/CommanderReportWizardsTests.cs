@@ -9,6 +9,7 @@ using CommanderControlLib.Wizards.NewWizard.ReportsWizard;
 using dorlafen.Interfaces.CaseDB;
 using LanneTra.Model;
 using LanneTra.Reports;
+using LanneTra.Tasks.Storage;
 using Xunit;
 
 namespace Security.Tests
@@ -38,17 +39,17 @@ namespace Security.Tests
             Directory.Delete(folder, true);
         }
 
-        private static T Field<T>(object owner, string name)
+        internal static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        private static List<BasePage> Pages(WizardBase wizard)
+        internal static List<BasePage> Pages(WizardBase wizard)
         {
             return (List<BasePage>)typeof(WizardBase).GetField("pages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard);
         }
 
-        private static void Call(WizardBase wizard, string method)
+        internal static void Call(WizardBase wizard, string method)
         {
             typeof(WizardBase).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard, null);
         }
@@ -87,14 +88,16 @@ namespace Security.Tests
         {
             using (ReportsWizard wizard = new ReportsWizard())
             {
-                Assert.Equal(new[] { typeof(GeneralOptionsPage), typeof(InvestigatorInformationPage), typeof(BookmarksPage), typeof(MailstorageEvidPage), typeof(SupplementaryFilesPage) },
+                Assert.Equal(new[] { typeof(GeneralOptionsPage), typeof(InvestigatorInformationPage), typeof(BookmarksPage), typeof(FilesystemTypesPage),
+                    typeof(FilesPropertiesPage), typeof(MailstorageEvidPage), typeof(ChatDBEvidencesPage), typeof(IEPage), typeof(RegistryPage),
+                    typeof(SortedFilesPage), typeof(OthersPage), typeof(SupplementaryFilesPage) },
                     Pages(wizard).ConvertAll(p => p.GetType()));
                 Assert.Equal(0, wizard.CurrentPage);
                 Call(wizard, "Next");
                 Assert.Equal(1, wizard.CurrentPage);
-                // The case has no bookmarks and no mail storage.
+                // The case has no bookmarks and no evidence: the sorted files page is next.
                 Call(wizard, "Next");
-                Assert.Equal(4, wizard.CurrentPage);
+                Assert.Equal(9, wizard.CurrentPage);
 
                 // The mail report asks for the mail storage page whatever the case holds.
                 wizard.ReportType = ReportTypes.HTML_Email;
@@ -102,7 +105,7 @@ namespace Security.Tests
                 Assert.Equal(0, wizard.CurrentPage);
                 Call(wizard, "Next");
                 Call(wizard, "Next");
-                Assert.Equal(3, wizard.CurrentPage);
+                Assert.Equal(5, wizard.CurrentPage);
             }
         }
 
@@ -155,6 +158,45 @@ namespace Security.Tests
                 Assert.False(wizard.IndexingOptions.IndexUnknown);
                 Assert.True(wizard.IndexingOptions.CalcMD5);
                 Assert.True(wizard.IndexingOptions.DeepEnumerate);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The HTML report of a case holding a folder evidence, set up in the reports wizard.
+    /// </summary>
+    public class CommanderReportTests : IClassFixture<LanneTraStorageNodesTests.Evidence>
+    {
+        private LanneTraStorageNodesTests.Evidence evidence;
+
+        public CommanderReportTests(LanneTraStorageNodesTests.Evidence evidence)
+        {
+            this.evidence = evidence;
+        }
+
+        [Fact]
+        public void HtmlReportOfAllTheFileSystemEvidenceListsItsFiles()
+        {
+            string output = Path.Combine(evidence.Folder, "report");
+            Directory.CreateDirectory(output);
+            using (ReportsWizard wizard = new ReportsWizard())
+            {
+                CommanderReportWizardsTests.Field<TextBox>(wizard.GeneralOptionsPage, "textBoxOutputPath").Text = output;
+                CommanderReportWizardsTests.Call(wizard, "Next");
+                CommanderReportWizardsTests.Call(wizard, "Next");
+                BasePage page = CommanderReportWizardsTests.Pages(wizard)[wizard.CurrentPage];
+                CommanderReportWizardsTests.Field<RadioButton>(Assert.IsType<FilesystemTypesPage>(page), "radioButtonIncludeAll").Checked = true;
+                CommanderReportWizardsTests.Call(wizard, "Finish");
+
+                ExtendReportTask task = new ExtendReportTask(wizard.ReportType);
+                task.Report.InvestigatorInfo = wizard.CaseInfo;
+                task.Report.NewReportSettings = wizard.ReportSettings;
+                task.Report.FilePath = wizard.OutputPath;
+                task.Report.P2cVersion = "P2C v.1.0";
+                task.Report.GenerateReport();
+                string html = File.ReadAllText(task.Report.FilePath);
+                foreach (string name in new[] { "a.txt", "c.log", "d.txt" })
+                    Assert.Contains("<td>Name</td><td>" + name + "</td>", html);
             }
         }
     }

@@ -680,7 +680,12 @@ namespace LanneTra.Reports
 					if (!File.Exists(dir + image))
 					{
 						Image img = Model.Model.MainModel.ImageKeeper.GetImage(image);
-						img.Save(dir + image);
+						// .NET saves a format it has no encoder for (icons, in-memory images) as
+						// PNG; Mono throws, so the same fallback is made here. The file is opened
+						// by Mono's own IO, which takes the path's backslashes, as GDI+ does not.
+						bool encodable = Array.Exists(ImageCodecInfo.GetImageEncoders(), codec => codec.FormatID == img.RawFormat.Guid);
+						using (FileStream file = File.Create(dir + image))
+							img.Save(file, encodable ? img.RawFormat : ImageFormat.Png);
 					}
 				}
 			}

@@ -25,7 +25,7 @@ namespace dorlafen.Interfaces.CaseDB
         [NonSerialized]
         public InvestigatorInformation InvestigatorInformation = new InvestigatorInformation();
         public string UsersPersonalInfo;
-        public SerializableList VfsDetected;
+        public SerializableList VfsDetected = new SerializableList();
         public List<String> OpenedTabs;
 
 		/// <summary>

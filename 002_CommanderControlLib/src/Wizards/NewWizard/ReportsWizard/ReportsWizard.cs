@@ -78,15 +78,19 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			Text = Common.ResourceManager.GetHeader("ReportsWizard.Title");
 
 			ReportSettings = Common.Config.ReportSettings;
-			// Pages not shown read the saved options from this wizard too.
-			foreach(BasePage page in new BasePage[] { filesystemTypesPage, filesPropertiesPage, chatDBEvidencesPage, iEPage, registryPage, sortedFilesPage, othersPage })
-				page.wizard = this;
 			AddPages(new BasePage[] 
 			{
 				generalOptionsPage,
 				investigatorInfoPage,
 				bookmarksPage,
+				filesystemTypesPage,
+				filesPropertiesPage,
 				mailstorageEvidPage,
+				chatDBEvidencesPage,
+				iEPage,
+				registryPage,
+				sortedFilesPage,
+				othersPage,
 				supplementaryFilesPage
 			});
 
