@@ -65,9 +65,7 @@ namespace CommanderControlLib.NodeControls.TreeControls
                             // even if building a child fails.
                             TreeView.BeginNodeListChange();
 
-                            // Children are cleared even when the model's nodes are not loaded yet,
-                            // leaving the folder empty until the next refill.
-                            Nodes.Clear();
+                            // The base refill has cleared the children and put back the folders.
                             if (node.NodesReaded)
                             {
                                 lock (this.node.Nodes)

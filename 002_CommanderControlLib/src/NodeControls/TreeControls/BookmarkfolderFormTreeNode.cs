@@ -59,7 +59,9 @@ namespace CommanderControlLib.NodeControls.TreeControls
                     {
                         if ((nd is BookmarkFolderNode) && (invisibleNode != nd))
                         {
-                            BookmarkFolderFormTreeNode treeNode = new BookmarkFolderFormTreeNode(nd, MainFactory.GetGuiFactory(nd));
+                            // A child folder gets a tree node of this node's own kind, so the
+                            // folders of the bookmarks pane list their bookmarks too.
+                            BookmarkFolderFormTreeNode treeNode = (BookmarkFolderFormTreeNode)Activator.CreateInstance(GetType(), nd, MainFactory.GetGuiFactory(nd));
                             this.Nodes.Add(treeNode);
                         }
                     }
@@ -101,7 +103,7 @@ namespace CommanderControlLib.NodeControls.TreeControls
                                     {
                                         if ((nd is BookmarkFolderNode) && (invisibleNode != nd))
                                         {
-                                            BookmarkFolderFormTreeNode treeNode = new BookmarkFolderFormTreeNode(nd, MainFactory.GetGuiFactory(nd));
+                                            BookmarkFolderFormTreeNode treeNode = (BookmarkFolderFormTreeNode)Activator.CreateInstance(GetType(), nd, MainFactory.GetGuiFactory(nd));
                                             this.Nodes.Add(treeNode);
                                             // Unlike first fill, refilled nodes are registered in
                                             // the tree map because the tree already exists.
