@@ -5,7 +5,7 @@ using CommanderControlLib.NodeControls.ContextMenus;
 namespace CommanderControlLib.NodeControls
 {
     /// <summary>
-    /// Bookmark folders show in the tree with the bookmark menu.
+    /// Bookmark folders show in the tree with the menu that adds and deletes folders.
     /// </summary>
     public class BookmarkFolderGuiFactory : DefaultGuiFactory
     {
@@ -16,7 +16,7 @@ namespace CommanderControlLib.NodeControls
 
         public override IContextMenu CreateContextMenu(INode node)
         {
-            return new BookmarkContextMenu(node);
+            return new BookmarkFolderContextMenu(node);
         }
     }
 }
