@@ -65,6 +65,10 @@ namespace CommanderControlLib.Controls
         {
             // "Delete all" is offered only when the tree has at least one node.
             this.menuDeleteAllBookmarks.Visible = this.treeView.Nodes.Count > 0;
+            // Over a node the node's own menu opens; under Mono this one opened too and stayed open
+            // behind it.
+            Point position = this.treeView.PointToClient(Control.MousePosition);
+            e.Cancel = this.treeView.GetNodeAt(position.X, position.Y) != null;
         }
 
         void treeView_MouseUp(object sender, MouseEventArgs e)
