@@ -63,5 +63,6 @@ int64_t filetime(struct timespec t);
 int64_t btime(const char *path);
 uint32_t attrs(const char *name, const struct stat *st);
 int detect_ext(const char *name);
+int detect_category(int32_t id);
 
 #endif

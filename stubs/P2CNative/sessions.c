@@ -274,15 +274,31 @@ static int parse_find(Sess *s, const unsigned char *p, size_t n)
     return 1;
 }
 
+/* A picture's thumbnail is its file's own bytes, which the managed side decodes as a Bitmap: an Int32 length, then
+ * the bytes (0 and none for any other type). */
+static void thumbnail(buf *b, const char *path, int type, int64_t size)
+{
+    unsigned char *d = detect_category(type) == 18 && size > 0 && size < INT32_MAX ? malloc(size) : NULL; /* Image */
+    int fd = d ? open(path, O_RDONLY) : -1;
+    int32_t n = fd >= 0 && pread(fd, d, size, 0) == size ? (int32_t)size : 0;
+    b_i32(b, n);
+    if (n) b_put(b, d, n);
+    if (fd >= 0) close(fd);
+    free(d);
+}
+
 /* ---------- index: IndexTask's marker records, one folder per packet ---------- */
 static void index_file(buf *r, const char *path, const char *url, const char *up, const char *name, const struct stat *st)
 {
     char *u = cat(url, name), *q = cat(up, name);
+    int type = detect_ext(name);
     b_wstr(r, name); b_wstr(r, "NFS/File"); b_wstr(r, u); b_wstr(r, q);
     b_i64(r, st->st_size);
     b_i64(r, btime(path)); b_i64(r, filetime(st->st_atim)); b_i64(r, filetime(st->st_mtim));
     b_i32(r, attrs(name, st));
-    b_i32(r, 0); b_i32(r, 0); b_i32(r, 0); b_i32(r, 0); /* types to add, MD5, SHA-1, thumbnail */
+    b_i32(r, 1); b_i8(r, detect_category(type)); /* types to add: the file's category */
+    b_i32(r, 0); b_i32(r, 0); /* MD5, SHA-1 */
+    thumbnail(r, path, type, st->st_size);
     b_i8(r, 1);
     free(u);
     free(q);
@@ -360,10 +376,12 @@ static void detect_item(buf *b, const char *path, const char *name, int *count)
 {
     struct stat st;
     if (stat(path, &st) || !S_ISREG(st.st_mode)) return;
+    int type = detect_ext(name);
     b_wstr(b, name);
     b_i32(b, 1);
-    b_i32(b, detect_ext(name));
-    b_i16(b, 0);
+    b_i32(b, type);
+    b_i16(b, detect_category(type) == 18); /* thumbnail type: a picture's follows */
+    if (detect_category(type) == 18) thumbnail(b, path, type, st.st_size);
     b_i64(b, st.st_size);
     ++*count;
 }

@@ -672,6 +672,10 @@ static const struct { const char *desc, *icon, *exts; } types[] = {
     { "Database", "database", "db sqlite mdb accdb" },
 };
 #define NTYPES (int)(sizeof types / sizeof *types)
+/* A text document answers the id the text viewer names for plain text (TextViewerControl.cs, pureASCIItype);
+ * every other type answers its place in the table. */
+#define TEXT_ID 90000000
+static int type_at(int32_t id) { return id == TEXT_ID ? 1 : id; }
 
 int detect_ext(const char *name)
 {
@@ -679,12 +683,21 @@ int detect_ext(const char *name)
     size_t n = dot ? strlen(++dot) : 0;
     for (int i = 1; n && i < NTYPES; i++)
         for (const char *e = types[i].exts; *e; e += strcspn(e, " "), e += *e == ' ')
-            if (strcspn(e, " ") == n && !strncasecmp(e, dot, n)) return i;
+            if (strcspn(e, " ") == n && !strncasecmp(e, dot, n)) return i == 1 ? TEXT_ID : i;
     return 0;
 }
 
-EXPORT const char *GetDetectDescriptionById(int32_t id) { return id >= 0 && id < NTYPES ? types[id].desc : NULL; }
-EXPORT const char *GetIconNameById(int32_t id) { return id >= 0 && id < NTYPES ? types[id].icon : NULL; }
+/* The category (P2CTypes.DetectCategoryType) the index sorts a type into: Text, Html, Xml, Document (RTF, PDF,
+ * Word, presentation), Spreadsheet, Image, Archive, Mail, DiskImages, Binary, Video (sound too), Database. */
+int detect_category(int32_t id)
+{
+    static const unsigned char cat[] = { 0, 20, 7, 9, 6, 6, 6, 10, 6, 18, 15, 19, 4, 2, 21, 21, 3 };
+    id = type_at(id);
+    return id >= 0 && id < NTYPES ? cat[id] : 0;
+}
+
+EXPORT const char *GetDetectDescriptionById(int32_t id) { id = type_at(id); return id >= 0 && id < NTYPES ? types[id].desc : NULL; }
+EXPORT const char *GetIconNameById(int32_t id) { id = type_at(id); return id >= 0 && id < NTYPES ? types[id].icon : NULL; }
 
 /* Its 32-bit pointer layout cannot hold here: an empty table lets every extension pass. */
 EXPORT void *GetExtensionsDatabase(alloc_fn a) { (void)a; return NULL; }
