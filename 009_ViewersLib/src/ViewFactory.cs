@@ -37,8 +37,9 @@ namespace ViewersLib
 		}
 
 		/// <summary>
-		/// Returns the viewer for a detected type id. Only the text ids the text viewer knows
-		/// (ASCII, local ASCII, UTF-7/8/16/32 and XML in UTF-16LE) have a known viewer; any other id gives None.
+		/// Returns the viewer for a detected type id: the text ids the text viewer knows (ASCII, local
+		/// ASCII, UTF-7/8/16/32 and XML in UTF-16LE) give the text viewer; RTF (4) and pictures (9),
+		/// which the project names no id for, take the engine stand-in's ids. Any other id gives None.
 		/// </summary>
 		public static ViewerType GetDetectedViewerType(int detectedType)
 		{
@@ -54,6 +55,10 @@ namespace ViewersLib
 				case 90000010:
 				case 1458:
 					return ViewerType.Txt;
+				case 4:
+					return ViewerType.Rtf;
+				case 9:
+					return ViewerType.Image;
 				default:
 					return ViewerType.None;
 			}
