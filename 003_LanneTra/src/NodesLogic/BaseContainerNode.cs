@@ -303,6 +303,14 @@ namespace LanneTra.NodesLogic
 
         public abstract string Name { get; }
 
+        /// <summary>
+        /// The name, as the thumbnails and the messages that name a node show it.
+        /// </summary>
+        public override string ToString()
+        {
+            return Name;
+        }
+
         public abstract string IconName { get; }
 
         public abstract PropertyBag PropertyBag { get; }

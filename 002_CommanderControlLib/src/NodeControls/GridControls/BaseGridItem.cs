@@ -39,6 +39,15 @@ namespace CommanderControlLib.NodeControls.GridControls
             FillData();
             columnsGenerator.AddToMap(this);
             node.CheckChange += new CheckChangedDelegate(node_CheckChange);
+            // A node already detected gets its thumbnail now, since its Detected event will not
+            // fire again for this row.
+            IDetectingNode detectingNode = node as IDetectingNode;
+            if (detectingNode != null)
+            {
+                detectingNode.Detected += new DetectedDelegate(node_Detected);
+                if (detectingNode.IsDetected)
+                    node_Detected(detectingNode);
+            }
         }
 
         /// <summary>
@@ -77,6 +86,19 @@ namespace CommanderControlLib.NodeControls.GridControls
             BoundGridControl grid = columnsGenerator.Grid;
             if (grid != null && grid.IsHandleCreated)
                 grid.BeginInvoke(new MethodInvoker(grid.Invalidate));
+        }
+
+        /// <summary>
+        /// Detection fills the type cell, and a detected thumbnail goes to the thumbnails pane, as
+        /// for an item of a list; the grid shows the new cells when the detection finishes.
+        /// </summary>
+        private void node_Detected(IDetectingNode detectingNode)
+        {
+            BaseGridColumnsGenerator generator = columnsGenerator as BaseGridColumnsGenerator;
+            if (generator != null && generator.DataColumnType != null)
+                row[generator.DataColumnType] = new DataValue(this, string.Join(", ", detectingNode.StrTypes));
+            if (detectingNode.Thumbnail != null)
+                Common.ExplorerManager.OnAddThumbnail(detectingNode);
         }
 
         #region Grid events
@@ -179,6 +201,9 @@ namespace CommanderControlLib.NodeControls.GridControls
         {
             if (node != null)
                 node.CheckChange -= new CheckChangedDelegate(node_CheckChange);
+            IDetectingNode detectingNode = node as IDetectingNode;
+            if (detectingNode != null)
+                detectingNode.Detected -= new DetectedDelegate(node_Detected);
         }
 
         #region Properties
