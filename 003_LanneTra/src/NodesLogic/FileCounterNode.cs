@@ -9,7 +9,7 @@ using LanneTra.PluginContexts;
 
 namespace LanneTra.NodesLogic
 {
-    public class FileCounterNode : StorageFolderNode, ICounterContainer
+    public class FileCounterNode : StorageFolderNode, ICounterContainer, ICounterManager
     {
         public FileCounterNode(INode parent, StorageWrapper storage)
             : base(parent, storage)
