@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Text;
+using System.Threading;
 using dorlafen.Interfaces.CaseDB;
 using P2CDatabase;
 using Xunit;
@@ -74,6 +75,43 @@ namespace Security.Tests
                 hash.LastModified = DateTime.Now.ToString();
                 provider.AddAttachedHash(hash);
                 Assert.Equal(hash.Guid, provider.GetAttachedHashes()[0].Guid);
+            }
+        }
+
+        [Fact]
+        public void CaseLogWrittenFromSeveralThreadsAtOnceKeepsEveryRecord()
+        {
+            using (IDataProvider provider = CreateCase())
+            {
+                Exception error = null;
+                Thread[] threads = new Thread[4];
+                for (int i = 0; i < threads.Length; i++)
+                {
+                    threads[i] = new Thread(delegate()
+                    {
+                        try
+                        {
+                            for (int n = 0; n < 200; n++)
+                            {
+                                provider.AddLogRecord(DateTime.Now, "Common", new byte[] { 1, 2 });
+                                provider.GetMountPoints();
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            error = ex;
+                        }
+                    });
+                    threads[i].Start();
+                }
+                foreach (Thread thread in threads)
+                {
+                    thread.Join();
+                }
+                Assert.Null(error);
+                int count = 0;
+                provider.GetLogs(delegate(object o) { count++; });
+                Assert.Equal(800, count);
             }
         }
 

@@ -17,7 +17,8 @@ namespace P2CDatabase
 {
     /// <summary>
     /// Owns one open connection to the embedded database file; every helper runs on that single
-    /// connection, so Dispose must follow all use.
+    /// connection, so Dispose must follow all use. The helpers take turns on it, because the case
+    /// log is written to it from any thread.
     /// </summary>
     public class BaseProvider : IDisposable
     {
@@ -110,6 +111,7 @@ namespace P2CDatabase
 
         protected void ExecuteReader(string commandText, DBReaderDelegate readerDelegate)
         {
+            lock (connection)
             using (FbCommand cmd = connection.CreateCommand())
             {
                 cmd.CommandText = commandText;
@@ -123,6 +125,7 @@ namespace P2CDatabase
         protected void ExecuteReader(string procName, FbCommandDelegate commandPrepare,
                                             DBReaderDelegate readerDelegate)
         {
+            lock (connection)
             using (FbCommand cmd = connection.CreateCommand())
             {
                 cmd.CommandText = procName;
@@ -142,6 +145,7 @@ namespace P2CDatabase
         {
             object ret = null;
 
+            lock (connection)
             using (FbCommand cmd = connection.CreateCommand())
             {
                 cmd.CommandText = commandText;
@@ -162,6 +166,7 @@ namespace P2CDatabase
             {
                 object ret = null;
 
+                lock (connection)
                 using (FbCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = procName;
@@ -201,6 +206,7 @@ namespace P2CDatabase
             {
                 int ret = 0;
 
+                lock (connection)
                 using (FbCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = procName;
@@ -235,6 +241,7 @@ namespace P2CDatabase
         {
             try
             {
+                lock (connection)
                 using (FbCommand cmd = connection.CreateCommand())
                 {
                     cmd.CommandText = commandText;
@@ -256,6 +263,7 @@ namespace P2CDatabase
         {
             try
             {
+                lock (connection)
                 using (FbCommand cmd = connection.CreateCommand())
                 {
                     cmd.Transaction = transaction;
@@ -294,6 +302,7 @@ namespace P2CDatabase
 
                 using (TextReader script = new StreamReader(scriptStream, Encoding.ASCII))
                 {
+                    lock (connection)
                     using (FbCommand cmd = connection.CreateCommand())
                     {
                         cmd.Transaction = transaction;
@@ -354,6 +363,7 @@ namespace P2CDatabase
                 using (TextReader script = new StreamReader(scriptStream, Encoding.ASCII))
                 {
                     string commandText = script.ReadToEnd();
+                    lock (connection)
                     using (FbCommand cmd = connection.CreateCommand())
                     {
                         cmd.CommandText = commandText;
