@@ -171,8 +171,8 @@ namespace Security.Tests
                     Assert.Equal(new[] { typeof(SourcePage) }, Array.ConvertAll(pages, p => p.GetType()));
                     SourcePage page = (SourcePage)pages[0];
                     Assert.Equal(evidence.Root.Name + "; " + evidence.MountPoint.Name, Field<TextBox>(page, typeof(SourcePage), "textBoxSource").Text);
-                    // The stand-in engine offers no export plugin, so no format can be chosen.
-                    Assert.True(page.PluginListEmpty);
+                    // The stand-in engine offers its export to .eml files as a format.
+                    Assert.False(page.PluginListEmpty);
                     Assert.False(Field<Button>(wizard, typeof(BaseWizard), "buttonNext").Enabled);
 
                     CheckBox useFilters = Field<CheckBox>(page, typeof(SourcePage), "checkBoxUseFilters");

@@ -79,10 +79,8 @@ namespace Security.Tests
             {
                 SourcePage page = wizard.SourcePage;
                 Label error = Field<Label>(page, typeof(SourcePage), "labelError");
-                // The stand-in engine has no export plugin, so no format is offered.
-                Next(wizard);
-                Assert.Equal(0, wizard.CurrentPage);
-                Assert.Equal(UI.ResourceManager.GetMessage("EmailExportWizard.SourcePage.NoOutputFormat"), error.Text);
+                // The stand-in engine's one export plugin writes .eml files, the format chosen first.
+                Assert.Equal(ExportOutputFormat.EML, wizard.OutputFormat);
 
                 wizard.OutputFormat = ExportOutputFormat.PST;
                 page.DestinationPath = "";

@@ -1,5 +1,5 @@
 /* Stand-in for P2CNative.dll, the native engine behind 003_LanneTra's DllImport("P2CNative").
- * Shared declarations of the three C files. Not the engine: it serves this machine's files and
+ * Shared declarations of its C files. Not the engine: it serves this machine's files and
  * folders, runs find/index/detect over them, parses no container and never accepts a licence. */
 #ifndef P2C_H
 #define P2C_H
@@ -10,6 +10,7 @@
 
 #define EXPORT __attribute__((visibility("default")))
 #define PLUGIN_ID "nfs_plugin"
+#define EML_PLUGIN "eml_plugin"
 
 typedef uint16_t wch;                          /* LPWStr under Mono: UTF-16, 2 bytes */
 typedef void *(*alloc_fn)(int count);          /* UtilsLib.Native.AllocHandler */
@@ -51,7 +52,7 @@ char *r_wstr(rd *r);
 /* Handles (IntPtr) are pointers to these; kind tells them apart in CloseResource/CloneVariant */
 enum { K_STG = 0x5347, K_STM, K_SRC, K_ADP };
 typedef struct mstream { char *name; int fmt, prop; unsigned char *d; size_t n; struct mstream *next; } mstream;
-typedef struct { int kind; char *path; int root; mstream *mem; } Stg;
+typedef struct { int kind; char *path; int root; mstream *mem; char *eml; } Stg; /* eml: kind in a mail store (eml.c) */
 typedef struct { int kind; char *name; int fmt, prop, rnd, fd; char *path; unsigned char *d; int64_t n, pos; } Stm;
 typedef struct { void *pData; int32_t type; int32_t pad; } VDI; /* VariantDescriptorInfo */
 
@@ -63,5 +64,26 @@ int64_t filetime(struct timespec t);
 int64_t btime(const char *path);
 uint32_t attrs(const char *name, const struct stat *st);
 int detect_ext(const char *name);
+mstream *ms_add(mstream **l, const char *name, int fmt, int prop, const void *d, size_t n);
+void ms_str(mstream **l, const char *name, const char *v);
+EXPORT void *CloseResource(void *o);
+void obs_report(void *obs, const void *d, int32_t n, int32_t state);
+
+/* The mail store of .eml messages (eml.c) */
+typedef void (*eml_fn)(void *ctx, const char *url, const char *upath, const char *name, const unsigned char *text, size_t n);
+int eml_plugin(const wch *id);
+void *eml_probe(const char *path, const struct stat *st);
+Stg *eml_of(const void *vdi);
+const char *eml_id(const Stg *s);
+mstream *eml_streams(const Stg *s);
+Stm *eml_text(const Stg *s);
+int eml_children(const Stg *s, const void *params, int size, char ***ids);
+Stg *eml_child(const Stg *s, const char *id);
+void *eml_open(const Stg *s, const char *rel, Stg **out);
+void eml_each(const char *path, const char *kind, const char *url, const char *upath, eml_fn fn, void *ctx);
+void *eml_set_skip(int append, const uint8_t *d, int32_t n);
+void *eml_get_skip(const uint8_t *ids, int32_t n, alloc_fn a);
+void *eml_export(const wch *plugin, const VDI *root, const wch **urls, void **items, int32_t n, const wch **paths,
+                 int32_t npaths, const wch *to, void *obs);
 
 #endif

@@ -59,6 +59,15 @@ EXPORT void *dtor_CSessionObserver(Obs *o)
     return NULL;
 }
 
+/* A job run on the caller's thread (the mail store's export): started, one progress packet, finished. */
+void obs_report(void *obs, const void *d, int32_t n, int32_t state)
+{
+    Obs *o = obs;
+    if (o && o->alive && o->started) o->started();
+    if (o && o->alive && o->progress && n) o->progress(d, n);
+    if (o && o->alive && o->finished) o->finished(state, NULL, 0);
+}
+
 /* ---------- sessions and the session manager ---------- */
 typedef struct { char *path, *url, *upath, *name; int ev; } Root;
 typedef struct { unsigned char *pat[2]; size_t len[2]; int np, icase, whole, regex, recursive, max; regex_t re; char *mask; } Finder;
@@ -67,8 +76,9 @@ typedef struct Sess {
     char *id;
     Obs *o;
     volatile int stop, paused;
-    int kind, n, files;
+    int kind, n, files, mails;
     Root *roots;
+    char **eml; /* each root's kind in a mail store (eml.c), NULL for a file or folder */
     Finder f;
 } Sess;
 
@@ -177,25 +187,18 @@ static int mask_ok(const Finder *f, const char *name)
     return ok;
 }
 
-/* One SearchHelper record of executor exIdFS (3), then the results-limit flag. */
-static void find_file(Sess *s, const char *path, const char *url, const char *up, const char *name)
+/* One SearchHelper record of executor ex, when d holds the text: the item, its one sub-item with the hits, then
+ * the results-limit flag; *count is that executor's results so far. */
+static void find_in(Sess *s, int ex, int *count, const char *item[4], const char *sub[4], const unsigned char *d, size_t n)
 {
-    int fd = open(path, O_RDONLY);
-    struct stat st;
-    if (fd < 0) return;
-    void *d = !fstat(fd, &st) && st.st_size > 0 ? mmap(NULL, st.st_size, PROT_READ, MAP_PRIVATE, fd, 0) : MAP_FAILED;
-    close(fd);
-    if (d == MAP_FAILED) return;
     int64_t *pos = malloc(s->f.max * sizeof *pos);
     int32_t *len = malloc(s->f.max * sizeof *len);
-    int k = hits(&s->f, d, st.st_size, pos, len);
-    munmap(d, st.st_size);
+    int k = hits(&s->f, d, n, pos, len);
     if (k) {
         buf b = { 0 };
-        b_i32(&b, 1); b_i32(&b, 3); b_i32(&b, 0); b_i32(&b, k); b_i32(&b, ++s->files); b_i32(&b, 1);
-        b_wstr(&b, url); b_wstr(&b, "NFS/File"); b_wstr(&b, name); b_wstr(&b, up);
+        b_i32(&b, 1); b_i32(&b, ex); b_i32(&b, 0); b_i32(&b, k); b_i32(&b, ++*count); b_i32(&b, 1);
+        for (int i = 0; i < 4; i++) b_wstr(&b, item[i]);
         b_i64(&b, 1);
-        const char *sub[4] = { url, "binary_file", "NFS/File", name };
         for (int i = 0; i < 4; i++) { b_i8(&b, 1); b_wstr(&b, sub[i]); }
         b_i64(&b, k);
         for (int i = 0; i < k; i++) { b_i64(&b, pos[i]); b_i32(&b, len[i]); }
@@ -205,6 +208,30 @@ static void find_file(Sess *s, const char *path, const char *url, const char *up
     }
     free(pos);
     free(len);
+}
+
+/* A file of executor exIdFS (3). */
+static void find_file(Sess *s, const char *path, const char *url, const char *up, const char *name)
+{
+    int fd = open(path, O_RDONLY);
+    struct stat st;
+    if (fd < 0) return;
+    void *d = !fstat(fd, &st) && st.st_size > 0 ? mmap(NULL, st.st_size, PROT_READ, MAP_PRIVATE, fd, 0) : MAP_FAILED;
+    close(fd);
+    if (d == MAP_FAILED) return;
+    const char *item[4] = { url, "NFS/File", name, up }, *sub[4] = { url, "binary_file", "NFS/File", name };
+    find_in(s, 3, &s->files, item, sub, d, st.st_size);
+    munmap(d, st.st_size);
+}
+
+/* A message of a mail store (eml.c) of executor exIdNEMX (1): its body's text. */
+static void find_msg(void *ctx, const char *url, const char *up, const char *name, const unsigned char *d, size_t n)
+{
+    Sess *s = ctx;
+    char *body = cat(url, "bodies/unicode");
+    const char *item[4] = { url, "NEMX/Message", name, up }, *sub[4] = { body, "text_file", "NEMX/Body/Unicode", "unicode" };
+    if (!halt(s)) find_in(s, 1, &s->mails, item, sub, d, n);
+    free(body);
 }
 
 static void find_walk(Sess *s, const char *path, const char *url, const char *up, const char *name, int depth)
@@ -399,9 +426,10 @@ static void detect(Sess *s)
 static void sess_free(Sess *s)
 {
     for (int i = 0; i < s->n; i++) {
-        free(s->roots[i].path); free(s->roots[i].url); free(s->roots[i].upath); free(s->roots[i].name);
+        free(s->roots[i].path); free(s->roots[i].url); free(s->roots[i].upath); free(s->roots[i].name); free(s->eml[i]);
     }
     free(s->roots);
+    free(s->eml);
     if (s->f.np > 1) free(s->f.pat[1]);
     free(s->f.pat[0]);
     if (s->f.regex) regfree(&s->f.re);
@@ -432,6 +460,7 @@ static void *run(void *arg)
         Root *o = &s->roots[i];
         struct stat st;
         if (s->kind == FIND) {
+            if (s->eml[i]) eml_each(o->path, s->eml[i], o->url, o->upath, find_msg, s); else
             find_walk(s, o->path, o->url, o->upath, o->name, 0);
             continue;
         }
@@ -468,12 +497,14 @@ static Sess *sess_new(int kind, const wch *id, Obs *o, VDI **items, int n)
     s->id = u8(id);
     s->o = o;
     s->roots = calloc(n > 0 ? n : 1, sizeof(Root));
+    s->eml = calloc(n > 0 ? n : 1, sizeof(char *));
     for (int i = 0; i < n; i++) {
         Stg *g = items[i] ? items[i]->pData : NULL;
         if (!g || g->kind != K_STG || !g->path) continue;
         Root *r = &s->roots[s->n++];
         r->path = strdup(g->path);
         r->name = strdup(stg_id(g));
+        s->eml[s->n - 1] = g->eml ? strdup(g->eml) : NULL;
     }
     return s;
 }

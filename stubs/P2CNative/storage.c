@@ -2,8 +2,9 @@
  * manager (StorageWrapper.cs, StreamWrapper.cs, RandomStreamWrapper.cs, StorageProcessor.cs,
  * MovableObjectSource.cs, StorageContainer.cs, StreamDetectorManager.cs, DetectHelper.cs).
  * Folders of this machine are storages, files are storages with a "binary_file" random stream,
- * the other named streams carry the names, type, attributes and times. Containers (mail stores,
- * disk images, archives) are not parsed: opening their content answers "not supported". */
+ * the other named streams carry the names, type, attributes and times. Containers (disk images,
+ * archives, mail stores but .eml messages, which eml.c serves) are not parsed: opening their content
+ * answers "not supported". */
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <errno.h>
@@ -48,6 +49,7 @@ Stg *stg_new(const char *path, int root)
 
 const char *stg_id(const Stg *s)
 {
+    if (s->eml) return eml_id(s);
     const char *b = s->path ? strrchr(s->path, '/') : NULL;
     b = b ? b + 1 : s->path;
     return s->root || !b || !*b ? "root" : b;
@@ -91,7 +93,7 @@ int64_t btime(const char *path)
 }
 
 /* ---------- named streams of a storage ---------- */
-static mstream *ms_add(mstream **l, const char *name, int fmt, int prop, const void *d, size_t n)
+mstream *ms_add(mstream **l, const char *name, int fmt, int prop, const void *d, size_t n)
 {
     mstream *m = calloc(1, sizeof *m), **e = l;
     m->name = strdup(name);
@@ -103,7 +105,7 @@ static mstream *ms_add(mstream **l, const char *name, int fmt, int prop, const v
     while (*e) e = &(*e)->next;
     return *e = m;
 }
-static void ms_str(mstream **l, const char *name, const char *v)
+void ms_str(mstream **l, const char *name, const char *v)
 {
     int n;
     wch *w = u16(v, &n);
@@ -139,6 +141,7 @@ static mstream *stg_streams(const Stg *s)
         for (mstream *m = s->mem; m; m = m->next) ms_add(&l, m->name, m->fmt, m->prop, m->d, m->n);
         return l;
     }
+    if (s->eml) return eml_streams(s);
     if (stat(s->path, &st)) return NULL;
     int dir = S_ISDIR(st.st_mode);
     const char *id = stg_id(s);
@@ -170,7 +173,7 @@ static mstream *stg_streams(const Stg *s)
 static int is_file(const Stg *s)
 {
     struct stat st;
-    return s->path && !stat(s->path, &st) && S_ISREG(st.st_mode);
+    return s->path && !s->eml && !stat(s->path, &st) && S_ISREG(st.st_mode);
 }
 
 /* ---------- streams ---------- */
@@ -228,6 +231,7 @@ static void *open_stream(Stg *s, const char *name, Stm **out)
 {
     if (!strcmp(name, "binary_file") && is_file(s))
         return (*out = stm_file(s->path)) ? NULL : errno_err();
+    if (s->eml && !strcmp(name, "text_file") && (*out = eml_text(s))) return NULL;
     mstream *l = stg_streams(s);
     if (!l && s->path) return errno_err();
     *out = NULL;
@@ -271,6 +275,7 @@ static void *clone(void *o, void **out)
     *out = NULL;
     if (kind == K_STG) {
         Stg *s = o, *c = stg_new(s->path, s->root);
+        c->eml = s->eml ? strdup(s->eml) : NULL;
         for (mstream *m = s->mem; m; m = m->next) ms_add(&c->mem, m->name, m->fmt, m->prop, m->d, m->n);
         *out = c;
     } else if (kind == K_STM) {
@@ -287,7 +292,7 @@ static void *clone(void *o, void **out)
 }
 
 typedef struct { int kind; Stm *s; } Adp;
-typedef struct { int kind; char *dir; char **names; int n, i; volatile int abort; } Src;
+typedef struct { int kind; char *dir; char **names; int n, i; volatile int abort; Stg *eml; } Src; /* eml: the mail store's parent */
 
 EXPORT void *CloseResource(void *o)
 {
@@ -296,6 +301,7 @@ EXPORT void *CloseResource(void *o)
         Stg *s = o;
         ms_free(s->mem);
         free(s->path);
+        free(s->eml);
         free(s);
     } else if (kind == K_STM)
         stm_free(o);
@@ -303,6 +309,7 @@ EXPORT void *CloseResource(void *o)
         Src *c = o;
         free_names(c->names, c->n);
         free(c->dir);
+        if (c->eml) CloseResource(c->eml);
         free(c);
     } else if (kind == K_ADP) {
         stm_free(((Adp *)o)->s);
@@ -356,6 +363,7 @@ static void *open_child(Stg *s, const char *rel, Stg **out)
 {
     struct stat st;
     if (!s->path) return nerr(neNotFound, "No such storage");
+    if (s->eml) return eml_open(s, rel, out);
     while (*rel == '/') rel++;
     char *p = join(s->path, rel);
     void *e = stat(p, &st) ? errno_err() : NULL;
@@ -388,6 +396,7 @@ EXPORT void *ReadStorageStreams(Stg *s, alloc_fn a)
     size_t n = 0;
     for (mstream *m = l; m && n < 31; m = m->next) v[n++] = (VDI){ stm_mem(m), 0, 0 };
     if (is_file(s) && (v[n] = (VDI){ stm_file(s->path), 1, 0 }).pData) n++;
+    if (s->eml && (v[n] = (VDI){ eml_text(s), 1, 0 }).pData) n++;
     ms_free(l);
     give(a, v, n, sizeof(VDI));
     return NULL;
@@ -437,12 +446,14 @@ EXPORT void *CreateStopper_StorageProcessor(void *self, int32_t **stopper)
     return NULL;
 }
 
-/* Folders mount through this stand-in's one plugin; files (images, mail stores) do not. */
+/* Folders mount through the files plugin, folders and .eml files through the mail one; other files (images,
+ * mail stores) do not. */
 static void *probe(const wch *source, const wch *pluginId)
 {
     char *p = fix_path(source), *id = pluginId ? u8(pluginId) : strdup("");
     struct stat st;
     void *e = stat(p, &st) ? errno_err()
+            : eml_plugin(pluginId) ? eml_probe(p, &st)
             : !S_ISDIR(st.st_mode) || (*id && strcmp(id, PLUGIN_ID)) ? NOT_SUPPORTED() : NULL;
     free(p);
     free(id);
@@ -473,6 +484,7 @@ EXPORT void *MountByPlugin_StorageProcessor(void *self, void *ctx, const wch *pa
     if (e) return e;
     char *p = fix_path(path);
     VDI v = { stg_new(p, !strcmp(p, "/")), vtStorage, 0 };
+    if (eml_plugin(pluginId)) ((Stg *)v.pData)->eml = strdup("d");
     free(p);
     give(a, &v, 1, sizeof v);
     return NULL;
@@ -498,11 +510,12 @@ EXPORT void *GetMoveableObjectSource_StorageProcessor(void *self, void *ctx, Stg
     struct stat st;
     if (!s->path) return NOT_SUPPORTED();
     if (stat(s->path, &st)) return errno_err();
-    if (!S_ISDIR(st.st_mode)) return NOT_SUPPORTED();
+    if (!S_ISDIR(st.st_mode) && !s->eml) return NOT_SUPPORTED();
     Src *c = calloc(1, sizeof *c);
     c->kind = K_SRC;
     c->dir = strdup(s->path);
-    c->n = ls_dir(c->dir, &c->names, 1);
+    if (s->eml) clone(s, (void **)&c->eml);
+    c->n = s->eml ? eml_children(s, params, paramsSize, &c->names) : ls_dir(c->dir, &c->names, 1);
     if (c->n < 0) { void *e = errno_err(); free(c->dir); free(c); return e; }
     *out = c;
     return NULL;
@@ -513,6 +526,11 @@ EXPORT void *ReadNext_MoveableObjectSource(Src *c, int32_t count, alloc_fn a)
     VDI *v = malloc((count > 0 ? count : 1) * sizeof(VDI));
     int n = 0;
     while (!c->abort && n < count && c->i < c->n) {
+        if (c->eml) {
+            Stg *g = eml_child(c->eml, c->names[c->i++]);
+            if (g) v[n++] = (VDI){ g, vtStorage, 0 };
+            continue;
+        }
         char *p = join(c->dir, c->names[c->i++]);
         v[n++] = (VDI){ stg_new(p, 0), vtStorage, 0 };
         free(p);
@@ -594,13 +612,18 @@ EXPORT void *GetAgentInfo_AgentInfoProcessor(void *self, alloc_fn a)
     return NULL;
 }
 
-/* The stand-in's one plugin: name, description, heap handle 0, no committed or uncommitted size. */
+/* The stand-in's plugins (files and folders, .eml messages, their export as .eml files): name, description, heap
+ * handle 0, no committed or uncommitted size. */
 EXPORT void *GetPluginsInfo_AgentInfoProcessor(void *self, alloc_fn a)
 {
     (void)self;
     buf b = { 0 };
-    b_i32(&b, 1);
+    b_i32(&b, 3);
     b_wstr(&b, PLUGIN_ID); b_wstr(&b, "Files and folders of this machine");
+    b_i32(&b, 0); b_i32(&b, 0); b_i32(&b, 0);
+    b_wstr(&b, EML_PLUGIN); b_wstr(&b, "E-mail messages in RFC 822 files (.eml): a folder of them or one");
+    b_i32(&b, 0); b_i32(&b, 0); b_i32(&b, 0);
+    b_wstr(&b, "eml_export"); b_wstr(&b, "Messages of the .eml store written out as .eml files");
     b_i32(&b, 0); b_i32(&b, 0); b_i32(&b, 0);
     give(a, b.p, b.n, 1);
     free(b.p);
@@ -635,20 +658,18 @@ EXPORT void *SetLogOptions_AgentInfoProcessor(void *self, int32_t options)
     return NULL;
 }
 
-/* Items the agent skips: the stand-in reads the files as they are, so it keeps no list. */
+/* Items the agent skips: the mail store's folders and messages (eml.c), kept while the program runs. */
 EXPORT void *SetSkipList_AgentInfoProcessor(void *self, int32_t append, const uint8_t *info, int32_t size)
 {
-    (void)self; (void)append; (void)info; (void)size;
-    return NULL;
+    (void)self;
+    return eml_set_skip(append, info, size);
 }
 
-/* The skip list of the evidences asked for: the stand-in keeps none, so none of them has an item. */
+/* The skip list of the evidences asked for. */
 EXPORT void *GetSkipList_AgentInfoProcessor(void *self, const uint8_t *ids, int32_t size, alloc_fn a)
 {
-    (void)self; (void)ids; (void)size;
-    int32_t none = 0;
-    give(a, &none, sizeof none, 1);
-    return NULL;
+    (void)self;
+    return eml_get_skip(ids, size, a);
 }
 
 /* ---------- detection by extension (StreamDetectorManager.cs, DetectHelper.cs) ---------- */
