@@ -1,12 +1,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Windows.Forms;
 using CommanderControlLib;
 using CommanderControlLib.Controls;
 using CommanderControlLib.Images;
 using CommanderControlLib.NodeControls.GridControls;
 using CommanderControlLib.Views;
+using LanneTra.Nodes.Storage;
+using LanneTra.Nodes.Storage.NEMX;
 using LanneTra.NodesLogic;
 using UtilsLib.PropertyUtils;
 using Xunit;
@@ -15,7 +18,8 @@ namespace Security.Tests
 {
     /// <summary>
     /// The rules of the program's windows that a user meets: the grid's columns and the pages of
-    /// a query, the log's categories, the icons by name and type, and the history of a document.
+    /// a query, the log's categories, the icons by name and type, the history of a document and the
+    /// e-mail pane.
     /// </summary>
     public class CommanderControlsTests
     {
@@ -161,6 +165,39 @@ namespace Security.Tests
                 {
                     CommanderControlLib.Common.ExplorerManager.UpdateNavigateButtons -= counter;
                 }
+            }
+        }
+
+        [Fact]
+        public void EmailPaneShowsTheHeadersAndBodyOfAMessageAddedAsAnEmailDatabase()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "eml-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "lunch.eml"), "From: Alice <alice@example.org>\r\nTo: bob@example.net\r\n"
+                + "Subject: Lunch\r\nDate: Tue, 4 Mar 2025 09:00:00 +0100\r\n\r\nthe walrus soup is good\r\n");
+            MountPointNode mountPoint = new MountPointNode(null, "Mail", TestModel.Start().ConnectionManager.LocalConnection, null);
+            try
+            {
+                // As File > Add evidence mounts it: E-mail database, .eml messages, a folder
+                mountPoint.Mount(folder, MountSourceType.FilePath, "eml_plugin");
+                INode database = mountPoint.Nodes[0];
+                database.Read();
+                database.Nodes[0].Read();
+                NEMX_MessageNode message = (NEMX_MessageNode)database.Nodes[0].Nodes[0];
+                Assert.Equal("Alice <alice@example.org>", message.From);
+
+                using (EmailContentControl pane = new EmailContentControl())
+                {
+                    pane.ShowEmail(message);
+                    string text = pane.Controls[0].Text;
+                    Assert.Contains("Subject: Lunch", text);
+                    Assert.Contains("the walrus soup is good", text);
+                }
+            }
+            finally
+            {
+                mountPoint.Dispose();
+                Directory.Delete(folder, true);
             }
         }
     }

@@ -60,6 +60,8 @@ namespace CommanderControlLib.Controls
             text.AppendLine("Received: " + node.ReceivedDate);
             text.AppendLine();
 
+            // The bodies are the message's children, there once it is read (as the printer reads it).
+            node.Read();
             if (node.Bodies != null && node.Bodies.Unicode != null)
             {
                 using (SessionsWrapper.IStream iStream = node.Bodies.Unicode.GetFileStream())

@@ -26,7 +26,7 @@ namespace CommanderControlLib.Forms
             {
                 foreach (SkipItemInfo info in pair.Value)
                 {
-                    ListViewItem item = new ListViewItem(new string[] { pair.Key, info.StorageName,
+                    ListViewItem item = new ListViewItem(new string[] { info.EvidenceName, info.StorageName,
                         info.Type, info.StorageType, info.DateTimeString });
                     item.Tag = info;
                     item.Checked = true;
