@@ -524,6 +524,22 @@ static void *put(const Stg *s, const char *dir, int64_t *count)
     return e;
 }
 
+/* The storage at url below root: url is relative to root, or a whole URL (emx://case/evidence/...) that names
+ * the root on its way. */
+static void *open_url(const Stg *root, const char *url, Stg **out)
+{
+    char *id = strdup(eml_id(root));
+    size_t k = strlen(id);
+    void *e = eml_open(root, url, out);
+    for (const char *p = url; e && (p = strstr(p, id)); p++)
+        if ((p == url || p[-1] == '/') && (p[k] == '/' || !p[k])) {
+            free(e);
+            e = eml_open(root, p + k, out);
+        }
+    free(id);
+    return e;
+}
+
 /* The "eml_export" plugin: the items (or the storages at urls below root) go to "to", each into the
  * folder its path names below it; the session observer hears started, the count and finished. */
 void *eml_export(const wch *plugin, const VDI *root, const wch **urls, void **items, int32_t n, const wch **paths,
@@ -540,7 +556,7 @@ void *eml_export(const wch *plugin, const VDI *root, const wch **urls, void **it
         e = asprintf(&d, "%s/%s", dir, rel) < 0 ? (d = NULL, errno_err()) : mkdirs(d);
         if (!e && urls) {
             char *u = u8(urls[i]);
-            e = eml_open(eml_of(root), u, &s);
+            e = open_url(eml_of(root), u, &s);
             free(u);
         }
         if (!e) e = put(urls ? s : eml_of(items[i]), d, &count);
