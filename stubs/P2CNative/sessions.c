@@ -59,7 +59,7 @@ EXPORT void *dtor_CSessionObserver(Obs *o)
 
 /* ---------- sessions and the session manager ---------- */
 typedef struct { char *path, *url, *upath, *name; int ev; } Root;
-typedef struct { unsigned char *pat[2]; size_t len[2]; int np, icase, whole, regex, recursive, max; regex_t re; char *mask; } Finder;
+typedef struct { unsigned char *pat[2]; size_t len[2]; int np, icase, whole, regex, boolean, recursive, max; regex_t re; char *mask; } Finder;
 typedef struct Sess {
     struct Sess *next;
     char *id;
@@ -139,9 +139,81 @@ static int match_at(const Finder *f, int p, const unsigned char *d, size_t n, si
     return !f->whole || ((i < step || !alnum(d[i - step])) && (i + L >= n || !alnum(d[i + L])));
 }
 
+static int hits(const Finder *f, const unsigned char *d, size_t n, int64_t *pos, int32_t *len);
+
+/* Boolean text (BooleanSearchTextBox, LoadWordsParser): words and "phrases" joined by AND (or a
+ * space), OR and NOT, with brackets. A file matches when the expression holds; its hits are where
+ * the terms outside a NOT stand. */
+typedef struct { const Finder *f; const unsigned char *d; size_t n; const char *p; int64_t *pos; int32_t *len; int k; } Ev;
+
+static int ev_kw(Ev *e, const char *w, int eat)
+{
+    size_t l = strlen(w);
+    while (*e->p == ' ') e->p++;
+    if (strncmp(e->p, w, l) || (e->p[l] && !strchr(" (\"", e->p[l]))) return 0;
+    if (eat) e->p += l;
+    return 1;
+}
+
+static int ev_or(Ev *e, int neg);
+
+static int ev_term(Ev *e, int neg)
+{
+    if (ev_kw(e, "NOT", 1)) return !ev_term(e, !neg);
+    if (*e->p == '(') {
+        e->p++;
+        int r = ev_or(e, neg);
+        if (*e->p == ')') e->p++;
+        return r;
+    }
+    const char *a = e->p, *b = a;
+    if (*a == '"') for (b = ++a; *b && *b != '"'; b++) b += *b == '\\' && b[1];
+    else while (*b && !strchr(" ()\"", *b)) b++;
+    e->p = *b == '"' ? b + 1 : b;
+    char *t = strndup(a, b - a), *o = t;
+    for (const char *c = t; *c; c++) *o++ = *c == '\\' && c[1] ? *++c : *c; /* the quotes and backslashes GetData escaped */
+    *o = 0;
+    int wl, room = neg ? 0 : e->f->max - e->k, c = 1;
+    int64_t p1;
+    int32_t l1;
+    Finder g = *e->f;
+    g.regex = g.boolean = 0;
+    g.pat[0] = (unsigned char *)t;
+    g.len[0] = strlen(t);
+    g.pat[1] = (unsigned char *)u16(t, &wl);
+    g.len[1] = wl * 2;
+    g.max = room > 0 ? room : 1;
+    if (*t) c = hits(&g, e->d, e->n, room > 0 ? e->pos + e->k : &p1, room > 0 ? e->len + e->k : &l1);
+    if (*t && room > 0) e->k += c;
+    free(t);
+    free(g.pat[1]);
+    return c > 0;
+}
+
+static int ev_and(Ev *e, int neg)
+{
+    int r = ev_term(e, neg);
+    while (*e->p && *e->p != ')' && !ev_kw(e, "OR", 0)) {
+        ev_kw(e, "AND", 1);
+        r = ev_term(e, neg) & r;
+    }
+    return r;
+}
+
+static int ev_or(Ev *e, int neg)
+{
+    int r = ev_and(e, neg);
+    while (ev_kw(e, "OR", 1)) r = ev_and(e, neg) | r;
+    return r;
+}
+
 static int hits(const Finder *f, const unsigned char *d, size_t n, int64_t *pos, int32_t *len)
 {
     int k = 0;
+    if (f->boolean) {
+        Ev e = { f, d, n, (const char *)f->pat[0], pos, len, 0 };
+        return ev_or(&e, 0) ? e.k : 0;
+    }
     if (f->regex) {
         for (size_t a = 0; a < n && k < f->max; a++) {
             size_t e = a;
@@ -266,6 +338,7 @@ static int parse_find(Sess *s, const unsigned char *p, size_t n)
         f->len[0] = strlen((char *)f->pat[0]);
         f->np = 2;
         free(w);
+        f->boolean = type == 0;
         if (type == 1) {
             f->regex = 1;
             if (regcomp(&f->re, (char *)f->pat[0], REG_EXTENDED | REG_NEWLINE | (f->icase ? REG_ICASE : 0))) return -1;

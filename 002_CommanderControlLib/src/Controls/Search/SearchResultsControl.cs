@@ -46,6 +46,10 @@ namespace CommanderControlLib.Controls.Search
 		public SearchResultsControl()
 		{
 			treeList.Dock = DockStyle.Fill;
+			// One column holds each node's text; a tree list with no column shows no rows.
+			treeList.Columns.Add( new GTLColumn() );
+			treeList.Columns[0].Width = 600;
+			treeList.HeaderVisible = false;
 			treeList.BeforeExpand += new GTLEventHandler( treeList_BeforeExpand );
 			menuExport = new ToolStripMenuItem( Common.ResourceManager.GetHeader( "SearchControl.Export" ), null, new EventHandler( menuExport_Click ) );
 			contextMenu.Items.Add( menuExport );
@@ -119,7 +123,11 @@ namespace CommanderControlLib.Controls.Search
 		/// </summary>
 		public void SetSearchProcessor( ISearchProcessor searchProcessor )
 		{
+			if( this.searchProcessor != null )
+				this.searchProcessor.SearchResultsAdded -= new SearchResultDelegate( searchProcessor_SearchResultsAdded );
 			this.searchProcessor = searchProcessor;
+			if( searchProcessor != null )
+				searchProcessor.SearchResultsAdded += new SearchResultDelegate( searchProcessor_SearchResultsAdded );
 			ShowSearchResultsPage( 0 );
 		}
 
@@ -171,6 +179,20 @@ namespace CommanderControlLib.Controls.Search
 		#endregion
 
 		#region Event handling
+
+		/// <summary>
+		/// Results arrive on the search's thread; they fill the first page as they come.
+		/// </summary>
+		private void searchProcessor_SearchResultsAdded( List<SearchResultData> addedResults )
+		{
+			BeginInvoke( new MethodInvoker( delegate
+			{
+				foreach( SearchResultData srd in addedResults )
+					if( treeList.Nodes.Count < itemsOnPage )
+						treeList.Nodes.Add( new SearchResultTreeNode( srd ) );
+				OnHitsCountChanged();
+			} ) );
+		}
 
 		private void treeList_BeforeExpand( object source, GTLEventArgs args )
 		{

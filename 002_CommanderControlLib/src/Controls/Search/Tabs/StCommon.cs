@@ -468,6 +468,8 @@ namespace CommanderControlLib.Controls.Search.Tabs
                 chkMatchCase.Enabled = chkWholeWord.Enabled = normalSearch && (SelectedSearchMode != SearchModesEnum.RegexSearch);
 
                 txtSearchWhatHex.Visible = !normalSearch;
+                // The shown box goes first among the placeholder's siblings, so it takes the shared cell.
+                (normalSearch ? (Control)txtSearchWhat : txtSearchWhatHex).BringToFront();
                 // The box being hidden is emptied, so switching back starts blank. Clearing it
                 // also raises TextChanged, which notifies the host.
                 if (!txtSearchWhatHex.Visible)
