@@ -348,6 +348,15 @@ static int parse_find(Sess *s, const unsigned char *p, size_t n)
 }
 
 /* ---------- index: IndexTask's marker records, one folder per packet ---------- */
+/* The type group of a file: the category (P2CTypes.DetectCategoryType) of its type in storage.c's
+ * table, by the type's id there. */
+static int category(const char *name)
+{
+    static const unsigned char c[] = { 0, 11, 7, 9, 6, 6, 6, 10, 6, 18, 15, 1, 4, 2, 13, 21, 3 };
+    int t = detect_ext(name);
+    return t < (int)sizeof c ? c[t] : 0;
+}
+
 static void index_file(buf *r, const char *path, const char *url, const char *up, const char *name, const struct stat *st)
 {
     char *u = cat(url, name), *q = cat(up, name);
@@ -355,7 +364,8 @@ static void index_file(buf *r, const char *path, const char *url, const char *up
     b_i64(r, st->st_size);
     b_i64(r, btime(path)); b_i64(r, filetime(st->st_atim)); b_i64(r, filetime(st->st_mtim));
     b_i32(r, attrs(name, st));
-    b_i32(r, 0); b_i32(r, 0); b_i32(r, 0); b_i32(r, 0); /* types to add, MD5, SHA-1, thumbnail */
+    b_i32(r, 1); b_i8(r, category(name)); /* types to add */
+    b_i32(r, 0); b_i32(r, 0); b_i32(r, 0); /* MD5, SHA-1, thumbnail */
     b_i8(r, 1);
     free(u);
     free(q);

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using WeifenLuo.WinFormsUI.Docking;
 using dorlafen.Interfaces.CaseDB;
 using LanneTra.NodesLogic;
+using P2CTypes;
 
 namespace CommanderControlLib.Controls
 {
@@ -133,33 +135,45 @@ namespace CommanderControlLib.Controls
             IndexReportParams param = new IndexReportParams();
             param.Filename = textBoxFilename.Text.Trim();
             param.MD5 = textBoxMD5.Text.Trim();
-            param.Groups = checkBoxAllTypes.Checked ? null : new List<int>(typeIDs);
+            // With no type group chosen, all types are searched.
+            param.Groups = checkBoxAllTypes.Checked || typeIDs.Count == 0 ? null : new List<int>(typeIDs);
             queryParam = param;
             queryRun = new CommonQueryControl.QueryRunDelegate(QueryRun);
         }
 
         /// <summary>
         /// Reads the files of each type group, or of the storage node's folder when all types are
-        /// searched, and passes those that match the name and the MD5.
+        /// searched (of every group when there is no node), and passes each once if it matches the
+        /// name and the MD5. A name with * or ? is a mask of the whole name ("*.txt"); other text
+        /// is looked for in the name.
         /// </summary>
         private void QueryRun(object param, ResultDataDelegate resultsCallback)
         {
             IndexReportParams p = (IndexReportParams)param;
             IDataProvider provider = indexQueryControl.Provider;
             List<IndexResultData> results = new List<IndexResultData>();
-            if (p.Groups == null)
-                results.AddRange(provider.SelectByFolder(storageNodeToFilter != null ? storageNodeToFilter.URL : ""));
+            List<int> groups = new List<int>();
+            foreach (DetectCategoryType category in MagicCategories.Categories)
+                groups.AddRange(new int[] { (int)category, (int)category + 100 });
+            if (p.Groups == null && storageNodeToFilter != null)
+                results.AddRange(provider.SelectByFolder(storageNodeToFilter.URL));
             else
-                foreach (int group in p.Groups)
+                foreach (int group in p.Groups ?? groups)
                     results.AddRange(provider.SelectByGroup(group));
+            bool mask = p.Filename.IndexOfAny(new char[] { '*', '?' }) >= 0;
+            Regex maskRegex = new Regex("^" + Regex.Escape(p.Filename).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase);
+            List<int> passed = new List<int>();
             foreach (IndexResultData result in results)
             {
-                if (p.Filename.Length > 0 && result.Name.IndexOf(p.Filename, StringComparison.CurrentCultureIgnoreCase) < 0)
+                if (passed.Contains(result.Id))
+                    continue;
+                if (p.Filename.Length > 0 && (mask ? !maskRegex.IsMatch(result.Name) : result.Name.IndexOf(p.Filename, StringComparison.CurrentCultureIgnoreCase) < 0))
                     continue;
                 if (p.MD5.Length > 0 && !string.Equals(result.MD5, p.MD5, StringComparison.OrdinalIgnoreCase))
                     continue;
                 if (storageNodeToFilter != null && result.URL != null && !result.URL.StartsWith(storageNodeToFilter.URL))
                     continue;
+                passed.Add(result.Id);
                 resultsCallback(result);
             }
         }

@@ -234,6 +234,9 @@ namespace CommanderControlLib.EventProcessors
                     storageNode2.UpdateIndexedData();
                 }
 
+                // The cleared node asks again whether it is indexed, though its children were
+                // never read.
+                storageNode1.ResetIndexCheckPoint();
                 storageNode1.UpdateIndexedData();
                 // Raised last, after all indexed data has been refreshed.
                 Common.Model.OnHashesDatabaseChanged();

@@ -945,6 +945,9 @@ namespace LanneTra.Tasks.Storage
                             {
                                 UpdateIndexedDataForNode(node.Parent as NodesLogic.BaseContainerNode);
                             }
+                            // A node whose children were never read keeps what it knew of its
+                            // index before the task; it asks again.
+                            node.ResetIndexCheckPoint();
                             UpdateIndexedDataForNode(node);
                         }
                     }
