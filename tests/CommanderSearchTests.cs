@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -8,6 +9,7 @@ using System.Windows.Forms;
 using CommanderControlLib.Controls;
 using CommanderControlLib.Controls.Search.Tabs;
 using dorlafen.Interfaces.CaseDB;
+using GlacialComponents.Controls.GlacialTreeList;
 using LanneTra.Model;
 using LanneTra.Parsers;
 using LanneTra.Tasks.Helpers;
@@ -98,6 +100,8 @@ namespace Security.Tests
             info.CaseName = "Search";
             info.VfsDetected = new SerializableList();
             model.ActiveCase = Case.Create(Path.Combine(folder, "case.emx"), info);
+            // As the task list loads the pool of a case the program opens: each task keeps its results apart.
+            model.TaskPool.Load(model.ActiveCase, false);
             List<Exception> errors = new List<Exception>();
             LanneTra.Model.ProcessExceptionDelegate onError = errors.Add;
             CommanderControlLib.Common.ExplorerManager.ProcessException += onError;
@@ -117,7 +121,11 @@ namespace Security.Tests
                     ISearchProcessor search = new SearchCreator().Create(evidence.Root);
                     panel.SetActiveSearch(search, true);
                     StCommon common = Find<StCommon>(panel);
-                    Field<BooleanSearchTextBox>(common, "txtSearchWhat").Text = Evidence.Text;
+                    BooleanSearchTextBox text = Field<BooleanSearchTextBox>(common, "txtSearchWhat");
+                    // The text box, not the hidden hex box, stands where the user types.
+                    Assert.True(text.Visible && text.Parent.ClientRectangle.Contains(text.Bounds));
+                    common.SelectedSearchMode = SearchModesEnum.SimpleSearch;
+                    text.Text = Evidence.Text;
 
                     panel.StartSearch();
                     for (int i = 0; i < 600 && !search.IsFinished; i++)
@@ -127,11 +135,32 @@ namespace Security.Tests
                     }
 
                     Assert.True(search.IsFinished);
-                    Assert.Equal(Evidence.Text, Encoding.Unicode.GetString(search.SearchInfo.SearchData));
+                    Assert.Equal("\"" + Evidence.Text + "\"", Encoding.Unicode.GetString(search.SearchInfo.SearchData));
                     List<string> found = new List<string>();
                     search.GetResults(0, 10, delegate(object result) { found.Add(SearchResultData.Deserialize(((TaskData)result).Data).Name); });
                     Assert.Equal(new[] { "has.txt" }, found);
                     Assert.Equal(1UL, search.HitsCount);
+                    // The panel hears of the end as the user would before pressing Start again.
+                    for (int i = 0; i < 100 && !Field<bool>(panel, "createNewTask"); i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                    Assert.Equal(new[] { "has.txt" }, Find<GlacialTreeList>(panel).Nodes.Cast<GTLTreeNode>().Select(n => n.Text));
+
+                    // A hex search for the word's bytes runs as a new task and lists the same file.
+                    common.SelectedSearchType = SearchTypesEnum.HexSearch;
+                    Field<BooleanSearchHexBox>(common, "txtSearchWhatHex").HexData = Encoding.ASCII.GetBytes(Evidence.Text);
+                    panel.StartSearch();
+                    search = Field<ISearchProcessor>(panel, "activeSearchProcessor");
+                    for (int i = 0; i < 600 && !search.IsFinished; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                    Application.DoEvents();
+                    Assert.Equal(SearchTypesNativeEnum.HexSearch, search.SearchInfo.SearchTypeNative);
+                    Assert.Equal(new[] { "has.txt" }, Find<GlacialTreeList>(panel).Nodes.Cast<GTLTreeNode>().Select(n => n.Text));
                     panel.Close();
                     Assert.Empty(errors);
                     Assert.Empty(TestModel.Errors);
