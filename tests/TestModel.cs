@@ -13,7 +13,7 @@ namespace Security.Tests
 {
     /// <summary>
     /// The model started once for the test run as the program starts it (Constructor.Init): a
-    /// configuration with every setting at its default but the pool sizes and the date format, blank images, the case database's
+    /// configuration with every setting at its default but the pool sizes, the date format and the log options, blank images, the case database's
     /// provider manager and a task pool.
     /// </summary>
     internal static class TestModel
