@@ -592,8 +592,8 @@ namespace P2CGui.Constructor
 					{
 						var trNode = treeViewHashes.SelectedNode as TablesRootNode;
 						// Detach is offered only for a TablesRootNode whose DatabaseType is
-						// DETACHED.
-						if (trNode.DatabaseType == DatabaseType.DETACHED)
+						// User, the one its own menu calls detach (the others, remove).
+						if (trNode.DatabaseType == DatabaseType.User)
 						{
 							menuItemHashDetach.Enabled = true;
 						}

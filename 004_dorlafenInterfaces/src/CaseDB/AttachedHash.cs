@@ -7,8 +7,7 @@ namespace dorlafen.Interfaces.CaseDB
     {
         NIST,
         Wetstone,
-        User,
-        DETACHED
+        User
     }
 
     /// <summary>

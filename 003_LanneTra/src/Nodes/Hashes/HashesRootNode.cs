@@ -69,7 +69,7 @@ namespace LanneTra.Nodes.Hashes
 
 
         /// <summary>
-        /// Children are read right away; the reader shown here only clears the list.
+        /// Children are read right away.
         /// </summary>
         public HashesRootNode(Case _case)
             : base(null)
@@ -87,10 +87,37 @@ namespace LanneTra.Nodes.Hashes
                 : base(node)
             {
             }
+            /// <summary>
+            /// One node for each database the case has attached, of the type the database itself
+            /// stores; a denied database is not opened here and its node stays closed, and a
+            /// database whose file won't open gets the wrong-database node.
+            /// </summary>
             protected override void ReadNodes()
             {
                 HashesRootNode ParentNode = (HashesRootNode)node;
                 node.Nodes.Clear();
+                foreach (AttachedHash attachedHash in ParentNode.Provider.GetAttachedHashes())
+                {
+                    DatabaseType type = DatabaseType.User;
+                    try
+                    {
+                        if (!ParentNode.Denied(attachedHash))
+                        {
+                            using (IDataProvider provider = MainModel.DataProviderManager.Open(attachedHash.Path))
+                                type = provider.GetHashProperties().databaseType;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.WriteLine(ex.Message, strCategoryHashes);
+                        node.Nodes.Add(new WrongDatabase(node, attachedHash));
+                        continue;
+                    }
+                    if (type == DatabaseType.Wetstone)
+                        node.Nodes.Add(new WetstoneRootNode(node, attachedHash));
+                    else
+                        node.Nodes.Add(new TablesRootNode(node, attachedHash, type));
+                }
             }
         }
 

@@ -21,9 +21,9 @@ namespace LanneTra.Nodes.Hashes
 			: base(parentNode, attachedHash)
 		{
 			this.type = type;
-			// The file name is the text after the last backslash. A path with no backslash, or one
-			// ending in a backslash, is rejected.
-			int index = attachedHash.Path.LastIndexOf("\\");
+			// The file name is the text after the last backslash (or slash, as this system's paths
+			// have). A path with neither, or one ending in one, is rejected.
+			int index = attachedHash.Path.LastIndexOfAny(new char[] { '\\', '/' });
 
 			if ((index == -1) || (index >= (attachedHash.Path.Length - 1)))
 				throw new Exception("Invalid hashes database path : " + attachedHash.Path);

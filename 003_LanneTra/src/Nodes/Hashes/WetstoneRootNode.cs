@@ -62,8 +62,8 @@ namespace LanneTra.Nodes.Hashes
 		public WetstoneRootNode(INode parentNode, AttachedHash attachedHash): base(parentNode, attachedHash)
 		{
             // The display name is the text after the last backslash. For example,
-            // "C:\\db\\set.wdb" gives "set.wdb".
-            int lastBackslash = attachedHash.Path.LastIndexOf("\\");
+            // "C:\\db\\set.wdb" gives "set.wdb"; a slash, as this system's paths have, counts too.
+            int lastBackslash = attachedHash.Path.LastIndexOfAny(new char[] { '\\', '/' });
 
             // Rejects paths with no backslash or with a trailing one, either of which would give
             // an empty name.

@@ -36,7 +36,7 @@ namespace LanneTra.Nodes.Hashes
 			: base(parentNode, attachedHash)
 		{
 			// Extract the base (filename only) name from the full database path
-            int indexSlash = attachedHash.Path.LastIndexOf("\\");
+            int indexSlash = attachedHash.Path.LastIndexOfAny(new char[] { '\\', '/' });
 			// Rejects a path with no backslash or one ending in a backslash, since either would
 			// leave an empty name; for example "C:\db\" fails.
 			if (indexSlash == -1 || indexSlash >= attachedHash.Path.Length - 1)
