@@ -275,6 +275,8 @@ static int parse_find(Sess *s, const unsigned char *p, size_t n)
 }
 
 /* ---------- index: IndexTask's marker records, one folder per packet ---------- */
+void b_md5(buf *b, const char *path); /* md5.c */
+
 static void index_file(buf *r, const char *path, const char *url, const char *up, const char *name, const struct stat *st)
 {
     char *u = cat(url, name), *q = cat(up, name);
@@ -282,7 +284,7 @@ static void index_file(buf *r, const char *path, const char *url, const char *up
     b_i64(r, st->st_size);
     b_i64(r, btime(path)); b_i64(r, filetime(st->st_atim)); b_i64(r, filetime(st->st_mtim));
     b_i32(r, attrs(name, st));
-    b_i32(r, 0); b_i32(r, 0); b_i32(r, 0); b_i32(r, 0); /* types to add, MD5, SHA-1, thumbnail */
+    b_i32(r, 0); b_md5(r, path); b_i32(r, 0); b_i32(r, 0); /* types to add, MD5, SHA-1, thumbnail */
     b_i8(r, 1);
     free(u);
     free(q);

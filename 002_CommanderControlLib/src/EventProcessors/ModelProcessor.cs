@@ -104,8 +104,19 @@ namespace CommanderControlLib.EventProcessors
             parentForm.BeginInvoke(new LinkAttachedHashesDelegate(Inv_Model_LinkAttachedHashes), new Object[] { startLink });
         }
 
+        /// <summary>
+        /// Starts the linking of the indexed files with the attached databases.
+        /// </summary>
         private void Inv_Model_LinkAttachedHashes(ThreadStart startLink)
         {
+            try
+            {
+                startLink();
+            }
+            catch (Exception ex)
+            {
+                ProcessException(ex);
+            }
         }
 
         /// <summary>

@@ -38,7 +38,9 @@ namespace CommanderControlLib.Forms
             // A hash must be 32 hex digits, or empty to add only the group.
             if (DialogResult == DialogResult.OK && (Group.Trim().Length == 0 || (Md5.Length > 0 && !Common.ReMD5.IsMatch(Md5)) || (Md5.Length > 0 && Md5.Trim().Length != 32)))
             {
-                MessageBox.Show(this, Common.ResourceManager.GetMessage("AddMd5Form.WrongInput"), Common.ResourceManager.GetHeader("Warning"),
+                // No owner: under Mono a message box owned by this undisposed form fails when the
+                // two are finalized.
+                MessageBox.Show(Common.ResourceManager.GetMessage("AddMd5Form.WrongInput"), Common.ResourceManager.GetHeader("Warning"),
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 e.Cancel = true;
             }
@@ -48,6 +50,7 @@ namespace CommanderControlLib.Forms
         public string Group
         {
             get { return textBoxGroup.Text; }
+            set { textBoxGroup.Text = value; }
         }
 
         public string Md5

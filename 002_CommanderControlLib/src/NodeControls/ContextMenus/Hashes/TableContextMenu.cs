@@ -40,18 +40,19 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
         }
 
         /// <summary>
-        /// Adds a new md5 record; an empty group name puts it in this table's group.
+        /// Adds a new md5 record; the group offered is this table's group.
         /// </summary>
         public void AddMd5(object sender, EventArgs e)
         {
             try
             {
                 AddMd5Form form = new AddMd5Form();
+                form.Group = node.Name;
 
                 if (form.ShowDialog() == DialogResult.OK && form.Md5 != "")
                 {
                     TablesRootNode tablesRootNode = (TablesRootNode)node.Parent;
-                    tablesRootNode.AddGroupMD5(form.Group != "" ? form.Group : node.Name, form.Md5, form.Description);
+                    tablesRootNode.AddGroupMD5(form.Group, form.Md5, form.Description);
                     tablesRootNode.UpdateLastModifiedProperty();
                 }
             }
