@@ -250,10 +250,10 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 					HashesRoot.DetachDatabase(tablesRootNode.AttachedHash.Path);
 
 					// Once the NIST database is detached it must no longer be the configured
-					// default.
+					// default: no default is an empty path, as the readers of the setting expect.
 					if (tablesRootNode.DatabaseType == DatabaseType.NIST)
 					{
-						Common.Config.DefaultNistDatabase = null;
+						Common.Config.DefaultNistDatabase = new HashDatabaseInfo("", "");
 					}
 				}
 			}
