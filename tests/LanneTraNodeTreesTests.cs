@@ -68,13 +68,14 @@ namespace Security.Tests
         [Fact]
         public void HashDatabaseRootListsItsGroupsAndTheirHashes()
         {
-            // The program takes the database name after the last backslash of its path.
-            string path = Path.Combine(folder, "hashes") + "\\user.emx";
+            // The program takes the database name after the last slash (or backslash) of its path.
+            string path = Path.Combine(folder, "user.emx");
             HashesRootNode hashes = _case.HashesRootNode;
             hashes.CreateDatabase(path, DatabaseType.User);
-            AttachedHash attached = _case.Provider.GetAttachedHashes().Find(h => h.Path == path);
 
-            TablesRootNode database = new TablesRootNode(hashes, attached, DatabaseType.User);
+            // The root's reader builds a node for each attached database.
+            TablesRootNode database = Assert.IsType<TablesRootNode>(Assert.Single(hashes.Nodes));
+            Assert.Equal(DatabaseType.User, database.DatabaseType);
             Assert.True(database.IsConnected);
             Assert.Equal("user.emx", database.Name);
             Assert.Equal("storage", database.IconName);
@@ -92,7 +93,17 @@ namespace Security.Tests
             database.DeleteGroup("Known");
             database.WaitEndReading();
             Assert.Equal(new[] { "Bad" }, Names(database));
+            database.DeleteAllGroups();
+            database.WaitEndReading();
+            Assert.Empty(database.Nodes);
+
+            // A database whose file is gone is shown by the wrong-database node.
             database.Dispose();
+            File.Delete(path);
+            string other = Path.Combine(folder, "other.emx");
+            hashes.CreateDatabase(other, DatabaseType.User);
+            Assert.IsType<WrongDatabase>(hashes.Nodes[0]);
+            Assert.Equal("other.emx", hashes.Nodes[1].Name);
             Assert.Empty(errors);
         }
     }

@@ -13,7 +13,7 @@ namespace Security.Tests
 {
     /// <summary>
     /// The model started once for the test run as the program starts it (Constructor.Init): a
-    /// configuration with every setting at its default but the pool sizes and the date format, blank images, the case database's
+    /// configuration with every setting at its default but the pool sizes, the date format and the log options, blank images, the case database's
     /// provider manager and a task pool.
     /// </summary>
     internal static class TestModel
@@ -44,6 +44,7 @@ namespace Security.Tests
                     config.Values["TempFolder"] = Path.GetTempPath();
                     config.Values["SearchMaxHitResults"] = ulong.MaxValue;
                     config.Values["DateTimeFormat"] = "yyyy-MM-dd HH:mm";
+                    config.Values["LogOptions"] = new Fake<ILogOptions>().Object;
                     Model.MainModel.ProcessException += delegate(Exception ex) { lock (Errors) Errors.Add(ex); };
                     Model.MainModel.Init(config.Object, new BlankImages(), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins"),
                         "Security.Tests", P2CDatabase.DataProviderManager.Self, null, null, null);
