@@ -21,8 +21,6 @@ namespace CommanderControlLib.Forms
             labelMessage.SetBounds(12, 12, 376, 30);
             checkedListBox.SetBounds(12, 46, 376, 180);
             checkedListBox.CheckOnClick = true;
-            // The items are nodes: each is shown by its name.
-            checkedListBox.DisplayMember = "Name";
             Controls.Add(labelMessage);
             Controls.Add(checkedListBox);
             Button buttonOK = DialogLayout.Build(this, 400, 226, true);

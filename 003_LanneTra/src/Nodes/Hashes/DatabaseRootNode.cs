@@ -83,6 +83,14 @@ namespace LanneTra.Nodes.Hashes
             get{ return this.Nodes.Count > 0; }
         }
 
+        /// <summary>
+        /// The lists that offer databases (relink, add MD5 to a database) show each by its name.
+        /// </summary>
+        public override string ToString()
+        {
+            return this.Name;
+        }
+
         public AttachedHash AttachedHash
         {
             get { return this.attachedHash; }
