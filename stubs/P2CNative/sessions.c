@@ -390,6 +390,8 @@ static void thumbnail(buf *b, const char *path, int type, int64_t size)
 }
 
 /* ---------- index: IndexTask's marker records, one file per packet ---------- */
+void b_md5(buf *b, const char *path); /* md5.c */
+
 static void index_file(buf *r, const char *path, const char *url, const char *up, const char *name, const struct stat *st)
 {
     char *u = cat(url, name), *q = cat(up, name);
@@ -399,7 +401,7 @@ static void index_file(buf *r, const char *path, const char *url, const char *up
     b_i64(r, btime(path)); b_i64(r, filetime(st->st_atim)); b_i64(r, filetime(st->st_mtim));
     b_i32(r, attrs(name, st));
     b_i32(r, 1); b_i8(r, detect_category(type)); /* types to add: the file's category */
-    b_i32(r, 0); b_i32(r, 0); /* MD5, SHA-1 */
+    b_md5(r, path); b_i32(r, 0); /* MD5, SHA-1 */
     thumbnail(r, path, type, st->st_size);
     b_i8(r, 1);
     free(u);
