@@ -114,6 +114,7 @@ namespace Security.Tests
             Assert.Equal(1, pool.RunningTasksCount);
             Assert.Equal(TaskState.tsQueuedToRun, second.TaskState);
 
+            WaitFor(() => first.TaskState == TaskState.tsRunning);
             pool.Stop(first);
             WaitFor(() => second.TaskState == TaskState.tsRunning);
             Assert.Equal(TaskState.tsStopped, first.TaskState);
