@@ -584,10 +584,19 @@ EXPORT void *OpenStreamByURL_StorageProcessor(void *self, void *ctx, Stg *parent
     return NULL;
 }
 
+/* A folder that holds .eml messages (the plugin map's one entry) opens, by the mail plugin, as the mail store below
+ * it (eml.c); no other plugin mounts a folder's content. */
 EXPORT void *MountVirtualFolder_StorageProcessor(void *self, void *ctx, Stg *s, int32_t type, alloc_fn a,
     const wch **plugins, int32_t count, void **destroyReceiver, const wch *url)
 {
-    (void)self; (void)ctx; (void)s; (void)type; (void)a; (void)plugins; (void)count; (void)destroyReceiver; (void)url;
+    (void)self; (void)ctx; (void)type; (void)destroyReceiver; (void)url;
+    for (int i = 0; i < count; i++)
+        if (eml_plugin(plugins[i]) && s->path && !s->eml) {
+            VDI v = { stg_new(s->path, 0), vtStorage, 0 };
+            ((Stg *)v.pData)->eml = strdup("d");
+            give(a, &v, 1, sizeof v);
+            return NULL;
+        }
     return NOT_SUPPORTED();
 }
 EXPORT void *OnDestroy_IDestroyReceiver(void *r) { (void)r; return NULL; }
@@ -685,12 +694,13 @@ static const struct { const char *desc, *icon, *exts; } types[] = {
     { "Presentation", "ppt", "ppt pptx odp" },
     { "Picture", "picture", "jpg jpeg png gif bmp tif tiff ico webp" },
     { "Archive", "archive", "zip rar 7z gz tgz bz2 xz tar cab" },
-    { "E-mail", "email", "eml msg mbox pst ost dbx nsf edb" },
+    { "E-mail", "email", "msg mbox pst ost dbx nsf edb" },
     { "Disk image", "imagefile", "e01 dd img iso raw vmdk vhd dmg" },
     { "Executable", "exe", "exe dll so sys com" },
     { "Sound", "audio", "mp3 wav ogg flac wma" },
     { "Video", "video", "avi mp4 mkv mov wmv mpg" },
     { "Database", "database", "db sqlite mdb accdb" },
+    { "E-mail message", "email", "eml" },
 };
 #define NTYPES (int)(sizeof types / sizeof *types)
 /* A text document answers the id the text viewer names for plain text (TextViewerControl.cs, pureASCIItype);
@@ -712,7 +722,7 @@ int detect_ext(const char *name)
  * Word, presentation), Spreadsheet, Image, Archive, Mail, DiskImages, Binary, Video (sound too), Database. */
 int detect_category(int32_t id)
 {
-    static const unsigned char cat[] = { 0, 20, 7, 9, 6, 6, 6, 10, 6, 18, 15, 19, 4, 2, 21, 21, 3 };
+    static const unsigned char cat[] = { 0, 20, 7, 9, 6, 6, 6, 10, 6, 18, 15, 19, 4, 2, 21, 21, 3, 19 };
     id = type_at(id);
     return id >= 0 && id < NTYPES ? cat[id] : 0;
 }
@@ -755,12 +765,16 @@ EXPORT void *DetectEncoding_IStreamDetectorsManager(void *mgr, Stm *t, recv_fn r
     return NULL;
 }
 
-/* No plugin mounts a detected type here: the map is empty. */
+/* The one detected type a plugin mounts: an .eml message, by the mail plugin (eml.c), on the folder that holds it
+ * (mount level 0: no level up), not on the file itself (not a dual mount). */
 EXPORT void *GetPluginMapData_IStreamDetectorsManager(void *mgr, alloc_fn a)
 {
     (void)mgr;
-    int32_t zero = 0;
-    give(a, &zero, 4, 1);
+    buf b = { 0 };
+    b_i32(&b, 1);
+    b_i32(&b, NTYPES - 1); b_wstr(&b, EML_PLUGIN); b_i32(&b, 0); b_i8(&b, 0);
+    give(a, b.p, b.n, 1);
+    free(b.p);
     return NULL;
 }
 
