@@ -255,7 +255,7 @@ EXPORT void *GetProcessors_Connection(void *self, void **sessions, void **storag
 EXPORT void *ExportByURL_ExportProcessor(void *self, void *ctx, const wch *id, const wch *desc, const wch *plugin,
     const wch **urls, int32_t nurls, void *root, const wch **paths, int32_t npaths, void *opts, const wch *to, void *obs)
 {
-    if (eml_of(root)) return eml_export(plugin, root, urls, NULL, nurls, paths, npaths, to, obs);
+    if (eml_of(root)) return eml_export(plugin, root, urls, NULL, nurls, paths, npaths, opts, to, obs);
     (void)self; (void)ctx; (void)id; (void)desc; (void)plugin; (void)urls; (void)nurls; (void)root;
     (void)paths; (void)npaths; (void)opts; (void)to; (void)obs;
     return NOT_SUPPORTED();
@@ -264,7 +264,7 @@ EXPORT void *ExportByPath_ExportProcessor(void *self, void *ctx, const wch *id, 
     void **storages, int32_t n, const wch **paths, int32_t npaths, void *opts, const wch *to, const wch **dbUrls,
     int32_t ndb, void *obs)
 {
-    if (n > 0 && eml_of(storages[0])) return eml_export(plugin, NULL, NULL, storages, n, paths, npaths, to, obs);
+    if (n > 0 && eml_of(storages[0])) return eml_export(plugin, NULL, NULL, storages, n, paths, npaths, opts, to, obs);
     (void)self; (void)ctx; (void)id; (void)desc; (void)plugin; (void)storages; (void)n; (void)paths;
     (void)npaths; (void)opts; (void)to; (void)dbUrls; (void)ndb; (void)obs;
     return NOT_SUPPORTED();

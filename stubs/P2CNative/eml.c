@@ -489,12 +489,21 @@ static void *mkdirs(char *d)
         }
 }
 
-/* Writes each message at or below s into dir (a folder below it for each folder) as an .eml file of its own bytes. */
-static void *put(const Stg *s, const char *dir, int64_t *count)
+/* The export's destination (eml_export), for its thread: the store's items in it are not copied into it again. */
+static __thread const char *top;
+static int inside(const char *path, const char *dir) { size_t k = strlen(dir); return !strncmp(path, dir, k) && (!path[k] || path[k] == '/'); }
+
+/* Writes each message at or below s into dir (a folder below it for each folder) as an .eml file of its own bytes;
+ * with filters (flt), only the messages whose body, as the file holds it, holds their find criteria. */
+static void *put(const Stg *s, const char *dir, const mstream *flt, int64_t *count)
 {
     char *to, **l;
     void *e = NULL;
     if (!strcmp(s->eml, "m")) {
+        Msg m = { 0 };
+        int keep = !flt || (!msg_load(s->path, &m) && find_holds(flt->d, flt->n, (const unsigned char *)m.body, m.d + m.n - m.body));
+        free(m.d);
+        if (!keep) return NULL;
         int in = open(s->path, O_RDONLY), out = -1;
         char b[65536];
         ssize_t k = 0;
@@ -517,7 +526,8 @@ static void *put(const Stg *s, const char *dir, int64_t *count)
     int n = e ? 0 : eml_children(s, NULL, 0, &l);
     for (int i = 0; i < n && !e; i++) {
         Stg *c = eml_child(s, l[i]);
-        if (c) { e = put(c, s->eml[0] == 'f' ? to : dir, count); CloseResource(c); }
+        if (c && !inside(c->path, top)) e = put(c, s->eml[0] == 'f' ? to : dir, flt, count);
+        if (c) CloseResource(c);
     }
     if (n > 0) free_names(l, n);
     free(to);
@@ -541,14 +551,19 @@ static void *open_url(const Stg *root, const char *url, Stg **out)
 }
 
 /* The "eml_export" plugin: the items (or the storages at urls below root) go to "to", each into the
- * folder its path names below it; the session observer hears started, the count and finished. */
+ * folder its path names below it, the messages that the options' "filters" hold only; the session observer
+ * hears started, then finished with the count. */
 void *eml_export(const wch *plugin, const VDI *root, const wch **urls, void **items, int32_t n, const wch **paths,
-                 int32_t npaths, const wch *to, void *obs)
+                 int32_t npaths, const Stg *opts, const wch *to, void *obs)
 {
     char *pl = u8(plugin), *dir = u8(to);
     void *e = strcmp(pl, "eml_export") ? NOT_SUPPORTED() : NULL;
     int64_t count = 0;
+    const mstream *flt = opts ? opts->mem : NULL;
+    while (flt && strcmp(flt->name, "filters")) flt = flt->next;
+    if (!e && flt && find_holds(flt->d, flt->n, NULL, 0) < 0) e = nerr(neWrongParams, "Wrong regular expression");
     for (char *c = dir; *c; c++) if (*c == '\\') *c = '/';
+    top = dir;
     for (int32_t i = 0; i < n && !e; i++) {
         char *rel = i < npaths && paths[i] ? u8(paths[i]) : strdup(""), *d;
         Stg *s = NULL;
@@ -559,12 +574,12 @@ void *eml_export(const wch *plugin, const VDI *root, const wch **urls, void **it
             e = open_url(eml_of(root), u, &s);
             free(u);
         }
-        if (!e) e = put(urls ? s : eml_of(items[i]), d, &count);
+        if (!e) e = put(urls ? s : eml_of(items[i]), d, flt, &count);
         if (s) CloseResource(s);
         free(d);
         free(rel);
     }
-    if (!e) obs_report(obs, &count, sizeof count, 0);
+    if (!e) obs_report(obs, &count, sizeof count, 2); /* sfsSuccessWithLastProgress */
     free(pl);
     free(dir);
     return e;

@@ -85,6 +85,7 @@ void eml_each(const char *path, const char *kind, const char *url, const char *u
 void *eml_set_skip(int append, const uint8_t *d, int32_t n);
 void *eml_get_skip(const uint8_t *ids, int32_t n, alloc_fn a);
 void *eml_export(const wch *plugin, const VDI *root, const wch **urls, void **items, int32_t n, const wch **paths,
-                 int32_t npaths, const wch *to, void *obs);
+                 int32_t npaths, const Stg *opts, const wch *to, void *obs);
+int find_holds(const unsigned char *p, size_t n, const unsigned char *d, size_t dn); /* sessions.c */
 
 #endif

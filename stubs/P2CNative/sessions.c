@@ -59,13 +59,14 @@ EXPORT void *dtor_CSessionObserver(Obs *o)
     return NULL;
 }
 
-/* A job run on the caller's thread (the mail store's export): started, one progress packet, finished. */
+/* A job run on the caller's thread (the mail store's export): started, then finished with its one progress packet
+ * (state sfsSuccessWithLastProgress), which the task reads once it runs; a packet of its own, sent at once, would
+ * reach the task before it heard of the start, and be dropped. */
 void obs_report(void *obs, const void *d, int32_t n, int32_t state)
 {
     Obs *o = obs;
     if (o && o->alive && o->started) o->started();
-    if (o && o->alive && o->progress && n) o->progress(d, n);
-    if (o && o->alive && o->finished) o->finished(state, NULL, 0);
+    if (o && o->alive && o->finished) o->finished(state, d, n);
 }
 
 /* ---------- sessions and the session manager ---------- */
@@ -649,6 +650,24 @@ EXPORT void *find_processor_start(void *self, const wch *id, const wch *desc, co
         return nerr(ok < 0 ? neWrongParams : neStdException, ok < 0 ? "Wrong regular expression" : "Wrong search parameters");
     }
     return sess_start_at(s, 1);
+}
+
+/* Whether the text d holds the find criteria p (SearchInfo.CreateBuffer) as a find session finds them: 1 when it
+ * does or when p gives no search data, 0 when not, -1 for a wrong regular expression. The .eml export (eml.c)
+ * asks it of each message with the "filters" of its options. */
+int find_holds(const unsigned char *p, size_t n, const unsigned char *d, size_t dn)
+{
+    Sess *s = calloc(1, sizeof *s);
+    int ok = parse_find(s, p, n), k = 1;
+    if (ok > 0) {
+        int64_t *pos = malloc(s->f.max * sizeof *pos);
+        int32_t *len = malloc(s->f.max * sizeof *len);
+        k = hits(&s->f, d, dn, pos, len) > 0;
+        free(pos);
+        free(len);
+    }
+    sess_free(s);
+    return ok < 0 ? -1 : k;
 }
 
 EXPORT void *IndexByStorages_IndexProcessor(void *self, const wch *id, const wch *desc, void **ctxs, VDI **items, int32_t count,
