@@ -149,10 +149,11 @@ namespace LanneTra.Tasks
                 }
 
                 // Replays a Finished notification that came in before start. The call re-enters
-                // syncObserver on the same thread, which Monitor allows.
+                // syncObserver on the same thread, which Monitor allows. The task still runs while
+                // it is replayed, so a last progress packet that came with it is read; the finish
+                // itself ends the running.
                 if (needToFinish)
                 {
-                    SetIsRunning = false;
                     SessionObserver_Finished(needToFinish_state, needToFinish_data);
                 }
             }
@@ -244,14 +245,14 @@ namespace LanneTra.Tasks
             lock (syncObserver)
             {
                 // A finish that arrives before the task has started is deferred once. The
-                // needToFinish check stops the replay from deferring itself again.
+                // needToFinish check stops the replay from deferring itself again. The running
+                // flag is left as it is: the start may already have set it.
                 if (TaskStates.IsNotStarted(taskState) && !needToFinish)
                 {
                     // wait for start
                     needToFinish = true;
                     needToFinish_state = state;
                     needToFinish_data = data;
-                    SetIsRunning = false;
                     return;
                 }
 
