@@ -130,7 +130,8 @@ namespace CommanderControlLib.Wizards.NewWizard.ExportWizard
             this.tlpWholeCommon.RowCount = 3;
             this.tlpWholeCommon.RowStyles.Add(new System.Windows.Forms.RowStyle());
             this.tlpWholeCommon.RowStyles.Add(new System.Windows.Forms.RowStyle());
-            this.tlpWholeCommon.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 20F));
+            // The hex search row takes the space left, which .NET gives the last row by itself and Mono the text search.
+            this.tlpWholeCommon.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tlpWholeCommon.Size = new System.Drawing.Size(396, 291);
             this.tlpWholeCommon.TabIndex = 8;
             // 
