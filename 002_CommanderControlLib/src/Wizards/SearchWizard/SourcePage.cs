@@ -54,6 +54,15 @@ namespace CommanderControlLib.Wizards.SearchWizard
 			labelError.SetBounds(8, 236, 480, 32);
 			labelError.ForeColor = System.Drawing.Color.Red;
 
+			// The headers are looked up by the controls' names.
+			labelSource.Name = "labelSource";
+			checkBoxRecursive.Name = "checkBoxRecursive";
+			labelOutputFormat.Name = "labelOutputFormat";
+			labelDestination.Name = "labelDestination";
+			checkBoxSaveAttachments.Name = "checkBoxSaveAttachments";
+			checkBoxMD5Filenames.Name = "checkBoxMD5Filenames";
+			checkBoxSeparateFiles.Name = "checkBoxSeparateFiles";
+			checkBoxSaveHierarchy.Name = "checkBoxSaveHierarchy";
 			Common.GetHeaderFromResources("SearchWizard.SourcePage.", new Control[]
 			{
 				labelSource, checkBoxRecursive, labelOutputFormat, labelDestination,
