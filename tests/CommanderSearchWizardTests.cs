@@ -106,35 +106,74 @@ namespace Security.Tests
             }
         }
 
+        /// <summary>
+        /// Gives the wizard its source and destination, walks it to its processing page and waits
+        /// until the search has ended there.
+        /// </summary>
+        private static List<BasePage> Run(SearchWizard wizard, string source, string destination)
+        {
+            List<BasePage> pages = Field<List<BasePage>>(wizard, typeof(WizardBase), "pages");
+            Field<TextBox>(pages[0], typeof(SourcePage), "textBoxSource").Text = source;
+            Field<TextBox>(pages[0], typeof(SourcePage), "textBoxDestination").Text = destination;
+            wizard.Show();
+            Next(wizard);
+            Next(wizard);
+            Next(wizard);
+            Assert.Equal(3, wizard.CurrentPage);
+
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (!Field<bool>(wizard, typeof(SearchWizard), "searchFinished") && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(50);
+            }
+            Application.DoEvents();
+            Assert.True(Field<bool>(wizard, typeof(SearchWizard), "searchFinished"));
+            return pages;
+        }
+
         [Fact]
-        public void SearchWizardScansAFolderWithNothingToMountAndEndsWithAWarning()
+        public void SearchWizardScansAFileWithNothingToMountAndEndsWithAWarning()
         {
             TestModel.Start();
             string source = NewFolder();
             File.WriteAllText(Path.Combine(source, "note.txt"), "nothing to mount");
             using (SearchWizard wizard = new SearchWizard(false))
             {
-                List<BasePage> pages = Field<List<BasePage>>(wizard, typeof(WizardBase), "pages");
-                Field<TextBox>(pages[0], typeof(SourcePage), "textBoxSource").Text = source;
-                Field<TextBox>(pages[0], typeof(SourcePage), "textBoxDestination").Text = Path.Combine(source, "out");
-                wizard.Show();
-                Next(wizard);
-                Next(wizard);
-                Next(wizard);
-                Assert.Equal(3, wizard.CurrentPage);
-
-                DateTime end = DateTime.Now.AddSeconds(60);
-                while (!Field<bool>(wizard, typeof(SearchWizard), "searchFinished") && DateTime.Now < end)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(50);
-                }
-                Application.DoEvents();
-                Assert.True(Field<bool>(wizard, typeof(SearchWizard), "searchFinished"));
+                // a text file is no mail store: no source is mounted
+                List<BasePage> pages = Run(wizard, Path.Combine(source, "note.txt"), Path.Combine(source, "out"));
                 Assert.False(Field<bool>(wizard, typeof(SearchWizard), "searchResult"));
                 ListView tasks = Field<ListView>(pages[3], typeof(ProcessingPage), "lwTaskView");
                 // the row's icon is the status: Warning, the last of the six
                 Assert.Equal(5, tasks.Items[0].ImageIndex);
+                wizard.Close();
+            }
+            Directory.Delete(source, true);
+        }
+
+        [Fact]
+        public void SearchWizardExportsTheMessagesOfAFolderThatHoldTheWordAndNoOther()
+        {
+            TestModel.Start();
+            string source = NewFolder(), mail = Path.Combine(source, "mail"), output = Path.Combine(source, "out");
+            Directory.CreateDirectory(mail);
+            foreach (string name in new[] { "a", "b", "c" })
+                File.WriteAllText(Path.Combine(mail, name + ".eml"), "From: ann@example.org\r\nSubject: " + name + "\r\n\r\n"
+                    + (name == "b" ? "Lunch at noon?" : "The zebrafish hatched."));
+            using (SearchWizard wizard = new SearchWizard(false))
+            {
+                BasePage filters = Field<List<BasePage>>(wizard, typeof(WizardBase), "pages")[1];
+                Type filtersType = typeof(CommanderControlLib.Wizards.NewWizard.ExportWizard.FiltersPage);
+                Field<CheckBox>(filters, filtersType, "cbUseFilters").Checked = true;
+                Field<CommanderControlLib.Controls.BooleanSearchTextBox>(filters, filtersType, "booleanSearchTextBox").Text = "zebrafish";
+
+                // the scan queues the folder with the mail plugin of the detectors' plugin map; the export keeps the matches
+                List<BasePage> pages = Run(wizard, mail, output);
+                Assert.True(Field<bool>(wizard, typeof(SearchWizard), "searchResult"));
+                Assert.Equal("2", Field<string>(pages[3], typeof(ProcessingPage), "foundItemsCount"));
+                string[] exported = Array.ConvertAll(Directory.GetFiles(output, "*.eml", SearchOption.AllDirectories), Path.GetFileName);
+                Array.Sort(exported);
+                Assert.Equal(new[] { "a.eml", "c.eml" }, exported);
                 wizard.Close();
             }
             Directory.Delete(source, true);
