@@ -44,7 +44,7 @@ namespace CommanderControlLib.NodeControls.GridControls
             IDetectingNode detectingNode = node as IDetectingNode;
             if (detectingNode != null)
             {
-                detectingNode.Detected += new DetectedDelegate(node_Detected);
+                detectingNode.Detected += new DetectedDelegate(detectingNode_Detected);
                 if (detectingNode.IsDetected)
                     node_Detected(detectingNode);
             }
@@ -99,6 +99,19 @@ namespace CommanderControlLib.NodeControls.GridControls
                 row[generator.DataColumnType] = new DataValue(this, string.Join(", ", detectingNode.StrTypes));
             if (detectingNode.Thumbnail != null)
                 Common.ExplorerManager.OnAddThumbnail(detectingNode);
+        }
+
+        /// <summary>
+        /// Detection runs on its own thread: the row of a grid that shows it is filled on the grid's
+        /// thread, as a list item is.
+        /// </summary>
+        private void detectingNode_Detected(IDetectingNode detectingNode)
+        {
+            BoundGridControl grid = columnsGenerator.Grid;
+            if (grid != null && grid.IsHandleCreated && grid.InvokeRequired)
+                grid.BeginInvoke(new DetectedDelegate(node_Detected), detectingNode);
+            else
+                node_Detected(detectingNode);
         }
 
         #region Grid events
@@ -203,7 +216,7 @@ namespace CommanderControlLib.NodeControls.GridControls
                 node.CheckChange -= new CheckChangedDelegate(node_CheckChange);
             IDetectingNode detectingNode = node as IDetectingNode;
             if (detectingNode != null)
-                detectingNode.Detected -= new DetectedDelegate(node_Detected);
+                detectingNode.Detected -= new DetectedDelegate(detectingNode_Detected);
         }
 
         #region Properties
