@@ -1307,6 +1307,15 @@ namespace CommanderControlLib.Views
         {
             try
             {
+                // Under Mono a disabled form does not close, and a document is disabled while a
+                // modal form is up, such as the waiting form of a closing case: it closes once it
+                // is enabled again.
+                if (!this.Enabled)
+                {
+                    this.EnabledChanged += new EventHandler(DocumentContainer_EnabledChanged);
+                    return;
+                }
+
                 // Close raises FormClosing, which calls CloseDocument to release the view and
                 // navigator.
                 this.Close();
@@ -1314,6 +1323,15 @@ namespace CommanderControlLib.Views
             catch (Exception ex)
             {
                 CommanderControlLib.Common.ExplorerManager.OnProcessException(ex);
+            }
+        }
+
+        private void DocumentContainer_EnabledChanged(object sender, EventArgs e)
+        {
+            if (this.Enabled)
+            {
+                this.EnabledChanged -= new EventHandler(DocumentContainer_EnabledChanged);
+                this.BeginInvoke(new FinishedDelegate(Inv_view_Close));
             }
         }
 
