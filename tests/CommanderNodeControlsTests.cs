@@ -80,7 +80,7 @@ namespace Security.Tests
         public void CommandParserReadsTheArgumentsTheProgramAccepts()
         {
             string folder = Path.GetTempPath();
-            string casePath = Path.Combine(folder, "cmd-test.cemx");
+            string casePath = Path.Combine(folder, "Cmd-Test.cemx");
             File.WriteAllText(casePath, "");
             try
             {

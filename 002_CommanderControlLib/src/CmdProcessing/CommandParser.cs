@@ -335,7 +335,7 @@ namespace CommanderControlLib.CmdProcessing
 
             // A .cemx name sets the case path, replacing any /case given before it. A later one
             // replaces it again.
-            if (fileName.EndsWith(".cemx"))
+            if (fileName.EndsWith(".cemx", StringComparison.OrdinalIgnoreCase))
             {
                 // only single Project file can be specified
                 if (File.Exists(fileName))
@@ -404,13 +404,14 @@ namespace CommanderControlLib.CmdProcessing
             /// </summary>
             public CommandOption(string parameter)
             {
-                // A token with no '=' becomes a lowercased bare command with an empty parameter. A
-                // token with more than one '=' triggers a warning and leaves Command empty, so
-                // Parse passes it to NonCommandProcessing, which returns on the empty name.
+                // A token with no '=' becomes a bare command with an empty parameter, lowercased
+                // when it is a switch: a path keeps its case, which the file systems of Mono tell
+                // apart. A token with more than one '=' triggers a warning and leaves Command
+                // empty, so Parse passes it to NonCommandProcessing, which returns on the empty name.
                 string[] parameters = parameter.Split(new char[] { '=' });
                 if (parameters.GetLength(0) == 1)
                 {
-                    this.command = parameters[0].ToLower();
+                    this.command = parameters[0].StartsWith("/") ? parameters[0].ToLower() : parameters[0];
                 }
                 else if (parameters.GetLength(0) == 2)
                 {
