@@ -12,6 +12,7 @@ using LanneTra.Nodes.Storage;
 using LanneTra.Nodes.Storage.NEMX;
 using LanneTra.NodesLogic;
 using UtilsLib.PropertyUtils;
+using WeifenLuo.WinFormsUI.Docking;
 using Xunit;
 
 namespace Security.Tests
@@ -67,6 +68,41 @@ namespace Security.Tests
             private string url;
             public UrlView(string url) { this.url = url; }
             public override string URL { get { return url; } }
+            public void CloseDocument() { OnClose(); }
+        }
+
+        /// <summary>
+        /// Under Mono a disabled window does not close: a document whose view closes while a modal
+        /// form disables the main window (the waiting form of a closing case) closes once the
+        /// window is enabled again.
+        /// </summary>
+        [Fact]
+        public void ADocumentClosedUnderAModalFormClosesWhenTheWindowIsEnabledAgain()
+        {
+            using (Form window = new Form())
+            {
+                DockPanel dockPanel = new DockPanel();
+                dockPanel.Theme = new VS2005Theme();
+                dockPanel.Dock = DockStyle.Fill;
+                window.Controls.Add(dockPanel);
+                window.Show();
+                DocumentContainer document = new DocumentContainer();
+                document.Show(dockPanel);
+                UrlView view = new UrlView("emx://case/a");
+                document.OpenView(view);
+
+                window.Enabled = false;
+                view.CloseDocument();
+                Application.DoEvents();
+                Assert.False(document.IsDisposed);
+                window.Enabled = true;
+                for (int i = 0; i < 50 && !document.IsDisposed; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.True(document.IsDisposed);
+            }
         }
 
         [Fact]

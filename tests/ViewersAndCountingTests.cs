@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
+using System.Windows.Forms;
 using CommanderControlLib.Controls;
 using CommanderControlLib;
 using CommanderControlLib.NodeControls;
@@ -110,6 +111,45 @@ namespace Security.Tests
             finally
             {
                 CommanderControlLib.Common.ExplorerManager.AddThumbnail -= onAdd;
+            }
+        }
+
+        /// <summary>
+        /// Detection runs on its own thread: a bound grid's table takes a row's type on the grid's
+        /// thread, not while the grid paints it.
+        /// </summary>
+        [Fact]
+        public void AGridTakesTheDetectionOfItsRowsOnItsOwnThread()
+        {
+            StorageNode folder = (StorageNode)Child(DetectedSource(), "b-folder");
+            folder.Clear();
+            folder.Read();
+            using (Form window = new Form())
+            {
+                Elegant.Grid.BoundGridControl grid = new Elegant.Grid.BoundGridControl();
+                window.Controls.Add(grid);
+                window.Show();
+                BaseGridColumnsGenerator generator = new BaseGridColumnsGenerator(folder);
+                generator.Grid = grid;
+                foreach (INode child in folder.Nodes)
+                {
+                    generator.Table.Rows.Add(generator.CreateGridItem(child).Row);
+                }
+                grid.SetDataBinding(generator.Table, "");
+                List<int> threads = new List<int>();
+                generator.Table.ColumnChanged += delegate { threads.Add(Thread.CurrentThread.ManagedThreadId); };
+                IDetectManager detectManager = ((IDetectManagerProvider)folder).DetectManager;
+                ManualResetEvent finished = new ManualResetEvent(false);
+                detectManager.DetectFinished += delegate { finished.Set(); };
+                detectManager.StartDetection();
+                Assert.True(finished.WaitOne(10000));
+                for (int i = 0; i < 50 && threads.Count == 0; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+                Assert.NotEmpty(threads);
+                Assert.All(threads, id => Assert.Equal(Thread.CurrentThread.ManagedThreadId, id));
             }
         }
 
