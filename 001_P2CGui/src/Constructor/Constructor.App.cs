@@ -664,11 +664,12 @@ namespace P2CGui.Constructor
 			{
 				// Model.ActiveCase is used without a check. This relies on the menu opening code
 				// disabling the item when there is no case.
+				// The hashes pane is activated first, so that its tree exists to take the new
+				// database (a tree never shown has no handle and drops the update) and the menu's
+				// enabling rules then apply to the hash tree.
+				treeViewHashes.Activate();
 				var hashesRootContextMenu = new HashesRootContextMenu(Model.ActiveCase.HashesRootNode);
 				hashesRootContextMenu.CreateNewDatabase(sender, e);
-				// The hashes pane is activated afterwards, so the menu's enabling rules then apply
-				// to the hash tree.
-				treeViewHashes.Activate();
 			}
 			catch (Exception error)
 			{
@@ -685,9 +686,9 @@ namespace P2CGui.Constructor
 		{
 			try
 			{
+				treeViewHashes.Activate();
 				var hashesRootContextMenu = new HashesRootContextMenu(Model.ActiveCase.HashesRootNode);
 				hashesRootContextMenu.AttachDatabase(sender, e);
-				treeViewHashes.Activate();
 			}
 			catch (Exception error)
 			{
