@@ -92,6 +92,48 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void AddMd5FormRefusesAWrongHashAndLetsItsWarningGo()
+        {
+            TestModel.Start();
+            using (AddMd5Form form = new AddMd5Form())
+            using (Timer press = new Timer())
+            using (Timer answer = new Timer())
+            {
+                form.Group = "Known";
+                Field<TextBox>(form, typeof(AddMd5Form), "textBoxMd5").Text = "abc123";
+                int shown = 0, owned = -1;
+                // OK first, which shows the warning (answered by the other timer); then the form,
+                // still open, is cancelled.
+                press.Interval = answer.Interval = 100;
+                press.Tick += delegate
+                {
+                    if (shown > 0)
+                        owned = form.OwnedForms.Length;
+                    form.DialogResult = shown > 0 ? DialogResult.Cancel : DialogResult.OK;
+                };
+                answer.Tick += delegate
+                {
+                    Form box = null;
+                    foreach (Form open in Application.OpenForms)
+                        if (open.GetType().Name.Contains("MessageBox") && open.Visible && open.DialogResult == DialogResult.None)
+                            box = open;
+                    if (box != null)
+                    {
+                        shown++;
+                        box.DialogResult = DialogResult.OK;
+                    }
+                };
+                press.Start();
+                answer.Start();
+                Assert.Equal(DialogResult.Cancel, form.ShowDialog());
+                Assert.Equal(1, shown);
+                // Under Mono a box still owned by the form fails the program when both are
+                // finalized.
+                Assert.Equal(0, owned);
+            }
+        }
+
+        [Fact]
         public void TrialWarningEndsTheStartUnlessTheUserGoesOn()
         {
             TestModel.Start();

@@ -38,10 +38,13 @@ namespace CommanderControlLib.Forms
             // A hash must be 32 hex digits, or empty to add only the group.
             if (DialogResult == DialogResult.OK && (Group.Trim().Length == 0 || (Md5.Length > 0 && !Common.ReMD5.IsMatch(Md5)) || (Md5.Length > 0 && Md5.Trim().Length != 32)))
             {
-                // No owner: under Mono a message box owned by this undisposed form fails when the
-                // two are finalized.
+                // Mono makes the active form, this one, the box's owner all the same; it is let go
+                // once the box closes, as a box owned by this undisposed form fails when the two
+                // are finalized.
                 MessageBox.Show(Common.ResourceManager.GetMessage("AddMd5Form.WrongInput"), Common.ResourceManager.GetHeader("Warning"),
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                foreach (Form box in OwnedForms)
+                    box.Owner = null;
                 e.Cancel = true;
             }
             base.OnFormClosing(e);
