@@ -770,6 +770,7 @@ namespace P2CGui.Constructor
 					return;
 				}
 
+				treeViewHashes.Activate();
 				var hashesRootContextMenu = new HashesRootContextMenu(Model.ActiveCase.HashesRootNode);
 				hashesRootContextMenu.ImportNistDatabase(sender, e);
 			}
