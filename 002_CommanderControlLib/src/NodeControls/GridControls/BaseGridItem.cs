@@ -94,14 +94,6 @@ namespace CommanderControlLib.NodeControls.GridControls
         /// </summary>
         private void node_Detected(IDetectingNode detectingNode)
         {
-            // The row is changed on the grid's thread: a change from the detecting thread while
-            // the grid reads the table corrupts the table's index.
-            BoundGridControl grid = columnsGenerator.Grid;
-            if (grid != null && grid.InvokeRequired)
-            {
-                grid.BeginInvoke(new DetectedDelegate(node_Detected), detectingNode);
-                return;
-            }
             BaseGridColumnsGenerator generator = columnsGenerator as BaseGridColumnsGenerator;
             if (generator != null && generator.DataColumnType != null)
                 row[generator.DataColumnType] = new DataValue(this, string.Join(", ", detectingNode.StrTypes));
