@@ -197,6 +197,8 @@ namespace Security.Tests
                 string html = File.ReadAllText(task.Report.FilePath);
                 foreach (string name in new[] { "a.txt", "c.log", "d.txt" })
                     Assert.Contains("<td>Name</td><td>" + name + "</td>", html);
+                // The file's own properties meet the report's by their names.
+                Assert.Contains("<b>Last modification time</b>: " + DateTime.Now.Year, html);
             }
         }
     }
