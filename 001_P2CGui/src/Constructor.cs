@@ -588,7 +588,9 @@ namespace P2CGui
 		private void RestoreDefaultLayout()
 		{
             // The viewers are hidden and all contents detached first, so loading the default
-            // layout starts from an empty dock panel.
+            // layout starts from an empty dock panel. No node view opens meanwhile: under Mono a
+            // tree shown as its pane's active tab takes the focus, which shows its node's view.
+            Common.ExplorerManager.OnOpenViewLock(true);
             thumbnails.Hide();
 			streamsView.Hide();
 			hexViewer.Hide();
@@ -628,8 +630,37 @@ namespace P2CGui
                     taskList.Show(commonLog.Pane, null);
                 }
             }
+
+            // Under Mono a pane's form whose window exists makes it again when docked anew, and
+            // the child windows made again lie in the order they were made, so a control hides
+            // the one meant over it (the explorer's column header, the log's category box). Mono
+            // stacks them by their order only when a window is shown, so they are stacked here.
+            foreach (WeifenLuo.WinFormsUI.Docking.IDockContent content in dockPanel.Contents)
+            {
+                RestackChildWindows(content.DockHandler.Form);
+            }
+            Common.ExplorerManager.OnOpenViewLock(false);
             RestoreBranchedURLs(Common.Model.ActiveCase);
 		}
+
+        /// <summary>
+        /// Stacks the child windows of a control and of all below it in the order of their controls,
+        /// through Mono's own method for that; with no such method nothing is done.
+        /// </summary>
+        private static void RestackChildWindows(Control control)
+        {
+            System.Reflection.MethodInfo updateChildrenZOrder = typeof(Control).GetMethod("UpdateChildrenZOrder",
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            if (updateChildrenZOrder == null)
+            {
+                return;
+            }
+            updateChildrenZOrder.Invoke(control, null);
+            foreach (Control child in control.Controls)
+            {
+                RestackChildWindows(child);
+            }
+        }
 
         private void CloseBranchedTrees()
         {

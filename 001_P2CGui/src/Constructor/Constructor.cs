@@ -715,9 +715,8 @@ namespace P2CGui.Constructor
         {
             try
             {
-                // ActiveCase is dereferenced here before the null check below. The free-space rule
-                // is the same as for reports, and only local drive paths are checked.
-                if (!Common.Model.ActiveCase.Path.StartsWith("\\") && !Common.Model.ActiveCase.Path.StartsWith("//"))
+                // The free-space rule is the same as for reports, and only local drive paths are checked.
+                if (Common.Model.ActiveCase != null && !Common.Model.ActiveCase.Path.StartsWith("\\") && !Common.Model.ActiveCase.Path.StartsWith("//"))
                 {
                     DriveInfo driveInfo = new DriveInfo(Common.Model.ActiveCase.Path[0].ToString());
                     if (Common.Config.MinCaseSize > driveInfo.TotalFreeSpace)

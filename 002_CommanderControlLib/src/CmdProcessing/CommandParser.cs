@@ -317,9 +317,9 @@ namespace CommanderControlLib.CmdProcessing
                 return;
             }
 
-            // Any other token starting with '/' is reported and skipped, and is never treated as a
-            // file.
-            if (commandOption.Command.StartsWith("/"))
+            // Any other token starting with '/' is reported and skipped, unless it names an existing
+            // file or folder of this machine.
+            if (commandOption.Command.StartsWith("/") && !File.Exists(commandOption.Command) && !Directory.Exists(commandOption.Command))
             {
                 // Unknown command
                 this.DisplayWarning("UnknownCmd", commandOption.Command);
@@ -406,12 +406,13 @@ namespace CommanderControlLib.CmdProcessing
             {
                 // A token with no '=' becomes a bare command with an empty parameter, lowercased
                 // when it is a switch: a path keeps its case, which the file systems of Mono tell
-                // apart. A token with more than one '=' triggers a warning and leaves Command
-                // empty, so Parse passes it to NonCommandProcessing, which returns on the empty name.
+                // apart, as does a token that names an existing file or folder of this machine. A
+                // token with more than one '=' triggers a warning and leaves Command empty, so Parse
+                // passes it to NonCommandProcessing, which returns on the empty name.
                 string[] parameters = parameter.Split(new char[] { '=' });
                 if (parameters.GetLength(0) == 1)
                 {
-                    this.command = parameters[0].StartsWith("/") ? parameters[0].ToLower() : parameters[0];
+                    this.command = parameters[0].StartsWith("/") && !File.Exists(parameters[0]) && !Directory.Exists(parameters[0]) ? parameters[0].ToLower() : parameters[0];
                 }
                 else if (parameters.GetLength(0) == 2)
                 {

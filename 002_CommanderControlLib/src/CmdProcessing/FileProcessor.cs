@@ -15,8 +15,8 @@ namespace CommanderControlLib.CmdProcessing
         
         
         /// <summary>
-        /// Each SourcePath is split at its last backslash into folder and mask; e.g.
-        /// "C:\\mail\\*.eml" gives folder "C:\\mail" and mask "*.eml". Items with no backslash, a
+        /// Each SourcePath is split at its last backslash or slash into folder and mask; e.g.
+        /// "C:\\mail\\*.eml" gives folder "C:\\mail" and mask "*.eml". Items with neither, a
         /// missing folder or an empty mask are skipped silently.
         /// </summary>
         public void StartProcessing(List<SourceItem> toOpen)
@@ -26,7 +26,7 @@ namespace CommanderControlLib.CmdProcessing
             string filter;
             foreach (SourceItem si in toOpen)
             {
-                iSlash = si.SourcePath.LastIndexOf('\\');
+                iSlash = si.SourcePath.LastIndexOfAny(new char[] { '\\', '/' });
                 if (iSlash == -1)
                 {
                     continue;

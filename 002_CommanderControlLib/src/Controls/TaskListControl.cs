@@ -310,8 +310,10 @@ namespace CommanderControlLib.Controls
 		private void TaskListControl_Load(object sender, EventArgs e)
 		{
 			// The elapsed-time thread starts on Load rather than in the constructor. At Load the
-			// handle exists, and the thread's BeginInvoke calls need it.
-			updateElapsedTime.Start();
+			// handle exists, and the thread's BeginInvoke calls need it. Under Mono Load comes
+			// again each time the window is made again (the pane docked anew), so it starts once.
+			if (updateElapsedTime.ThreadState == System.Threading.ThreadState.Unstarted)
+				updateElapsedTime.Start();
 		}
 
 		/// <summary>

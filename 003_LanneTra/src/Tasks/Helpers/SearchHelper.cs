@@ -287,11 +287,14 @@ namespace LanneTra.Tasks.Helpers
     }
 
     /// <summary>
-    /// Resets all counters and the results-limit flag, then starts a new thread. Calling Start
-    /// again without stopping leaves the previous thread running.
+    /// Resets all counters and the results-limit flag, then starts a new thread. While the
+    /// previous thread still prepares the search, a call does nothing, so a search starts once.
     /// </summary>
     public void Start(SearchStartDelegate actionDelegate)
     {
+      if (searchThread != null && searchThread.IsAlive)
+        return;
+
       // Read at each start; once the "many results" notice fires, the limit is raised so the
       // notice does not repeat.
       maxSearchHitCounts = Model.Model.MainModel.Config.SearchMaxHitResults;

@@ -162,10 +162,11 @@ namespace LanneTra.Tasks.Storage
 		}
 
 		/// <summary>
-		/// Acts only when no session exists, so a repeat call on a running task does nothing. The
-		/// callback creates the session once the helper has prepared storages and contexts. The
-		/// task state is saved and earlier provider data for this id is cleared before the session
-		/// starts, so a rerun writes from scratch under the same id.
+		/// Acts only when no session exists, so a repeat call on a running task does nothing, and the
+		/// helper ignores one made while it prepares. The callback creates the session once the
+		/// helper has prepared storages and contexts. The task state is saved and earlier provider
+		/// data for this id is cleared before the session starts, so a rerun writes from scratch
+		/// under the same id.
 		/// </summary>
 		public override void Start()
 		{
