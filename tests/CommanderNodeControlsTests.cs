@@ -81,11 +81,13 @@ namespace Security.Tests
         {
             string folder = Path.GetTempPath();
             string casePath = Path.Combine(folder, "Cmd-Test.cemx");
+            string evidence = Path.Combine(folder, "Cmd-Evidence");
             File.WriteAllText(casePath, "");
+            Directory.CreateDirectory(evidence);
             try
             {
                 CommandParser parser = new CommandParser("P2CGui.exe /ns /noask /notaskqueue /mountfolders /wait /temp=" + folder
-                    + " \"" + casePath + "\" +a.cs b.cs /f=word");
+                    + " \"" + casePath + "\" +a.cs b.cs " + evidence + " /f=word");
 
                 Assert.False(parser.ShowSplash);
                 Assert.True(parser.PassiveMode);
@@ -94,11 +96,18 @@ namespace Security.Tests
                 Assert.True(parser.IsMountFolders);
                 Assert.Equal(folder, parser.TempFolder);
                 Assert.Equal(casePath, parser.CasePath);
-                Assert.Equal(2, parser.ToOpen.Count);
+                Assert.Equal(3, parser.ToOpen.Count);
                 Assert.Equal("a.cs", parser.ToOpen[0].SourcePath);
                 Assert.True(parser.ToOpen[0].isRecursive);
                 Assert.Equal("b.cs", parser.ToOpen[1].SourcePath);
                 Assert.False(parser.ToOpen[1].isRecursive);
+                // A folder of this machine is a source, not a switch, and is found to be mounted.
+                Assert.Equal(evidence, parser.ToOpen[2].SourcePath);
+                List<string> folders = new List<string>();
+                FileProcessor processor = new FileProcessor();
+                processor.DirectoryFound += folders.Add;
+                processor.StartProcessing(parser.ToOpen);
+                Assert.Equal(new[] { evidence }, folders);
                 // The filter is read into the search it starts once the model runs.
                 TestModel.Start();
                 Assert.Equal("word", System.Text.Encoding.Unicode.GetString(parser.SearchOptions.SearchInfo.SearchData));
@@ -106,6 +115,7 @@ namespace Security.Tests
             finally
             {
                 File.Delete(casePath);
+                Directory.Delete(evidence);
             }
         }
     }

@@ -127,6 +127,8 @@ namespace Security.Tests
                     common.SelectedSearchMode = SearchModesEnum.SimpleSearch;
                     text.Text = Evidence.Text;
 
+                    // A second Enter while the search prepares does not start it again.
+                    panel.StartSearch();
                     panel.StartSearch();
                     for (int i = 0; i < 600 && !search.IsFinished; i++)
                     {
