@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using dorlafen.Interfaces.CaseDB;
 using LanneTra.Model;
+using LanneTra.NativeWrappers;
 using LanneTra.Nodes.Storage;
 using LanneTra.Nodes.Storage.NFS;
 using LanneTra.NodesLogic;
@@ -125,6 +126,39 @@ namespace Security.Tests
         {
             INodeCollection kept = new NFSNodesFilter(new FileFilter("Text", "*.TXT")).FilterNodes(Source.Nodes);
             Assert.Equal(new[] { "b-folder", "a.txt" }, Names(kept));
+        }
+
+        [Fact]
+        public void MessagesAddedToTheSkipListOneAfterTheOtherAreAllLeftOut()
+        {
+            string mail = Path.Combine(evidence.Folder, "skipped");
+            Directory.CreateDirectory(mail);
+            File.WriteAllText(Path.Combine(mail, "one.eml"), "Subject: One\r\n\r\none\r\n");
+            File.WriteAllText(Path.Combine(mail, "two.eml"), "Subject: Two\r\n\r\ntwo\r\n");
+            MountPointNode mountPoint = new MountPointNode(null, "Mail", TestModel.Start().ConnectionManager.LocalConnection, null);
+            try
+            {
+                mountPoint.Mount(mail, MountSourceType.FilePath, "eml_plugin");
+                INode database = mountPoint.Nodes[0];
+                database.Read();
+                BaseContainerNode folder = (BaseContainerNode)database.Nodes[0];
+                folder.Read();
+                // As Add to skip list sends the message chosen, one and then the other.
+                foreach (StorageNode message in folder.Nodes)
+                {
+                    SkipInfoBuilder skipInfoBuilder = new SkipInfoBuilder();
+                    skipInfoBuilder.AddToSkipInfo(message);
+                    mountPoint.Connection.AgentInfoProcessor.SetSkipList(false, skipInfoBuilder.BuildSkipInfo());
+                }
+
+                folder.BeginReRead();
+                folder.WaitEndReading();
+                Assert.Empty(folder.Nodes);
+            }
+            finally
+            {
+                mountPoint.Dispose();
+            }
         }
     }
 }

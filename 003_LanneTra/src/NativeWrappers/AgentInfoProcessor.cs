@@ -198,12 +198,12 @@ namespace LanneTra.NativeWrappers
         }
 
         /// <summary>
-        /// Gives the agent the items to skip, as built by SkipInfoBuilder; append adds them to
-        /// the list already given instead of replacing it.
+        /// Gives the agent the items to skip, as built by SkipInfoBuilder; replace puts them in place
+        /// of the list already given instead of adding them to it.
         /// </summary>
-        public void SetSkipList(bool append, byte[] skipInfo)
+        public void SetSkipList(bool replace, byte[] skipInfo)
         {
-            BaseNativeException.Dispatch(SetSkipList_AgentInfoProcessor(self, append ? 1 : 0, skipInfo, skipInfo.Length));
+            BaseNativeException.Dispatch(SetSkipList_AgentInfoProcessor(self, replace ? 0 : 1, skipInfo, skipInfo.Length));
         }
 
         /// <summary>
