@@ -1230,10 +1230,14 @@ public class GridView : BaseView
         }
     }
 
-    private void contextMenu_Opening(object sender, EventArgs e)
+    private void contextMenu_Opening(object sender, System.ComponentModel.CancelEventArgs e)
     {
         if (gridControl.GroupByBoxVisible)
             menuItemAllowColumnGroup.Checked = true;
+        // Over a row the row's own menu opens (gridControl_MouseUp); under Mono this one opened too
+        // and stayed open behind it.
+        object item = gridControl.GetRenderableFromPoint(gridControl.PointToClient(Control.MousePosition));
+        e.Cancel = item is Cell && !(item is GroupRowCell);
     }
     private void OnColumns(object sender, EventArgs e)
     {
