@@ -199,6 +199,8 @@ namespace Security.Tests
                     Assert.Contains("<td>Name</td><td>" + name + "</td>", html);
                 // The file's own properties meet the report's by their names.
                 Assert.Contains("<b>Last modification time</b>: " + DateTime.Now.Year, html);
+                // Each file's size in bytes, as Size is ticked.
+                Assert.Contains("<b>Size (bytes)</b>: 1</td>", html);
             }
         }
     }
