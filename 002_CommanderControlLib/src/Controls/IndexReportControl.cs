@@ -78,6 +78,8 @@ namespace CommanderControlLib.Controls
             Controls.Add(panelQueryControl);
             Controls.Add(panelTop);
             FormClosing += delegate { FormClosingActions(); };
+            // The report reads its case's database, so it closes with the case.
+            Common.Model.ActiveCaseClosing += new LanneTra.Model.CaseDelegate(Model_ActiveCaseClosing);
             Common.SetCommonFormOptions(this);
         }
 
@@ -120,7 +122,28 @@ namespace CommanderControlLib.Controls
 
         public void FormClosingActions()
         {
+            Common.Model.ActiveCaseClosing -= new LanneTra.Model.CaseDelegate(Model_ActiveCaseClosing);
             indexQueryControl.OnClose();
+        }
+
+        /// <summary>
+        /// A report docked as a document closes once it is enabled (one inside a view closes with the view): under
+        /// Mono a disabled form does not close, and the report is disabled while a modal form is up, such as the
+        /// waiting form of the closing case.
+        /// </summary>
+        private void Model_ActiveCaseClosing(LanneTra.Model.Case _case)
+        {
+            if (DockPanel != null)
+                BeginInvoke(new EventHandler(IndexReportControl_EnabledChanged), this, EventArgs.Empty);
+        }
+
+        private void IndexReportControl_EnabledChanged(object sender, EventArgs e)
+        {
+            EnabledChanged -= new EventHandler(IndexReportControl_EnabledChanged);
+            if (Enabled)
+                Close();
+            else
+                EnabledChanged += new EventHandler(IndexReportControl_EnabledChanged);
         }
 
         private void buttonBrowseTypes_Click(object sender, EventArgs e)

@@ -566,11 +566,27 @@ namespace CommanderControlLib.Controls
 		private void Inv_activeSearchTask_BaseNodeDisposed(INode node)
 		{
 			try {
+				// Under Mono a disabled form does not close, and the search is disabled while a
+				// modal form is up, such as the waiting form of a closing case: it closes once it
+				// is enabled again.
+				if (!this.Enabled) {
+					this.EnabledChanged += new EventHandler(SearchControl_EnabledChanged);
+					return;
+				}
+
 				Close();
 			}
 			catch (Exception f)
 			{
 				Common.ExplorerManager.OnProcessException(f);
+			}
+		}
+
+		private void SearchControl_EnabledChanged(object sender, EventArgs e)
+		{
+			if (this.Enabled) {
+				this.EnabledChanged -= new EventHandler(SearchControl_EnabledChanged);
+				this.BeginInvoke(new INodeDelegate(Inv_activeSearchTask_BaseNodeDisposed), new object[] { null });
 			}
 		}
 
