@@ -175,7 +175,7 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void HtmlReportOfAllTheFileSystemEvidenceListsItsFiles()
+        public void HtmlAndCsvReportsOfAllTheFileSystemEvidenceListItsFiles()
         {
             string output = Path.Combine(evidence.Folder, "report");
             Directory.CreateDirectory(output);
@@ -188,20 +188,32 @@ namespace Security.Tests
                 CommanderReportWizardsTests.Field<RadioButton>(Assert.IsType<FilesystemTypesPage>(page), "radioButtonIncludeAll").Checked = true;
                 CommanderReportWizardsTests.Call(wizard, "Finish");
 
-                ExtendReportTask task = new ExtendReportTask(wizard.ReportType);
-                task.Report.InvestigatorInfo = wizard.CaseInfo;
-                task.Report.NewReportSettings = wizard.ReportSettings;
-                task.Report.FilePath = wizard.OutputPath;
-                task.Report.P2cVersion = "P2C v.1.0";
-                task.Report.GenerateReport();
-                string html = File.ReadAllText(task.Report.FilePath);
+                string html = Generate(wizard, wizard.ReportType);
                 foreach (string name in new[] { "a.txt", "c.log", "d.txt" })
                     Assert.Contains("<td>Name</td><td>" + name + "</td>", html);
                 // The file's own properties meet the report's by their names.
                 Assert.Contains("<b>Last modification time</b>: " + DateTime.Now.Year, html);
                 // Each file's size in bytes, as Size is ticked.
                 Assert.Contains("<b>Size (bytes)</b>: 1</td>", html);
+
+                // The CSV report of the same choices gives the size and the allocated length each under its own header.
+                string[] lines = Generate(wizard, ReportTypes.CSV_Text).Split('\n');
+                List<string> header = new List<string>(Array.Find(lines, l => l.StartsWith("Name\t")).Split('\t'));
+                string[] row = Array.Find(lines, l => l.StartsWith("\"a.txt\"\t")).Split('\t');
+                Assert.Equal("1", row[header.IndexOf(Model.MainModel.ResourceManager.GetHeader("ReportsWizard.FilesPropertiesPage.CommonProperties.Size"))]);
+                Assert.Equal("4096", row[header.IndexOf(Model.MainModel.ResourceManager.GetHeader("ReportsWizard.FilesPropertiesPage.CommonProperties.AllocatedLength"))]);
             }
+        }
+
+        private static string Generate(ReportsWizard wizard, ReportTypes type)
+        {
+            ExtendReportTask task = new ExtendReportTask(type);
+            task.Report.InvestigatorInfo = wizard.CaseInfo;
+            task.Report.NewReportSettings = wizard.ReportSettings;
+            task.Report.FilePath = wizard.OutputPath;
+            task.Report.P2cVersion = "P2C v.1.0";
+            task.Report.GenerateReport();
+            return File.ReadAllText(task.Report.FilePath);
         }
     }
 }

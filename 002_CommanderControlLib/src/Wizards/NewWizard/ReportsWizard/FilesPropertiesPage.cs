@@ -36,9 +36,10 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 			checkBoxIncludeGraphix = AddCheckBox(prefix + "checkBoxIncludeGraphix", 4);
 			checkBoxIncludeAttr = AddCheckBox(prefix + "checkBoxIncludeAttr", 24);
 
-			// The texts the reports look for in each list.
-			listCommon = AddPropertiesList(0, 0, "ReportsWizard.FilesPropertiesPage.CommonProperties.Size",
-				"ReportsWizard.FilesPropertiesPage.CommonProperties.AllocatedLength", "ReportsWizard.FilesPropertiesPage.CommonProperties.CreationTime",
+			// The texts the reports look for in each list; the CSV report's rows give the allocated
+			// length before the size.
+			listCommon = AddPropertiesList(0, 0, "ReportsWizard.FilesPropertiesPage.CommonProperties.AllocatedLength",
+				"ReportsWizard.FilesPropertiesPage.CommonProperties.Size", "ReportsWizard.FilesPropertiesPage.CommonProperties.CreationTime",
 				"ReportsWizard.FilesPropertiesPage.CommonProperties.LastAccessTime", "ReportsWizard.FilesPropertiesPage.CommonProperties.LastModificationTime",
 				"ReportsWizard.FilesPropertiesPage.CommonProperties.ReadOnly", "ReportsWizard.FilesPropertiesPage.CommonProperties.Hidden",
 				"ReportsWizard.FilesPropertiesPage.CommonProperties.Archive", "ReportsWizard.FilesPropertiesPage.CommonProperties.Directory",
