@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 
 namespace GlacialComponents.Controls.GlacialTreeList
@@ -28,6 +29,7 @@ namespace GlacialComponents.Controls.GlacialTreeList
         private int listChangeCount;
         private bool rebuildPending;
         private bool rebuilding;
+        private Point mouseLocation;
 
         public GlacialTreeList()
         {
@@ -267,12 +269,14 @@ namespace GlacialComponents.Controls.GlacialTreeList
             UpdateScrollbars();
         }
 
-        private static void AddRows(GTLTreeNodeCollection collection, List<ListViewItem> rows)
+        private void AddRows(GTLTreeNodeCollection collection, List<ListViewItem> rows)
         {
             foreach (GTLTreeNode node in collection)
             {
                 node.item = new ListViewItem(node.Text);
                 node.item.Tag = node;
+                // The list's own hit test then finds the text where the row draws it, after the expand and check boxes.
+                node.item.IndentCount = node.Level + (HasCheckBoxes ? 2 : 1);
                 rows.Add(node.item);
                 if (node.IsExpanded)
                     AddRows(node.Nodes, rows);
@@ -378,6 +382,11 @@ namespace GlacialComponents.Controls.GlacialTreeList
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            // Mono's list forgets a click only on its mouse-up, which the loop of a drag started meanwhile takes; a
+            // click kept from then names a row that a rebuild may have removed since.
+            object itemControl = typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(this);
+            itemControl?.GetType().GetMethod("ResetMouseState", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(itemControl, null);
+            mouseLocation = e.Location;
             GTLTreeNode node = e.Button == MouseButtons.Left ? GetNodeAt(e.X, e.Y) : null;
             if (node != null)
             {
@@ -393,6 +402,18 @@ namespace GlacialComponents.Controls.GlacialTreeList
                     node.Checked = !node.Checked;
             }
             base.OnMouseDown(e);
+        }
+
+        /// <summary>
+        /// Mono also sends moves in which the pointer stays where it is, while a button is held too; only a move to
+        /// another place is passed on, so that a click is not taken for a drag.
+        /// </summary>
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            if (e.Location == mouseLocation)
+                return;
+            mouseLocation = e.Location;
+            base.OnMouseMove(e);
         }
 
         protected override void OnKeyDown(KeyEventArgs e)
