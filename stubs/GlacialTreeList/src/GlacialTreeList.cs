@@ -29,6 +29,9 @@ namespace GlacialComponents.Controls.GlacialTreeList
         private int listChangeCount;
         private bool rebuildPending;
         private bool rebuilding;
+        /// <summary>
+        /// Where the pointer was at the last mouse-down or move passed on.
+        /// </summary>
         private Point mouseLocation;
 
         public GlacialTreeList()
@@ -384,8 +387,13 @@ namespace GlacialComponents.Controls.GlacialTreeList
         {
             // Mono's list forgets a click only on its mouse-up, which the loop of a drag started meanwhile takes; a
             // click kept from then names a row that a rebuild may have removed since.
-            object itemControl = typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(this);
-            itemControl?.GetType().GetMethod("ResetMouseState", BindingFlags.Instance | BindingFlags.NonPublic)?.Invoke(itemControl, null);
+            FieldInfo itemControlField = typeof(ListView).GetField("item_control",
+                BindingFlags.Instance | BindingFlags.NonPublic);
+            object itemControl = itemControlField == null ? null : itemControlField.GetValue(this);
+            MethodInfo resetMouseState = itemControl == null ? null :
+                itemControl.GetType().GetMethod("ResetMouseState", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (resetMouseState != null)
+                resetMouseState.Invoke(itemControl, null);
             mouseLocation = e.Location;
             GTLTreeNode node = e.Button == MouseButtons.Left ? GetNodeAt(e.X, e.Y) : null;
             if (node != null)
