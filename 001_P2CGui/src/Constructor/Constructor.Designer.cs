@@ -208,6 +208,7 @@ namespace P2CGui.Constructor
 			dockPanel.Theme = new VS2005Theme();
 			dockPanel.Dock = DockStyle.Fill;
 			dockPanel.DocumentStyle = DocumentStyle.DockingWindow;
+			dockPanel.ContentAdded += new EventHandler<DockContentEventArgs>(OnDockPanelContentAdded);
 
 			treeViewExplorer = new ExplorerTreeViewControl();
 			treeViewHashes = new HashesTreeViewControl();
@@ -267,6 +268,23 @@ namespace P2CGui.Constructor
 
 			parentForm.ResumeLayout(false);
 			parentForm.PerformLayout();
+		}
+
+		private void OnDockPanelContentAdded(object sender, DockContentEventArgs e)
+		{
+			e.Content.DockHandler.Form.VisibleChanged -= new EventHandler(OnDockContentVisibleChanged);
+			e.Content.DockHandler.Form.VisibleChanged += new EventHandler(OnDockContentVisibleChanged);
+		}
+
+		/// <summary>
+		/// A content is shown or hidden whenever the tab in front of its pane changes. Under Mono the dock panel
+		/// has no focus hook and works out its ActiveDocument again only where its layout resumes, so that is
+		/// done here.
+		/// </summary>
+		private void OnDockContentVisibleChanged(object sender, EventArgs e)
+		{
+			dockPanel.SuspendLayout(false);
+			dockPanel.ResumeLayout(false, false);
 		}
 
 		private ToolStripMenuItem NewMenuItem(string name, EventHandler onClick)
