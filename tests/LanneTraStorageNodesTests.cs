@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using dorlafen.Interfaces;
 using dorlafen.Interfaces.CaseDB;
 using LanneTra.Model;
 using LanneTra.NativeWrappers;
@@ -119,6 +120,33 @@ namespace Security.Tests
             Assert.Equal("x", navigator.Parameters["item"]);
 
             Assert.Null(navigator.NavigateURLEnding("src/missing", evidence.MountPoint));
+        }
+
+        [Fact]
+        public void NavigationReadsAFolderOnThePathAgainOnlyForANameItDoesNotHoldYet()
+        {
+            BaseContainerNode source = (BaseContainerNode)Source;
+            int updates = 0;
+            ICallUpdatableFlagDelegate counted = delegate { updates++; };
+            string added = Path.Combine(evidence.Folder, "src", "e.txt");
+            source.Update += counted;
+            try
+            {
+                // A read raises the Update on which the tree reopens the view of its selected folder.
+                URLNavigator navigator = new URLNavigator();
+                Assert.Same(source.Nodes[0], navigator.NavigateURLEnding("src/b-folder", evidence.MountPoint));
+                Assert.Equal(0, updates);
+
+                File.WriteAllText(added, "e");
+                Assert.Equal("e.txt", navigator.NavigateURLEnding("src/e.txt", evidence.MountPoint).Name);
+                Assert.Equal(1, updates);
+            }
+            finally
+            {
+                source.Update -= counted;
+                File.Delete(added);
+                source.Read();
+            }
         }
 
         [Fact]

@@ -348,7 +348,9 @@ namespace LanneTra.NodesLogic
                     if (st_node != null && !st_node.Connection.IsAlive)
                         return null;
 
-                    tmp.Read();
+                    // A folder read before is read again only for a name it does not hold yet.
+                    if (!tmp.NodesReaded || FindNode(tmp, name) == null)
+                        tmp.Read();
                 } while (!tmp.NodesReaded);
 
                 // Matching uses the CaseSensitive setting.

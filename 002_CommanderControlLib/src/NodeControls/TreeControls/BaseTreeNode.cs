@@ -780,6 +780,13 @@ namespace CommanderControlLib.NodeControls.TreeControls
             {
 
               treeView.BeginNodeListChange();
+              // A child that was selected is selected again among the children built anew.
+              INode selectedChild = null;
+              foreach (GTLTreeNode child in Nodes)
+              {
+                if (child.Selected && child is BaseTreeNode)
+                  selectedChild = ((BaseTreeNode)child).INode;
+              }
               Nodes.Clear();
 
               // Children are only built when the model has read them, is reading, or was partly
@@ -816,6 +823,11 @@ namespace CommanderControlLib.NodeControls.TreeControls
                     // The batch is added in finally, so nodes built before a failure still appear,
                     // and the children keep the check state the parent implies.
                     Nodes.AddRange(items.ToArray());
+                    foreach (BaseTreeNode item in items)
+                    {
+                      if (selectedChild != null && item.INode == selectedChild)
+                        treeView.SafeSelect(item);
+                    }
                     CheckIntermediate();
                     Common.ImageKeeper.SyncronizeImageLists();
                   }
