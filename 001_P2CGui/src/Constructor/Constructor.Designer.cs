@@ -270,6 +270,9 @@ namespace P2CGui.Constructor
 			parentForm.PerformLayout();
 		}
 
+		/// <summary>
+		/// Tool windows are added again after Restore layout has taken them off the panel; each is hooked once.
+		/// </summary>
 		private void OnDockPanelContentAdded(object sender, DockContentEventArgs e)
 		{
 			e.Content.DockHandler.Form.VisibleChanged -= new EventHandler(OnDockContentVisibleChanged);
