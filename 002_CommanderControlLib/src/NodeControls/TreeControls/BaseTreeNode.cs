@@ -825,7 +825,7 @@ namespace CommanderControlLib.NodeControls.TreeControls
                     Nodes.AddRange(items.ToArray());
                     foreach (BaseTreeNode item in items)
                     {
-                      if (selectedChild != null && item.INode == selectedChild)
+                      if (item.INode == selectedChild)
                         treeView.SafeSelect(item);
                     }
                     CheckIntermediate();
