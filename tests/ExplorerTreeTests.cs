@@ -1,5 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Windows.Forms;
+using CommanderControlLib;
+using CommanderControlLib.Controls;
+using CommanderControlLib.NodeControls.TreeControls;
+using GlacialComponents.Controls.GlacialTreeList;
 using LanneTra.Nodes;
 using LanneTra.NodesLogic;
 using Xunit;
@@ -58,20 +64,48 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void AFolderWhoseViewClosesReadsAgainSoItsTreeKeepsLiveFiles()
+        public void AFolderWhoseViewClosesReadsAgainSoItsTreeKeepsLiveFilesAndOpensNoView()
         {
             StorageNode source = (StorageNode)evidence.MountPoint.Nodes[0];
             source.Read();
             INode file = source.Nodes[1];
+            int opened = 0;
+            OpenViewDelegate onOpen = delegate(INode node, bool inNewWindow, INode nodeToSelect) { if (node == source) opened++; };
 
-            // The view of the folder takes a reference and releases it when it closes.
-            source.AddRef();
-            source.FreeForCleaning();
-            source.WaitEndReading();
+            using (ExplorerTreeViewControl pane = new ExplorerTreeViewControl())
+            {
+                // The folder is expanded and selected in the tree, as when its view was opened.
+                BaseTreeNode item = pane.AddRootNode(source);
+                Assert.NotEqual(IntPtr.Zero, item.TreeView.Handle);
+                item.Expand();
+                item.TreeView.SafeSelect(item);
+                CommanderControlLib.Common.ExplorerManager.OpenView += onOpen;
+                try
+                {
+                    // The view of the folder takes a reference and releases it when it closes.
+                    source.AddRef();
+                    source.FreeForCleaning();
+                    source.WaitEndReading();
+                    for (int i = 0; i < 20; i++)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                }
+                finally
+                {
+                    CommanderControlLib.Common.ExplorerManager.OpenView -= onOpen;
+                }
+                // The tree got the live files, and its folder's view was not opened again.
+                Assert.Equal(3, item.Nodes.Count);
+                foreach (GTLTreeNode child in item.Nodes)
+                    Assert.False(((BaseTreeNode)child).INode.IsDisposed);
+            }
 
             Assert.True(file.IsDisposed);
             Assert.True(source.NodesReaded);
             Assert.Equal(new[] { "b-folder", "a.txt", "c.log" }, Names(source));
+            Assert.Equal(0, opened);
         }
     }
 }

@@ -450,6 +450,13 @@ namespace CommanderControlLib.NodeControls.TreeControls
         Font = Common.UpdateFont(Common.Config.DefaultFont);
         Text = node.Name;
 
+        // Children shown here that were freed (StorageNode.FreeForCleaning, when the node's view
+        // closed) mean this is the read that gives the tree live ones: it opens no view.
+        bool childrenFreed = false;
+        foreach (GTLTreeNode child in Nodes)
+        {
+          childrenFreed |= child is BaseTreeNode && ((BaseTreeNode)child).INode.IsDisposed;
+        }
         NodeRefill(node);
 
         if (processingTreeNode != null)
@@ -465,7 +472,7 @@ namespace CommanderControlLib.NodeControls.TreeControls
           {
             if (expandStarted)
             {
-              if (Selected)
+              if (Selected && !childrenFreed)
               {
                 Common.ExplorerManager.OnOpenView(this.node);
               }
