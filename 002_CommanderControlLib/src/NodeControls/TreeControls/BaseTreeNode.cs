@@ -455,7 +455,8 @@ namespace CommanderControlLib.NodeControls.TreeControls
         bool childrenFreed = false;
         foreach (GTLTreeNode child in Nodes)
         {
-          childrenFreed |= child is BaseTreeNode && ((BaseTreeNode)child).INode.IsDisposed;
+          if (child is BaseTreeNode && ((BaseTreeNode)child).INode.IsDisposed)
+            childrenFreed = true;
         }
         NodeRefill(node);
 
