@@ -7,6 +7,7 @@ using CommanderControlLib.Controls;
 using CommanderControlLib.NodeControls.TreeControls;
 using GlacialComponents.Controls.GlacialTreeList;
 using LanneTra.Nodes;
+using LanneTra.Nodes.Storage;
 using LanneTra.NodesLogic;
 using Xunit;
 using MainModel = LanneTra.Model.Model;
@@ -63,19 +64,18 @@ namespace Security.Tests
             Assert.Equal(new[] { "d.txt" }, Names(folder));
         }
 
-        [Fact]
-        public void AFolderWhoseViewClosesReadsAgainSoItsTreeKeepsLiveFilesAndOpensNoView()
+        /// <summary>
+        /// Shows the folder expanded and selected in an explorer tree, as when its view was opened,
+        /// then closes that view, which frees its files and reads it again. Counts the views of the
+        /// folder opened meanwhile, and checks that the tree's items hold live nodes.
+        /// </summary>
+        private static int ViewsOpenedWhenItsViewCloses(StorageNode folder, out int items)
         {
-            StorageNode source = (StorageNode)evidence.MountPoint.Nodes[0];
-            source.Read();
-            INode file = source.Nodes[1];
             int opened = 0;
-            OpenViewDelegate onOpen = delegate(INode node, bool inNewWindow, INode nodeToSelect) { if (node == source) opened++; };
-
+            OpenViewDelegate onOpen = delegate(INode node, bool inNewWindow, INode nodeToSelect) { if (node == folder) opened++; };
             using (ExplorerTreeViewControl pane = new ExplorerTreeViewControl())
             {
-                // The folder is expanded and selected in the tree, as when its view was opened.
-                BaseTreeNode item = pane.AddRootNode(source);
+                BaseTreeNode item = pane.AddRootNode(folder);
                 Assert.NotEqual(IntPtr.Zero, item.TreeView.Handle);
                 item.Expand();
                 item.TreeView.SafeSelect(item);
@@ -83,9 +83,9 @@ namespace Security.Tests
                 try
                 {
                     // The view of the folder takes a reference and releases it when it closes.
-                    source.AddRef();
-                    source.FreeForCleaning();
-                    source.WaitEndReading();
+                    folder.AddRef();
+                    folder.FreeForCleaning();
+                    folder.WaitEndReading();
                     for (int i = 0; i < 20; i++)
                     {
                         Application.DoEvents();
@@ -96,16 +96,41 @@ namespace Security.Tests
                 {
                     CommanderControlLib.Common.ExplorerManager.OpenView -= onOpen;
                 }
-                // The tree got the live files, and its folder's view was not opened again.
-                Assert.Equal(3, item.Nodes.Count);
+                items = item.Nodes.Count;
                 foreach (GTLTreeNode child in item.Nodes)
                     Assert.False(((BaseTreeNode)child).INode.IsDisposed);
             }
+            return opened;
+        }
 
+        [Fact]
+        public void AFolderWhoseViewClosesReadsAgainSoItsTreeKeepsLiveFilesAndOpensNoView()
+        {
+            StorageNode source = (StorageNode)evidence.MountPoint.Nodes[0];
+            source.Read();
+            INode file = source.Nodes[1];
+            int items;
+            Assert.Equal(0, ViewsOpenedWhenItsViewCloses(source, out items));
+            Assert.Equal(3, items);
             Assert.True(file.IsDisposed);
             Assert.True(source.NodesReaded);
             Assert.Equal(new[] { "b-folder", "a.txt", "c.log" }, Names(source));
-            Assert.Equal(0, opened);
+
+            // An e-mail folder's messages are freed as well, though its tree item shows none.
+            StorageNode folder;
+            MountPointNode mountPoint = evidence.MountMail("mail", out folder);
+            try
+            {
+                INode message = folder.Nodes[0];
+                Assert.Equal(0, ViewsOpenedWhenItsViewCloses(folder, out items));
+                Assert.Equal(0, items);
+                Assert.True(message.IsDisposed);
+                Assert.Equal(2, Names(folder).Count);
+            }
+            finally
+            {
+                mountPoint.Dispose();
+            }
         }
     }
 }

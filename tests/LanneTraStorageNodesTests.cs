@@ -53,6 +53,25 @@ namespace Security.Tests
                 MountPoint = (MountPointNode)model.ActiveCase.CaseNode.Nodes[0];
             }
 
+            /// <summary>
+            /// Mounts a new folder of two messages as e-mail evidence and reads the database and its
+            /// folder. The caller disposes the mount point.
+            /// </summary>
+            public MountPointNode MountMail(string name, out StorageNode folder)
+            {
+                string mail = Path.Combine(Folder, name);
+                Directory.CreateDirectory(mail);
+                File.WriteAllText(Path.Combine(mail, "one.eml"), "Subject: One\r\n\r\none\r\n");
+                File.WriteAllText(Path.Combine(mail, "two.eml"), "Subject: Two\r\n\r\ntwo\r\n");
+                MountPointNode mountPoint = new MountPointNode(null, "Mail", TestModel.Start().ConnectionManager.LocalConnection, null);
+                mountPoint.Mount(mail, MountSourceType.FilePath, "eml_plugin");
+                INode database = mountPoint.Nodes[0];
+                database.Read();
+                folder = (StorageNode)database.Nodes[0];
+                folder.Read();
+                return mountPoint;
+            }
+
             public void Dispose()
             {
                 MainModel.MainModel.ActiveCase = null;
@@ -159,18 +178,10 @@ namespace Security.Tests
         [Fact]
         public void MessagesAddedToTheSkipListOneAfterTheOtherAreAllLeftOut()
         {
-            string mail = Path.Combine(evidence.Folder, "skipped");
-            Directory.CreateDirectory(mail);
-            File.WriteAllText(Path.Combine(mail, "one.eml"), "Subject: One\r\n\r\none\r\n");
-            File.WriteAllText(Path.Combine(mail, "two.eml"), "Subject: Two\r\n\r\ntwo\r\n");
-            MountPointNode mountPoint = new MountPointNode(null, "Mail", TestModel.Start().ConnectionManager.LocalConnection, null);
+            StorageNode folder;
+            MountPointNode mountPoint = evidence.MountMail("skipped", out folder);
             try
             {
-                mountPoint.Mount(mail, MountSourceType.FilePath, "eml_plugin");
-                INode database = mountPoint.Nodes[0];
-                database.Read();
-                BaseContainerNode folder = (BaseContainerNode)database.Nodes[0];
-                folder.Read();
                 // As Add to skip list sends the message chosen, one and then the other.
                 foreach (StorageNode message in folder.Nodes)
                 {

@@ -1012,6 +1012,7 @@ namespace LanneTra.NodesLogic
         protected IndexFolder indexFolderResult;
 
         private bool isPartialyCleared;
+        private bool freedForCleaning;
         
         public StorageNode(INode parent, StorageWrapper storage)
             :
@@ -1278,6 +1279,17 @@ namespace LanneTra.NodesLogic
         public override bool IsPartialyCleared
         {
             get { return isPartialyCleared; }
+        }
+
+        /// <summary>
+        /// Set when FreeForCleaning frees the children after the node's last view closed, and
+        /// cleared when a tree chooses the node again; until then its updates, the one of the read
+        /// that follows the freeing first, open no view in the trees.
+        /// </summary>
+        public bool FreedForCleaning
+        {
+            get { return freedForCleaning; }
+            set { freedForCleaning = value; }
         }
 
         public override bool HasSkipFlag
@@ -2040,6 +2052,7 @@ namespace LanneTra.NodesLogic
                     if (clearedCount > 0)
                     {
                         AfterClearing();
+                        freedForCleaning = true;
                         StartRead();
                     }
                 }

@@ -160,6 +160,9 @@ namespace CommanderControlLib.NodeControls.TreeControls
     public virtual void OnSelect(object sender)
     {
       Common.ExplorerManager.OnNodeSelected(node);
+      // Chosen again, the node's updates open its view again.
+      if (node is StorageNode)
+        ((StorageNode)node).FreedForCleaning = false;
       if (!openDoubleClickMode)
       {
         // A view opens only when the node can be viewed and its children are fully read; otherwise
@@ -450,14 +453,6 @@ namespace CommanderControlLib.NodeControls.TreeControls
         Font = Common.UpdateFont(Common.Config.DefaultFont);
         Text = node.Name;
 
-        // Children shown here that were freed (StorageNode.FreeForCleaning, when the node's view
-        // closed) mean this is the read that gives the tree live ones: it opens no view.
-        bool childrenFreed = false;
-        foreach (GTLTreeNode child in Nodes)
-        {
-          if (child is BaseTreeNode && ((BaseTreeNode)child).INode.IsDisposed)
-            childrenFreed = true;
-        }
         NodeRefill(node);
 
         if (processingTreeNode != null)
@@ -473,7 +468,8 @@ namespace CommanderControlLib.NodeControls.TreeControls
           {
             if (expandStarted)
             {
-              if (Selected && !childrenFreed)
+              // The read that follows the freeing of a closed view's files opens no view.
+              if (Selected && !(node is StorageNode && ((StorageNode)node).FreedForCleaning))
               {
                 Common.ExplorerManager.OnOpenView(this.node);
               }
