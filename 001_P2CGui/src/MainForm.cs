@@ -43,6 +43,7 @@ namespace P2CGui
                 // later wait on it.
                 closePipeEvent = pipeAPI.CreateEvent(IntPtr.Zero, 1, 0, IntPtr.Zero);
                 pipeThread = new Thread(ThreadRun);
+                pipeThread.IsBackground = true;
                 pipeThread.Start();
             }
             catch (Exception ex)
