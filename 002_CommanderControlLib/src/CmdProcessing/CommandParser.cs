@@ -247,8 +247,8 @@ namespace CommanderControlLib.CmdProcessing
             char currChar;
 
             // quoteLength counts open quoted stretches. It goes up on a quote followed by a
-            // non-space and down on a quote followed by a space. A space splits only when the
-            // count is 0.
+            // non-space and down, not below 0, on a quote followed by a space. A space splits only
+            // when the count is 0.
             foreach (char c in command)
             {
                 currChar = c;
@@ -257,7 +257,11 @@ namespace CommanderControlLib.CmdProcessing
                     case ' ':
                         if (inQuotes)
                         {
-                            quoteLength--;
+                            if (quoteLength > 0)
+                            {
+                                quoteLength--;
+                            }
+
                             inQuotes = false;
                         }
 
