@@ -60,9 +60,9 @@ namespace CommanderControlLib.CmdProcessing
                             resultArgs.RemoveAt(resultArgs.Count - 1);
                         }
                     }
-                    // With no words yet, the next argument is skipped as well, so a leading
-                    // operator after the filter is dropped.
-                    if (resultArgs.Count == 0)
+                    // With no words yet, a leading boolean operator right after the filter is
+                    // dropped.
+                    if (resultArgs.Count == 0 && (i + 1) < args.Count && IsBoolean(args[i + 1]))
                     {
                         i++;
                     }
