@@ -152,9 +152,18 @@ namespace CommanderControlLib.Controls
                     else
                     {
                         BookmarkFolderNode bfn = (BookmarkFolderNode)sourceNode.INode;
-                        // A folder cannot become its own parent or its child's parent. Only one
-                        // level down is checked; a drop onto a deeper descendant passes this test.
-                        if (newParent != bfn && newParent.Parent != bfn)
+                        // A folder cannot become its own parent or the parent of any folder below
+                        // it, at any depth.
+                        bool isOwnDescendant = false;
+                        for (LanneTra.NodesLogic.INode p = newParent; p != null; p = p.Parent)
+                        {
+                            if (p == bfn)
+                            {
+                                isOwnDescendant = true;
+                                break;
+                            }
+                        }
+                        if (!isOwnDescendant)
                         {
                             bfn.UpdateBookmarkFolder(newParent.Id, bfn.Name);
                             if (newParent.Path != oldParent.Path)
