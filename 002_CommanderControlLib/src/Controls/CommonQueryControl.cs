@@ -367,6 +367,7 @@ namespace CommanderControlLib.Controls
             }
             if (queryThread != null && queryThread.IsAlive)
             {
+                waitQueryStop.WaitOne();
                 queryThread.Abort();
             }
             try
