@@ -93,8 +93,7 @@ namespace CommanderControlLib.Controls
 
         /// <summary>
         /// Returns true when the node is shown, cleared (null) or already current. Returns false
-        /// when no viewer type matches or any step throws, and currentNode then keeps the previous
-        /// node.
+        /// when no viewer type matches or any step throws, and currentNode is then reset to null.
         /// </summary>
         public bool View(INode node)
         {
@@ -167,10 +166,16 @@ namespace CommanderControlLib.Controls
                     {
                         currentNode = node;
                     }
+                    else
+                    {
+                        uniViewerControl.Clear();
+                        currentNode = null;
+                    }
                 }
             }
             catch (Exception)
             {
+                currentNode = null;
                 b = false;
             }
 
