@@ -288,6 +288,7 @@ namespace CommanderControlLib.Controls
 					// The clone is owned here and disposed when replaced or in ClearView.
 					nStream = (IStream)stream.Clone();
 
+					fileStreamNode = null;
 					streamHexView.SetCurrent(node, nStream.CsStream);
 					viewManager.OpenHexView(nStream);
 					viewManager.IsHexViewOpened = true;
@@ -296,8 +297,8 @@ namespace CommanderControlLib.Controls
 				if (fsNode != null)
 				{
 					fileStreamNode = fsNode.FileStreamNode;
-					// Highlights the node's range, e.g. start 100 and length 4 select 100..104.
-					SelectText((long)fsNode.StartPosition, (long)(fsNode.StartPosition + fsNode.Length));
+					// Highlights the node's range, e.g. start 100 and length 4 select 100..103.
+					SelectText((long)fsNode.StartPosition, (long)(fsNode.StartPosition + fsNode.Length) - 1);
 
 				}
 			}
