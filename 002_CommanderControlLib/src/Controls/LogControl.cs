@@ -440,10 +440,12 @@ namespace CommanderControlLib.Controls
 				if(text != null) {
 					// Refreshes if the shown category was written, or if common is shown, because
 					// most writes also reach common.
-					if(comboBoxCategory.Text == text)
-						SetCategoryText(text);
-					else if(comboBoxCategory.Text == commonCategory)
-						SetCategoryText(commonCategory);
+					lock(categoryData) {
+						if(comboBoxCategory.Text == text)
+							SetCategoryText(text);
+						else if(comboBoxCategory.Text == commonCategory)
+							SetCategoryText(commonCategory);
+					}
 				}
 			}
 			catch(Exception ex) {
