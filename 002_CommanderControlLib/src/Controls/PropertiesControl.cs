@@ -382,7 +382,7 @@ namespace CommanderControlLib.Controls
 						this.propertyGrid.SelectedObject = null;
 
 						this.SuspendLayout();
-						this.Controls.Clear();
+						this.tabControl.TabPages[0].Controls.Clear();
 						this.propertyGrid.Dispose();
                         this.propertyGrid = new PropertyGrid();
 						this.propertyGrid.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -394,7 +394,8 @@ namespace CommanderControlLib.Controls
                         this.propertyGrid.ToolbarVisible = false;
                         this.propertyGrid.ViewForeColor = System.Drawing.Color.FromArgb(0, 0, 1);
                         this.propertyGrid.ContextMenuStrip = this.contextMenu;
-						this.Controls.Add(this.propertyGrid);
+						this.propertyGrid.PropertyValueChanged += new PropertyValueChangedEventHandler(propertyGrid_PropertyValueChanged);
+						this.tabControl.TabPages[0].Controls.Add(this.propertyGrid);
 						this.ResumeLayout();
 
 						((PropertyBag)bag).DefaultProperty = p.Name;
