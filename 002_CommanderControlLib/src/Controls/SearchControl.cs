@@ -679,6 +679,10 @@ namespace CommanderControlLib.Controls
 					// copies it first.
 					this.createNewTask	= this.activeSearchProcessor.IsFinished && this.activeSearchProcessor.BaseNode != null; // #350
 				}
+
+				// The snapshot always belongs to the processor now shown.
+				this.finishedTaskSearchInfo	= this.activeSearchProcessor.IsFinished && this.activeSearchProcessor.BaseNode != null
+											? DeepCopyUtil<SearchInfo>.DeepCopy(this.activeSearchProcessor.SearchInfo) : null;
 			}
 		}
 
