@@ -528,6 +528,7 @@ namespace CommanderControlLib.Controls
                 if (nStream != null)
                 {
                     CloseIndexator();
+                    currentNode.Disposed -= currentNode_Disposed;
                     ViewNode(currentNode, nStream);
                 }
             }
