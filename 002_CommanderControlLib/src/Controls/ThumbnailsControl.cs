@@ -917,7 +917,6 @@ namespace CommanderControlLib.Controls
             this.listViewThumbnails.LargeImageList = this.imageListThumbnails;
             this.listViewThumbnails.RetrieveVirtualItem += new RetrieveVirtualItemEventHandler(RetrieveVirtualItem);
             this.listViewThumbnails.MultiSelect = true;
-            this.listViewThumbnails.DoubleClick += (this.listViewThumbnails_DoubleClick);
             this.listViewThumbnails.VirtualMode = true;
             this.TabText = Common.ResourceManager.GetHeader("Thumbnails.Title");
             this.Icon = Common.ImageKeeper.GetIcon("thumbnails");
