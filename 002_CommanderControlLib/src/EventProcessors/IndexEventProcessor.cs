@@ -103,7 +103,7 @@ namespace CommanderControlLib.EventProcessors
                     Common.Model.ActiveCase.Save();
                     message = null;
                 }
-                else if (Common.Model.TaskPool.CheckRunningIndexLinkingTask())
+                if (Common.Model.TaskPool.CheckRunningIndexLinkingTask())
                 {
                     message = Common.ResourceManager.GetMessageExt("IndexingFailedCauseIndexLinkingTaskRunning");
 
