@@ -356,7 +356,9 @@ namespace CommanderControlLib.Images
                         {
                             // Data GDI+ cannot decode throws ArgumentException here; the caller
                             // gets null and nothing is stored.
-                            Bitmap i = new Bitmap(ms);
+                            Bitmap i;
+                            using (Bitmap decoded = new Bitmap(ms))
+                                i = new Bitmap(decoded);
                             images.Add(key, i);
 
                             lock (imageListToAdd)
@@ -393,7 +395,9 @@ namespace CommanderControlLib.Images
             {
                 using (MemoryStream ms = new MemoryStream(imageData))
                 {
-                    Bitmap i = new Bitmap(ms);
+                    Bitmap i;
+                    using (Bitmap decoded = new Bitmap(ms))
+                        i = new Bitmap(decoded);
 
                     lock (imageListToAddLarge)
                         imageListToAddLarge.Add(new ImageRecord(key, i));
