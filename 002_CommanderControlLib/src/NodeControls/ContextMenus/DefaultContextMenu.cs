@@ -123,7 +123,8 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 
 		protected virtual void Unhook()
 		{
-			contextMenu.Opening -= new System.ComponentModel.CancelEventHandler(this.OpeningContextMenu);
+			if (contextMenu != null)
+				contextMenu.Opening -= new System.ComponentModel.CancelEventHandler(this.OpeningContextMenu);
 			node.Disposed -= new ICallDisposableDelegate(node_Disposed);
 		}
 
