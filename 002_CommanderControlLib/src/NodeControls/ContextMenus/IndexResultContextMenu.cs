@@ -48,7 +48,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
             }
 
             this.contextMenu.Items.AddRange(new ToolStripItem[] {this.menuItemOpenURL, 
-                this.menuItemCopyUrl,  this.menuItemCreateBookmark, this.menuItemAcquire,
+                this.menuItemCopyUrl,  this.menuItemCreateBookmark, this.menuItemAddMD5, this.menuItemAcquire,
                 this.menuItemExportInfo
             });
 
