@@ -476,7 +476,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 				{
 					SkipInfoBuilder skipInfoBuilder = new SkipInfoBuilder();
 
-					if (multiSelectProvider != null)
+					if (multiSelectProvider != null && multiSelectProvider.SelectedNodes != null && multiSelectProvider.SelectedNodes.Count > 0)
 					{
 						foreach (StorageNode storageNode in multiSelectProvider.SelectedNodes)
 						{
@@ -544,7 +544,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 
 
 				// Several nodes are selected
-				if (multiSelectProvider != null && multiSelectProvider.SelectedNodes != null)
+				if (multiSelectProvider != null && multiSelectProvider.SelectedNodes != null && multiSelectProvider.SelectedNodes.Count > 0)
 				{
 					foreach (INode n in multiSelectProvider.SelectedNodes)
 					{
@@ -623,9 +623,10 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 									descriptionText.Append(userName);
 
 								}
-								// Dictionary.Add throws on a repeated MD5, so two selected items
-								// with the same hash abort the whole addition.
-								nodesDict.Add(inNode.IndexResult.MD5, descriptionText.ToString());
+								// A repeated MD5 keeps the description of the first item with
+								// that hash.
+								if (!nodesDict.ContainsKey(inNode.IndexResult.MD5))
+									nodesDict.Add(inNode.IndexResult.MD5, descriptionText.ToString());
 							}
                                 
 						}
