@@ -202,12 +202,12 @@ namespace CommanderControlLib.NodeControls.GridControls.Types
                 throw new ArgumentException("Bad url : " + url);
             }
             // There must be room for "Attachments" plus the slash before it, ahead of the last
-            // '/'. Shorter URLs throw.
-            if (index - attachmentStr.Length - 1 < 0)
+            // '/'. Shorter URLs are used whole.
+            string SubStr = null;
+            if (index - attachmentStr.Length - 1 >= 0)
             {
-                throw new ArgumentException("Bad url : " + url);
+                SubStr = url.Substring(index - attachmentStr.Length, attachmentStr.Length);
             }
-            string SubStr = url.Substring(index - attachmentStr.Length, attachmentStr.Length);
             // Example: "x/msg/Attachments/a.txt" gives itemURL "a.txt" and url "x/msg". Other URLs
             // are used whole, with itemURL null.
             if (SubStr == attachmentStr)
