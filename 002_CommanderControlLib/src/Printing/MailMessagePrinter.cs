@@ -149,8 +149,9 @@ namespace CommanderControlLib.Printing
 			}
 
 			// Any is narrowed to a single body, preferring text over HTML over RTF, so only one
-			// body prints. This writes to the shared settings, so in custom mode the choice made
-			// for the first message with bodies sticks for the messages after it.
+			// body prints. This writes to the shared settings, so the requested choice is restored
+			// once this message's parts are built.
+			BodiesToInclude requestedBodies = settings.bodiesToInclude;
 			if (settings.bodiesToInclude == BodiesToInclude.Any && message.Bodies != null)
 			{
 				if (message.Bodies.Plain != null || message.Bodies.Unicode != null)
@@ -173,6 +174,7 @@ namespace CommanderControlLib.Printing
 			AddPlainTextBody(message);
 			AddRtfBody(message);
 			AddHtmlBody(message);
+			settings.bodiesToInclude = requestedBodies;
 		}
 
 		private void AddCommonFields(NEMX_MessageNode node)
