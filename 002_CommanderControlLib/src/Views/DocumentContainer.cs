@@ -137,7 +137,7 @@ namespace CommanderControlLib.Views
                             strTempProjectIds = strTempCaseFilePath.Substring(intPos + 1); // extract out the project ids
                             if (strTempProjectIds.ToLower().EndsWith(".cemx"))
                             { 
-                                strTempProjectIds = strTempProjectIds.Substring(0, strTempProjectIds.Length - 4);
+                                strTempProjectIds = strTempProjectIds.Substring(0, strTempProjectIds.Length - 5);
                             }
                             if (strTempProjectIds != "")
                             {
@@ -435,6 +435,7 @@ namespace CommanderControlLib.Views
                 if (this.view != view)
                 {
                     view.Dispose_(false);
+                    AddRef(view);
                     FreeForCleaning(view);
                 }
                 this.view.LoadContent();
