@@ -152,10 +152,7 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 				Include = Including.Checked;
 			}
 
-			if(radioButtonByTypes.Checked)
-			{
-				FSShowByTypes = true;
-			}
+			FSShowByTypes = radioButtonByTypes.Checked;
 
 			// Cleared first so that each category is added once per call; the int key would
 			// otherwise collide on a second FillData.
