@@ -302,14 +302,16 @@ namespace CommanderControlLib.Wizards.NewWizard.ReportsWizard
 
     public override void FillData()
     {
-      // SuppFiles is replaced only when the list has entries. With an empty list, whatever
-      // SuppFiles already held stays as it was.
+      // SuppFiles is replaced on every call. With an empty list it is set to null, so the report
+      // gets no supplementary files section.
       if( listBoxFileNames.Items.Count > 0 )
       {
         reportWizard.SuppFiles = new List<string>();
         foreach( string fileName in listBoxFileNames.Items )
           reportWizard.SuppFiles.Add( fileName );
       }
+      else
+        reportWizard.SuppFiles = null;
 
       IncludeCaseLog = checkBoxAddCaseLog.Checked;
       ExportCaseLog = checkBoxExportCaseLog.Checked;
