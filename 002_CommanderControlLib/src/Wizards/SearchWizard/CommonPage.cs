@@ -188,17 +188,18 @@ namespace CommanderControlLib.Wizards.SearchWizard
 
 		/// <summary>
 		/// Comma delimited and HTML output cannot be opened in the application, so that option is
-		/// disabled for them; every other format enables it again.
+		/// disabled and cleared for them; every other format enables it again unless close-after-finish is checked.
 		/// </summary>
 		private void searchWizard_OutputFormatChanged(ExportOutputFormat outputFormat)
 		{
 			try
 			{
-                this.cbOpenResult.Enabled = true;
+                this.cbOpenResult.Enabled = !this.cbCloseEmx.Checked;
 
                 if (outputFormat == ExportOutputFormat.COMMA_DELIMETED ||
                     outputFormat == ExportOutputFormat.HTML)
                 {
+                    this.cbOpenResult.Checked = false;
                     this.cbOpenResult.Enabled = false;
                 }                
 			}
