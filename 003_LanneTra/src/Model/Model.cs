@@ -796,9 +796,9 @@ namespace LanneTra.Model
 
                     // The smallest id seen since the last linking run is kept. For example,
                     // sessions ending with 120 and then 80 leave 80, so the next linking covers
-                    // everything after 80. After a reset to 0, a later positive id never raises it
-                    // again.
-                    if (savedIndexMD5Id > lastMD5Id)
+                    // everything after 80. A value of -1 means no id is saved yet, so the next id
+                    // is taken as it is.
+                    if (savedIndexMD5Id < 0 || savedIndexMD5Id > lastMD5Id)
                         savedIndexMD5Id = lastMD5Id;
 
                     // Storages gather across sessions until LinkAttachedHashesCallback hands them
@@ -865,7 +865,7 @@ namespace LanneTra.Model
                 }
                 finally
                 {
-                    savedIndexMD5Id = 0;
+                    savedIndexMD5Id = -1;
                     storagesForUpdate.Clear();
                 }
             }
@@ -931,7 +931,7 @@ namespace LanneTra.Model
         /// </summary>
         private TaskPool taskPool;
 
-        private int savedIndexMD5Id = 0;
+        private int savedIndexMD5Id = -1;
 
         private List<StorageNode> storagesForUpdate = new List<StorageNode>();
 
