@@ -379,7 +379,7 @@ namespace LanneTra.NativeWrappers
 			Connection.GetUintAddr(address, ref convertedAddress, ref ipAddress);
 			lock (connections)
 			{
-				foreach (Connection connection in connections)
+				foreach (Connection connection in new List<Connection>(connections))
 				{
 					if (!connection.IsAlive)
 					{
