@@ -24,7 +24,7 @@ namespace LanneTra.NativeWrappers
 			this.randomStream = (RandomStreamWrapper)randomStream.Clone();
 			try
 			{
-				BaseNativeException.Dispatch(RandomNStream_ctor(ref ptrINstream, randomStream.Self));
+				BaseNativeException.Dispatch(RandomNStream_ctor(ref ptrINstream, this.randomStream.Self));
 			}
 			catch
 			{
