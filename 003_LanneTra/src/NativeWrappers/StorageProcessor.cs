@@ -404,6 +404,8 @@ namespace LanneTra.NativeWrappers
                 }
                 // Adding the stream lets the caller release it together with its owners by
                 // disposing the list.
+                if (itemsToDispose == null)
+                    itemsToDispose = new List<IDisposable>(1);
                 itemsToDispose.Add(res);
             }
 
