@@ -192,7 +192,7 @@ namespace LanneTra.NativeWrappers
 					int skipSize = 0;
 					if (skipBuffer != null)
 						skipSize = skipBuffer.Length;
-					saManagerWrapper.RunAnalysis_AdvancedSaManager(self, enumObserver.Self, skipBuffer, skipSize);
+					BaseNativeException.Dispatch(saManagerWrapper.RunAnalysis_AdvancedSaManager(self, enumObserver.Self, skipBuffer, skipSize));
 					analyzed = true;
 
 				}
