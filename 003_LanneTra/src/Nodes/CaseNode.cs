@@ -491,6 +491,14 @@ namespace LanneTra.Nodes
             {
                 throw new NotSupportedNativeException(IntPtr.Zero);
             }
+            else if (newEvidenceMount == null)
+            {
+                newEvidenceMount = new MountPointNode(this, mapName, connection, contextParameters);
+                newEvidenceMount.SetMountPointParams(source, mountSourceType, pluginId);
+                newEvidenceMount.SetId(mountPointId);
+
+                TryChangeEvidenceSource(newEvidenceMount);
+            }
 
             lock (nodes)
                 nodes.Add(newEvidenceMount);
