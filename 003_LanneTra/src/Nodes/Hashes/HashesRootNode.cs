@@ -191,10 +191,12 @@ namespace LanneTra.Nodes.Hashes
                     }
                     MainModel.Config.DefaultNistDatabase = new HashDatabaseInfo(path,hProperties.Guid);
                 }
-                // The attached-hash record is added to the case, but the tree is not reread here,
-                // unlike in CreateDatabase.
+                // The attached-hash record is added to the case and the tree is reread, as in
+                // CreateDatabase.
                 _case.Provider.AddAttachedHash(hProperties.CreateAttachedHash(path));
                 Trace.WriteLine(string.Format("Hash database attached \"{0}\" Guid=\"{1}\"", path, hProperties.Guid), strCategoryHashes);
+                this.Clear();
+                this.Read();
             }
         }
         
