@@ -236,6 +236,12 @@ namespace LanneTra.Nodes.Hashes
 			catch (Exception ex)
 			{
 				Model.Model.MainModel.OnProcessException(ex);
+				if (provider != null)
+				{
+					hashProperties = null;
+					provider.Dispose();
+					provider = null;
+				}
 				nodesReaded = true;
 			}
 			finally
