@@ -269,6 +269,12 @@ namespace LanneTra.Nodes.Hashes
 			catch(Exception ex)
 			{
 				LanneTra.Model.Model.MainModel.OnProcessException(ex);
+				if (this.provider != null)
+				{
+					this.hashProperties = null;
+					(this.provider as IDisposable).Dispose();
+					this.provider = null;
+				}
 				this.nodesReaded = true;
 			}
 			finally
@@ -368,8 +374,7 @@ namespace LanneTra.Nodes.Hashes
             }
 
             /// <summary>
-            /// The total adds to the counter without resetting it first, so each repeated read adds
-            /// to the previous total.
+            /// The total is reset before counting, so each repeated read starts again from zero.
             /// </summary>
             protected override void ReadNodes()
             {
@@ -380,6 +385,7 @@ namespace LanneTra.Nodes.Hashes
                     Dictionary<int, int> groupCountInfo = wsRootNode.provider.GetWetstoneGroupCountInfo();
                     
                     // calculate total items count
+                    wsRootNode.totalItemsCount = 0;
                     foreach(int groupItemsCount in groupCountInfo.Values)
                     {
                         wsRootNode.totalItemsCount += groupItemsCount;
