@@ -484,8 +484,8 @@ namespace LanneTra.Nodes.Smart_Analyser
 		{
             if (decoratedFileStreamNode != null)
 			{ 
-                // The stream name is not used; the default stream is always returned.
-                return decoratedFileStreamNode.GetFileStream();
+                // The named stream is requested from the wrapped node.
+                return decoratedFileStreamNode.GetFileStream(streamName);
 			}
 			else
 			{
@@ -497,7 +497,7 @@ namespace LanneTra.Nodes.Smart_Analyser
 		{
             if (decoratedFileStreamNode != null)
 			{ 
-                return decoratedFileStreamNode.GefFileStreamAdapterRef();
+                return decoratedFileStreamNode.GefFileStreamAdapterRef(streamName);
 			}
 			else
 			{
