@@ -78,6 +78,10 @@ namespace LanneTra.Nodes.Storage.FS
             {
                 if (advancedSaRootNode != null)
                 {
+                    lock (node.Nodes)
+                    {
+                        node.Nodes.Remove(advancedSaRootNode);
+                    }
                     advancedSaRootNode.Dispose();
                     advancedSaRootNode = null;
                 }
