@@ -63,8 +63,9 @@ namespace LanneTra.Nodes.Storage.HFS
 
 		protected override PropertySpec CreatePropertySpec(string propertyName, string category, object val)
 		{
-			string c = category;
-			categoriesMap.TryGetValue(propertyName, out c);
+			string c;
+			if (!categoriesMap.TryGetValue(propertyName, out c))
+				c = category;
 			return base.CreatePropertySpec(propertyName, c, val);
 		}
 		#endregion
