@@ -499,7 +499,7 @@ namespace LanneTra.Nodes.Storage
             lock (syncMount)
             {
                 if (source == null)
-                    new Exception("Source is empty");
+                    throw new Exception("Source is empty");
                 //delete ContextData
                 var case_node = Parent as CaseNode;
                 // ReLoad wipes every saved answer and the stored binaries for this mount point
