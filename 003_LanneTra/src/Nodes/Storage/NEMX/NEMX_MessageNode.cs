@@ -263,7 +263,8 @@ namespace LanneTra.Nodes.Storage.NEMX
             // Property names listed in categoriesMap are grouped under the caption the map gives
             // them.
             string cat = category;
-            categoriesMap.TryGetValue(propertyName, out cat);
+            if (!categoriesMap.TryGetValue(propertyName, out cat))
+                cat = category;
             return base.CreatePropertySpec(propertyName, cat, objValue);
         }
 
