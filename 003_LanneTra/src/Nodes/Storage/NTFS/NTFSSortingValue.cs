@@ -181,8 +181,17 @@ namespace LanneTra.Nodes.Storage.NTFS
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // Hashes the full value, while Equals matches DateTime values on the day only, so
-            // equal dates with different times can still hash apart.
+            // Dates hash on the day only, matching Equals.
+            if (value is DateTime)
+            {
+                return ((DateTime)value).Date.GetHashCode();
+            }
+
+            if (value is DateTimeCaster)
+            {
+                return ((DateTimeCaster)value).Value.Date.GetHashCode();
+            }
+
             return value.GetHashCode();
         }
 
