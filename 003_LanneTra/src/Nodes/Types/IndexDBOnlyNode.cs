@@ -68,11 +68,12 @@ namespace LanneTra.Nodes.Types
             {
                 try
                 {
-                    // The bitmap is built from a stream that is disposed straight after; a decode
-                    // failure is only traced as a warning and leaves thumbnail null.
+                    // The bitmap is copied from one decoded from a stream that is disposed straight
+                    // after; a decode failure is only traced as a warning and leaves thumbnail null.
                     using (MemoryStream ms = new MemoryStream(this.indexResult.Thumbnail))
+                    using (Bitmap decoded = new Bitmap(ms))
                     {
-                        thumbnail = new Bitmap(ms);
+                        thumbnail = new Bitmap(decoded);
                     }
                 }
                 catch (Exception ex)
