@@ -33,8 +33,9 @@ namespace LanneTra.Nodes.Types
         object synAbort = new object();
 
         /// <summary>
-        /// Index in baseNode.Nodes of the first result not yet placed on a page. It only grows, so
-        /// each new page takes the results added since the last one.
+        /// Index in baseNode.Nodes of the first result not yet placed on a page. It grows as pages are
+        /// built, so each new page takes the results added since the last one, and is wound back if a
+        /// page is aborted before it is stored.
         /// </summary>
         int lastReaded = 0;
         DateTime lastSendTime;
@@ -215,6 +216,9 @@ namespace LanneTra.Nodes.Types
                     #region fill page
                     // New page: every unread result goes onto it in one pass and is sent as a
                     // single batch, so the batch limits do not apply here.
+                    int firstReaded = lastReaded;
+                    try
+                    {
                     lock (baseNode.Nodes)
                     {
                         while (lastReaded < baseNode.Nodes.Count)
@@ -244,6 +248,32 @@ namespace LanneTra.Nodes.Types
                     lock (pages)
                     {
                         pages.Add(newPage);
+                    }
+                    }
+                    catch (ThreadAbortException)
+                    {
+                        // The page was not completed: undo its results and read them again later.
+                        lock (baseNode.Nodes)
+                        {
+                            bool added;
+                            lock (pages)
+                            {
+                                added = pages.Contains(newPage);
+                            }
+                            if (!added)
+                            {
+                                for (int i = firstReaded; (i <= lastReaded) && (i < baseNode.Nodes.Count); ++i)
+                                {
+                                    IndexResultNode node = baseNode.Nodes[i] as IndexResultNode;
+                                    if (node != null)
+                                    {
+                                        node.ResetDetectData();
+                                    }
+                                }
+                                lastReaded = firstReaded;
+                            }
+                        }
+                        throw;
                     }
                     #endregion
 
