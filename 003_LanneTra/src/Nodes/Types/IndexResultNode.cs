@@ -77,9 +77,9 @@ namespace LanneTra.Nodes.Types {
         private void CreateThumbnail() {
             if (indexResult.Thumbnail != null) {
                 try {
-                    using (MemoryStream thumbnailStream = new MemoryStream(indexResult.Thumbnail)) {
-                        thumbnail = new Bitmap(thumbnailStream);
-                    }
+                    // The stream stays open for the lifetime of the Bitmap, as GDI+ requires.
+                    MemoryStream thumbnailStream = new MemoryStream(indexResult.Thumbnail);
+                    thumbnail = new Bitmap(thumbnailStream);
                 }
                 catch (Exception ex) {
                     System.Diagnostics.Trace.WriteLine(new Exception("Wrong thumbnail buffer for \"" + Name + "\"", ex), resourceManager.GetHeader("CommonLog.Category.Warning"));
