@@ -66,7 +66,10 @@ namespace LanneTra.NodesLogic
                 count = messageCount.Value;
             }
 
-            MountPointNode.EvidenceContextData.GetContextData(this.URL).ReplaceParameter(new CounterParams(count, this.subFoldersMessageCount));
+            if (this.MountPointNode != null && this.MountPointNode.EvidenceContextData != null)
+            {
+                MountPointNode.EvidenceContextData.GetContextData(this.URL).ReplaceParameter(new CounterParams(count, this.subFoldersMessageCount));
+            }
         }
 
         protected void OnCountUpdated()
