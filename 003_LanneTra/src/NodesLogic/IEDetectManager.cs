@@ -51,6 +51,7 @@ namespace LanneTra.NodesLogic
 						nodeMapping.Clear();
 						lock (nodesToDetect)
 						{
+							nodesToDetect.Clear();
 							lock (ownerNode.Nodes)
 							{
 								foreach (IECacheRecordNode node in ownerNode.Nodes)
