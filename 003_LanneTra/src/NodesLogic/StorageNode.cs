@@ -433,6 +433,7 @@ namespace LanneTra.NodesLogic
                 }
                 finally
                 {
+                    waitNavigateTillFound.Set();
                     // Old children that were not found again are disposed even when the read ends
                     // with an exception.
                     CheckPrevNodes(prevNodesMap);
@@ -681,10 +682,11 @@ namespace LanneTra.NodesLogic
                                 // The old result is cleared first, so a child that has left the
                                 // index loses its index properties.
                                 storageItem.SetIndexResult(null);
-                                if (indexMap != null && indexMap.TryGetValue(storageItem.URLName, out storageItem.indexResult))
+                                IndexResultData itemIndexResult;
+                                if (indexMap != null && indexMap.TryGetValue(storageItem.URLName, out itemIndexResult))
                                 {
                                     indexMap.Remove(storageItem.URLName);
-                                    storageItem.SetIndexResult(storageItem.indexResult);
+                                    storageItem.SetIndexResult(itemIndexResult);
                                 }
                                 if (indexFolderMap != null)
                                 {
