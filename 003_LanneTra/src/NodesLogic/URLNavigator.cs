@@ -82,6 +82,7 @@ namespace LanneTra.NodesLogic
             {                                          // несколькими потоками
                 abortNavigation = true;
                 navigationURL = URL;
+                this.startNode = startNode;
             }
 
             if (this.navigationThread != null && this.navigationThread.IsAlive)
