@@ -454,7 +454,7 @@ namespace LanneTra.Reports
 					}
 					// An empty field is written when the value is missing, so the selected column
 					// keeps its position in the row.
-					if (report.NewReportSettings.CommonFSPropertiesToAdd.Contains(strFsPropAllocatedSize))
+					if (!isZipPkt && report.NewReportSettings.CommonFSPropertiesToAdd.Contains(strFsPropAllocatedSize))
 					{
 						if (file.AllocatedSize != null)
 						{
@@ -892,6 +892,10 @@ namespace LanneTra.Reports
 					{
 						continue;
 					}
+				}
+				else
+				{
+					continue;
 				}
 				foreach (Item cell in row.Cells)
 				{
