@@ -529,6 +529,10 @@ namespace LanneTra.Reports
                 
                 
 			}
+			catch (AbortReadingException)
+			{
+				throw;
+			}
 			catch (Exception e1)
 			{
 				Trace.WriteLine(e1);
