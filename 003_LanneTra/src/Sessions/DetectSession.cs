@@ -150,7 +150,10 @@ namespace LanneTra.Sessions
                                     // is still reported and reading continues with its size.
                                     try
                                     {
-                                        image = new Bitmap(rawMS);
+                                        using (Bitmap decoded = new Bitmap(rawMS))
+                                        {
+                                            image = new Bitmap(decoded);
+                                        }
                                     }
                                     catch
                                     { }
