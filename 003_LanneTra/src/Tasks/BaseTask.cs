@@ -463,7 +463,7 @@ namespace LanneTra.Tasks
                 // from closing the case at once.
                 if (ex is dorlafen.Interfaces.CaseDB.DiscEmptyException)
                 {
-                    lock (syncCaseClosing)
+                    lock (caseClosingLock)
                     {
                         Model.Model.MainModel.OnCloseCaseDueToException(ex);
                     }
@@ -563,6 +563,11 @@ namespace LanneTra.Tasks
 		protected object syncStateChanged = new object();
 
 		protected object syncCaseClosing = new object();
+
+		/// <summary>
+		/// Shared by all tasks, so only one of them closes the case at a time.
+		/// </summary>
+		private static readonly object caseClosingLock = new object();
 
         protected ObjectRef<bool> progressEnabled = new ObjectRef<bool>(true);
         protected ObjectRef<bool> updated = new ObjectRef<bool>(false);
