@@ -351,7 +351,9 @@ namespace LanneTra.Tasks.Helpers
            {
               try
               {
-                 nodesToSearchIn.Add(NodeUtils.OpenNodeByURL("emx://" + path, objectsToDispose));
+                 INode restoredNode = NodeUtils.OpenNodeByURL("emx://" + path, objectsToDispose);
+                 if (restoredNode != null)
+                   nodesToSearchIn.Add(restoredNode);
               }
               catch (Exception)
               {
@@ -518,11 +520,12 @@ namespace LanneTra.Tasks.Helpers
                 }
               }
 
-              // PausedOnResultsLimit is raised without a null check.
+              // PausedOnResultsLimit is raised only when a handler is subscribed.
               if (buff.ReadBoolean())
               {
                 maxResultsCounterReached = true;
-                PausedOnResultsLimit(this);
+                if (PausedOnResultsLimit != null)
+                  PausedOnResultsLimit(this);
               }
             }
           }
