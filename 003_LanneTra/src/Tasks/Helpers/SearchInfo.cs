@@ -357,8 +357,8 @@ namespace LanneTra.Tasks.Helpers
 
 			if (searchTypeNative == SearchTypesNativeEnum.HexSearch)
 			{
-				// SearchData must not be null here, unlike in CreateBuffer.
-				foreach (byte b in SearchData)
+				// A null SearchData is treated as empty, as in CreateBuffer.
+				foreach (byte b in SearchData ?? new byte[0])
 				{
 					result.Append(b.ToString("X2"));
 					result.Append(" ");
@@ -366,7 +366,7 @@ namespace LanneTra.Tasks.Helpers
 			}
 			else
 			{
-				result.Append(Encoding.Unicode.GetString(SearchData));
+				result.Append(Encoding.Unicode.GetString(SearchData ?? new byte[0]));
                 result.Append(string.Format(MainModel.ResourceManager.GetMessage("SearchTask.Parameters.Text"),
                     WholeWord, MatchCase, CodePage, Locale));
 			}
