@@ -299,6 +299,12 @@ namespace LanneTra.Tasks
                     else if (state == SessionFinishState.sfsSuccessWithStatus)
                     {
                         this.SessionObserver_Progress(data);
+
+                        if (processingQueue != null)
+                        {
+                            processingQueue.WaitForFinish();
+                        }
+
                         SetIsRunning = false;
                         OnFinishedWithStatus(data);
                     }
