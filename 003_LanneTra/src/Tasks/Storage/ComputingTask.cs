@@ -208,9 +208,12 @@ namespace LanneTra.Tasks.Storage
 
         private void StartForceCompute()
         {
-            // Any walk still running is flagged to abort before the new thread starts; the old
-            // thread is not joined.
+            // Any walk still running is flagged to abort and joined before the new thread starts.
             StopForceCompute();
+            if (forceComputeThread != null && forceComputeThread.IsAlive)
+            {
+                forceComputeThread.Join();
+            }
 
             lock (syncTask)
             {
