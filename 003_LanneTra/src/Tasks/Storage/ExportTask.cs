@@ -498,7 +498,7 @@ namespace LanneTra.Tasks.Storage
                             Connection connection = mpNode.Connection;
                             if (connection == null)
                             {
-                                connection = mpNode.Connection;
+                                connection = startNodeConnection;
                             }
                             exportSession = new ExportSession(connection, mpNode.UserContext);
                             HookToSession(exportSession);
@@ -569,8 +569,8 @@ namespace LanneTra.Tasks.Storage
         /// </summary>
         protected override void SessionObserver_Finished(SessionFinishState state, byte[] data)
         {
-            if (tasks[taskIndex].rootStorageNode != null)
-                tasks[taskIndex].rootStorageNode.Disposed -= new dorlafen.Interfaces.ICallDisposableDelegate(startNode_Disposed);
+            if (tasks[taskIndex].rootStorageNode != null && tasks[taskIndex].rootStorageNode.MountPointNode != null)
+                tasks[taskIndex].rootStorageNode.MountPointNode.Disposed -= new dorlafen.Interfaces.ICallDisposableDelegate(startNode_Disposed);
             // On success, the next sub-export starts. PrevTasksCount adds up the earlier counts,
             // so progress keeps counting on. An error ends the whole chain.
             if (taskIndex < tasks.Count - 1 && state != SessionFinishState.sfsError)
