@@ -172,7 +172,8 @@ namespace LanneTra.Tasks.Storage
 				}
 
 				lock( syncTask )
-					taskState = Tasks.TaskState.tsFinished;
+					if( !cancelProcessing )
+						taskState = Tasks.TaskState.tsFinished;
 				OnStateChanged();
 			}
 			catch( Exception e )
@@ -227,6 +228,8 @@ namespace LanneTra.Tasks.Storage
 		/// </summary>
 		private bool ProcessSource( SourceItem item, bool isRecursive )
 		{
+			pauseEvent.WaitOne();
+			if( cancelProcessing ) return true;
 			if( item.sourceType == SourceItem.SourceType.Folder )
 			{
 				// foldersCount is incremented first, so the first folder shows "1".
