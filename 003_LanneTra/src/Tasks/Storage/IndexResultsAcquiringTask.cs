@@ -55,7 +55,7 @@ namespace LanneTra.Tasks.Storage
             }
 
             //get the name of the parent node
-            sSourceName = parentNode.Name;
+            sSourceName = parentNode != null ? parentNode.Name : string.Empty;
 
             // The type check runs on parentNode, which for a multi-selection is the parent of the
             // first node, so the source label describes the container rather than each selected
