@@ -289,6 +289,7 @@ namespace LanneTra.Tasks.Storage
                                 }
                                 else
                                 {
+                                    reader.ReadBytes(shaCount);
                                     Trace.WriteLine("Sorting : Wrong sha1 size - " + shaCount.ToString(), Main.MainModel.ResourceManager.GetHeader("CommonLog.Category.Warning"));
                                 }
 
