@@ -288,6 +288,7 @@ namespace LanneTra.Tasks.Storage
 					}
 
 					reportKeeper.Mailboxes.Clear();
+					currentTable = null;
 					reportKeeper.Source = "";
 					reportKeeper.Description = "";
 
