@@ -583,7 +583,10 @@ namespace LanneTra.Tasks
       foreach (ITask task in tasks)
       {
         if (task.IsAgentTask && TaskStates.IsFinished(task.TaskState))
+        {
+          task.SafeStateChangedHook(taskStateChanged);
           task.Start();
+        }
         else
           needAdd.Add(task);
       }
