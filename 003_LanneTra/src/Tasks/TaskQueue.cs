@@ -133,12 +133,26 @@ namespace LanneTra.Tasks
         /// </summary>
         public void Start()
         {
+            Thread oldThread = null;
+            lock (shouldWork)
+            {
+                if (!shouldWork.Value)
+                    oldThread = workingThread;
+            }
+            if (oldThread != null && oldThread != Thread.CurrentThread)
+                oldThread.Join();
             lock (queue)
             {
                 if (queue.Count > 0)
+                {
                     hasDataEv.Set();
+                    emptyQueueEv.Reset();
+                }
                 else
+                {
                     hasDataEv.Reset();
+                    emptyQueueEv.Set();
+                }
             }
             lock (shouldWork)
             {
@@ -226,6 +240,14 @@ namespace LanneTra.Tasks
                 {
                     // A failing task does not stop the worker; the exception goes to the main
                     // model.
+                    lock (queue)
+                    {
+                        if (queue.Count == 0)
+                        {
+                            hasDataEv.Reset();
+                            emptyQueueEv.Set();
+                        }
+                    }
                     LanneTra.Model.Model.MainModel.OnProcessException(ex);
                 }
                 finally
