@@ -80,7 +80,7 @@ namespace LanneTra.Utils
                     foreach (char letter in monitoringDrives)
                     {
                         DriveInfo info = new DriveInfo(letter + ":");
-                        if (info.DriveType == DriveType.Removable || info.DriveType == DriveType.Fixed)
+                        if (info.IsReady && (info.DriveType == DriveType.Removable || info.DriveType == DriveType.Fixed))
                         {
                             // The threshold uses decimal megabytes: 50 gives 50,000,000 bytes.
                             if (info.AvailableFreeSpace < (minFreeSpaceMb * 1000 * 1000)) // low space
