@@ -112,9 +112,10 @@ namespace LanneTra.Utils
                 Model.Model.MainModel.OnProcessException(ex);
                 if (newStorage != null)
                 {
-                    // Only the storage is released here. The node built on it is not disposed.
+                    // Only the storage is released here. The node built on it is not disposed and is not returned.
                     newStorage.Dispose();
                 }
+                newStorageNode = null;
             }
             finally
             {
