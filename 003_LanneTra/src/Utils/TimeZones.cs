@@ -79,7 +79,7 @@ namespace LanneTra.Utils
             string key = TimeZone.CurrentTimeZone.StandardName;
 
             foreach (KeyValuePair<string, ZoneInfo> pair in AllZones)
-                if( pair.Value.StandardName.CompareTo(key) == 0)
+                if( string.Compare(pair.Value.StandardName, key) == 0)
                 {
                     return pair.Key;
                 }
@@ -123,9 +123,11 @@ namespace LanneTra.Utils
                 // compare it on the same scale.
                 standardTransition = standardTransition.Subtract( new TimeSpan(1, 0, 0));
 
-                // This test assumes daylight starts before standard within the year, as in the
-                // northern hemisphere.
-                if (result >= daylightTransition && result < standardTransition)
+                // This test covers daylight starting before standard within the year, as in the
+                // northern hemisphere, and a daylight period spanning the year end.
+                if (daylightTransition < standardTransition
+                    ? (result >= daylightTransition && result < standardTransition)
+                    : (result >= daylightTransition || result < standardTransition))
                 {
                     result = result.AddMinutes(zone.Tzi.daylightBias);
                 }
@@ -152,7 +154,9 @@ namespace LanneTra.Utils
                 DateTime standardTransition = CalculateDSTTransition(ref zone.Tzi.standardDate, objectTime.Year);
                 standardTransition = standardTransition.Subtract( new TimeSpan(1, 0, 0));
 
-                if (result >= daylightTransition && result < standardTransition)
+                if (daylightTransition < standardTransition
+                    ? (result >= daylightTransition && result < standardTransition)
+                    : (result >= daylightTransition || result < standardTransition))
                 {
                     result = result.AddMinutes(-zone.Tzi.daylightBias);
                 }
