@@ -73,6 +73,10 @@ namespace LanneTra.Utils
             string[] pair;
             foreach (string s in pairs)
             {
+                if (s.Length == 0)
+                {
+                    continue;
+                }
                 pair = s.Split('=');
                 parameters.Add(pair[0], pair[1]);
             }
