@@ -25,7 +25,7 @@ namespace dorlafen.Framework.Generic
 
             foreach (Type t in this.assembly.GetTypes())
             {
-                if (t.GetInterface(typeof(Interface).Name, false) != null)
+                if (!t.IsAbstract && !t.IsInterface && t.GetInterface(typeof(Interface).Name, false) != null)
                 {
                     Interface impl = (Interface)this.assembly.CreateInstance(t.FullName);
                     implMapTypes.Add(t, impl);
