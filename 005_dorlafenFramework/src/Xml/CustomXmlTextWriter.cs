@@ -27,13 +27,13 @@ namespace dorlafen.Framework.Xml
 			this.allow_write = includeStartDocument;
 		}
         public CustomXmlTextWriter(Stream sw, Encoding encoding, bool includeStartDocument)
-            : base(sw, null)
+            : base(sw, encoding)
 		{
 			this.includeStartDocument = includeStartDocument;
 			this.allow_write = includeStartDocument;
 		}
         public CustomXmlTextWriter(string filePath, Encoding encoding, bool includeStartDocument)
-            : base(filePath, null)
+            : base(filePath, encoding)
 		{
 			this.includeStartDocument = includeStartDocument;
 			this.allow_write = includeStartDocument;
