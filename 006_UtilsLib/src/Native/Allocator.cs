@@ -57,8 +57,11 @@ namespace UtilsLib.Native
         /// </summary>
         IntPtr Alloc(int count)
         {
-            // Each call replaces the array and handle; any previous pin is overwritten without
-            // being freed.
+            // Each call replaces the array and handle; any previous pin is freed first.
+            if (m_allocHandle.IsAllocated)
+            {
+                m_allocHandle.Free();
+            }
             m_allocArray = new T[count];
             m_allocHandle = GCHandle.Alloc(m_allocArray, GCHandleType.Pinned);
             return m_allocHandle.AddrOfPinnedObject();
