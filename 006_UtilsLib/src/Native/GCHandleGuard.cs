@@ -8,7 +8,7 @@ namespace UtilsLib.Native
     /// </summary>
     public sealed class GCHandleGuard : IDisposable
     {
-        readonly GCHandle m_handle;
+        GCHandle m_handle;
         readonly IntPtr   m_ptr;
 
         /// <summary>
@@ -38,8 +38,8 @@ namespace UtilsLib.Native
         /// </summary>
         public void Dispose()
         {
-            // m_handle is readonly, so Free acts on a copy; the field's IsAllocated stays true and
-            // a second Dispose frees it again.
+            // m_handle is not readonly, so Free clears the field itself; a second Dispose sees
+            // IsAllocated false and does nothing.
             GCHandle hand = m_handle;
             if (hand.IsAllocated)
                 m_handle.Free();
