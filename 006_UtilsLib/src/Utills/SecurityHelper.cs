@@ -27,6 +27,8 @@ namespace UtilsLib.Utills
             WindowsIdentity wndIdentity = WindowsIdentity.GetCurrent();
             string identityName = wndIdentity.Name.ToLower();
             string adminName = "builtin\\administrators";
+            bool userAllowSeen = false;
+            bool userGranted = false;
 
             // Get directory security acl
             DirectorySecurity security = Directory.GetAccessControl(folderPath, AccessControlSections.Access);
@@ -56,13 +58,17 @@ namespace UtilsLib.Utills
                     }
                     else
                     {
-                        // An allow rule for the user that shares no bit with the requested rights
-                        // refuses access as well.
-                        if ((facl.FileSystemRights & rights) == 0)
-                            return false;
+                        // Allow rules for the user refuse access only when none of them shares a bit
+                        // with the requested rights.
+                        userAllowSeen = true;
+                        if ((facl.FileSystemRights & rights) != 0)
+                            userGranted = true;
                     }
                 }
             }
+
+            if (userAllowSeen && !userGranted)
+                return false;
 
             // If no rule names the user or administrators, access is reported as allowed.
             return true;
