@@ -322,7 +322,7 @@ namespace ViewersLib.Controls.ImageCtl
 			}
 			finally
 			{
-				if (image != null)
+				if (image != null && image != oldImage)
 				{
 					if (disposeOldImage)
 					{
