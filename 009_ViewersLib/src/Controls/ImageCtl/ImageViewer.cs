@@ -32,12 +32,16 @@ namespace ViewersLib.Controls.ImageCtl {
 		public void RotateCW() {
 			// A quarter turn swaps the picture's width and height, so the offsets are clamped
 			// again for the new size.
+			if (picture_ == null)
+				return;
 			picture_.RotateFlip(RotateFlipType.Rotate90FlipNone);
 			UpdateOffsets();
 			UpdateCursor();
 			Refresh();
 		}
 		public void RotateCCW() {
+			if (picture_ == null)
+				return;
 			picture_.RotateFlip(RotateFlipType.Rotate270FlipNone);
 			UpdateOffsets();
 			UpdateCursor();
