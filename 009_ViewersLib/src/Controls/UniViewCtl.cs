@@ -37,7 +37,8 @@ namespace ViewersLib.Controls {
 			if ( html != null )
 				html.Encoding = encoding;
 
-			internalControl.LoadFile( inputStream, callerContext );
+			if ( internalControl != null )
+				internalControl.LoadFile( inputStream, callerContext );
 		}
 		public void ShowData( Stream inputStream, ViewerType viewType, Encoding encoding ) {
 			ShowData( inputStream, viewType, encoding, null );
