@@ -31,6 +31,8 @@ namespace ViewersLib.Generic.Utils
 
             if(self == IntPtr.Zero)
                 throw new ArgumentNullException("Native code returns zero pointer");
+
+            ownsSelf = true;
         }
 
         /// <summary>
@@ -79,7 +81,8 @@ namespace ViewersLib.Generic.Utils
                 // most once, even if Dispose runs again from the finalizer.
                 if (self != IntPtr.Zero)
 				{
-                    ViewerLibException.Dispatch(DestroyParsingStopper(self));
+                    if (ownsSelf)
+                        ViewerLibException.Dispatch(DestroyParsingStopper(self));
 				    self = IntPtr.Zero;
 				}
 			}
@@ -99,6 +102,8 @@ namespace ViewersLib.Generic.Utils
 		#endregion
 
 		private IntPtr self = IntPtr.Zero;
+
+		private bool ownsSelf = false;
 
 		private Object sync = new Object();
 	}
