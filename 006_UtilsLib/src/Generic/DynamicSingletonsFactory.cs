@@ -37,9 +37,9 @@ namespace UtilsLib.Generic
             {
                 // The match is by simple interface name only, so a same-named interface from
                 // another namespace also matches.
-                if (t.GetInterface(typeof(Interface).Name, false) == null) continue;
-                // CreateInstance needs a public parameterless constructor; abstract types or the
-                // interface itself, if listed, make it throw or return null.
+                if (t.IsAbstract || t.IsInterface || t.GetInterface(typeof(Interface).Name, false) == null) continue;
+                // CreateInstance needs a public parameterless constructor; abstract types and
+                // interfaces are skipped above.
                 Interface i = (Interface)this.assembly.CreateInstance(t.FullName);
                 
                 implMapTypes.Add(t, i);
