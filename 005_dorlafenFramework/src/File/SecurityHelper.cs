@@ -8,8 +8,8 @@ namespace dorlafen.Framework.File
 	public class SecurityHelper
 	{
 		/// <summary>
-		/// Denials for the Administrators group or the current user override everything; every
-		/// allow rule for the user must include at least one requested right.
+		/// Denials for the Administrators group or the current user override everything; at least
+		/// one allow rule for the user must include a requested right.
 		/// </summary>
 		public static bool CheckDirectoryRights(FileSystemRights rights, string folderPath)
 		{
@@ -23,6 +23,7 @@ namespace dorlafen.Framework.File
 			// Names are compared in lower case because account names are case-insensitive.
 			string strUserName = wi.Name.ToLower();
 			string strAdmGroup = "builtin\\administrators";
+			bool userAllowSeen = false, userGranted = false;
 
 			DirectorySecurity sec = Directory.GetAccessControl(folderPath, AccessControlSections.Access);
 			foreach(FileSystemAccessRule rule in sec.GetAccessRules(true, true, typeof(NTAccount)))
@@ -46,13 +47,14 @@ namespace dorlafen.Framework.File
 					}
 					else
 					{
-						if((rule.FileSystemRights & rights) == 0)
-						{
-							return false;
-						}
+						userAllowSeen = true;
+						if((rule.FileSystemRights & rights) != 0)
+							userGranted = true;
 					}
 				}
 			}
+			if (userAllowSeen && !userGranted)
+				return false;
 			// No matching rules at all also returns true.
 			return true;
 		}
