@@ -53,11 +53,13 @@ namespace CommanderControlLib.Controls
         }
 
         /// <summary>
-        /// RotateFlip changes the Image object itself, so the caller's image is rotated too. A
-        /// picture must be set.
+        /// RotateFlip changes the Image object itself, so the caller's image is rotated too. Without
+        /// a picture nothing is done.
         /// </summary>
         public void RotateCW()
         {
+            if (picture_ == null)
+                return;
             picture_.RotateFlip(RotateFlipType.Rotate90FlipNone);
             UpdateOffsets();
             UpdateCursor();
@@ -67,6 +69,8 @@ namespace CommanderControlLib.Controls
         
         public void RotateCCW()
         {
+            if (picture_ == null)
+                return;
             picture_.RotateFlip(RotateFlipType.Rotate270FlipNone);
             UpdateOffsets();
             UpdateCursor();
