@@ -98,9 +98,10 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 								ss.Append(" was added by ");
 								ss.Append(investigator);
 							}
-							// Two selected results with the same MD5 make Add throw; the catch
-							// reports it and the group is left unchanged.
-							md5List.Add(irn.IndexResult.MD5, ss.ToString());
+							// A repeated MD5 keeps the description of the first result with
+							// that hash.
+							if (!md5List.ContainsKey(irn.IndexResult.MD5))
+								md5List.Add(irn.IndexResult.MD5, ss.ToString());
 						}
 					}
 					form.tablenode.AddGroupMD5(group, md5List);
