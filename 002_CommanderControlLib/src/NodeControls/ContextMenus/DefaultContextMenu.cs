@@ -401,9 +401,9 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 		{
 			try
 			{
-				// With a selection every selected node is unchecked; without a provider only this
-				// menu's node is.
-				if (multiSelectProvider != null && multiSelectProvider.SelectedNodes != null)
+				// With a selection every selected node is unchecked; without a provider or with an
+				// empty selection only this menu's node is.
+				if (multiSelectProvider != null && multiSelectProvider.SelectedNodes != null && multiSelectProvider.SelectedNodes.Count > 0)
 				{
 					foreach(INode n in multiSelectProvider.SelectedNodes)
 						n.UpdateChecks(false);
@@ -426,7 +426,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 		{
 			try
 			{
-				if (multiSelectProvider != null && multiSelectProvider.SelectedNodes != null)
+				if (multiSelectProvider != null && multiSelectProvider.SelectedNodes != null && multiSelectProvider.SelectedNodes.Count > 0)
 				{
 					foreach(INode n in multiSelectProvider.SelectedNodes)
 						n.UpdateChecks(true);
