@@ -473,7 +473,7 @@ namespace LanneTra.Nodes.Storage
             lock(syncMount)
             {
                 if(source == null)
-                    new Exception("Source is empty");
+                    throw new Exception("Source is empty");
                 //delete ContextData, those are responsible for location search (in the way the plugins do it)
                 foreach (ContextData contextData in evidenceContextData.contextDatas)
                 {
