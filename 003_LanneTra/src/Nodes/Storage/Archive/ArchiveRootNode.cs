@@ -51,15 +51,16 @@ namespace LanneTra.Nodes.Storage.Archive
         }
 
         /// <summary>
-        /// Every property takes its category from categoriesMap; names not listed get a null
-        /// category, not the one passed in.
+        /// Every property takes its category from categoriesMap; names not listed keep the one
+        /// passed in.
         /// </summary>
         protected override UtilsLib.PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
         {
             object paramVal = val;
             string paramCategory = category;
 
-            categoriesMap.TryGetValue(propertyName, out paramCategory);
+            if (!categoriesMap.TryGetValue(propertyName, out paramCategory))
+                paramCategory = category;
             return base.CreatePropertySpec(propertyName, paramCategory, paramVal);
         }
 

@@ -97,11 +97,12 @@ namespace LanneTra.Nodes.Storage.Chat.ICQ
                 }
             }
 
-            // For Miranda storages the category comes solely from categoriesMap; a name not in the
-            // map leaves paramCategory null, so the passed-in category is dropped.
+            // For Miranda storages the category comes from categoriesMap; a name not in the map
+            // keeps the passed-in category.
             if (storageType.StartsWith("chat/miranda"))
             {
-                categoriesMap.TryGetValue(propertyName, out paramCategory);
+                if (!categoriesMap.TryGetValue(propertyName, out paramCategory))
+                    paramCategory = category;
                 return base.CreatePropertySpec(propertyName, paramCategory, paramVal);
             }
             return base.CreatePropertySpec(propertyName, category, paramVal);

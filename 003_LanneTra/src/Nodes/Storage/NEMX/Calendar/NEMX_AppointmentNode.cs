@@ -124,9 +124,9 @@ namespace LanneTra.Nodes.Storage.NEMX.Calendar
                     valV = BusyStatusNames[num];
             }
 
-            // If the name is not in the map, TryGetValue sets categoryV to null and the passed-in
-            // category is lost.
-            categoriesMap.TryGetValue(propertyName, out categoryV);
+            // If the name is not in the map, the passed-in category is kept.
+            if (!categoriesMap.TryGetValue(propertyName, out categoryV))
+                categoryV = category;
             return base.CreatePropertySpec(propertyName, categoryV, valV);
         }
 

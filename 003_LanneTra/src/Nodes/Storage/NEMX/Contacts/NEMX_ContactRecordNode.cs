@@ -59,14 +59,15 @@ namespace LanneTra.Nodes.Storage.NEMX.Contacts
 		}
 
 		/// <summary>
-		/// When propertyName is not in categoriesMap, TryGetValue sets c to null, so the category
-		/// passed in is not used for that property.
+		/// When propertyName is not in categoriesMap, the category passed in is kept for that
+		/// property.
 		/// </summary>
 		protected override PropertySpec CreatePropertySpec(string propertyName, string category, object val)
 		{
 			object v = val;
 			string c = category;
-			categoriesMap.TryGetValue(propertyName, out c);
+			if (!categoriesMap.TryGetValue(propertyName, out c))
+				c = category;
 			return base.CreatePropertySpec(propertyName, c, v);
 		}
 

@@ -181,14 +181,15 @@ namespace LanneTra.Nodes.Storage.NEMX.Task
         }
 
         /// <summary>
-        /// The map lookup replaces the caller's category whenever the name is registered. For an
-        /// unregistered name TryGetValue sets c to null rather than keeping the passed category.
+        /// The map lookup replaces the caller's category whenever the name is registered. An
+        /// unregistered name keeps the passed category.
         /// </summary>
         protected override UtilsLib.PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
         {
             var v = val;
             var c = category;
-            NEMX_MessageNode.categoriesMap.TryGetValue(propertyName, out c);
+            if (!NEMX_MessageNode.categoriesMap.TryGetValue(propertyName, out c))
+                c = category;
             // Enumerated fields are shown as their looked-up text instead of the raw stream value;
             // percent complete is shown formatted, for example 0.5 as "50 %".
             if (propertyName == "task_status")
