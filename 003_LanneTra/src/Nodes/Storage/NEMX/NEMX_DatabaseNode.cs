@@ -299,7 +299,8 @@ namespace LanneTra.Nodes.Storage.NEMX
 				mcount = messageCount.Value;
 
 			// Writes -1 when the count is unread; EndInit then treats the value as unread.
-			MountPointNode.EvidenceContextData.GetContextData(this.URL).ReplaceParameter(new CounterParams(mcount, subFoldersMessageCount));
+			if (MountPointNode != null)
+				MountPointNode.EvidenceContextData.GetContextData(this.URL).ReplaceParameter(new CounterParams(mcount, subFoldersMessageCount));
 		}
 
 		#endregion

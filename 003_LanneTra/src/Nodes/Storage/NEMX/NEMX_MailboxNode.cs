@@ -212,7 +212,8 @@ namespace LanneTra.Nodes.Storage.NEMX
 			if (messageCount.HasValue)
 				mcount = messageCount.Value;
 
-			MountPointNode.EvidenceContextData.GetContextData(this.URL).ReplaceParameter(new CounterParams(mcount, subFoldersMessageCount));
+			if (MountPointNode != null)
+				MountPointNode.EvidenceContextData.GetContextData(this.URL).ReplaceParameter(new CounterParams(mcount, subFoldersMessageCount));
 
 			if (hideEmptyFolders && IsEmpty())
 				OnRemove(this);
