@@ -112,6 +112,11 @@ namespace LanneTra.Nodes.Storage
 
 		public override int GetHashCode()
 		{
+			// Dates hash on the day only, matching Equals.
+			if (value is DateTime)
+				return ((DateTime)value).Date.GetHashCode();
+			if (value is LanneTra.NativeWrappers.DateTimeCaster)
+				return ((LanneTra.NativeWrappers.DateTimeCaster)value).Value.Date.GetHashCode();
 			return value.GetHashCode();
 		}
 

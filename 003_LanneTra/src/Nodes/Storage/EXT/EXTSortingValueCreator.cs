@@ -115,6 +115,11 @@ namespace LanneTra.Nodes.Storage.EXT
 
             public override int GetHashCode()
             {
+                // Dates hash on the day only, matching Equals.
+                if (value is DateTime)
+                    return ((DateTime)value).Date.GetHashCode();
+                if (value is DateTimeCaster)
+                    return ((DateTimeCaster)value).Value.Date.GetHashCode();
                 return value.GetHashCode();
             }
 

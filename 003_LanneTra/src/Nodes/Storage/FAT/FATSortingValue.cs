@@ -161,8 +161,11 @@ namespace LanneTra.Nodes.Storage.FAT
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // Hashes the full value, while Equals matches DateTime values on the day only, so
-            // equal dates with different times can still hash apart.
+            // Dates hash on the day only, matching Equals.
+            if (value is DateTime)
+                return ((DateTime)value).Date.GetHashCode();
+            if (value is LanneTra.NativeWrappers.DateTimeCaster)
+                return ((LanneTra.NativeWrappers.DateTimeCaster)value).Value.Date.GetHashCode();
             return value.GetHashCode();
         }
 

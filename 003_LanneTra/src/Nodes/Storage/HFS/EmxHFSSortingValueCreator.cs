@@ -153,11 +153,15 @@ namespace LanneTra.Nodes.Storage.HFS
 
 
         /// <summary>
-        /// This hashes the full value, so two DateTimes on the same day but at different times are
-        /// Equal yet can give different hash codes.
+        /// Dates hash on the day only, so two DateTimes on the same day but at different times are
+        /// Equal and give the same hash code.
         /// </summary>
         public override int GetHashCode()
         {
+            if (this.value is DateTime)
+                return ((DateTime)this.value).Date.GetHashCode();
+            if (this.value is DateTimeCaster)
+                return ((DateTimeCaster)this.value).Value.Date.GetHashCode();
             return this.value.GetHashCode();
         }
 
