@@ -75,6 +75,14 @@ namespace Security.Tests
                     CommanderControlLib.Common.ExplorerManager.OnClearIndexing(nodes);
                     Assert.False(source.Indexed);
                     Assert.Empty(MainModel.MainModel.ActiveCase.Provider.SelectByFolder(source.URL));
+
+                    // Indexed again while its files are shown, each file gets its index properties.
+                    source.Read();
+                    INode file = source.Nodes.Cast<INode>().First(n => n.Name == "a.txt");
+                    string md5 = MainModel.MainModel.ResourceManager.GetHeader("Nodes.IndexResultNode.Properties.MD5");
+                    CommanderControlLib.Common.ExplorerManager.OnStartIndexing(nodes, new IndexTask.IndexingOptions());
+                    WaitFor(() => source.Indexed);
+                    WaitFor(() => file.PropertyBag.Properties.ToArray().Any(p => p.Name == md5));
                     Assert.Empty(evidence.Errors);
                 }
                 finally

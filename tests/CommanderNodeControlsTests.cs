@@ -118,5 +118,22 @@ namespace Security.Tests
                 Directory.Delete(evidence);
             }
         }
+
+        [Fact]
+        public void CommandLineWordsAfterAnEmptyQuoteOrADateFilterAreKept()
+        {
+            Assert.Equal(new[] { "a", "\"\"", "b", "c" }, CommandParser.BreakCommandLine("a \"\" b c"));
+
+            TestModel.Start();
+            SearchOptions options = new SearchOptions();
+            options.ParseSearchOptions("{daterange} 2020/01/01 word");
+            Assert.Equal("word", System.Text.Encoding.Unicode.GetString(options.SearchInfo.SearchData));
+
+            // A search of the filter alone has no words, and the task still describes it.
+            options = new SearchOptions();
+            options.ParseSearchOptions("{daterange} 2020/01/01");
+            Assert.Null(options.SearchInfo.SearchData);
+            Assert.NotNull(options.SearchInfo.ToString());
+        }
     }
 }

@@ -110,6 +110,30 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void ReportsWizardPagesTakeBackWhatTheUserUndoesBeforeGoingOnAgain()
+        {
+            using (ReportsWizard wizard = new ReportsWizard())
+            {
+                FilesystemTypesPage types = (FilesystemTypesPage)Pages(wizard)[3];
+                Field<RadioButton>(types, "radioButtonByTypes").Checked = true;
+                types.FillData();
+                Assert.True(types.FSShowByTypes);
+                Field<RadioButton>(types, "radioButtonAsItIs").Checked = true;
+                types.FillData();
+                Assert.False(types.FSShowByTypes);
+
+                SupplementaryFilesPage files = (SupplementaryFilesPage)Pages(wizard)[11];
+                ListBox names = Field<ListBox>(files, "listBoxFileNames");
+                names.Items.Add(Path.Combine(folder, "notes.txt"));
+                files.FillData();
+                Assert.Single(wizard.SuppFiles);
+                names.Items.Clear();
+                files.FillData();
+                Assert.Null(wizard.SuppFiles);
+            }
+        }
+
+        [Fact]
         public void ReportsWizardKeepsOpenWithoutAnExistingFolderAndFillsTheReportOptionsFromItsPages()
         {
             using (ReportsWizard wizard = new ReportsWizard())

@@ -169,6 +169,14 @@ namespace Security.Tests
 
             zone.Tzi.daylightDate.wMonth = 0;
             Assert.Equal(new DateTime(2020, 7, 1, 13, 0, 0), TimeZones.ConvertTimeToSpecificZone(new DateTime(2020, 7, 1, 12, 0, 0), zone));
+
+            // Sydney: UTC+10, daylight UTC+11 from October to April, across the year end.
+            zone.Tzi.bias = -600;
+            zone.Tzi.daylightDate = new TimeZones.SYSTEMTIME { wMonth = 10, wDay = 1, wHour = 2 };
+            zone.Tzi.standardDate = new TimeZones.SYSTEMTIME { wMonth = 4, wDay = 1, wHour = 3 };
+            Assert.Equal(new DateTime(2020, 1, 15, 23, 0, 0), TimeZones.ConvertTimeToSpecificZone(new DateTime(2020, 1, 15, 12, 0, 0), zone));
+            Assert.Equal(new DateTime(2020, 7, 1, 22, 0, 0), TimeZones.ConvertTimeToSpecificZone(new DateTime(2020, 7, 1, 12, 0, 0), zone));
+            Assert.Equal(new DateTime(2020, 1, 15, 12, 0, 0), TimeZones.ConvertTimeFromSpecificZone(new DateTime(2020, 1, 15, 23, 0, 0), zone));
             Assert.Null(TimeZones.GetZoneInfoByName("No such zone"));
         }
 
