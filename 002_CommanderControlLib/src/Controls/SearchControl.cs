@@ -677,7 +677,7 @@ namespace CommanderControlLib.Controls
 				{
 					// A finished processor with a base node is never restarted; the next Start
 					// copies it first.
-					this.createNewTask	= this.activeSearchProcessor.IsFinished && this.activeSearchProcessor.BaseNode != null; // #350
+					this.createNewTask	= this.activeSearchProcessor.IsFinished && this.activeSearchProcessor.BaseNode != null;
 				}
 
 				// The snapshot always belongs to the processor now shown.

@@ -465,7 +465,7 @@ namespace LanneTra.Reports
 							writer.Write("\t");
 						}
 					}
-					//SF5568 Size may be null for folders and for "delete more 1024 files"
+					// Size may be null for folders and for "delete more 1024 files"
 					if (!isZipPkt && report.NewReportSettings.CommonFSPropertiesToAdd.Contains(strFsPropSize))
 					{
 						if (file.Size != null)
@@ -735,7 +735,7 @@ namespace LanneTra.Reports
 			}
 			//write data header
 			RegistryRecord rec = folder.Items[0];
-			//it should be folder name, but it fails in tests SF5585
+			//it should be folder name, but it fails in tests
 			writer.Write(rec.Name.T + "\t");
 			if (rec.Data != null)
 			{
@@ -879,7 +879,7 @@ namespace LanneTra.Reports
 			}
 			foreach (MultiRow row in list)
 			{
-				//SF5569 keystrokes.xml properties.
+				// keystrokes.xml properties.
 				if (row != null)
 				{
 					// Rows whose first three titles are all null, or all empty, are skipped. This
