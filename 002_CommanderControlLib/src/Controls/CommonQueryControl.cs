@@ -54,7 +54,7 @@ namespace CommanderControlLib.Controls
         /// Backing delegate for EnableControls. It is called with false before a query starts and
         /// with true when it finishes.
         /// </summary>
-        private EnableControlsDelegate dx;
+        private EnableControlsDelegate enableControls;
 
         /// <summary>
         /// Used both as the lock object and as the flag that the control has closed.
@@ -292,12 +292,12 @@ namespace CommanderControlLib.Controls
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                dx += value;
+                enableControls += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                dx -= value;
+                enableControls -= value;
             }
         }
 
@@ -762,9 +762,9 @@ namespace CommanderControlLib.Controls
                 toolStripButtonQuery.ImageIndex = Common.ImageKeeper.GetIconIndex("gobrowser");
                 toolStripNumericUpDown.Enabled = true;
 
-                if (dx != null)
+                if (enableControls != null)
                 {
-                    dx(true);
+                    enableControls(true);
                 }
             }
             catch (Exception exc)
@@ -857,9 +857,9 @@ namespace CommanderControlLib.Controls
                         getQuery(ref queryParam, ref queryRun);
                         if (queryRun != null)
                         {
-                            if (dx != null)
+                            if (enableControls != null)
                             {
-                                dx(false);
+                                enableControls(false);
                             }
                             StartQuery((int)toolStripNumericUpDown.NumericUpDownControl.Value, queryParam, queryRun);
                             // Disabled until the worker reports its first result or finishes, so

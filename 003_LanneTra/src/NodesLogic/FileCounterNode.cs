@@ -22,9 +22,9 @@ namespace LanneTra.NodesLogic
         public event ICounterContainerDelegate CountUpdated
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add { this.bd += value; }
+            add { this.countUpdated += value; }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove { this.bd -= value; }
+            remove { this.countUpdated -= value; }
         }
 
         internal override void EndInit()
@@ -74,16 +74,16 @@ namespace LanneTra.NodesLogic
 
         protected void OnCountUpdated()
         {
-            if (this.bd != null)
+            if (this.countUpdated != null)
             {
-                foreach (Delegate d in this.bd.GetInvocationList())
+                foreach (Delegate d in this.countUpdated.GetInvocationList())
                 {
                     ((ICounterContainerDelegate)d).BeginInvoke(this, null, null);
                 }
             }
         }
 
-        private ICounterContainerDelegate bd;
+        private ICounterContainerDelegate countUpdated;
 
         public int MessageCount
         {

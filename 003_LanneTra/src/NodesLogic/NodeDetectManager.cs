@@ -35,21 +35,21 @@ namespace LanneTra.NodesLogic
 			StopDetection();
 		}
 
-		event DetectFinishedDelegate dj;
+		event DetectFinishedDelegate detectFinished;
 		public event DetectFinishedDelegate DetectFinished
 		{
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			add { dj += value; }
+			add { detectFinished += value; }
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-			remove { dj -= value; }
+			remove { detectFinished -= value; }
 		}
 
 		protected void OnDetectFinished()
 		{
 			// Raised on the calling thread; DetectFinished adds and removes handlers under a lock
 			// on this object.
-			if (dj != null)
-				dj();
+			if (detectFinished != null)
+				detectFinished();
 		}
 
 		public virtual void StartDetection()
@@ -121,8 +121,8 @@ namespace LanneTra.NodesLogic
 
 		protected virtual void detectSession_DetectFinished()
 		{
-			if(dj != null)
-				dj();
+			if(detectFinished != null)
+				detectFinished();
 
 			// Mounting runs on its own thread only when folders were registered through
 			// AddVirtualFolder.

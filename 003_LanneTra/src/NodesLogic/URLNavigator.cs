@@ -20,8 +20,8 @@ namespace LanneTra.NodesLogic
 
         private object syncNavigation = new object();
         private string navigationURL = "";
-        private ReportProgressDelegate dt;
-        private NavigationCompleteDelegate du;
+        private ReportProgressDelegate reportProgress;
+        private NavigationCompleteDelegate navigationComplete;
         private INode startNode;
         private Thread navigationThread;
         private bool abortNavigation = false;
@@ -1027,8 +1027,8 @@ namespace LanneTra.NodesLogic
 
         private void OnReportProgress(int percent, string message)
         {
-            if (this.dt != null)
-                this.dt(this, percent, message);
+            if (this.reportProgress != null)
+                this.reportProgress(this, percent, message);
         }
 
         public event ReportProgressDelegate ReportProgress
@@ -1037,12 +1037,12 @@ namespace LanneTra.NodesLogic
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.dt += value;
+                this.reportProgress += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.dt -= value;
+                this.reportProgress -= value;
             }
         }
 
@@ -1050,8 +1050,8 @@ namespace LanneTra.NodesLogic
 
         private void OnNavigationComplete(INode node)
         {
-            if (this.du != null)
-                this.du(this, node);
+            if (this.navigationComplete != null)
+                this.navigationComplete(this, node);
         }
 
         public event NavigationCompleteDelegate NavigationComplete
@@ -1059,12 +1059,12 @@ namespace LanneTra.NodesLogic
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.du += value;
+                this.navigationComplete += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.du -= value;
+                this.navigationComplete -= value;
             }
         }
         public delegate void NavigationCompleteDelegate(URLNavigator navigator, INode node);

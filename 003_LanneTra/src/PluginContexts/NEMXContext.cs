@@ -24,16 +24,16 @@ namespace LanneTra.PluginContexts
         /// <summary>
         /// Backing delegate for GetEDBParams. The native callback invokes this field directly.
         /// </summary>
-        private GetEDBParamsDelegate cy;
+        private GetEDBParamsDelegate getEDBParams;
 
         public event GetEDBParamsDelegate GetEDBParams
         {
             // Synchronized accessors lock the instance, so concurrent subscribe and unsubscribe
             // calls do not lose a handler.
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { cy = (GetEDBParamsDelegate)Delegate.Combine(cy, value); }
+            add { getEDBParams = (GetEDBParamsDelegate)Delegate.Combine(getEDBParams, value); }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { cy = (GetEDBParamsDelegate)Delegate.Remove(cy, value); }
+            remove { getEDBParams = (GetEDBParamsDelegate)Delegate.Remove(getEDBParams, value); }
         }
 
         /// <summary>
@@ -41,60 +41,60 @@ namespace LanneTra.PluginContexts
         /// and the native encrypted flag.
         /// </summary>
         public delegate void GetNSFParamsDelegate(NEMXContext nemxContext, bool isNewNSF, bool encrypted, out NSFParams param);
-        private GetNSFParamsDelegate cz;   // underlying event
+        private GetNSFParamsDelegate getNSFParams;   // underlying event
 
         public event GetNSFParamsDelegate GetNSFParams
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { cz = (GetNSFParamsDelegate)Delegate.Combine(cz, value); }
+            add { getNSFParams = (GetNSFParamsDelegate)Delegate.Combine(getNSFParams, value); }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { cz = (GetNSFParamsDelegate)Delegate.Remove(cz, value); }
+            remove { getNSFParams = (GetNSFParamsDelegate)Delegate.Remove(getNSFParams, value); }
         }
 
         public delegate void GetGroupWiseParamsDelegate(NEMXContext nemxContext, out GroupWiseParams param);
-        private GetGroupWiseParamsDelegate da;
+        private GetGroupWiseParamsDelegate getGroupWiseParams;
 
         public event GetGroupWiseParamsDelegate GetGroupWiseParams
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { da = (GetGroupWiseParamsDelegate)Delegate.Combine(da, value); }
+            add { getGroupWiseParams = (GetGroupWiseParamsDelegate)Delegate.Combine(getGroupWiseParams, value); }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { da = (GetGroupWiseParamsDelegate)Delegate.Remove(da, value); }
+            remove { getGroupWiseParams = (GetGroupWiseParamsDelegate)Delegate.Remove(getGroupWiseParams, value); }
         }
 
         public delegate void GetPSTParamsDelegate(NEMXContext nemxContext, out PSTParams param);
-        private GetPSTParamsDelegate db;
+        private GetPSTParamsDelegate getPSTParams;
 
         public event GetPSTParamsDelegate GetPSTParams
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { db = (GetPSTParamsDelegate)Delegate.Combine(db, value); }
+            add { getPSTParams = (GetPSTParamsDelegate)Delegate.Combine(getPSTParams, value); }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { db = (GetPSTParamsDelegate)Delegate.Remove(db, value); }
+            remove { getPSTParams = (GetPSTParamsDelegate)Delegate.Remove(getPSTParams, value); }
         }
 
         public delegate void ShowCorruptedWarningDelegate(out bool showCorruptedWarning);
-        private ShowCorruptedWarningDelegate dc;
+        private ShowCorruptedWarningDelegate showCorruptedWarning;
 
         public event ShowCorruptedWarningDelegate ShowCorruptedWarning
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { dc = (ShowCorruptedWarningDelegate)Delegate.Combine(dc, value); }
+            add { showCorruptedWarning = (ShowCorruptedWarningDelegate)Delegate.Combine(showCorruptedWarning, value); }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { dc = (ShowCorruptedWarningDelegate)Delegate.Remove(dc, value); }
+            remove { showCorruptedWarning = (ShowCorruptedWarningDelegate)Delegate.Remove(showCorruptedWarning, value); }
         }
 
         /// <summary>
         /// Raised when native code reports a damaged base by name.
         /// </summary>
         public delegate void BaseCorruptedDelegate(NEMXContext nemxContext, string name);
-        private BaseCorruptedDelegate dd;   // underlying event
+        private BaseCorruptedDelegate baseCorrupted;   // underlying event
         public event BaseCorruptedDelegate BaseCorrupted
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { dd = (BaseCorruptedDelegate)Delegate.Combine(dd, value); }
+            add { baseCorrupted = (BaseCorruptedDelegate)Delegate.Combine(baseCorrupted, value); }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { dd = (BaseCorruptedDelegate)Delegate.Remove(dd, value); }
+            remove { baseCorrupted = (BaseCorruptedDelegate)Delegate.Remove(baseCorrupted, value); }
         }
         #endregion
 
@@ -233,11 +233,11 @@ namespace LanneTra.PluginContexts
             int result = -1;
             try
             {
-                if (cy != null)
+                if (getEDBParams != null)
                 {
                     EDBParams val = null;
                     // Handlers always get null for dbpath here.
-                    cy(this, null, version, out val);
+                    getEDBParams(this, null, version, out val);
                     if (val != null)
                     {
                         rawMode = val.rawMode ? 1 : 0;
@@ -312,10 +312,10 @@ namespace LanneTra.PluginContexts
             int result = 0;
             try
             {
-                if (cz != null)
+                if (getNSFParams != null)
                 {
                     NSFParams val = null;
-                    cz(this, false, false, out val);
+                    getNSFParams(this, false, false, out val);
                     if (val != null)
                     {
                         rawMode = val.rawMode ? 1 : 0;
@@ -366,11 +366,11 @@ namespace LanneTra.PluginContexts
             int result = 0;
             try
             {
-                if (cz != null)
+                if (getNSFParams != null)
                 {
                     NSFParams val = null;
                     bool encr = encrypted == 1;
-                    cz(this, true, encr, out val);
+                    getNSFParams(this, true, encr, out val);
                     if (val != null)
                     {
                         rawMode = val.rawMode ? 1 : 0;
@@ -422,10 +422,10 @@ namespace LanneTra.PluginContexts
             int result = -1;
             try
             {
-                if (da != null)
+                if (getGroupWiseParams != null)
                 {
                     GroupWiseParams val = null;
-                    da(this, out val);
+                    getGroupWiseParams(this, out val);
                     if (val != null)
                     {
                         rawMode = val.rawMode ? 1 : 0;
@@ -467,10 +467,10 @@ namespace LanneTra.PluginContexts
             int result = -1;
             try
             {
-                if (db != null)
+                if (getPSTParams != null)
                 {
                     PSTParams val = null;
-                    db(this, out val);
+                    getPSTParams(this, out val);
                     if (val != null)
                     {
                         rawMode = val.rawMode ? 1 : 0;
@@ -495,9 +495,9 @@ namespace LanneTra.PluginContexts
         {
             try
             {
-                if (dd != null)
+                if (baseCorrupted != null)
                 {
-                    dd(this, name);
+                    baseCorrupted(this, name);
                 }
             }
             catch (Exception ex) { Model.Model.MainModel.OnProcessException(ex); }

@@ -24,7 +24,7 @@ namespace LanneTra.PluginContexts
         private static extern IntPtr dtor_RegistrySkipContextCaller(IntPtr self);
 
 
-        private ApproveFailedItemsDelegate dv;
+        private ApproveFailedItemsDelegate approveFailedItems;
         /// <summary>
         /// Handlers receive the failed items and add the ones they approve to the second list. All
         /// handlers share that same list.
@@ -35,12 +35,12 @@ namespace LanneTra.PluginContexts
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                dv += value;
+                approveFailedItems += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                dv -= value;
+                approveFailedItems -= value;
             }
         }
 
@@ -108,9 +108,9 @@ namespace LanneTra.PluginContexts
                 Marshal.Copy(failed, fa, 0, failedLength);
                 List<SkipItemInfo> list = SkipItemInfo.ReadFromArray(fa, failedLength);
         
-                if (dv != null)
+                if (approveFailedItems != null)
                 {
-                    dv(this, list, approved);
+                    approveFailedItems(this, list, approved);
                 }
 
                 // fill output buffer

@@ -83,11 +83,11 @@ namespace LanneTra.Nodes.Smart_Analyser
         public event DetectedDelegate Detected
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { ds += value; }
+            add { detected += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { ds -= value; }
+            remove { detected -= value; }
         }
-        DetectedDelegate ds = null;
+        DetectedDelegate detected = null;
 
         public Image Thumbnail
         {

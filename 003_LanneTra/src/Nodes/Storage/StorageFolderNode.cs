@@ -277,19 +277,19 @@ namespace LanneTra.Nodes.Storage
 
         // DETECTION
         
-        private DetectedDelegate bc;
+        private DetectedDelegate detected;
 
         public event DetectedDelegate Detected
         {
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add { this.bc += value; }
+            add { this.detected += value; }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove { this.bc -= value; }
+            remove { this.detected -= value; }
         }
 
         public void Detect()
         {
-            if (bc != null) bc(this);
+            if (detected != null) detected(this);
         }
 
         public Image Thumbnail

@@ -116,9 +116,9 @@ namespace LanneTra.Nodes.Types
                 if (count != value)
                 {
                     count = value;
-                    if (de != null)
+                    if (updatedCounts != null)
                     {
-                        de();
+                        updatedCounts();
                     }
                 }
             }
@@ -130,15 +130,15 @@ namespace LanneTra.Nodes.Types
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                de += value;
+                updatedCounts += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                de -= value;
+                updatedCounts -= value;
             }
         }
-        UpdatedCountsDelegate de;
+        UpdatedCountsDelegate updatedCounts;
         #endregion
 
         /// <summary>

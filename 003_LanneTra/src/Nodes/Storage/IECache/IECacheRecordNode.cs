@@ -247,18 +247,18 @@ namespace LanneTra.Nodes.Storage.IECache
             }
         }
 
-        private DetectedDelegate dw;
+        private DetectedDelegate detected;
         public event DetectedDelegate Detected
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                dw += value;
+                detected += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                dw -= value;
+                detected -= value;
             }
         }
 
@@ -291,9 +291,9 @@ namespace LanneTra.Nodes.Storage.IECache
             }
             // Each handler is started with BeginInvoke, so handlers run outside the lock and do
             // not block the caller.
-            if (dw != null)
+            if (detected != null)
             {
-                foreach (DetectedDelegate de in dw.GetInvocationList())
+                foreach (DetectedDelegate de in detected.GetInvocationList())
                     de.BeginInvoke(this, null, null);
             }
         }
