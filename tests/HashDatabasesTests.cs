@@ -51,7 +51,7 @@ namespace Security.Tests
             Assert.Equal(path, nist.AttachedHash.Path);
             Assert.Equal(DatabaseType.NIST, nist.DatabaseType);
 
-            Assert.Equal(1, nist.DataProvider.ExportFromNIST(nsrl, 0, 1000));
+            Assert.Equal(1, nist.DataProvider.ImportFromNIST(nsrl, 0, 1000));
             Assert.Equal(1, nist.CheckMd5(Md5OfA.ToLower()));
             Assert.Equal("a.txt", Assert.Single(nist.GetMD5Info(Md5OfA)).Description);
             hashes.DetachDatabase(path);

@@ -34,8 +34,8 @@ namespace P2CGui
 
             this.Text = CommanderControlLib.Common.GetApplicationTitle();
 
-            using (Elegant.Grid.BoundGridControl bogr = new Elegant.Grid.BoundGridControl())   
-                bogr.Columns.Add(new Elegant.Grid.Column());
+            using (Elegant.Grid.BoundGridControl grid = new Elegant.Grid.BoundGridControl())   
+                grid.Columns.Add(new Elegant.Grid.Column());
 
             try
             {

@@ -868,7 +868,7 @@ namespace P2CDatabase
         #region Hash database
 
         /// <summary>
-        /// The group ExportFromNIST puts its records in.
+        /// The group ImportFromNIST puts its records in.
         /// </summary>
         public const string NISTGroup = "NIST";
 
@@ -1019,7 +1019,7 @@ namespace P2CDatabase
         /// can stop the import; a malformed line raises NISTError, a failed insert
         /// ProcessException, and both go on with the next line.
         /// </summary>
-        public long ExportFromNIST(string filePath, long startOffset, int progressIntervalMs)
+        public long ImportFromNIST(string filePath, long startOffset, int progressIntervalMs)
         {
             long rowsAdded = 0;
             bool _continue = true;

@@ -674,8 +674,8 @@ namespace CommanderControlLib.Controls
                     parentControl.UpdateTabTitle(this, text);
 
 
-                ArrayList booware = null;
-				booware = listView.ShowHiddenColumns();
+                ArrayList hiddenColumns = null;
+				hiddenColumns = listView.ShowHiddenColumns();
 
 				ClearListItems();
 
@@ -698,8 +698,8 @@ namespace CommanderControlLib.Controls
 				}
 
 				listView.RestoreLastSorting();
-				if( booware != null )
-				listView.RestoreHiddenColumns( booware );
+				if( hiddenColumns != null )
+				listView.RestoreHiddenColumns( hiddenColumns );
 			}
 			finally
 			{

@@ -29,7 +29,7 @@ namespace CommanderControlLib.Forms
 
 			NumericForm dm = new NumericForm(NumericForm.FormType.SelectPos, 0);
 			dm.ShowDialog();
-			// The chosen position is passed to ExportFromNIST as the place in the file to start
+			// The chosen position is passed to ImportFromNIST as the place in the file to start
 			// from.
 			startOffset = dm.Value;
 
@@ -46,7 +46,7 @@ namespace CommanderControlLib.Forms
 				LanneTra.Model.Model.MainModel.DataProviderManager.NISTProgress += new dorlafen.Interfaces.CaseDB.NISTProgressDelegate(DataProvider_NISTProgress);
 				LanneTra.Model.Model.MainModel.DataProviderManager.NISTError += DataProvider_NISTError;
 				startTime = DateTime.Now;
-				rowsAdded = provider.ExportFromNIST(filePath, startOffset, Common.Config.NISTProgressIntervalMs);
+				rowsAdded = provider.ImportFromNIST(filePath, startOffset, Common.Config.NISTProgressIntervalMs);
 				finishedNormaly = true;
 			}
 			catch (ThreadAbortException)

@@ -785,10 +785,10 @@ namespace LanneTra.Reports
 				{
 					return string.Empty;
 				}
-				using (StreamWrapper stWeapon = ((Nodes.Storage.StorageFileNode)child).Storage.OpenStream("binary_file"))
+				using (StreamWrapper binaryStream = ((Nodes.Storage.StorageFileNode)child).Storage.OpenStream("binary_file"))
 				{
-					SaveStream(stWeapon, childPath);
-					SaveMD5(StorageNode.GetMd5(stWeapon), childPath);
+					SaveStream(binaryStream, childPath);
+					SaveMD5(StorageNode.GetMd5(binaryStream), childPath);
 				}
 				return childPath;
 			}
@@ -853,10 +853,10 @@ namespace LanneTra.Reports
 					fileName = fileName.Substring(fileName.LastIndexOf("/") + 1);
 				}
 				retValue = GetExportedFileName(node.Path, fileName, outPath);
-				using (StreamWrapper stWeapon = node.Storage.OpenStream("binary_file"))
+				using (StreamWrapper binaryStream = node.Storage.OpenStream("binary_file"))
 				{
-					SaveStream(stWeapon, retValue);
-					SaveMD5(StorageNode.GetMd5(stWeapon), retValue);
+					SaveStream(binaryStream, retValue);
+					SaveMD5(StorageNode.GetMd5(binaryStream), retValue);
 				}
 			}
 			catch (Exception e) { Trace.WriteLine(e); }
@@ -872,11 +872,11 @@ namespace LanneTra.Reports
 				// Turns the navigator URL into the form OpenStreamByURL expects. See CorrectUrl.
 				URL = CorrectUrl(URL);
 				retValue = GetExportedFileName(nodePath, FileName, outPath);
-				using (StreamWrapper stWeapon =
+				using (StreamWrapper binaryStream =
 						URLNavigator.OpenStreamByURL(URL, "binary_file", out objectsToDispose))
 				{
-					SaveStream(stWeapon, retValue);
-					SaveMD5(StorageNode.GetMd5(stWeapon), retValue);
+					SaveStream(binaryStream, retValue);
+					SaveMD5(StorageNode.GetMd5(binaryStream), retValue);
 				}
 			}
 			catch (Exception e) { Trace.WriteLine(e); }

@@ -206,7 +206,7 @@ namespace dorlafen.Interfaces.CaseDB
         /// Imports a NIST NSRL file from byte startOffset, reporting every progressIntervalMs;
         /// returns the records added.
         /// </summary>
-        long ExportFromNIST(string filePath, long startOffset, int progressIntervalMs);
+        long ImportFromNIST(string filePath, long startOffset, int progressIntervalMs);
 
         List<AttachedHash> GetAttachedHashes();
 

@@ -264,14 +264,14 @@ namespace LanneTra.Nodes.Smart_Analyser
 			{
                 lock (node.Nodes)
                 {
-                    AdvancedSaCategoryNode asbvn = node as AdvancedSaCategoryNode;
+                    AdvancedSaCategoryNode categoryNode = node as AdvancedSaCategoryNode;
                     INodeCollection nodes = new INodeCollection();
 
                     // The URL index grows only for entries that are not skipped, so indexes run 0,
                     // 1, 2 across all detectors of the category, with no gaps.
                     int urlIndex = 0;
 
-                    foreach (DetectorsDataFound dataFound in asbvn.DetectedDataEntries)
+                    foreach (DetectorsDataFound dataFound in categoryNode.DetectedDataEntries)
                     {
                         foreach (DetectedData dataEntry in dataFound.DetectedDataList)
                         {

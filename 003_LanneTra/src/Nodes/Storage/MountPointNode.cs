@@ -869,22 +869,22 @@ namespace LanneTra.Nodes.Storage
                 return;
 
 
-		    // emptyOne ends up true when the stored 16-byte log file MD5 equals the one the plugin
+		    // reuseStoredData ends up true when the stored 16-byte log file MD5 equals the one the plugin
 		    // passes. In that case the stored data is handed back without asking.
-		    bool emptyOne = false;
+		    bool reuseStoredData = false;
             if (item.LogFileMD5 != null)
             {
-                emptyOne = true;
+                reuseStoredData = true;
                 for (int i = 0; i < 16; i++)
 				{
                     if (param.LogFileMD5[i] != item.LogFileMD5[i])
                     {
-                        emptyOne = false;
+                        reuseStoredData = false;
                         break;
                     }
 				}
             }
-            if (!emptyOne)
+            if (!reuseStoredData)
             {
                 var answer = new UtilsLib.Generic.ObjectRef<Model.DeletedFileReSearching>(Model.DeletedFileReSearching.Yes);
                 // The user's answer is asked once per ContextData and remembered. Later calls
@@ -899,11 +899,11 @@ namespace LanneTra.Nodes.Storage
                 // No reuses the stored data even though the log file changed. Cancel stops the
                 // search. Yes leaves param empty so the plugin searches again.
                 if (answer.Value == Model.DeletedFileReSearching.No)
-                    emptyOne = true;
+                    reuseStoredData = true;
                 else if (answer.Value == Model.DeletedFileReSearching.Cancel)
                     doSearch.Value = false;
             }
-            if (emptyOne)
+            if (reuseStoredData)
                 param.Data = item.Data;
         }
 

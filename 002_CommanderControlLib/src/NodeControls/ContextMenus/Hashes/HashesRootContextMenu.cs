@@ -178,9 +178,9 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 
                     // Finds the tables root whose attached path equals the wizard's path; nistNode
                     // stays null when none matches.
-                    foreach (INode nouse in hashesRootNode.Nodes)
+                    foreach (INode childNode in hashesRootNode.Nodes)
                     {
-                        nistNode = nouse as TablesRootNode;
+                        nistNode = childNode as TablesRootNode;
                         if (nistNode != null && (nistNode as DatabaseRootNode).AttachedHash.Path == hashWizard.DatabasePath)
                             break;
                         nistNode = null;
@@ -235,11 +235,11 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
                 }
 
                 List<DatabaseRootNode> attachedHashList = new List<DatabaseRootNode>();
-                foreach (DatabaseRootNode nouse in Common.Model.ActiveCase.HashesRootNode.Nodes)
+                foreach (DatabaseRootNode database in Common.Model.ActiveCase.HashesRootNode.Nodes)
                 {
-                    if (nouse.IsConnected && nouse.HasData)
+                    if (database.IsConnected && database.HasData)
                     {
-                        attachedHashList.Add(nouse);
+                        attachedHashList.Add(database);
                     }
                 }
                 
@@ -251,23 +251,23 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
                     chooseForm.HelpFileName = "/Adding_hash_codes_table.htm";
                     chooseForm.LabelMessage.Text = Common.ResourceManager.GetMessage("SelectDatabasesToRelink");
                     bool cancreate = false;
-                    foreach (DatabaseRootNode nouse in attachedHashList)
+                    foreach (DatabaseRootNode database in attachedHashList)
                     {
                         if (selectPathsOnly)
                         {
-                            if (paths.Contains(nouse.AttachedHash.Path))
+                            if (paths.Contains(database.AttachedHash.Path))
                             {
-                                chooseForm.CheckedListBox.Items.Add(nouse, true);
+                                chooseForm.CheckedListBox.Items.Add(database, true);
                                 cancreate = true;
                             }
                             else
                             {
-                                chooseForm.CheckedListBox.Items.Add(nouse, false);
+                                chooseForm.CheckedListBox.Items.Add(database, false);
                             }
                         }
                         else
                         {
-                            chooseForm.CheckedListBox.Items.Add(nouse, true);
+                            chooseForm.CheckedListBox.Items.Add(database, true);
                             cancreate = true;
                         }
                     }

@@ -19,7 +19,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 		private WaitingForm waitingForm;
 
 		private ToolStripMenuItem menuItemAddMd5;
-		private ToolStripMenuItem menuItemExportMd5;
+		private ToolStripMenuItem menuItemImportMd5;
 		private ToolStripMenuItem menuItemRebalanceIndices;
 		private ToolStripMenuItem menuItemDetachDatabase;
 		private ToolStripMenuItem menuItemDeleteAllGroups;
@@ -36,7 +36,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 			tablesRootNode = (TablesRootNode)node;
 
 			menuItemAddMd5 = new ToolStripMenuItem(Common.ResourceManager.GetHeader("TablesRootContextMenu.AddMd5"), Common.ImageKeeper.GetImage("addmd5"), new EventHandler(AddMd5));
-			menuItemExportMd5 = new ToolStripMenuItem(Common.ResourceManager.GetHeader("TablesRootContextMenu.ExportMd5"), Common.ImageKeeper.GetImage("import"), new EventHandler(ImportMd5));
+			menuItemImportMd5 = new ToolStripMenuItem(Common.ResourceManager.GetHeader("TablesRootContextMenu.ExportMd5"), Common.ImageKeeper.GetImage("import"), new EventHandler(ImportMd5));
 			menuItemRebalanceIndices = new ToolStripMenuItem(Common.ResourceManager.GetHeader("TablesRootContextMenu.RebalanceIndices"), Common.ImageKeeper.GetImage("rebalanceindices"), new EventHandler(RebalanceIndices));
 			menuItemDetachDatabase = new ToolStripMenuItem(Common.ResourceManager.GetHeader("TablesRootContextMenu.menuItemDetachDatabase"), Common.ImageKeeper.GetImage("storage_remove"), new EventHandler(DetachDatabase));
 			menuItemDeleteAllGroups = new ToolStripMenuItem(Common.ResourceManager.GetHeader("TablesRootContextMenu.DeleteAllGroups"), Common.ImageKeeper.GetImage("remtable"), new EventHandler(DeleteAllGroups));
@@ -51,7 +51,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 				contextMenu.Items.AddRange(new ToolStripItem[] {
 															   menuItemOpenInNewWindow,
 															   toolStripSeparator1,
-															   menuItemExportMd5,
+															   menuItemImportMd5,
 															   toolStripUpdateSeparator,
 															   menuItemAddMd5,
 															   menuItemRebalanceIndices,
@@ -83,7 +83,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
 			// caption; any other type shows the remove caption instead.
 			if (tablesRootNode.DatabaseType == DatabaseType.User)
 			{
-				menuItemExportMd5.Visible = false;
+				menuItemImportMd5.Visible = false;
 				toolStripUpdateSeparator.Visible = false;
 				menuItemDetachDatabase.Text = Common.ResourceManager.GetHeader("TablesRootContextMenu.menuItemDetachDatabase");
 			}

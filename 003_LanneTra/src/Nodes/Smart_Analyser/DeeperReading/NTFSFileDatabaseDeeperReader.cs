@@ -54,11 +54,11 @@ namespace LanneTra.Nodes.Smart_Analyser.DeeperReading
                             // hands ownership to the new node once it exists.
                             using (DisposeGuard<StorageWrapper> dgStorage = new DisposeGuard<StorageWrapper>(sn.Storage.Clone()))
                             {
-                                StorageNode newno = LanneTra.Model.Model.MainModel.StorageNodeFactory.CreateNode(dgStorage.Target.StorageType, owner, dgStorage.Target);
+                                StorageNode newNode = LanneTra.Model.Model.MainModel.StorageNodeFactory.CreateNode(dgStorage.Target.StorageType, owner, dgStorage.Target);
                                 dgStorage.Release();
-                                newno.SetAsStreamResult("binary_file");
-                                newno.EndInit();
-                                nodes.Add(newno);
+                                newNode.SetAsStreamResult("binary_file");
+                                newNode.EndInit();
+                                nodes.Add(newNode);
                             }
                         }
                     }

@@ -28,10 +28,10 @@ namespace LanneTra.Nodes.Smart_Analyser.DeeperReading
             {
                 if (node is StorageNode)
                 {
-                    StorageNode tstNode = node as StorageNode;
+                    StorageNode childStorageNode = node as StorageNode;
                     // The clone is disposed by the guard if node creation throws; Release hands
                     // ownership to the new node after creation succeeds.
-                    using (DisposeGuard<StorageWrapper> newWrap = new DisposeGuard<StorageWrapper>(tstNode.Storage.Clone()))
+                    using (DisposeGuard<StorageWrapper> newWrap = new DisposeGuard<StorageWrapper>(childStorageNode.Storage.Clone()))
                     {
                         StorageNode newNode = Model.Model.MainModel.StorageNodeFactory.CreateNode(newWrap.Target.StorageType, owner, newWrap.Target);
                         newWrap.Release();

@@ -30,11 +30,11 @@ namespace LanneTra.Nodes.Storage.HFS
 			{
 				if (CanProgress(ref continue_))
 					using (MemoryStream stream = new MemoryStream(buffer))
-						using (BinaryReader rder = new BinaryReader((Stream)stream))
+						using (BinaryReader binaryReader = new BinaryReader((Stream)stream))
 					{
-						rder.ReadInt32(); //skip
-						Int64 total = rder.ReadInt64();
-						Int64 current = rder.ReadInt64();
+						binaryReader.ReadInt32(); //skip
+						Int64 total = binaryReader.ReadInt64();
+						Int64 current = binaryReader.ReadInt64();
 						string[] progCols = null;
 						// A current of zero means the pass has only just started, so the item
 						// total is shown instead of a percentage. This also avoids dividing by

@@ -228,9 +228,9 @@ namespace LanneTra.Nodes.Storage.NEMX
 		/// <returns></returns>
 		public static byte[] CreateSourceParameters(ReadMethods readMethod, string pluginId)
 		{
-			using (MemoryStream pams = new MemoryStream())
+			using (MemoryStream memoryStream = new MemoryStream())
 			{
-				using (BinaryWriter writer = new BinaryWriter(pams, Encoding.Unicode))
+				using (BinaryWriter writer = new BinaryWriter(memoryStream, Encoding.Unicode))
 				{
 					// Write read method
 					writer.Write((byte)readMethod);
@@ -238,8 +238,8 @@ namespace LanneTra.Nodes.Storage.NEMX
 
 					// GetBuffer returns the whole internal buffer, which can be longer than the
 					// data written, so only Position bytes are copied.
-					byte[] buffer = new byte[pams.Position];
-					Array.Copy(pams.GetBuffer(), buffer, pams.Position);
+					byte[] buffer = new byte[memoryStream.Position];
+					Array.Copy(memoryStream.GetBuffer(), buffer, memoryStream.Position);
 
 					return buffer;
 				}

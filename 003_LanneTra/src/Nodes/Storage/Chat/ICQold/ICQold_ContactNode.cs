@@ -62,16 +62,16 @@ namespace LanneTra.Nodes.Storage.Chat.ICQold
         /// </summary>
         protected override UtilsLib.PropertyUtils.PropertySpec CreatePropertySpec(string propertyName, string category, object val)
         {
-            var httpGetValue = val;
+            var displayValue = val;
             switch (propertyName)
             {
                 case "icq99_03a_contact_birth":
                     var tmp = val as DateTimeCaster;
                     if (tmp != null)
-                        httpGetValue = tmp.ValueUtc.ToShortDateString();
+                        displayValue = tmp.ValueUtc.ToShortDateString();
                     break;
             }
-            return base.CreatePropertySpec(propertyName, category, httpGetValue);
+            return base.CreatePropertySpec(propertyName, category, displayValue);
         }
 
         public class ICQold_ContactNodeGenerator : IStorageNodeGenerator
