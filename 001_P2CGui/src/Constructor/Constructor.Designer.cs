@@ -306,7 +306,7 @@ namespace P2CGui.Constructor
 			ToolStripButton button = new ToolStripButton(Common.ResourceManager.GetHeader("Toolbar." + name));
 			button.Name = "toolStripButton" + name;
 			button.ToolTipText = button.Text;
-			button.Image = ((CommanderControlLib.IImageKeeper)Common.ImageKeeper).GetImage(image);
+			button.Image = Common.ImageKeeper.GetImage(image);
 			if (onClick != null)
 			{
 				button.Click += onClick;

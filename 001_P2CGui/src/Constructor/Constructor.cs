@@ -17,8 +17,6 @@ using CommanderControlLib.Wizards.NewWizard.ReportsWizard;
 using CommanderControlLib.Wizards.NewCaseWizard;
 using LanneTra.NativeWrappers;
 using CommanderControlLib.NodeControls.ContextMenus;
-using IConfig = CommanderControlLib.IConfig;
-using IImageKeeper = CommanderControlLib.IImageKeeper;
 
 
 namespace P2CGui.Constructor
@@ -410,8 +408,8 @@ namespace P2CGui.Constructor
             {
                 // The button counts as "on" only when both full and extended logging are enabled.
                 // With only one of them enabled, it shows "off" and the next click turns both on.
-                toolStripButtonEnableLogging.Tag = ((IConfig)Common.Config).LogOptions.EnableFullLogging
-                                                   && ((IConfig)Common.Config).LogOptions.EnableExtendedLogging;
+                toolStripButtonEnableLogging.Tag = Common.Config.LogOptions.EnableFullLogging
+                                                   && Common.Config.LogOptions.EnableExtendedLogging;
 
                 bool tag = (bool)toolStripButtonEnableLogging.Tag;
 
@@ -440,10 +438,10 @@ namespace P2CGui.Constructor
                 bool logging = (bool)toolStripButtonEnableLogging.Tag;
                 logging = !logging;
 
-                ((IConfig)Common.Config).LogOptions.EnableFullLogging = logging;
-                ((IConfig)Common.Config).LogOptions.EnableExtendedLogging = logging;
+                Common.Config.LogOptions.EnableFullLogging = logging;
+                Common.Config.LogOptions.EnableExtendedLogging = logging;
 
-                ((IConfig)Common.Config).LogOptions.OnLogOptionsChanged();
+                Common.Config.LogOptions.OnLogOptionsChanged();
 
                 MessageBox.Show(Common.ResourceManager.GetMessage("toolStripButtonEnableLogging." + logging.ToString()),
                                 Common.ResourceManager.GetHeader("Information"),
@@ -858,7 +856,7 @@ namespace P2CGui.Constructor
                     {
                         ToolStripMenuItem menuItem = new ToolStripMenuItem();
                         menuItem.Tag = projectPath;
-                        menuItem.Image = ((IImageKeeper)Common.ImageKeeper).GetImage("case");
+                        menuItem.Image = Common.ImageKeeper.GetImage("case");
                         count++;
                         // Items are numbered from 1 and padded to width 2, e.g. " 3
                         // C:\Cases\x.case".

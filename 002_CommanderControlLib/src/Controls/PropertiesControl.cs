@@ -346,7 +346,7 @@ namespace CommanderControlLib.Controls
 					// Data is cut to BookmarkDataMaxSize characters. With a limit of 10, "Size =
 					// 123456789" becomes "Size = 123".
 					if (data.Length > Common.Config.BookmarkDataMaxSize)
-						data = (data as string).Substring(0, Common.Config.BookmarkDataMaxSize);
+						data = data.Substring(0, Common.Config.BookmarkDataMaxSize);
 					form.Data = data;
 
 					form.DataNode = this.currentNode;
@@ -371,7 +371,7 @@ namespace CommanderControlLib.Controls
 			PropertyBag bag = this.propertyGrid.SelectedObject as PropertyBag;
 			if (bag != null)
 			{
-				foreach (PropertySpec p in ((PropertyBag)bag).Properties)
+				foreach (PropertySpec p in bag.Properties)
 				{
 					// Names are corrected the same way as when the bookmark URL is built, so a URL
 					// name matches its property.
@@ -398,7 +398,7 @@ namespace CommanderControlLib.Controls
 						this.tabControl.TabPages[0].Controls.Add(this.propertyGrid);
 						this.ResumeLayout();
 
-						((PropertyBag)bag).DefaultProperty = p.Name;
+						bag.DefaultProperty = p.Name;
 						this.propertyGrid.SelectedObject = bag;
 						this.propertyGrid.Focus();
 						break;
@@ -415,7 +415,7 @@ namespace CommanderControlLib.Controls
 				PropertyBag bag = this.propertyGrid.SelectedObject as PropertyBag;
 				if (bag != null)
 				{
-					foreach (PropertySpec p in ((PropertyBag)bag).Properties)
+					foreach (PropertySpec p in bag.Properties)
 					{
 						// The stream name is held in Tag. A Tag that is not a string throws, and
 						// the catch reports it.

@@ -2380,7 +2380,7 @@ namespace CommanderControlLib.EventProcessors
                             lockOpenView.Value = true;
                         }
 
-                        Inv_ExplorerManager_PopulateNode(((INode)chatNode).Parent, true);
+                        Inv_ExplorerManager_PopulateNode(chatNode.Parent, true);
                     }
                     finally
                     {
@@ -2390,7 +2390,7 @@ namespace CommanderControlLib.EventProcessors
                         }
                     }
 
-                    chatRtf.ShowRTF(((INode)chatNode).Parent.Nodes, ((INode)chatNode).Parent);
+                    chatRtf.ShowRTF(chatNode.Parent.Nodes, chatNode.Parent);
                 }
                 chatRtf.SelectChatMessage(chatNode, parameters);
             }

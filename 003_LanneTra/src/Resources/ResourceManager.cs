@@ -107,7 +107,7 @@ namespace LanneTra.Resources
                 {
                     return name;
                 }
-                return (String)message;
+                return message;
             }
             catch
             {
@@ -128,7 +128,7 @@ namespace LanneTra.Resources
                 {
                     return name;
                 }
-                return (String)message;
+                return message;
             }
             catch
             {

@@ -155,7 +155,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
                 base.OpeningContextMenu(sender, e);
                 // Rechecked on every opening, so hash sets added after the menu was built enable
                 // the item.
-                this.menuItemAddMD5.Enabled = ((CollectionBase)Model.MainModel.ActiveCase.HashesRootNode.Nodes).Count > 0;
+                this.menuItemAddMD5.Enabled = Model.MainModel.ActiveCase.HashesRootNode.Nodes.Count > 0;
             }
             catch (Exception ex)
             {

@@ -106,7 +106,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 					}
 					form.tablenode.AddGroupMD5(group, md5List);
 					
-					((DatabaseRootNode)form.tablenode).UpdateLastModifiedProperty();
+					form.tablenode.UpdateLastModifiedProperty();
 				}
 			}
 			catch( Exception ex)
@@ -122,7 +122,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 				base.CheckMenus();
 				// Adding hashes is enabled only when the case's hashes root already has at least
 				// one child node.
-				menuItemAddMD5.Enabled = ((BaseContainerNode)LanneTra.Model.Model.MainModel.ActiveCase.HashesRootNode).Nodes.Count>0;
+				menuItemAddMD5.Enabled = LanneTra.Model.Model.MainModel.ActiveCase.HashesRootNode.Nodes.Count>0;
 			}
 			catch( Exception e)
 			{

@@ -637,7 +637,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus
 						md5form.tablenode.AddGroupMD5(md5form.Group, ((IndexResultNode)nodeCollection[0]).IndexResult.MD5, md5form.Description);
 					}
 				    
-					((DatabaseRootNode)md5form.tablenode).UpdateLastModifiedProperty();
+					md5form.tablenode.UpdateLastModifiedProperty();
 
                 }
 			}

@@ -147,7 +147,7 @@ namespace LanneTra.Nodes.Hashes
 			// later calls that dereference it will fail.
 			if (this.provider != null)
 			{
-				(this.provider as IDisposable).Dispose();
+				this.provider.Dispose();
                 this.provider = null;
 			}
             if (this.propertyBag != null)
@@ -226,7 +226,7 @@ namespace LanneTra.Nodes.Hashes
             if (this.provider != null)
             {
                 this.hashProperties = null;
-                (this.provider as IDisposable).Dispose();
+                this.provider.Dispose();
                 this.provider = null;
             }
             
@@ -248,7 +248,7 @@ namespace LanneTra.Nodes.Hashes
 			if (this.provider != null)
 			{
 				this.hashProperties = null;
-				(this.provider as IDisposable).Dispose();
+				this.provider.Dispose();
 				this.provider = null;
 			}
 
@@ -272,7 +272,7 @@ namespace LanneTra.Nodes.Hashes
 				if (this.provider != null)
 				{
 					this.hashProperties = null;
-					(this.provider as IDisposable).Dispose();
+					this.provider.Dispose();
 					this.provider = null;
 				}
 				this.nodesReaded = true;

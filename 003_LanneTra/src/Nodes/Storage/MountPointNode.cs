@@ -432,7 +432,7 @@ namespace LanneTra.Nodes.Storage
                             properties_to_add.Add(new PropertySpec(BuildPartitionPropertyName(p.Name, strPartitionFileSystem), typeof(string), description.ToString(), null, p.FileSystem));
                             properties_to_add.Add(new PropertySpec(BuildPartitionPropertyName(p.Name, strPartitionType), typeof(string), description.ToString(), null, p.Type));
                             properties_to_add.Add(new PropertySpec(BuildPartitionPropertyName(p.Name, strPartitionStartSector), typeof(Int64), description.ToString(), null, p.StartSector));
-                            properties_to_add.Add(new PropertySpec(BuildPartitionPropertyName(p.Name, strPartitionSize), typeof(string), description.ToString(), null, DriveSizeToStringConvertor.sizeStringFromLong((long)p.Size, true)));
+                            properties_to_add.Add(new PropertySpec(BuildPartitionPropertyName(p.Name, strPartitionSize), typeof(string), description.ToString(), null, DriveSizeToStringConvertor.sizeStringFromLong(p.Size, true)));
                             i++;
                         }
                     }

@@ -400,7 +400,7 @@ namespace LanneTra.Nodes.Types {
                 // Bit n of ExternalLink marks a match in the hash database with Id n; for example,
                 // Id 3 tests mask 8. The first matching database answers, and null means no match.
                 if (node != null && ((1 << node.AttachedHash.Id) & IndexResult.ExternalLink) != 0) {
-                    return ((LanneTra.Nodes.Hashes.WetstoneRootNode)node).GetResultInfo(IndexResult.MD5);
+                    return node.GetResultInfo(IndexResult.MD5);
                 }
             }
             return null;

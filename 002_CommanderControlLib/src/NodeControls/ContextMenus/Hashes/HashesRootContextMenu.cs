@@ -181,7 +181,7 @@ namespace CommanderControlLib.NodeControls.ContextMenus.Hashes
                     foreach (INode childNode in hashesRootNode.Nodes)
                     {
                         nistNode = childNode as TablesRootNode;
-                        if (nistNode != null && (nistNode as DatabaseRootNode).AttachedHash.Path == hashWizard.DatabasePath)
+                        if (nistNode != null && nistNode.AttachedHash.Path == hashWizard.DatabasePath)
                             break;
                         nistNode = null;
                     }

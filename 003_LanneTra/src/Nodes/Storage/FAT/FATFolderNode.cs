@@ -211,7 +211,7 @@ namespace LanneTra.Nodes.Storage.FAT
 				// The chain text holds hexadecimal cluster numbers split on whitespace, e.g. "1A
 				// 1B 20" gives 26, 27, 32. Empty tokens from doubled spaces are skipped. On a
 				// parse error the exception goes to the model and e.Value keeps the raw text.
-				if ((string)e.Property.Name == strClusterChain)
+				if (e.Property.Name == strClusterChain)
 				{
 					string chainText = e.Value.ToString();
 					string[] clusTokens = chainText.Split();

@@ -230,7 +230,7 @@ namespace LanneTra.Nodes.Storage.FS
 
         public LanneTra.NativeWrappers.RandomStreamWrapper GetFileRandomStream()
         {
-            return (RandomStreamWrapper)(object)Storage.OpenStream(MountStreamName);
+            return (RandomStreamWrapper)Storage.OpenStream(MountStreamName);
         }
 
         #endregion
@@ -243,7 +243,7 @@ namespace LanneTra.Nodes.Storage.FS
         /// </summary>
         public SessionsWrapper.IStream GetFileStream()
         {
-            using (RandomStreamWrapper wrapper = (RandomStreamWrapper)(object)Storage.OpenStream(MountStreamName))
+            using (RandomStreamWrapper wrapper = (RandomStreamWrapper)Storage.OpenStream(MountStreamName))
             {
 				return new RandomNStream(wrapper);
             }
@@ -259,7 +259,7 @@ namespace LanneTra.Nodes.Storage.FS
         /// </summary>
         public SessionsWrapper.IStream GetFileStream(string streamName)
         {
-            using (RandomStreamWrapper wrapper = (RandomStreamWrapper)(object)Storage.OpenStream(streamName))
+            using (RandomStreamWrapper wrapper = (RandomStreamWrapper)Storage.OpenStream(streamName))
             {
 				return new RandomNStream(wrapper);
             }
