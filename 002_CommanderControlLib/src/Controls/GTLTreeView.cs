@@ -249,7 +249,7 @@ namespace CommanderControlLib.Controls
             {
                 // Key values 37 to 40 are the arrow keys and 33 and 34 are Page Up and Page Down;
                 // only these allow the next BeforeSelect to reach the node.
-                if ((e.KeyValue >= 37 && e.KeyValue <= 40) || (e.KeyValue == 33 || e.KeyValue == 34))
+                if ((e.KeyValue >= (int)Keys.Left && e.KeyValue <= (int)Keys.Down) || (e.KeyValue == (int)Keys.PageUp || e.KeyValue == (int)Keys.PageDown))
                 {
 					acceptSelect = true;
                 }

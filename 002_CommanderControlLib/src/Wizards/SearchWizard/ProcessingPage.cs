@@ -304,8 +304,8 @@ namespace CommanderControlLib.Wizards.SearchWizard
 
 
 			string fileProgramName;
-			if (!string.IsNullOrEmpty("EMX_"))
-				fileProgramName = "EMX_".TrimEnd('_');
+			if (!string.IsNullOrEmpty(LanneTra.ProjectsDefinition.ResourcePrefics))
+				fileProgramName = LanneTra.ProjectsDefinition.ResourcePrefics.TrimEnd('_');
 			else
 				fileProgramName = "P2 Commander";
 			WriteDetails(string.Format("\tClose {0}: {1}", fileProgramName, searchWizard.closeEmx.ToString()));

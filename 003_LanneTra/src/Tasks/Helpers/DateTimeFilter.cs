@@ -19,8 +19,8 @@ namespace LanneTra.Tasks.Helpers
 		/// </summary>
 		public DateTimeFilter()
 		{
-			operatorId = 1;
-			typeOfDateId = 0;
+			operatorId = (int)Operator.Or;
+			typeOfDateId = (int)DateType.Any;
 			from = DateTime.Now;
 			to = DateTime.Now;
 		}
@@ -33,13 +33,13 @@ namespace LanneTra.Tasks.Helpers
 		{
 			switch (op)
 			{
-				case 0:
+				case (int)Operator.And:
 					return "And";
-				case 2:
+				case (int)Operator.And_Not:
 					return "And Not";
-				case 3:
+				case (int)Operator.Or_Not:
 					return "Or Not";
-				case 1:
+				case (int)Operator.Or:
 					return "Or";
 				default:
 					throw new ArgumentException(
@@ -55,21 +55,21 @@ namespace LanneTra.Tasks.Helpers
 		{
 			switch (typeId)
 			{
-				case 0:
+				case (int)DateType.Any:
 					return "Any date between:";
-				case 1:
+				case (int)DateType.Created:
 					return "Created between:";
-				case 5:
+				case (int)DateType.Deleted:
 					return "Deleted between:";
-				case 3:
+				case (int)DateType.LastAccessed:
 					return "Last accessed between:";
-				case 2:
+				case (int)DateType.Modified:
 					return "Modified between:";
-				case 6:
+				case (int)DateType.Received:
 					return "Received between:";
-				case 4:
+				case (int)DateType.Sent:
 					return "Sent between:";
-				case 7:
+				case (int)DateType.Changed:
 					return "Last changes between:";
 				default:
 					throw new ArgumentException(
