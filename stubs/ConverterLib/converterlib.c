@@ -1,4 +1,4 @@
-/* Stand-in for ConverterLib.dll (009_ViewersLib: DocControl.cs, DocxControl.cs,
+/* Stand-in for ConverterLib.dll (ViewersLib: DocControl.cs, DocxControl.cs,
  * ParsingStopperWrapper.cs, CsStreamWrapper.cs, ViewerLibException.cs). The document converter is
  * not rebuilt: the stopper and the stream wrapper work, each conversion answers with an error
  * whose text is "Not supported" and sends no text. */

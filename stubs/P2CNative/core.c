@@ -1,4 +1,4 @@
-/* Stand-in for P2CNative.dll (003_LanneTra NativeWrappers, Utils, PluginContexts): native
+/* Stand-in for P2CNative.dll (LanneTra NativeWrappers, Utils, PluginContexts): native
  * exceptions, strings, the licence calls (which always refuse), global init, connections,
  * contexts, observers and the small helpers. Storages are in storage.c, sessions in sessions.c. */
 #include <errno.h>

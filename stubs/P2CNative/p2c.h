@@ -1,4 +1,4 @@
-/* Stand-in for P2CNative.dll, the native engine behind 003_LanneTra's DllImport("P2CNative").
+/* Stand-in for P2CNative.dll, the native engine behind LanneTra's DllImport("P2CNative").
  * Shared declarations of its C files. Not the engine: it serves this machine's files and
  * folders, runs find/index/detect over them, parses no container and never accepts a licence. */
 #ifndef P2C_H

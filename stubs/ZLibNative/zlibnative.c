@@ -1,4 +1,4 @@
-/* Stand-in for ZLibNative.dll (005_dorlafenFramework/src/Compressor/ZLibCompressor.cs): DoDecompress
+/* Stand-in for ZLibNative.dll (dorlafen.Framework/src/Compressor/ZLibCompressor.cs): DoDecompress
  * hands the data on to the system zlib (zlib or gzip stream). 0 is success, as the caller checks. */
 #include <zlib.h>
 

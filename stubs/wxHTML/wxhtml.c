@@ -1,4 +1,4 @@
-/* Stand-in for wxHTML (009_ViewersLib/src/Controls/HtmlCtl/HTMLControl.cs). The HTML renderer is
+/* Stand-in for wxHTML (ViewersLib/src/Controls/HtmlCtl/HTMLControl.cs). The HTML renderer is
  * not rebuilt: the window it makes is a plain X window inside the control's own (under Mono a
  * control's Handle is its X window), which shows the text set on it line by line as it is given,
  * tags and all, in the X server's "fixed" font; characters beyond Latin-1 show as '?'. */
