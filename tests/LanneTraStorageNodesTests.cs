@@ -87,23 +87,6 @@ namespace Security.Tests
             this.evidence = evidence;
         }
 
-        [Fact]
-        public void ACaseWhoseMailFolderIsGoneOpensWithTheEvidenceToRelink()
-        {
-            string path = Path.Combine(evidence.Folder, "gone.emx");
-            CaseInfo info = new CaseInfo();
-            info.CaseName = "Gone";
-            using (Case created = Case.Create(path, info))
-            {
-                created.Provider.AddMountPoint("Gone", Path.Combine(evidence.Folder, "no-such-folder"), (int)MountSourceType.FilePath, "eml_plugin", "localhost", 0, "");
-                created.Provider.SaveAllMountPoints();
-            }
-            using (Case reopened = new Case(path))
-            {
-                Assert.Equal("Gone", Assert.IsType<MountPointNode>(reopened.CaseNode.Nodes[0]).Name);
-            }
-        }
-
         private INode Source
         {
             get
@@ -122,6 +105,23 @@ namespace Security.Tests
                 names.Add(node.Name);
             }
             return names;
+        }
+
+        [Fact]
+        public void ACaseWhoseMailFolderIsGoneOpensWithTheEvidenceToRelink()
+        {
+            string path = Path.Combine(evidence.Folder, "gone.emx");
+            CaseInfo info = new CaseInfo();
+            info.CaseName = "Gone";
+            using (Case created = Case.Create(path, info))
+            {
+                created.Provider.AddMountPoint("Gone", Path.Combine(evidence.Folder, "no-such-folder"), (int)MountSourceType.FilePath, "eml_plugin", "localhost", 0, "");
+                created.Provider.SaveAllMountPoints();
+            }
+            using (Case reopened = new Case(path))
+            {
+                Assert.Equal("Gone", Assert.IsType<MountPointNode>(reopened.CaseNode.Nodes[0]).Name);
+            }
         }
 
         [Fact]
