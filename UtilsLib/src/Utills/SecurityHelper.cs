@@ -12,7 +12,7 @@ namespace UtilsLib.Utills
     {
         /// <summary>
         /// Return true if the current user can access folder path
-        /// Access is refused if builtin administrators group is denied the rights or the current user is denied or not granted them
+        /// Access is refused if builtin administrators group is denied the rights or the current user or a group of the user is denied or not granted them
         /// </summary>
         /// <param name="rights">Access rights</param>
         /// <param name="folderPath">Folder path to check</param>
@@ -27,7 +27,7 @@ namespace UtilsLib.Utills
             WindowsIdentity wndIdentity = WindowsIdentity.GetCurrent();
             string identityName = wndIdentity.Name.ToLower();
             string adminName = "builtin\\administrators";
-            bool userAllowSeen = false;
+            WindowsPrincipal principal = new WindowsPrincipal(wndIdentity);
             bool userGranted = false;
 
             // Get directory security acl
@@ -47,8 +47,8 @@ namespace UtilsLib.Utills
                     if ((facl.AccessControlType == AccessControlType.Deny) && ((facl.FileSystemRights & rights) != 0))
                         return false;
                 }
-                // If identity current then check rights
-                else if (identityName == identity)
+                // If identity current or a group of it then check rights
+                else if (identityName == identity || principal.IsInRole(facl.IdentityReference.Value))
                 {
                     if (facl.AccessControlType == AccessControlType.Deny)
                     {
@@ -58,20 +58,16 @@ namespace UtilsLib.Utills
                     }
                     else
                     {
-                        // Allow rules for the user refuse access only when none of them shares a bit
+                        // Allow rules for the user refuse access when none of them shares a bit
                         // with the requested rights.
-                        userAllowSeen = true;
                         if ((facl.FileSystemRights & rights) != 0)
                             userGranted = true;
                     }
                 }
             }
 
-            if (userAllowSeen && !userGranted)
-                return false;
-
-            // If no rule names the user or administrators, access is reported as allowed.
-            return true;
+            // If no allow rule names the user or a group of the user, access is refused.
+            return userGranted;
 
         }
     }

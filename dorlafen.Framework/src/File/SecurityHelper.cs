@@ -8,8 +8,9 @@ namespace dorlafen.Framework.File
 	public class SecurityHelper
 	{
 		/// <summary>
-		/// Denials for the Administrators group or the current user override everything; at least
-		/// one allow rule for the user must include a requested right.
+		/// Denials for the Administrators group, the current user or a group of the user override
+		/// everything; at least one allow rule for the user or a group of the user must include a
+		/// requested right.
 		/// </summary>
 		public static bool CheckDirectoryRights(FileSystemRights rights, string folderPath)
 		{
@@ -23,7 +24,8 @@ namespace dorlafen.Framework.File
 			// Names are compared in lower case because account names are case-insensitive.
 			string strUserName = wi.Name.ToLower();
 			string strAdmGroup = "builtin\\administrators";
-			bool userAllowSeen = false, userGranted = false;
+			WindowsPrincipal principal = new WindowsPrincipal(wi);
+			bool userGranted = false;
 
 			DirectorySecurity sec = Directory.GetAccessControl(folderPath, AccessControlSections.Access);
 			foreach(FileSystemAccessRule rule in sec.GetAccessRules(true, true, typeof(NTAccount)))
@@ -36,7 +38,7 @@ namespace dorlafen.Framework.File
 							return false;
 					continue;
 				}
-				else if (strRuleName == strUserName)
+				else if (strRuleName == strUserName || principal.IsInRole(rule.IdentityReference.Value))
 				{
 					if (rule.AccessControlType == AccessControlType.Deny)
 					{
@@ -47,16 +49,13 @@ namespace dorlafen.Framework.File
 					}
 					else
 					{
-						userAllowSeen = true;
 						if((rule.FileSystemRights & rights) != 0)
 							userGranted = true;
 					}
 				}
 			}
-			if (userAllowSeen && !userGranted)
-				return false;
-			// No matching rules at all also returns true.
-			return true;
+			// No allow rule for the user or a group of the user refuses access.
+			return userGranted;
 		}
 	}
 }
