@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using CommanderControlLib.EventProcessors;
+using CommanderControlLib.Forms;
 using dorlafen.Interfaces.CaseDB;
 using LanneTra.Nodes.Hashes;
 using LanneTra.NodesLogic;
@@ -55,6 +56,8 @@ namespace Security.Tests
             Assert.Equal(1, nist.CheckMd5(Md5OfA.ToLower()));
             Assert.Equal("a.txt", Assert.Single(nist.GetMD5Info(Md5OfA)).Description);
             hashes.DetachDatabase(path);
+            // With no connected database left, the add-MD5 form still opens.
+            new IndexedMD5Form(new INodeCollection()).Dispose();
             Assert.Empty(evidence.Errors);
         }
 

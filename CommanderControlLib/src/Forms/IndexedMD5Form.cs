@@ -215,9 +215,10 @@ namespace CommanderControlLib.Forms
                     this.comboBox1.Items.Add(node);
                 }
             }
-            // Needs at least one connected database in the list. Setting the index raises
-            // SelectedValueChanged, which fills the group list.
-            this.comboBox1.SelectedIndex = 0;
+            // Setting the index raises SelectedValueChanged, which fills the group list. With no
+            // connected database the list stays empty.
+            if (this.comboBox1.Items.Count > 0)
+                this.comboBox1.SelectedIndex = 0;
             StringBuilder sb = new StringBuilder();
             textDesc.Enabled = false;
             IndexResultNode ind;
