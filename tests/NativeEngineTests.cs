@@ -93,6 +93,24 @@ namespace Security.Tests
                 {
                     Assert.Equal(File.ReadAllBytes(Path.Combine(evidence.Folder, "has.txt")), stream.ReadBufferToEnd());
                 }
+                // A character split between two 1024-byte chunks is read whole.
+                string text = new string('a', 1023) + "\u00e9b";
+                File.WriteAllText(Path.Combine(evidence.Folder, "sub", "split.txt"), text);
+                children[2].Read();
+                using (StreamWrapper stream = ((StorageNode)children[2].Nodes[0]).Storage.OpenStream("binary_file"))
+                {
+                    Assert.Equal(text, stream.ReadToEnd(Encoding.UTF8));
+                }
+                // A second Dispose of an owner leaves its child's hold on it.
+                ClonableWrapper grand = new ClonableWrapper(IntPtr.Zero, null);
+                ClonableWrapper owner = new ClonableWrapper(IntPtr.Zero, grand);
+                ClonableWrapper child = new ClonableWrapper(IntPtr.Zero, owner);
+                owner.Dispose();
+                owner.Dispose();
+                Assert.Same(grand, owner.Owner);
+                child.Dispose();
+                Assert.Null(owner.Owner);
+                grand.Dispose();
                 Assert.Empty(Engine.Errors);
             }
         }

@@ -35,6 +35,8 @@ namespace LanneTra.NativeWrappers {
             }
         }
         protected int refCounter = 1;
+        // Set by the first Dispose, so the wrapper's own reference is dropped only once.
+        private bool selfReleased;
         internal int RefCounter {
             get {
                 return refCounter;
@@ -84,15 +86,18 @@ namespace LanneTra.NativeWrappers {
             }
         }
         /// <summary>
-        /// Each call drops one reference, and the handle is closed and the owner released only when
-        /// the count falls below 1. Example: an owner with two children has count 3; its own
+        /// The first call drops the wrapper's own reference, later calls drop nothing, and the handle
+        /// is closed and the owner released only when the count falls below 1. Example: an owner with two children has count 3; its own
         /// Dispose leaves 2, and the handle closes when the second child disposes.
         /// </summary>
         public void Dispose() {
             lock (this) {
-                refCounter--;
+                if (!selfReleased) {
+                    selfReleased = true;
+                    refCounter--;
+                }
                 if (refCounter < 1) {
-                    // A zeroed handle is never closed again, so later calls only adjust the count.
+                    // A zeroed handle is never closed again.
                     if (self != IntPtr.Zero) {
                         BaseNativeException.Dispatch(CloseResource(self));
                         self = IntPtr.Zero;
@@ -220,19 +225,23 @@ namespace LanneTra.NativeWrappers {
             return ReadToEnd(Encoding.Unicode);
         }
         /// <summary>
-        /// Decodes each 1024-byte chunk separately and stops after a shorter chunk. Returns null
+        /// Decodes the 1024-byte chunks with one Decoder and stops after a shorter chunk. Returns null
         /// when no bytes were read.
         /// </summary>
         public string ReadToEnd(Encoding encoding) {
             StringBuilder sb = null;
             Byte[] tempBuf = new Byte[1024];
             Int32 readed;
+            // One decoder for all chunks keeps a character split across two chunks whole.
+            Decoder decoder = encoding.GetDecoder();
             do {
                 readed = 0;
                 Read(tempBuf, ref readed);
                 if (readed == 0) break;
                 if (sb == null) sb = new StringBuilder();
-                sb.Append(encoding.GetString(tempBuf, 0, readed));
+                char[] chars = new char[decoder.GetCharCount(tempBuf, 0, readed, readed < 1024)];
+                decoder.GetChars(tempBuf, 0, readed, chars, 0, readed < 1024);
+                sb.Append(chars);
             } while (readed >= 1024);
             if (sb == null) return null;
             int sbLenth = sb.Length;
