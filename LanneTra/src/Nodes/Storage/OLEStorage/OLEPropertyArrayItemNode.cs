@@ -28,8 +28,8 @@ namespace LanneTra.Nodes.Storage.OLEStorage
 		public OLEPropertyArrayItemNode(INode parent, StorageWrapper storage)
             : base(parent, storage)
         {
-			// This runs before Read, so CheckStrValue sees the initial empty varType and strValue,
-			// not the streamed values.
+			// The base constructor has already processed the node's streams, so CheckStrValue
+			// converts the streamed value.
 			OLEPropertyNode.CheckStrValue(varType, ref strValue);
 			// Reads at once, so VarType and StrValue are filled in by the end of the constructor.
 			Read();
