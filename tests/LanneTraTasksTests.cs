@@ -10,6 +10,7 @@ using System.Threading;
 using dorlafen.Interfaces.CaseDB;
 using dorlafen.Interfaces.Gui;
 using LanneTra.Model;
+using LanneTra.Nodes.Types;
 using LanneTra.Reports;
 using LanneTra.Tasks;
 using LanneTra.Tasks.Helpers;
@@ -250,6 +251,8 @@ namespace Security.Tests
             int mail = _case.Provider.AddBookmarkFolder(0, "Mail");
             _case.Provider.AddBookmark(mail, "Letter", "emx://1/Root/Inbox/letter", "from \"Bob\"", "", "Evidence",
                 Bookmark.BookmarkDataType.None, new List<KeyPair>());
+            _case.Provider.AddBookmark(mail, "pic.png", "emx://1/Root/Inbox/pic.png", "", "", "Evidence",
+                Bookmark.BookmarkDataType.File, new List<KeyPair>());
 
             ReportBase report = ReportBase.CreateReport(type);
             report.FilePath = Path.Combine(folder, type.ToString()) + Path.DirectorySeparatorChar;
@@ -257,8 +260,10 @@ namespace Security.Tests
             report.InvestigatorInfo = _case.Info;
             report.P2cVersion = "P2C v.1.0";
             report.NewReportSettings.IncludeSortedFiles = Including.No;
-            foreach (string property in new[] { "Bookmark.Name", "Bookmark.URL", "Bookmark.Description" })
+            foreach (string property in new[] { "Bookmark.Name", "Bookmark.URL", "Bookmark.Description", "Bookmark.Data" })
                 report.NewReportSettings.BookmarksPropertiesToAdd.Add(Header(property));
+            report.NewReportSettings.BookmarksInsertThumbnails = true;
+            report.NewReportSettings.BookmarksAllToExternal = false;
             report.GenerateReport();
 
             Assert.Equal(Path.Combine(folder, type.ToString()) + Path.DirectorySeparatorChar + "Tasks" + Path.GetExtension(report.FilePath), report.FilePath);
@@ -287,6 +292,52 @@ namespace Security.Tests
             Assert.Contains("<td>CaseName</td><td>Tasks</td>", html);
             Assert.Contains("<td>FolderHierarchi</td><td>/Mail</td>", html);
             Assert.Contains("<b>" + Header("Bookmark.Description") + "</b>: from \"Bob\"", html);
+            // A picture's thumbnail is exported to the case's files folder and shown from there.
+            Assert.Contains("<td>Image</td><td>Tasks_files\\pic.png</td>", html);
+        }
+
+        [Fact]
+        public void CsvReportListsASortedFileWithItsSizeUnderAParentTypeHeadedOnce()
+        {
+            // Two files of two types, whose groups stand under one parent group.
+            TypesGroupNode parent = new TypesGroupNode(_case.TypesRootNode, 1, 2);
+            foreach (int type in new[] { 3, 7 })
+            {
+                _case.Provider.AddIndexResult(new IndexResultData { Name = "file" + type, URLName = "file" + type, StorageType = "NFS/File",
+                    URL = "emx://1/Root/file" + type, Path = "/file" + type, SHA1 = "ABCD", Size = 1234, TypesToAdd = new byte[] { (byte)type } });
+                parent.Nodes.Add(new TypesGroupNode(parent, type, 1));
+            }
+            _case.TypesRootNode.Nodes.Add(parent);
+
+            ReportBase report = ReportBase.CreateReport(ReportTypes.CSV_Text);
+            report.FilePath = Path.Combine(folder, "sorted") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(report.FilePath);
+            report.InvestigatorInfo = _case.Info;
+            report.P2cVersion = "P2C v.1.0";
+            report.NewReportSettings.IncludeSortedFiles = Including.All;
+            report.GenerateReport();
+
+            string csv = File.ReadAllText(report.FilePath);
+            string heading = Environment.NewLine + parent.NameOnly + Environment.NewLine;
+            Assert.Equal(csv.IndexOf(heading), csv.LastIndexOf(heading));
+            Assert.Contains("\tfile3\t", csv);
+            Assert.Contains("\t1234\t", csv);
+        }
+
+        [Fact]
+        public void CsvFileListHeadsEachPropertyThatItsRowsWrite()
+        {
+            ReportBase report = ReportBase.CreateReport(ReportTypes.CSV_Text);
+            report.NewReportSettings.CommonFSPropertiesToAdd.Clear();
+            report.NewReportSettings.CommonFSPropertiesToAdd.Add("Created");
+            // The rows of a file-system file: the common row, then the file system's own rows.
+            HTMLReportClasses.File file = new HTMLReportClasses.File { Name = "a", Type = new Item("Type", "T") };
+            file.Prop.Add(new HTMLReportClasses.MultiRow(new[] { new Item("Created", "2020") }));
+            file.Prop.Add(new HTMLReportClasses.MultiRow(new[] { new Item("Short name", "A~1"), null, null }));
+            MemoryStream stream = new MemoryStream();
+            new CsvReportWriter(stream, Encoding.UTF8, report).SerializeObject(new List<HTMLReportClasses.File> { file });
+
+            Assert.Contains("\nName\tType\tCreated\tShort name\t\r\n\"a\"\tT\t2020\tA~1\t\r\n", Encoding.UTF8.GetString(stream.ToArray()));
         }
 
         [Fact]

@@ -426,10 +426,10 @@ namespace LanneTra.Reports
 						writer.Write(item + "\t");
 					}
 				}
-				// Outside archives, the first four property rows are skipped in the header, so
-				// that the common file-system properties written above are not repeated. For
-				// archived files, every property row is listed.
-				int start = isZipPkt ? 0 : 4;
+				// Outside archives, the first property row, the common file-system properties
+				// written above, is skipped in the header. For archived files, every property row
+				// is listed.
+				int start = isZipPkt ? 0 : 1;
 				for (int i = start; i < list[0].Prop.Count; i++) /*other properties */
 				{
 					foreach (Item cell in list[0].Prop[i].Cells)

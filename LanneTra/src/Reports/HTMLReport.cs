@@ -733,10 +733,9 @@ namespace LanneTra.Reports
                                             foreach (UtilsLib.PropertyUtils.PropertySpec p in n.PropertyBag.Properties)
                                             {
 
-                                                // The deleted flag is read from the parent folder's
-                                                // property bag using the file's PropertySpec, while
-                                                // the size values are read from the file itself.
-                                                if (p.Name == "Is Deleted" && node.PropertyBag.GetValueDirect(p).ToString() != "No")
+                                                // The deleted flag and the size values are read from
+                                                // the file itself.
+                                                if (p.Name == "Is Deleted" && n.PropertyBag.GetValueDirect(p).ToString() != "No")
                                                     f.Icon = "images/deleted";
                                                 else if ((p.Name == "Allocated Size" || p.Name == "Allocated Size (bytes)" || p.Name == "Allocated Length")
                                                     && reportSettings.CommonFSPropertiesToAdd.Contains(strAllocSize))
@@ -1030,15 +1029,14 @@ namespace LanneTra.Reports
                     }
                 }
 
-                // ii is the index of the last row so far, which is 0, the common row. File-system
-                // rows are placed at location[0] + ii, which puts the type-specific map's row 0 in
-                // the common row's slot and overwrites its cells.
-                ii = mrList.Count - 1;
+                // ii is the index of the first row after the common row. File-system rows are
+                // placed at location[0] + ii, below the common row.
+                ii = mrList.Count;
 
                 if (n is HFSPlusFileNode || n is HFSPlusFolderNode)
                 {
-                    // HFS needs 6 rows because fsHFSPropertyMap reaches row 5 ({5, 1}). EXT, NTFS
-                    // and FAT add 3 rows although the NTFS map reaches row 3 ({3, 1}).
+                    // HFS needs 6 rows because fsHFSPropertyMap reaches row 5 ({5, 1}), NTFS 4
+                    // ({3, 1}), EXT and FAT 3.
                     for (int u = 0; u < 6; u++)
                     {
                         mrList.Add(new HTMLReportClasses.MultiRow(3));
@@ -1079,7 +1077,7 @@ namespace LanneTra.Reports
 
                 else if (n is NTFSFolderNode || n is NTFSFileNode)
                 {
-                    for (int u = 0; u < (3); u++)
+                    for (int u = 0; u < (4); u++)
                     {
                         mrList.Add(new HTMLReportClasses.MultiRow(3));
                     }
@@ -1586,7 +1584,7 @@ namespace LanneTra.Reports
 
                                                     if (tmpName2 != "")
                                                     {
-                                                        b.Link = b.Image = tmpName2;
+                                                        b.Link = b.Image = String.Format(@"{0}_files\{1}", caseName, tmpName2);
                                                     }
                                                 }
                                             }
@@ -2770,7 +2768,7 @@ namespace LanneTra.Reports
             List<HTMLReportClasses.Type> serilizeArrayTypes = new List<HTMLReportClasses.Type>();
 
             // A checked or included group with no files anywhere below it is left out. A parent
-            // heading is added once for each child branch that has content.
+            // heading is added once, before its first child branch that has content.
             if (includeAllTypes || type.IsChecked)
             {
                 if (type.Nodes.Count == 0)
@@ -2789,7 +2787,8 @@ namespace LanneTra.Reports
                         var tmpTypes = RecursiveGetType(subtype, indent + 1);
                         if (tmpTypes.Count != 0)
                         {
-                            serilizeArrayTypes.Add(GetTypes(type, true));
+                            if (serilizeArrayTypes.Count == 0)
+                                serilizeArrayTypes.Add(GetTypes(type, true));
                             serilizeArrayTypes.AddRange(tmpTypes);
                         }
                     }
@@ -2827,7 +2826,7 @@ namespace LanneTra.Reports
 
                 f.MD5 = new Item("MD5", indexResult.MD5);
                 f.SHA1 = new Item("SHA1", indexResult.SHA1);
-                f.Size = new Item("Size", indexResult.SHA1);
+                f.Size = new Item("Size", indexResult.Size.ToString());
 
                 f.Type = new Item("Type", GetFileTypeDescr(new int[] { indexResult.Types[0] })[0]);
                 f.CreationTime = new Item("CreationTime", indexResult.CreationTime.ToString());
