@@ -180,6 +180,31 @@ namespace Security.Tests
                     Assert.True(Field<Button>(page, typeof(SourcePage), "buttonFilters").Enabled);
                     Assert.Null(wizard.SearchInfo);
 
+                    // Saved filters that the user edits, is refused on OK, and cancels stay as saved.
+                    SearchInfo saved = new SearchInfo();
+                    saved.SearchData = Encoding.Unicode.GetBytes("invoice");
+                    typeof(SourcePage).GetField("searchInfo", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, saved);
+                    using (Timer timer = new Timer())
+                    {
+                        timer.Interval = 50;
+                        timer.Tick += delegate
+                        {
+                            ExportFiltersForm filters = Application.OpenForms.OfType<ExportFiltersForm>().FirstOrDefault();
+                            if (filters == null || !filters.Visible)
+                                return;
+                            timer.Stop();
+                            Field<BooleanSearchTextBox>(filters, typeof(ExportFiltersForm), "booleanSearchTextBox").Text = "other";
+                            foreach (CheckBox scope in Field<CheckBox[]>(filters, typeof(ExportFiltersForm), "sourceCheckArray"))
+                                scope.Checked = false;
+                            Assert.Equal(1, AnsweringMessages(Field<Button>(filters, typeof(ExportFiltersForm), "buttonOK").PerformClick));
+                            filters.DialogResult = DialogResult.Cancel;
+                        };
+                        timer.Start();
+                        typeof(SourcePage).GetMethod("buttonFilters_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { null, null });
+                    }
+                    Assert.Equal("invoice", Encoding.Unicode.GetString(saved.SearchData));
+                    Assert.Null(wizard.SearchInfo);
+
                     typeof(BaseWizard).GetMethod("buttonFinish_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(wizard, new object[] { null, null });
                     Assert.Equal(DialogResult.OK, wizard.DialogResult);
                     // A folder evidence holds no mail storage to export.

@@ -253,6 +253,10 @@ namespace CommanderControlLib.Wizards.EmailExportWizard
                 {
                     sI = new SearchInfo();
                 }
+                else
+                {
+                    sI = UtilsLib.Utills.DeepCopyUtil<SearchInfo>.DeepCopy(sI);
+                }
                 DialogResult res;
                 lock (this)
                 {
@@ -261,8 +265,8 @@ namespace CommanderControlLib.Wizards.EmailExportWizard
                     // it has returned.
                     exportFiltersForm = new ExportFiltersForm(sI);
                 }
-                // The dialog edits sI in place. When searchInfo already exists, Cancel does not
-                // undo those edits, because sI is the same object.
+                // The dialog edits sI, a copy of the saved filters, so Cancel leaves searchInfo as
+                // it was.
                 res = exportFiltersForm.ShowDialog(wizard);
                 lock (this)
                 {
@@ -270,7 +274,7 @@ namespace CommanderControlLib.Wizards.EmailExportWizard
                 }
                 if (res == DialogResult.OK)
                 {
-                    // A new SearchInfo is kept only when the dialog returns OK.
+                    // The edited copy is kept only when the dialog returns OK.
                     searchInfo = sI;
                     ((EmailExportWizard)wizard).SearchInfo = searchInfo;
                 }
