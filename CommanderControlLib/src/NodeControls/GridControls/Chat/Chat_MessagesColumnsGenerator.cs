@@ -131,8 +131,8 @@ namespace CommanderControlLib.NodeControls.GridControls.Chat
         }
 
         /// <summary>
-        /// Builds the transcript from every row, checked or not. The parent of the node is passed
-        /// as the owner, unlike CheckAll, which passes the node itself.
+        /// Builds the transcript from every row, checked or not. The node itself is passed as the
+        /// owner, as CheckAll does.
         /// </summary>
         public void UpdateRTF()
         {
@@ -144,7 +144,7 @@ namespace CommanderControlLib.NodeControls.GridControls.Chat
                 nodeCollection.Add(gridItem.Node);
             }
             UpdateContextMenuIndicator();
-            Common.ExplorerManager.OnShowChatRTF(nodeCollection, this.node.Parent);
+            Common.ExplorerManager.OnShowChatRTF(nodeCollection, this.node);
         }
 
         public void ShowContextMenu(Point p)
