@@ -1,10 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using CommanderControlLib.EventProcessors;
 using CommanderControlLib.Forms;
 using CommanderControlLib.Wizards;
 using CommanderControlLib.Wizards.NewCaseWizard;
+using LanneTra.Model;
+using LanneTra.NativeWrappers;
+using LanneTra.PluginContexts;
+using UtilsLib.Generic;
 using Xunit;
 
 namespace Security.Tests
@@ -49,6 +56,46 @@ namespace Security.Tests
                 Assert.Equal(1, Field<int>(wizard, typeof(BaseWizard), "current"));
                 Assert.Equal("Case 1", wizard.CaseInfo.CaseName);
                 Assert.Equal(Path.Combine(folder, "Case 1.cemx"), wizard.SelectedPath);
+            }
+        }
+
+        [Fact]
+        public void APassiveProcessorAsksNothingOfARegistryToSkipOrAChangedNtfsLog()
+        {
+            TestModel.Start();
+            using (Form main = new Form())
+            using (Timer timer = new Timer())
+            {
+                Assert.NotEqual(IntPtr.Zero, main.Handle);
+                int shown = 0;
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => (f is SkipList || f is NTFSLogFileChangedForm) && f.Visible).ToList())
+                    {
+                        shown++;
+                        open.DialogResult = DialogResult.OK;
+                    }
+                };
+                timer.Start();
+                ContextParamsProcessor processor = new ContextParamsProcessor(main, true);
+                processor.Hook();
+                try
+                {
+                    List<SkipItemInfo> approved = new List<SkipItemInfo>();
+                    Model.MainModel.OnApproveFailedItems(new RegistrySkipContext(null, null, false),
+                        new List<SkipItemInfo> { new SkipItemInfo("1", "ev", "SYSTEM", "Registry", "", "", "0") }, approved);
+                    ObjectRef<DeletedFileReSearching> selection = new ObjectRef<DeletedFileReSearching>(DeletedFileReSearching.No);
+                    Model.MainModel.OnNTFSLogFileChanged(new ImageContext(null, null, false), null, selection);
+
+                    Assert.Equal(0, shown);
+                    Assert.Empty(approved);
+                    Assert.Equal(DeletedFileReSearching.Yes, selection.Value);
+                }
+                finally
+                {
+                    processor.Unhook();
+                }
             }
         }
 

@@ -452,9 +452,9 @@ namespace CommanderControlLib.EventProcessors
         {
             try
             {
-                // A passive context with an active processor chooses Yes (search again) without asking. Every
-                // other combination shows the dialog.
-                if (imageContext.PassiveMode && !passiveMode)
+                // In passive mode (context or processor) it chooses Yes (search again) without
+                // asking.
+                if (imageContext.PassiveMode || passiveMode)
                 {
                     selection.Value = DeletedFileReSearching.Yes;
                 }
@@ -501,9 +501,9 @@ namespace CommanderControlLib.EventProcessors
         {
             try
             {
-                // A passive context with an active processor returns without prompting, leaving
-                // the approved list unchanged.
-                if (registrySkipContext.PassiveMode && !passiveMode)
+                // In passive mode (context or processor) it returns without prompting, leaving the
+                // approved list unchanged.
+                if (registrySkipContext.PassiveMode || passiveMode)
                     return;
                 if (parentForm.InvokeRequired)
                     parentForm.Invoke(new RegistrySkipContext.ApproveFailedItemsDelegate(Inv_Model_ApproveFailedItems), 
