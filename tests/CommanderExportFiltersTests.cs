@@ -100,6 +100,22 @@ namespace Security.Tests
             Assert.False(searchInfo.NEMXParams.NEMX_Anywhere);
             Assert.False(searchInfo.NEMXParams.NEMX_Subject);
             Assert.True(searchInfo.NEMXParams.NEMX_Body);
+
+            // Saved filters of dates alone are shown again and pass; a reversed range is refused.
+            DateTimeFilter year = new DateTimeFilter();
+            year.From = new DateTime(2020, 1, 1);
+            year.To = new DateTime(2020, 12, 31);
+            SearchInfo dates = new SearchInfo();
+            dates.NEMXParams.NEMX_dateTimeFilters.Add(year);
+            form = new ExportFiltersForm(dates);
+            form.Show();
+            Assert.Single(Field<ExtendedSearchFilter>(form, typeof(ExportFiltersForm), "dateFilter").SearchFilters);
+            year.From = new DateTime(2021, 1, 1);
+            Assert.Equal(1, AnsweringMessages(Field<Button>(form, typeof(ExportFiltersForm), "buttonOK").PerformClick));
+            year.From = new DateTime(2020, 1, 1);
+            Assert.Equal(0, AnsweringMessages(Field<Button>(form, typeof(ExportFiltersForm), "buttonOK").PerformClick));
+            Assert.Equal(DialogResult.OK, form.DialogResult);
+            Assert.Equal(year, Assert.Single(dates.NEMXParams.NEMX_dateTimeFilters));
         }
 
         [Fact]

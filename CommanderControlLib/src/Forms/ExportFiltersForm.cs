@@ -595,7 +595,8 @@ namespace CommanderControlLib.Forms
 
             this.booleanSearchTextBoxRec.Text = this.searchInfo.NEMXParams.NEMX_RecFilterData;
             this.booleanSearchTextBoxRec.HideToolTip();
-        
+
+            this.dateFilter.SearchFilters = this.searchInfo.NEMXParams.NEMX_dateTimeFilters;
         }
 
         /// <summary>
@@ -689,7 +690,7 @@ namespace CommanderControlLib.Forms
         }
 
         /// <summary>
-        /// True as soon as any of the eight pickers is checked.
+        /// True as soon as any of the eight pickers is checked or the date filter holds a row.
         /// </summary>
         private bool DatesCheck()
         {
@@ -701,12 +702,12 @@ namespace CommanderControlLib.Forms
                 }
             }
 
-            return false;
+            return this.dateFilter.SearchFilters.Count > 0;
         }
 
         /// <summary>
-        /// Returns true for the first pair whose start is later than its end. Pairs with an
-        /// unchecked end are skipped.
+        /// Returns true for the first pair whose start is later than its end, or for a date filter
+        /// row whose start is later than its end. Pairs with an unchecked end are skipped.
         /// </summary>
         private bool wrongDateCheck()
         {
@@ -732,7 +733,7 @@ namespace CommanderControlLib.Forms
             }
 
 
-            return false;
+            return this.dateFilter.WrongFilter;
         }
 
     }
