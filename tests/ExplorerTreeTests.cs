@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using CommanderControlLib;
@@ -101,6 +102,34 @@ namespace Security.Tests
                     Assert.False(((BaseTreeNode)child).INode.IsDisposed);
             }
             return opened;
+        }
+
+        [Fact]
+        public void ABatchAppendedTwiceToAShownItemIsShownAndMappedOnce()
+        {
+            StorageNode source = (StorageNode)evidence.MountPoint.Nodes[0];
+            source.Read();
+            using (ExplorerTreeViewControl pane = new ExplorerTreeViewControl())
+            {
+                BaseTreeNode item = pane.AddRootNode(source);
+                Assert.NotEqual(IntPtr.Zero, item.TreeView.Handle);
+                item.Expand();
+                for (int i = 0; i < 100 && item.Nodes.Count != 3; i++)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(50);
+                }
+                // A file's item fills as its children arrive; the same batch appended twice to it
+                // is shown and mapped once.
+                BaseTreeNode fileItem = (BaseTreeNode)item.Nodes[1];
+                INodeCollection batch = new INodeCollection(source.Nodes[2]);
+                MethodInfo addNodes = typeof(AppendTreeNode).GetMethod("AddNodes", BindingFlags.NonPublic | BindingFlags.Instance);
+                addNodes.Invoke(fileItem, new object[] { batch });
+                int shown = fileItem.Nodes.Count;
+                addNodes.Invoke(fileItem, new object[] { batch });
+                Assert.Equal(shown, fileItem.Nodes.Count);
+                Assert.Equal(2, pane.GetTreeNodes(source.Nodes[2]).Count);
+            }
         }
 
         [Fact]

@@ -1068,9 +1068,13 @@ namespace CommanderControlLib.NodeControls.TreeControls
             foreach (BaseTreeNode node in Nodes)
               texts.Add(node.Text);
 
+            // A child already shown under the same text is not added again, and leaves the map
+            // and the model's events.
             foreach (BaseTreeNode item in items)
               if (!texts.Contains(item.Text))
                 Nodes.Add(item);
+              else
+                item.SetDisposed();
 
             CheckIntermediate();
           }
