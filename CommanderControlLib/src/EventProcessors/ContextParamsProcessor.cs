@@ -14,7 +14,7 @@ namespace CommanderControlLib.EventProcessors
     /// <summary>
     /// Answers the model's prompts for mail database, image, NTFS and registry settings by showing
     /// dialogs on the parent form's UI thread. When this processor or the event's context is
-    /// passive, most handlers return the configured defaults without prompting.
+    /// passive, the handlers return the configured defaults without prompting.
     /// </summary>
     public class ContextParamsProcessor : IEventProcessor
     {

@@ -87,8 +87,9 @@ namespace LanneTra.NativeWrappers {
         }
         /// <summary>
         /// The first call drops the wrapper's own reference, later calls drop nothing, and the handle
-        /// is closed and the owner released only when the count falls below 1. Example: an owner with two children has count 3; its own
-        /// Dispose leaves 2, and the handle closes when the second child disposes.
+        /// is closed and the owner released only when the count falls below 1. Example: an owner
+        /// with two children has count 3; its own Dispose leaves 2, and the handle closes when the
+        /// second child disposes.
         /// </summary>
         public void Dispose() {
             lock (this) {
@@ -225,8 +226,8 @@ namespace LanneTra.NativeWrappers {
             return ReadToEnd(Encoding.Unicode);
         }
         /// <summary>
-        /// Decodes the 1024-byte chunks with one Decoder and stops after a shorter chunk. Returns null
-        /// when no bytes were read.
+        /// Decodes the 1024-byte chunks with one Decoder and stops after a shorter chunk. Returns
+        /// null when no bytes were read.
         /// </summary>
         public string ReadToEnd(Encoding encoding) {
             StringBuilder sb = null;

@@ -31,7 +31,7 @@ namespace LanneTra.Nodes.Storage.OLEStorage
 			// The base constructor has already processed the node's streams, so CheckStrValue
 			// converts the streamed value.
 			OLEPropertyNode.CheckStrValue(varType, ref strValue);
-			// Reads at once, so VarType and StrValue are filled in by the end of the constructor.
+			// Reads the children at once.
 			Read();
         }
 		#endregion
